@@ -1,0 +1,19 @@
+/// <summary>
+/// A rare single-tile dove kept out of doorways and hallways and given open tiles all round it.
+/// </summary>
+public class DoveDecoration : EnemyDecoration
+{
+    public DoveDecoration() : base(1, 1, 1, 1)
+    {
+        this.prefab = Dove.Prefab;
+        this.spawnChance = 0.01f;
+        this.spawnPrefab = true;
+        // Placed at least twelve units from another dove, so doves stay sparse across a room.
+        this.minDupeDistance = 12f;
+        this.prefabWorldOffsetX = 0.5f;
+        this.prefabWorldOffsetY = 0.5f;
+        this.placementTests.Add((TileGridTest) ConnectionTypeTest.None);
+        this.placementTests.Add((TileGridTest) RoomStubTest.NotHallway);
+        this.placementTests.Add((TileGridTest) AdjTileTest.NoObstacleSurround);
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+/// <summary>
+/// Order matters if stored as integers.
+/// </summary>
+public enum GameMode { Standard, Speed, Endless }

@@ -1,0 +1,14 @@
+/// <summary>
+/// A two-by-two obstacle that needs floor around it and no other obstacle within two tiles.
+/// </summary>
+public class ObstacleDecoration2x2 : ObstacleDecoration
+{
+    public ObstacleDecoration2x2()
+    {
+        this.dimensions = new GridDimensions(2, 2, 2, 2);
+        this.placementTests.Add((TileGridTest)AdjTileTest.FloorSurround2);
+        this.placementTests.Add((TileGridTest)HasDoodadTest.NoFloorDoodadSetTest);
+        this.placementTests.Add((TileGridTest)HasDoodadTest.NoFloorDoodad2SetTest);
+        this.placementTests.Add((TileGridTest)AdjTileTest.NoObstacleSurround2);
+    }
+}

@@ -1,0 +1,31 @@
+/// <summary>
+/// A four-by-four pit set well away from doorways, paths, obstacles and enemies.
+/// </summary>
+public class PitDecoration : Decoration
+{
+    public PitDecoration()
+      : base(0, 0, MapOrdinalDirections.SouthEast, null, 1f)
+    {
+        // A priority of 10 sets the order of the pit among decorations competing for the same
+        // tiles.
+        this.priority = 10;
+        this.dimensions = new GridDimensions(4, 4, 4, 4);
+        this.spawnChance = 0.05f;
+        this.minDupeDistance = 5f;
+        this.placementTests.Add((TileGridTest)TerrainTypeTest.Floor);
+        this.placementTests.Add((TileGridTest)HasDoodadTest.NoFloorDoodadSetTest);
+        this.placementTests.Add((TileGridTest)AdjTileTest.NoFloorDoodadSurround);
+        this.placementTests.Add((TileGridTest)ConnectionTypeTest.None);
+        this.placementTests.Add((TileGridTest)AdjTileTest.NoConnectionSurround);
+        this.placementTests.Add((TileGridTest)AdjTileTest.NoPathSurround);
+        this.placementTests.Add((TileGridTest)PathTypeTest.None);
+        this.placementTests.Add((TileGridTest)ObstacleTest.IsNotObstacleTest);
+        this.placementTests.Add((TileGridTest)AdjTileTest.NoObstacleSurround2);
+        this.placementTests.Add((TileGridTest)HasEnemyTest.NoEnemyTest);
+        // Survival rooms, fixed or random, get no pits.
+        this.placementTests.Add((TileGridTest)RoomStubTest.NotSurvival);
+        this.placementTests.Add((TileGridTest)RoomStubTest.NotRandomSurvival);
+        // The pit auto tiler turns the footprint into pit terrain, so there is no prefab to spawn.
+        this.autoTilers.Add(AutoTiler.Pit);
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+using Chaos.GameObjectExtensions;
+using Chaos.TileMapExtensions;
+using Random = UnityEngine.Random;
+
+/// <summary>
+/// Empty class: holds no state and generates nothing.
+/// </summary>
+public class RailingGenerator 
+{
+}

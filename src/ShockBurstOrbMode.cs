@@ -1,0 +1,4 @@
+/// <summary>
+/// Order matters if stored as integers.
+/// </summary>
+public enum ShockBurstOrbMode { Default, Frisbee }

@@ -1,0 +1,10 @@
+public class SummonGroupItem : GroupItem
+{
+    public static string staticID = "SummonGroupItem";
+
+    public SummonGroupItem()
+    {
+        ID = staticID;
+        category = Item.Category.Misc;
+    }
+}
