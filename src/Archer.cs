@@ -2,7 +2,6 @@ using UnityEngine;
 
 using System;
 using System.Collections.Generic;
-using Chaos.Animations;
 using Chaos.AnimatorExtensions;
 
 /// <summary>

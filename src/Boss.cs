@@ -2,7 +2,6 @@
 
 using System.Collections.Generic;
 using UnityEngine;
-using _Scripts.gameplay.entity.state.settings;
 
 // ReSharper disable once CheckNamespace
 

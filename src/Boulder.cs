@@ -1,13 +1,5 @@
 using UnityEngine;
 
-public enum BoulderType
-{
-    Projectile = 0,
-    FistLeft = 1,
-    FistRight = 2,
-    Shield = 3
-}
-
 /// <summary>
 /// Thrown boulder; when empowered it creates one earth burst on its first hit or on reset.
 /// </summary>

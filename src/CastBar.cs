@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using ExtensionMethods;
 
 public class CastBar : MiniUIBar 
 {

@@ -1,10 +1,5 @@
 using UnityEngine;
 using Chaos;
-using Chaos.ChaosSoundManager;
-using Chaos.BundleTools;
-using Chaos.ChaosGameManager;
-using Chaos.ProximityManager;
-using ChaosPlayerManager;
 
 /// <summary>
 /// One step of a fire wave that travels forward and, on its last step, turns into a large blast.

@@ -1,7 +1,4 @@
 using Chaos;
-using Chaos.ChaosGameManager;
-using Chaos.ChaosSoundManager;
-using Chaos.BundleTools;
 using Chaos.AnimatorExtensions;
 using UnityEngine;
 

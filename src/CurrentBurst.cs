@@ -1,6 +1,5 @@
 using UnityEngine;
 using Rewired;
-using MoreMountains.Tools;
 
 /// <summary>
 /// Projectile that, on its first non-destructible hit, backs off and then fires a lightning stream

@@ -3,14 +3,8 @@ using System.Collections.Generic;
 using System;
 using Chaos;
 
-using Chaos.MathHelpers;
-using Chaos.ExtensionMethods;
 
-using Enemy = ChaosLegacy.Enemy;
-using EnemyState = ChaosLegacy.EnemyState;
-using EnemyAttackState = ChaosLegacy.EnemyAttackState;
 
-using Player = ChaosLegacy.Player;
 
 /// <summary>
 /// Enemy that charges a single laser at its closest target and sweeps it; the laser object is

@@ -3,12 +3,6 @@ using System.Collections.Generic;
 using System;
 using Chaos;
 
-using Chaos.MathHelpers;
-using Chaos.ExtensionMethods;
-using Directed = ChaosLegacy.Directed;
-using Enemy = ChaosLegacy.Enemy;
-using EnemyState = ChaosLegacy.EnemyState;
-using EnemyAttackState = ChaosLegacy.EnemyAttackState;
 using Chaos.AnimatorExtensions;
 
 /// <summary>

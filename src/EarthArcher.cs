@@ -1,14 +1,8 @@
 using UnityEngine;
 using Chaos;
 
-using Chaos.MathHelpers;
-using Chaos.ExtensionMethods;
 
-using Enemy = ChaosLegacy.Enemy;
-using EnemyState = ChaosLegacy.EnemyState;
-using EnemyAttackState = ChaosLegacy.EnemyAttackState;
 
-using Player = ChaosLegacy.Player;
 using Chaos.AnimatorExtensions;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Rewired;
-using MoreMountains.Tools;
 using Chaos.AnimatorExtensions;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Rewired;
-using MoreMountains.Tools;
 using Chaos.AnimatorExtensions;
 
 /// <summary>

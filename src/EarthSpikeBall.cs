@@ -1,5 +1,4 @@
 using UnityEngine;
-using ChaosEnum;
 
 public class EarthSpikeBall : MonoBehaviour
 {

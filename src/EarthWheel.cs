@@ -1,4 +1,3 @@
-using ChaosEnum;
 using UnityEngine;
 
 public class EarthWheel : MonoBehaviour 

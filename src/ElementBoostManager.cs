@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 
 #if UNITY_EDITOR
-using UnityEditor;
 #endif
 
 public class ElementBoostManager : MonoBehaviour

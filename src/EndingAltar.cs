@@ -3,7 +3,6 @@ using Rewired;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using I2.Loc;
 
 /// <summary>
 /// Victory variant of the exit portal: instead of teleporting to the next level, Close runs a

@@ -11,7 +11,7 @@ public enum StopwatchState { Done = -1, Running = 0, Ready = 1 }
 public enum DecorationMode { Room, Global }
 public enum CritType { Default, Heal }
 public enum FacingDirection { Up, Right, Down, Left, Neutral }
-public enum EmoteType { EvilLaugh, AwwYis, Alert, Laugh, Hmm, Aaahh, Hum, Urgh, OMG, No, None, Woo, Heart, Correct, Wrong }
+public enum EmoteType { EvilLaugh, AwwYis, Alert, Laugh, Hmm, Aaahh, Hum, Urgh, OMG, No, None, Woo, Heart, Correct, Wrong, Reward, MenuError, Charm, Idle, Happy, Sad, Idea, Story, Scientific, Warning }
 public enum RockDebrisType { Default, Light, Dark }
 public enum OverheadNumberIcon { None, DamageUp, DamageDown }
 public enum CoinPickupState {NONE, START, WAIT, MAIN, END}
@@ -28,7 +28,6 @@ public enum HitSparkType { Small, Medium, Large }
 /// Custom is set to 8 on purpose, leaving room after the first five values.
 /// </summary>
 public enum VarStatModType { Override, OverrideWithMods, Multiplicative, Additive, LateMultiplicative, Custom = 8 }
-public enum LightningStreamType { Default, SectionedTrail, CompactSectionedTrail }
 
 /// <summary>
 /// Everything = 15 is the OR of all four directions.

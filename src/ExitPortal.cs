@@ -1,4 +1,3 @@
-using ChaosPostProcessing.LensFlares;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 

@@ -1,7 +1,4 @@
-using ChaosCode;
 using UnityEngine;
-using static ChaosCode.Enemy;
-using static ChaosCode.Globals;
 
 /// <summary>
 /// Archer enemy that aims three fire arrows at once, throws a fire trail at its target and hurls a

@@ -1,9 +1,6 @@
-using ChaosCode;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using static ChaosCode.Enemy;
-using static ChaosCode.Globals;
 
 /// <summary>
 /// Knight enemy with a self-slowing flame shield, a straight line of blasts and two flame walls to

@@ -1,4 +1,3 @@
-using Chaos.UI;
 using UnityEngine;
 
 /// <summary>

@@ -1,6 +1,4 @@
 using Chaos;
-using Chaos.ContentManagement;
-using Chaos.Extensions.Unity;
 using UnityEngine;
 
 /// <summary>

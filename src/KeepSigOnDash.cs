@@ -1,5 +1,4 @@
 using UnityEngine;
-using ChaosConsole;
 
 /// <summary>
 /// Each dash adds a small amount of overdrive progress.

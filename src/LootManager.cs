@@ -1,5 +1,4 @@
 using UnityEngine;
-using Chaos.DebugExtension;
 using Chaos.ListExtensions;
 using System.Collections.Generic;
 

@@ -1,9 +1,7 @@
 using System;
 using UnityEngine;
 using System.Collections.Generic;
-using ChaosTemplate.Utilities;
 using Chaos.AnimatorExtensions;
-using Chaos.RendererExtensions;
 
 /// <summary>
 /// Elite enemy that stays armored, ignoring hurt and knockback, until AllowHurtState(true). Health

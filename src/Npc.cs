@@ -4,7 +4,6 @@ using Rewired;
 using Rewired.Integration.UnityUI;
 using System.Xml.Serialization;
 using Chaos;
-using Chaos.ExtensionMethods;
 using System;
 
 /// <summary>

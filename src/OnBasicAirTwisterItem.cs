@@ -1,5 +1,4 @@
 using UnityEngine;
-using ChaosConsole;
 
 /// <summary>
 /// Basic-attack item that sends one twister along the attack direction.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using ChaosConsole;
 
 /// <summary>
 /// Basic-attack item that fires one earth drill along the attack direction.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using ChaosConsole;
 
 /// <summary>
 /// Basic-attack item that fires two fire arcs per proc, one curving each way.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using ChaosConsole;
 
 /// <summary>
 /// Basic-attack item that releases one non-ultimate ball lightning at full charge.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using ChaosConsole;
 
 /// <summary>
 /// Basic-attack item that fires a water shot which can ricochet between enemies.

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using ChaosConsole;
 
 /// <summary>
 /// Base for items that trigger when this item's skill category damages a target with one of the

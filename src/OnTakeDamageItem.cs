@@ -1,5 +1,4 @@
 using UnityEngine;
-using ChaosConsole;
 
 /// <summary>
 /// Base for items that hook into the owner's damage pipeline. Subclasses set the activateOn flags

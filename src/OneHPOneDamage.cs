@@ -1,5 +1,4 @@
 using UnityEngine;
-using ChaosConsole;
 
 /// <summary>
 /// Cursed hub item: every health, damage-taken and shield stat is overridden to 1, for players,

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using ChaosConsole;
 
 /// <summary>
 /// Non-basic skills get a crit override for 2.5 seconds or while the skill stays active, whichever

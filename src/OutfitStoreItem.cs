@@ -1,5 +1,4 @@
 using UnityEngine;
-using ChaosConsole;
 
 /// <summary>
 /// Shop slot for one outfit. Buying it unlocks and saves the outfit, and the first purchase spawns

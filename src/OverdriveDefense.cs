@@ -1,5 +1,4 @@
 using UnityEngine;
-using ChaosConsole;
 
 /// <summary>
 /// Before shields apply, spends 35 overdrive to add shield equal to the incoming damage.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using ChaosConsole;
 
 /// <summary>
 /// Doubles overdrive, halves its active decay and lowers build gain by 25 percent.

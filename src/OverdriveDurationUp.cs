@@ -1,5 +1,4 @@
 using UnityEngine;
-using ChaosConsole;
 
 /// <summary>
 /// Active overdrive decay is overridden to 0, so overdrive does not drain while active.

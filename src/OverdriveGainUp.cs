@@ -1,5 +1,4 @@
 using UnityEngine;
-using ChaosConsole;
 
 /// <summary>
 /// Increases overdrive gain by 15 percent for every skill in the parent category.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using ChaosConsole;
 
 /// <summary>
 /// At or below the low-health blink threshold, overdrive gain rises by 30 percent.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using ChaosConsole;
 
 /// <summary>
 /// Overdrive is forced and heals instead, using one bool mod for both flags.

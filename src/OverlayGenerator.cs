@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Castle;
 using System.Collections.Generic;
 using Chaos;
 

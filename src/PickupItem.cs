@@ -7,7 +7,7 @@ using UnityEngine;
 /// range or waits for an interact press.
 /// </summary>
 public class PickupItem : MonoBehaviour {
-	public						void			Awake					() {
+	public virtual						void			Awake					() {
 																			  this.rigidbody2D = base.GetComponent<Rigidbody2D>();
 																			  this.movement = base.GetComponent<Movement>();
 																			  if (movement != null) {

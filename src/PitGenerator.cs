@@ -1,10 +1,8 @@
 using UnityEngine;
-using Castle;
 using System.Collections.Generic;
 using Chaos;
 using ClipperLib;
 
-using RectExtension = Chaos.RectExtensions.RectExtension;
 using ListExtension = Chaos.ListExtensions.ListExtension;
 using TransformExtension = Chaos.TransformExtensions.TransformExtension;
 using Path = System.Collections.Generic.List<ClipperLib.IntPoint>;

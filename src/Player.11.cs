@@ -3,12 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
-using DG.Tweening;
 using Chaos;
-using XInputDotNetPure;
-using Chaos.AI;
-using Chaos.Cinematics;
-using Chaos.Inventories;
 
 public partial class Player : Entity
 {

@@ -1,13 +1,9 @@
 using Chaos;
-using ChaosEditor;
-using CodeControl;
 using Rewired;
 using System;
 using System.Linq;
-using UI;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using Trinket;
 
 #region Player
 

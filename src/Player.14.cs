@@ -1,7 +1,6 @@
 using Rewired;
 using UnityEngine;
 using UnityEngine.UI;
-using Stats = ChaosSpiral.Data.PlayableCharacterData.Stats;
 
 public partial class Player : Entity
 {

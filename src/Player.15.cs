@@ -5,9 +5,6 @@ using System.Linq;
 using Chaos;
 using Chaos.AnimatorExtensions;
 using Chaos.ListExtensions;
-using Chaos.SpriteExtensions;
-using Chaos.Vector3Extensions;
-using Kryz.CharacterStats;
 using Rewired;
 
 public partial class Player : Entity {

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using Rewired;
 using Chaos;
 using Chaos.AnimatorExtensions;
-using Chaos.SettingsExtension;
 
 public partial class Player : Entity
 {

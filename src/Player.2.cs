@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Chaos.FSM;
-using DialogStructs;
 using Chaos.ListExtensions;
 
 public partial class Player : Entity

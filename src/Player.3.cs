@@ -1000,8 +1000,6 @@ public partial class Player : Entity
    /// <summary>
    /// The condition filters which skill states are affected; null means all of them.
    /// </summary>
-   public delegate bool SkillApplyCondition(SkillState givenSkillState);
-   public delegate void SkillApplyResult(SkillState givenSkillState, bool givenStatus);
    
    public static void ModifySkills(NumVarStatMod givenMod, Player givenPlayer, string statFieldStr,
       Player.SkillApplyCondition ApplyCondition = null, bool addMod = true)

@@ -2,46 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Chaos;
-using Chaos.AlignExtensions;
 using Chaos.AnimatorExtensions;
-using Chaos.ColorUtilities;
-using Chaos.ExceptionStatics;
-using Chaos.GameObjectExtensions;
-using Chaos.JsonExtension;
 using Chaos.ListExtensions;
-using Chaos.MachineLearning;
-using Chaos.MathExtensions;
-using Chaos.NumberExtensions;
-using Chaos.PhysicsExtensions;
-using Chaos.PlayerDebugger;
-using Chaos.SpriteExtensions;
-using Chaos.StateMachine;
-using Chaos.StringExtensions;
-using Chaos.TimeExtensions;
 using Chaos.TransformExtensions;
-using Chaos.UDictionary;
-using Chaos.Vector2Extensions;
-using ChaosInspector;
-using DamageNumbersPro;
 using Rewired;
-using SevenFlush.BuffInfo;
-using SevenFlush.GlobalStatics;
-using SevenFlush.ReadOnlyCollections;
-using SevenFlush.Sprite_Effects;
-using SevenFlush.UnityObjectStatics;
-using SevenFlush.UnityObjectStatics.Tuples;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using NarrativeObjs;
-using FadeInOut;
-using Quadrant;
-using SpellBookUI;
-using Item = SevenFlush.Item;
-using ContextOption = SevenFlush.ContextAction.ContextOption;
 using Debug = UnityEngine.Debug;
 using Object = UnityEngine.Object;
-using SGM = SpringGridManager;
 
 public partial class Player : Entity {
 	// for base states
@@ -443,12 +412,12 @@ public partial class Player : Entity {
 		return false;
 	}
 
-	static Color OutlineColorDisabledDefault = Globals.transparentColor;
+	public static readonly Color OutlineColorDisabledDefault = Globals.transparentColor;
 	static float diagonalInputDiffRange = 0.35f;
 	public static string deadStateName = "Dead";
-	static Dictionary<ElementType, List<string>> elementSkillDict = new Dictionary<ElementType, List<string>>
+	public static Dictionary<ElementType, List<string>> elementSkillDict = new Dictionary<ElementType, List<string>>
 		{ { ElementType.Chaos, new List<string>() }, { ElementType.Earth, new List<string>() }, { ElementType.Fire, new List<string>() }, { ElementType.Air, new List<string>() }, { ElementType.Water, new List<string>() }, { ElementType.Lightning, new List<string>() } };
-	static Dictionary<Item.Category, List<string>> newItems = new Dictionary<Item.Category, List<string>>
+	public static Dictionary<Item.Category, List<string>> newItems = new Dictionary<Item.Category, List<string>>
 		{ { Item.Category.Offense, new List<string>() }, { Item.Category.Defense, new List<string>() }, { Item.Category.Misc, new List<string>() } };
 	static Tuple<EmoteType, List<string>>[] emoteTupleArray = new Tuple<EmoteType, List<string>>[] {
 		new Tuple<EmoteType, List<string>>(EmoteType.Reward, new List<string> {

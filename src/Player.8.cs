@@ -5,9 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Chaos.ListExtensions;
 using Chaos.AnimatorExtensions;
-using Chaos.ColorExtensions;
 using UnityEngine.SceneManagement;
-using Chaos.UIHelpers;
 
 public partial class Player : Entity
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using DarkTonic.MasterAudio;
 
 public partial class Player : Entity {
     public class UseDragonBreath : SkillState {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using DarkTonic.MasterAudio;
 public partial class Player : Entity
 {
     public partial class UseDragonGrade : SkillState

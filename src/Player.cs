@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using UnityEngine;
-using ChaosDB;
 using Chaos;
 using Chaos.ListExtensions;
 
@@ -51,12 +50,10 @@ public partial class Player : Entity
     private static readonly string jumpAnimStr;
     private static readonly string fallAnimStr;
 
-    private static List<string> animStrList;
     private static Dictionary<string, Dictionary<FacingDirection, string>> animStrDict;
 
     public Color OutlineColor = new Color(0.71f, 0.89f,0.89f, 0.53f);
     public Color OutlineColor2 = new Color(0.71f, 0.89f,0.89f, 0.2f);
-    public static readonly Color OutlineColorDisabledDefault;
     public Color OutlineColorDisabled = Globals.transparentColor;
     public Color OutlineColor2Disabled = Globals.transparentColor;
 
@@ -160,7 +157,6 @@ public partial class Player : Entity
 
     protected SyncedNumVarStat _fallDamage;
     
-    public static float diagonalInputDiffRange;
 
     [HideInInspector] public GameObject dashTrails;
     [HideInInspector] public NewItemNoticeUI newItemNoticeUI;
@@ -198,12 +194,9 @@ public partial class Player : Entity
     private bool dirFloorPosFound = false;
     private int[] floorDistances = new int[8] { -1, -1, -1, -1, -1, -1, -1, -1 };
     private float[] floorFloatDistances = new float[8] { -1f, -1f, -1f, -1f, -1f, -1f, -1f, -1f };
-    private static readonly string deadStateName;
     public PlayerEndStats stats;
     public bool spawnGhostOnDeath;
 
-    public static Dictionary<ElementType, List<string>> elementSkillDict;
-    public static Dictionary<Item.Category, List<string>> newItems;
     private string[] randRelicIDs;
     public Dictionary<SpellBookUI.SkillEquipType, List<string>> randSkillsDict;
     private string[] randOutfitIDs;
@@ -217,11 +210,9 @@ public partial class Player : Entity
 
     private static NewSpellHandler _newSpellHandler;
 
-    private static Tuple<EmoteType, List<string>>[] emoteTupleArray;
 
     private Vector2 tempInputVec;
     private static Vector2 safeLoc;
-    private static Player.SkillState modifiedSkillState;
 
     public Player Instance
     {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using ExtensionMethods;
 
 /// <summary>
 /// Join and build-select panel for one player: waits for a controller to press Confirm, claims it,

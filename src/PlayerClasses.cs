@@ -4,8 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Rewired;
 using Chaos.AnimatorExtensions;
-using Chaos.ListExtension;
-using ButtonStatus = ButtonRef.Status;
 
 public partial class Player : Entity
 {

@@ -5,7 +5,6 @@ using Chaos;
 using Chaos.AnimatorExtensions;
 using Rewired;
 using UnityEngine;
-using RockDebrisType = RockDebrisEmitter.RockDebrisType;
 public partial class Player
 {
     public partial class SummonChurningEarth: SkillState

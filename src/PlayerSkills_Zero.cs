@@ -1,14 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using InControl;
-using Chaos.SpriteExtension;
-using Chaos.ScriptableExtension;
-using TMPro;
 using UnityEngine.UI;
-using Chaos.ComponentExtension;
-using Chaos.InControlExtension;
-using Chaos.GlobalExtension;
 using Chaos.AnimatorExtensions;
 
 public partial class Player

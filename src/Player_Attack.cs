@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Chaos.AnimatorExtensions;
 using Chaos;
 using Chaos.ListExtensions;
-using Chaos.StringExtensions;
 
 public partial class Player : Entity
 {

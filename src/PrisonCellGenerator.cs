@@ -1,5 +1,4 @@
 using UnityEngine;
-using Castle;
 using System;
 using Chaos;
 using Random = UnityEngine.Random;

@@ -1,6 +1,4 @@
-using ChaosName = ChaosTypes.ChaosName;
 using UnityEngine;
-using ChaosTypes;
 
 public class ProjectileWallDetector : MonoBehaviour {
     public Projectile parentProjectile;

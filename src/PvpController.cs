@@ -2,7 +2,6 @@ using UnityEngine;
 using Rewired;
 using System.Collections;
 using System.Collections.Generic;
-using MonsterLove.StateMachine;
 using Chaos;
 using UnityEngine.UI;
 

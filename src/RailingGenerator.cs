@@ -1,5 +1,4 @@
 using UnityEngine;
-using Chaos.GameObjectExtensions;
 using Chaos.TileMapExtensions;
 using Random = UnityEngine.Random;
 

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using Chaos;
 using Chaos.AnimatorExtensions;
-using Chaos.GameDataManagement;
 
 public class Rat : Enemy
 {

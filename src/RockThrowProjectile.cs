@@ -1,4 +1,3 @@
-using ChaosName = ChaosTypes.ChaosName;
 using UnityEngine;
 
 /// <summary>

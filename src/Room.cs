@@ -1,10 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Chaos.GameObjectExtensions;
 using Chaos.TransformExtensions;
-using Chaos.ChaosException;
 using Chaos.ArrayExtensions;
-using LevelGenerator;
 
 #region summary
 /******************************************************************************************

@@ -1,4 +1,3 @@
-using MonsterLove.StateMachine;
 using Rewired;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Chaos.PoolingExtensions;
 using System.Collections.Generic;
 using Rewired;
 

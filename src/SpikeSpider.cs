@@ -2,7 +2,6 @@ using Rewired;
 using UnityEngine;
 using Chaos;
 using Chaos.AnimatorExtensions;
-using Chaos.GameDataManagement;
 
 public class SpikeSpider : Enemy
 {

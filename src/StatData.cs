@@ -1,5 +1,4 @@
 using System;
-using Chaos.DictionaryExtensions;
 using UnityEngine;
 using System.Collections.Generic;
 

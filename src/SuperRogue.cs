@@ -5,7 +5,6 @@ using Chaos;
 using Rewired;
 using Chaos.AnimatorExtensions;
 using Chaos.ListExtensions;
-using Chaos.StrExtensions;
 
 public class SuperRogue : MiniBoss
 {

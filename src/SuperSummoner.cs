@@ -1,6 +1,4 @@
-using MEC;
 using UnityEngine;
-using UnityEngine.Experimental.Rendering.Universal;
 using System;
 using System.Collections.Generic;
 using System.Linq;

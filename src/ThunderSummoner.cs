@@ -1,5 +1,4 @@
 using UnityEngine;
-using Chaos.Shortcuts;
 using Chaos.AnimatorExtensions;
 
 public class ThunderSummoner : Summoner

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 using System.Linq;
-using Wenzil.Console;
 
 // acts as a container for a 2D array of Tiles
 // or the default 2D data structure for representing

@@ -1,9 +1,5 @@
 using UnityEngine;
-using Chaos.Room;
 using Chaos.ArrayExtensions;
-using Chaos.RoomBuilderExtensions;
-using Chaos.Action;
-using Chaos.EnhancedSelectable.Creatable;
 
 /// <summary>
 /// Spawns a tree prefab on a 2x2 area, marking the area as obstacle and as having a floor doodad.

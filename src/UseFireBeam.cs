@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.Rendering;
 using System.Collections;
 using Chaos;
-using ChaosCoroutine;
 
 public partial class Player {
    /// <summary>

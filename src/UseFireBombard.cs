@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using Chaos;
-using ChaosCoroutine;
 
 public partial class Player {
    /// <summary>

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Chaos;
-using ChaosCoroutine;
 
 public partial class Player {
    /// <summary>

@@ -1,5 +1,4 @@
 using UnityEngine;
-using ChaosCoroutine;
 
 public partial class Player {
    /// <summary>

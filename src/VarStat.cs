@@ -25,7 +25,6 @@ using UnityEngine;
 
 
 //Making this def to mark switches to continue making math operations smoother between sets of unique type signs (+/-, when priority increases)
-public enum VarStatModType { Override = 0, BaseBonus = 100, BaseMult = 200, BonusBonus = 300, BonusMult = 400, MultBonus = 500, MultMult = 600, FinalBonus = 700, FinalMult = 800}
 //the lower order should always be evaluated first (as modifiers layer and become percieved as different math operations side by side, x - 2 + 4 doesn't evaluate the same as --> x + 4 - 2, by in large stats are baseline readable as an abs value to other stats, HOWEVER, some stats like attractiveness are readable as percentages to one another)
 
 [System.Serializable]

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Chaos.ContinuousCollisionExtension;
 
 public class WindFalcon : Projectile {
 	private static GameObject prefab;

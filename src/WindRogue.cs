@@ -1,6 +1,4 @@
 using Chaos.AnimatorExtensions;
-using Chaos.ObservableExtension;
-using Chaos.Pool;
 using UnityEngine;
 
 public class WindRogue : Rogue
