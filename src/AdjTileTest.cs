@@ -132,6 +132,14 @@ public class AdjTileTest : TileGridTest
         this.ordOffset = adjTileTest.ordOffset;
     }
     /// <summary>
+    /// Takes the predicate of adjTileTest and checks it only in the directions that adjTileTest
+    /// and testDirs share.
+    /// </summary>
+    public AdjTileTest(AdjTileTest adjTileTest, MapOrdinalDirections testDirs, OrdinalMagnitude ordinalMagnitude = null, OrdinalMagnitude ordinalOffset = null, bool trueForInvalidTiles = false)
+        : this(adjTileTest.testFunc, adjTileTest.testDirs & testDirs, ordinalMagnitude, ordinalOffset, trueForInvalidTiles)
+    {
+    }
+    /// <summary>
     /// Passing null for the magnitude or the offset selects the default single step with no offset.
     /// trueForInvalidTiles defaults to false, so edge tiles fail the test unless it is set.
     /// </summary>

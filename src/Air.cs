@@ -11,7 +11,7 @@ public class AirTopLeftSideWallDeco : AirTopSideWallDeco
     placementTests.Add((TileGridTest) OverlayTypeTest.NotBottomLeftWall);
     // Mirrored with flipX and limited to the "Overlay" layer. The right-hand family adds no tiler
     // of its own, so only this side carries a flipped tiler.
-    autoTilers.Add(new AutoTiler((int[]) null, (int[]) null, (int[]) null, false, false, (System.Collections.Generic.Dictionary<int, uint>) null, string.Empty, false, string.Empty, false, false, 1f, 1f, new Tile.TerrainType?())
+    autoTilers.Add(new AutoTiler((int[]) null, (string[]) null, (int[]) null, false, false, (GridTestGroup<TileGrid, Tile>) null, string.Empty, false, string.Empty, false, false, 1f, 1f, new Tile.TerrainType?())
     {
       tileLayerNames = new string[1]{ "Overlay" },
       flipX = true
@@ -26,7 +26,7 @@ public class AirTopLeftSideWallDeco1 : AirTopLeftSideWallDeco
     // One-column pattern, two rows tall. The longer variants repeat these rows and add one more
     // each: 2, 3, 4, then 5 rows in Full. Change a shared row in every variant, or the variants
     // stop stacking.
-    this.gridDecoGroups.Add("AirTopLeftSideWallDeco1", AirTopSideWallDeco.decoTemplate.Factory(new int[2, 1]{ { 0 }, { 705 } }, "Overlay", (Decorator) null, (System.Collections.Generic.Dictionary<int, uint>) null, new bool?()));
+    this.gridDecoGroups.Add("AirTopLeftSideWallDeco1", this.decoTemplate.Factory(new int[2, 1]{ { 0 }, { 705 } }, "Overlay", (string) null, (string[,]) null, new bool?()));
   }
 }
 
@@ -35,7 +35,7 @@ public class AirTopLeftSideWallDeco2 : AirTopLeftSideWallDeco
   public AirTopLeftSideWallDeco2()
   {
     // Same column as Deco1 plus a third row, giving a 3x1 pattern.
-    this.gridDecoGroups.Add("AirTopLeftSideWallDeco2", AirTopSideWallDeco.decoTemplate.Factory(new int[3, 1]{ { 0 }, { 705 }, { 737 } }, "Overlay", (Decorator) null, (System.Collections.Generic.Dictionary<int, uint>) null, new bool?()));
+    this.gridDecoGroups.Add("AirTopLeftSideWallDeco2", this.decoTemplate.Factory(new int[3, 1]{ { 0 }, { 705 }, { 737 } }, "Overlay", (string) null, (string[,]) null, new bool?()));
   }
 }
 
@@ -44,7 +44,7 @@ public class AirTopLeftSideWallDeco3 : AirTopLeftSideWallDeco
   public AirTopLeftSideWallDeco3()
   {
     // Four rows: Deco2's column with one more row appended.
-    this.gridDecoGroups.Add("AirTopLeftSideWallDeco3", AirTopSideWallDeco.decoTemplate.Factory(new int[4, 1]{ { 0 }, { 705 }, { 737 }, { 769 } }, "Overlay", (Decorator) null, (System.Collections.Generic.Dictionary<int, uint>) null, new bool?()));
+    this.gridDecoGroups.Add("AirTopLeftSideWallDeco3", this.decoTemplate.Factory(new int[4, 1]{ { 0 }, { 705 }, { 737 }, { 769 } }, "Overlay", (string) null, (string[,]) null, new bool?()));
   }
 }
 
@@ -54,7 +54,7 @@ public class AirTopLeftSideWallDecoFull : AirTopLeftSideWallDeco
   {
     // Five rows, the tallest of the left-hand set. It must stay a superset of Deco3 so the four
     // variants differ only in height.
-    this.gridDecoGroups.Add("AirTopLeftSideWallDecoFull", AirTopSideWallDeco.decoTemplate.Factory(new int[5, 1]{ { 0 }, { 705 }, { 737 }, { 769 }, { 801 } }, "Overlay", (Decorator) null, (System.Collections.Generic.Dictionary<int, uint>) null, new bool?()));
+    this.gridDecoGroups.Add("AirTopLeftSideWallDecoFull", this.decoTemplate.Factory(new int[5, 1]{ { 0 }, { 705 }, { 737 }, { 769 }, { 801 } }, "Overlay", (string) null, (string[,]) null, new bool?()));
   }
 }
 
@@ -76,7 +76,7 @@ public class AirTopRightSideWallDeco1 : AirTopRightSideWallDeco
   {
     // Patterns match the left-hand variants row for row. Keep the two families in step when
     // editing IDs.
-    this.gridDecoGroups.Add("AirTopRightSideWallDeco1", AirTopSideWallDeco.decoTemplate.Factory(new int[2, 1]{ { 0 }, { 705 } }, "Overlay", (Decorator) null, (System.Collections.Generic.Dictionary<int, uint>) null, new bool?()));
+    this.gridDecoGroups.Add("AirTopRightSideWallDeco1", this.decoTemplate.Factory(new int[2, 1]{ { 0 }, { 705 } }, "Overlay", (string) null, (string[,]) null, new bool?()));
   }
 }
 
@@ -84,7 +84,7 @@ public class AirTopRightSideWallDeco2 : AirTopRightSideWallDeco
 {
   public AirTopRightSideWallDeco2()
   {
-    this.gridDecoGroups.Add("AirTopRightSideWallDeco2", AirTopSideWallDeco.decoTemplate.Factory(new int[3, 1]{ { 0 }, { 705 }, { 737 } }, "Overlay", (Decorator) null, (System.Collections.Generic.Dictionary<int, uint>) null, new bool?()));
+    this.gridDecoGroups.Add("AirTopRightSideWallDeco2", this.decoTemplate.Factory(new int[3, 1]{ { 0 }, { 705 }, { 737 } }, "Overlay", (string) null, (string[,]) null, new bool?()));
   }
 }
 
@@ -92,7 +92,7 @@ public class AirTopRightSideWallDeco3 : AirTopRightSideWallDeco
 {
   public AirTopRightSideWallDeco3()
   {
-    this.gridDecoGroups.Add("AirTopRightSideWallDeco3", AirTopSideWallDeco.decoTemplate.Factory(new int[4, 1]{ { 0 }, { 705 }, { 737 }, { 769 } }, "Overlay", (Decorator) null, (System.Collections.Generic.Dictionary<int, uint>) null, new bool?()));
+    this.gridDecoGroups.Add("AirTopRightSideWallDeco3", this.decoTemplate.Factory(new int[4, 1]{ { 0 }, { 705 }, { 737 }, { 769 } }, "Overlay", (string) null, (string[,]) null, new bool?()));
   }
 }
 
@@ -101,7 +101,7 @@ public class AirTopRightSideWallDecoFull : AirTopRightSideWallDeco
   public AirTopRightSideWallDecoFull()
   {
     // Full right-hand column, five rows, identical to AirTopLeftSideWallDecoFull.
-    this.gridDecoGroups.Add("AirTopRightSideWallDecoFull", AirTopSideWallDeco.decoTemplate.Factory(new int[5, 1]{ { 0 }, { 705 }, { 737 }, { 769 }, { 801 } }, "Overlay", (Decorator) null, (System.Collections.Generic.Dictionary<int, uint>) null, new bool?()));
+    this.gridDecoGroups.Add("AirTopRightSideWallDecoFull", this.decoTemplate.Factory(new int[5, 1]{ { 0 }, { 705 }, { 737 }, { 769 }, { 801 } }, "Overlay", (string) null, (string[,]) null, new bool?()));
   }
 }
 
@@ -112,7 +112,7 @@ public class AirTopRightSideWallDecoFull : AirTopRightSideWallDeco
 public class AirTrainingDummyDeco : Decoration
 {
   public AirTrainingDummyDeco()
-    : base(0, 0, MapOrdinalDirections.SouthEast, (DecorationBase) null, 1f)
+    : base(0, 0, MapOrdinalDirections.SouthEast, (GridDimensions) null, 1f)
   {
     this.prefab = ChaosBundle.Get("Assets/Prefabs/Environment/Air/AirTrainingDummy.prefab");
     this.spawnChance = 0.1f;
@@ -123,7 +123,7 @@ public class AirTrainingDummyDeco : Decoration
     // The key matches the one BronzeBust uses. Keys only need to be unique within one instance,
     // because Dictionary.Add throws on a duplicate key. The 2x1 decorator marks "FloorDoodad" on
     // both rows of the footprint.
-    this.gridDecoGroups.Add("ArmorDisplayDeco", (GridDecorator) new HasDoodadGridDecorator(new bool[2, 1], string.Empty, new string[2, 1]{ { "FloorDoodad" }, { "FloorDoodad" } }, true, false));
+    this.gridDecoGroups.Add("ArmorDisplayDeco", (IGridDecorator) new HasDoodadGridDecorator(new bool[2, 1], string.Empty, new string[2, 1]{ { "FloorDoodad" }, { "FloorDoodad" } }, true, false));
     this.placementTests.Add((TileGridTest) TerrainTypeTest.Floor);
     this.placementTests.Add((TileGridTest) HasDoodadTest.NoFloorDoodadSetTest);
     this.placementTests.Add((TileGridTest) ObstacleTest.IsNotObstacleTest);
@@ -146,14 +146,14 @@ public class AirTrapDoorDeco : Decoration
   protected TileSetIDGridDecoTemplate decoTemplate;
 
   public AirTrapDoorDeco()
-    : base(0, 0, MapOrdinalDirections.SouthEast, (DecorationBase) null, 1f)
+    : base(0, 0, MapOrdinalDirections.SouthEast, (GridDimensions) null, 1f)
   {
     // Set above 1. The only subclass shown overrides it to 0.015.
     this.spawnChance = 1.01f;
     this.minDupeDistance = 20f;
     // Shares its spawn group with any other deco using "AirFloorDoodadLarge".
     this.globalSpawnGroup = "AirFloorDoodadLarge";
-    this.decoTemplate = new TileSetIDGridDecoTemplate("FloorDoodad", (string) null, (Decorator) null, new bool?());
+    this.decoTemplate = new TileSetIDGridDecoTemplate("FloorDoodad", (string) null, (string[,]) null, new bool?());
     this.placementTests.Add((TileGridTest) TerrainTypeTest.Floor);
     this.placementTests.Add((TileGridTest) AdjTileTest.FloorSurround);
     // The tile must be clear on all three floor layers. Each of those layers is also claimed by
@@ -167,8 +167,8 @@ public class AirTrapDoorDeco : Decoration
     this.placementTests.Add((TileGridTest) ConnectionTypeTest.None);
     // Tilers for "FloorDoodad2" and "FloorDoodad". They are added in that order; keep the order if
     // the generator applies them in sequence.
-    AutoTiler autoTiler1 = new AutoTiler((int[]) null, (int[]) null, (int[]) null, true, false, (System.Collections.Generic.Dictionary<int, uint>) null, "FloorDoodad2", false, string.Empty, false, false, 1f, 1f, new Tile.TerrainType?());
-    AutoTiler autoTiler2 = new AutoTiler((int[]) null, (int[]) null, (int[]) null, true, false, (System.Collections.Generic.Dictionary<int, uint>) null, "FloorDoodad", false, string.Empty, false, false, 1f, 1f, new Tile.TerrainType?());
+    AutoTiler autoTiler1 = new AutoTiler((int[]) null, (string[]) null, (int[]) null, true, false, (GridTestGroup<TileGrid, Tile>) null, "FloorDoodad2", false, string.Empty, false, false, 1f, 1f, new Tile.TerrainType?());
+    AutoTiler autoTiler2 = new AutoTiler((int[]) null, (string[]) null, (int[]) null, true, false, (GridTestGroup<TileGrid, Tile>) null, "FloorDoodad", false, string.Empty, false, false, 1f, 1f, new Tile.TerrainType?());
     this.autoTilers.Add(autoTiler1);
     this.autoTilers.Add(autoTiler2);
   }
@@ -202,7 +202,7 @@ public class AirTrapDoorDecoSmall : AirTrapDoorDeco
         754,
         755
       }
-    }, (string) null, (Decorator) null, (System.Collections.Generic.Dictionary<int, uint>) null, new bool?()));
+    }, (string) null, (string) null, (string[,]) null, new bool?()));
   }
 }
 
@@ -212,7 +212,7 @@ public class AirTrapDoorDecoSmall : AirTrapDoorDeco
 public class AirWallArchDeco : Decoration
 {
   public AirWallArchDeco()
-    : base(0, 0, MapOrdinalDirections.SouthEast, (DecorationBase) null, 1f)
+    : base(0, 0, MapOrdinalDirections.SouthEast, (GridDimensions) null, 1f)
   {
     this.dimensions = new GridDimensions(3, 3, 3, 3);
     this.spawnPrefab = true;
@@ -223,7 +223,7 @@ public class AirWallArchDeco : Decoration
     this.prefabWorldOffsetY = 0.0f;
     // All nine cells are marked on "WallDoodad3", the same layer the tests below check. This keeps
     // arches, windows and windmills from being placed over one another.
-    this.gridDecoGroups.Add("AirWallArch0", (GridDecorator) new HasDoodadGridDecorator(new bool[3, 3], string.Empty, new string[3, 3]{ { "WallDoodad3", "WallDoodad3", "WallDoodad3" }, { "WallDoodad3", "WallDoodad3", "WallDoodad3" }, { "WallDoodad3", "WallDoodad3", "WallDoodad3" } }, true, false));
+    this.gridDecoGroups.Add("AirWallArch0", (IGridDecorator) new HasDoodadGridDecorator(new bool[3, 3], string.Empty, new string[3, 3]{ { "WallDoodad3", "WallDoodad3", "WallDoodad3" }, { "WallDoodad3", "WallDoodad3", "WallDoodad3" }, { "WallDoodad3", "WallDoodad3", "WallDoodad3" } }, true, false));
     // Walls are required to the east and west on all three rows, so the arch has solid wall on
     // both sides along its full height.
     this.placementTests.Add((TileGridTest) new AdjTileTest(AdjTileTest.WallEast)
@@ -267,13 +267,13 @@ public class AirWallDeco : Decoration
   protected TileSetIDGridDecoTemplate decoTemplate;
 
   public AirWallDeco()
-    : base(0, 0, MapOrdinalDirections.SouthEast, (DecorationBase) null, 1f)
+    : base(0, 0, MapOrdinalDirections.SouthEast, (GridDimensions) null, 1f)
   {
     this.spawnChance = 1f;
     this.minDupeDistance = 0.0f;
     // Patterns are written to "Overlay" from "AirTileSet", with the last argument passed
     // explicitly as false.
-    this.decoTemplate = new TileSetIDGridDecoTemplate("Overlay", "AirTileSet", (Decorator) null, new bool?(false));
+    this.decoTemplate = new TileSetIDGridDecoTemplate("Overlay", "AirTileSet", (string[,]) null, new bool?(false));
     // Only row 0 is compared, using GreaterThan against OverlayTypeTest.Complete.
     this.placementTests.Add((TileGridTest) new OverlayTypeTest(OverlayTypeTest.Complete)
     {
@@ -312,7 +312,7 @@ public class AirWallDecoFull : AirWallDeco
       {
         578
       }
-    }, (string) null, (Decorator) null, (System.Collections.Generic.Dictionary<int, uint>) null, new bool?()));
+    }, (string) null, (string) null, (string[,]) null, new bool?()));
     this.gridDecoGroups.Add("AirWallDecoFull1", this.decoTemplate.Factory(new int[6, 1]
     {
       {
@@ -333,7 +333,7 @@ public class AirWallDecoFull : AirWallDeco
       {
         579
       }
-    }, (string) null, (Decorator) null, (System.Collections.Generic.Dictionary<int, uint>) null, new bool?()));
+    }, (string) null, (string) null, (string[,]) null, new bool?()));
     // Variant 2 does not follow the +1 step of variants 0 and 1 on its fourth row (66 rather than
     // 71). Each variant's rows must match across all five length classes.
     this.gridDecoGroups.Add("AirWallDecoFull2", this.decoTemplate.Factory(new int[6, 1]
@@ -356,7 +356,7 @@ public class AirWallDecoFull : AirWallDeco
       {
         580
       }
-    }, (string) null, (Decorator) null, (System.Collections.Generic.Dictionary<int, uint>) null, new bool?()));
+    }, (string) null, (string) null, (string[,]) null, new bool?()));
   }
 }
 
@@ -382,7 +382,7 @@ public class AirWallDeco4 : AirWallDeco
       {
         546
       }
-    }, (string) null, (Decorator) null, (System.Collections.Generic.Dictionary<int, uint>) null, new bool?()));
+    }, (string) null, (string) null, (string[,]) null, new bool?()));
     this.gridDecoGroups.Add("AirWallDeco4_1", this.decoTemplate.Factory(new int[5, 1]
     {
       {
@@ -400,7 +400,7 @@ public class AirWallDeco4 : AirWallDeco
       {
         547
       }
-    }, (string) null, (Decorator) null, (System.Collections.Generic.Dictionary<int, uint>) null, new bool?()));
+    }, (string) null, (string) null, (string[,]) null, new bool?()));
     this.gridDecoGroups.Add("AirWallDeco4_2", this.decoTemplate.Factory(new int[5, 1]
     {
       {
@@ -418,7 +418,7 @@ public class AirWallDeco4 : AirWallDeco
       {
         548
       }
-    }, (string) null, (Decorator) null, (System.Collections.Generic.Dictionary<int, uint>) null, new bool?()));
+    }, (string) null, (string) null, (string[,]) null, new bool?()));
   }
 }
 
@@ -441,7 +441,7 @@ public class AirWallDeco3 : AirWallDeco
       {
         69
       }
-    }, (string) null, (Decorator) null, (System.Collections.Generic.Dictionary<int, uint>) null, new bool?()));
+    }, (string) null, (string) null, (string[,]) null, new bool?()));
     this.gridDecoGroups.Add("AirWallDeco3_1", this.decoTemplate.Factory(new int[4, 1]
     {
       {
@@ -456,7 +456,7 @@ public class AirWallDeco3 : AirWallDeco
       {
         70
       }
-    }, (string) null, (Decorator) null, (System.Collections.Generic.Dictionary<int, uint>) null, new bool?()));
+    }, (string) null, (string) null, (string[,]) null, new bool?()));
     this.gridDecoGroups.Add("AirWallDeco3_2", this.decoTemplate.Factory(new int[4, 1]
     {
       {
@@ -471,7 +471,7 @@ public class AirWallDeco3 : AirWallDeco
       {
         66
       }
-    }, (string) null, (Decorator) null, (System.Collections.Generic.Dictionary<int, uint>) null, new bool?()));
+    }, (string) null, (string) null, (string[,]) null, new bool?()));
   }
 }
 
@@ -491,7 +491,7 @@ public class AirWallDeco2 : AirWallDeco
       {
         67
       }
-    }, (string) null, (Decorator) null, (System.Collections.Generic.Dictionary<int, uint>) null, new bool?()));
+    }, (string) null, (string) null, (string[,]) null, new bool?()));
     this.gridDecoGroups.Add("AirWallDeco2_1", this.decoTemplate.Factory(new int[3, 1]
     {
       {
@@ -503,7 +503,7 @@ public class AirWallDeco2 : AirWallDeco
       {
         68
       }
-    }, (string) null, (Decorator) null, (System.Collections.Generic.Dictionary<int, uint>) null, new bool?()));
+    }, (string) null, (string) null, (string[,]) null, new bool?()));
     this.gridDecoGroups.Add("AirWallDeco2_2", this.decoTemplate.Factory(new int[3, 1]
     {
       {
@@ -515,7 +515,7 @@ public class AirWallDeco2 : AirWallDeco
       {
         69
       }
-    }, (string) null, (Decorator) null, (System.Collections.Generic.Dictionary<int, uint>) null, new bool?()));
+    }, (string) null, (string) null, (string[,]) null, new bool?()));
   }
 }
 
@@ -532,7 +532,7 @@ public class AirWallDeco1 : AirWallDeco
       {
         35
       }
-    }, (string) null, (Decorator) null, (System.Collections.Generic.Dictionary<int, uint>) null, new bool?()));
+    }, (string) null, (string) null, (string[,]) null, new bool?()));
     this.gridDecoGroups.Add("AirWallDeco1_1", this.decoTemplate.Factory(new int[2, 1]
     {
       {
@@ -541,7 +541,7 @@ public class AirWallDeco1 : AirWallDeco
       {
         36
       }
-    }, (string) null, (Decorator) null, (System.Collections.Generic.Dictionary<int, uint>) null, new bool?()));
+    }, (string) null, (string) null, (string[,]) null, new bool?()));
     this.gridDecoGroups.Add("AirWallDeco1_2", this.decoTemplate.Factory(new int[2, 1]
     {
       {
@@ -550,7 +550,7 @@ public class AirWallDeco1 : AirWallDeco
       {
         37
       }
-    }, (string) null, (Decorator) null, (System.Collections.Generic.Dictionary<int, uint>) null, new bool?()));
+    }, (string) null, (string) null, (string[,]) null, new bool?()));
   }
 }
 
@@ -565,7 +565,7 @@ public class AirWallPillarDeco : WallPillarDecoration
     this.minDupeDistance = 4f;
     // Shares its spawn group, "AirPillars", with any other deco in that group.
     this.globalSpawnGroup = "AirPillars";
-    this.gridDecoGroups.Add("WallPillar2", AirWallPillarDeco.decoTemplate.Factory(new int[5, 1]
+    this.gridDecoGroups.Add("WallPillar2", this.decoTemplate.Factory(new int[5, 1]
     {
       {
         19
@@ -582,7 +582,7 @@ public class AirWallPillarDeco : WallPillarDecoration
       {
         147
       }
-    }, (string) null, (Decorator) null, (System.Collections.Generic.Dictionary<int, uint>) null, new bool?()));
+    }, (string) null, (string) null, (string[,]) null, new bool?()));
   }
 }
 
@@ -598,7 +598,7 @@ public class AirWindmillDeco : Decoration
   private static UnityEngine.GameObject _prefab;
 
   public AirWindmillDeco()
-    : base(0, 0, MapOrdinalDirections.SouthEast, (DecorationBase) null, 1f)
+    : base(0, 0, MapOrdinalDirections.SouthEast, (GridDimensions) null, 1f)
   {
     this.dimensions = new GridDimensions(3, 3, 2, 2);
     this.spawnChance = 0.2f;
@@ -617,9 +617,9 @@ public class AirWindmillDeco : Decoration
     this.placementTests.Add((TileGridTest) new HasDoodadTest(false, (string[]) null, "WallDoodad"));
     this.placementTests.Add((TileGridTest) new AdjTileTest(AdjTileTest.WallEast));
     this.placementTests.Add((TileGridTest) new AdjTileTest(AdjTileTest.WallWest));
-    AutoTiler autoTiler1 = new AutoTiler((int[]) null, (int[]) null, (int[]) null, true, false, (System.Collections.Generic.Dictionary<int, uint>) null, "WallDoodad", false, string.Empty, false, false, 1f, 1f, new Tile.TerrainType?());
-    AutoTiler autoTiler2 = new AutoTiler((int[]) null, (int[]) null, (int[]) null, true, false, (System.Collections.Generic.Dictionary<int, uint>) null, "WallDoodad2", false, string.Empty, false, false, 1f, 1f, new Tile.TerrainType?());
-    AutoTiler autoTiler3 = new AutoTiler((int[]) null, (int[]) null, (int[]) null, true, false, (System.Collections.Generic.Dictionary<int, uint>) null, "WallDoodad3", false, string.Empty, false, false, 1f, 1f, new Tile.TerrainType?());
+    AutoTiler autoTiler1 = new AutoTiler((int[]) null, (string[]) null, (int[]) null, true, false, (GridTestGroup<TileGrid, Tile>) null, "WallDoodad", false, string.Empty, false, false, 1f, 1f, new Tile.TerrainType?());
+    AutoTiler autoTiler2 = new AutoTiler((int[]) null, (string[]) null, (int[]) null, true, false, (GridTestGroup<TileGrid, Tile>) null, "WallDoodad2", false, string.Empty, false, false, 1f, 1f, new Tile.TerrainType?());
+    AutoTiler autoTiler3 = new AutoTiler((int[]) null, (string[]) null, (int[]) null, true, false, (GridTestGroup<TileGrid, Tile>) null, "WallDoodad3", false, string.Empty, false, false, 1f, 1f, new Tile.TerrainType?());
     this.autoTilers.Add(autoTiler1);
     this.autoTilers.Add(autoTiler2);
     this.autoTilers.Add(autoTiler3);
@@ -647,7 +647,7 @@ public class AirWindmillDeco : Decoration
 public class AirWindowDeco : Decoration
 {
   public AirWindowDeco()
-    : base(0, 0, MapOrdinalDirections.SouthEast, (DecorationBase) null, 1f)
+    : base(0, 0, MapOrdinalDirections.SouthEast, (GridDimensions) null, 1f)
   {
     this.prefab = ChaosBundle.Get("Assets/Prefabs/Environment/Air/AirWindow.prefab");
     this.spawnChance = 0.8f;
@@ -658,7 +658,7 @@ public class AirWindowDeco : Decoration
     this.globalSpawnGroup = "AirWindow";
     // Every cell is flagged true and marked "WallDoodad3", so later arches, windmills and windows
     // fail the "WallDoodad3" check here.
-    this.gridDecoGroups.Add("AirWindow", (GridDecorator) new HasDoodadGridDecorator(new bool[3, 2]{ { true, true }, { true, true }, { true, true } }, string.Empty, new string[3, 2]{ { "WallDoodad3", "WallDoodad3" }, { "WallDoodad3", "WallDoodad3" }, { "WallDoodad3", "WallDoodad3" } }, false, false));
+    this.gridDecoGroups.Add("AirWindow", (IGridDecorator) new HasDoodadGridDecorator(new bool[3, 2]{ { true, true }, { true, true }, { true, true } }, string.Empty, new string[3, 2]{ { "WallDoodad3", "WallDoodad3" }, { "WallDoodad3", "WallDoodad3" }, { "WallDoodad3", "WallDoodad3" } }, false, false));
     this.placementTests.Add((TileGridTest) new TerrainTypeTest(Tile.TerrainType.Wall));
     this.placementTests.Add((TileGridTest) AdjTileTest.NoConnectionSouth);
     this.placementTests.Add((TileGridTest) new HasDoodadTest(false, (string[]) null, "WallDoodad3"));
@@ -685,14 +685,14 @@ public class AirWindowDeco : Decoration
       conditionalRow = 0
     });
     // A tiler on the "Wall" layer with a single ID, 1024.
-    this.autoTilers.Add(new AutoTiler(new int[1]{ 1024 }, (int[]) null, (int[]) null, false, false, (System.Collections.Generic.Dictionary<int, uint>) null, "Wall", false, string.Empty, false, false, 1f, 1f, new Tile.TerrainType?()));
+    this.autoTilers.Add(new AutoTiler(new int[1]{ 1024 }, (string[]) null, (int[]) null, false, false, (GridTestGroup<TileGrid, Tile>) null, "Wall", false, string.Empty, false, false, 1f, 1f, new Tile.TerrainType?()));
   }
 }
 
 public class AirWindowLargeDeco : Decoration
 {
   public AirWindowLargeDeco()
-    : base(0, 0, MapOrdinalDirections.SouthEast, (DecorationBase) null, 1f)
+    : base(0, 0, MapOrdinalDirections.SouthEast, (GridDimensions) null, 1f)
   {
     this.prefab = ChaosBundle.Get("Assets/Prefabs/Environment/Air/AirWindowLarge.prefab");
     this.spawnChance = 0.7f;
@@ -701,7 +701,7 @@ public class AirWindowLargeDeco : Decoration
     this.prefabWorldOffsetY = 0.0f;
     this.minDupeDistance = 2f;
     this.globalSpawnGroup = "AirWindow";
-    this.gridDecoGroups.Add("AirWindowLarge", (GridDecorator) new HasDoodadGridDecorator(new bool[3, 3]{ { true, true, true }, { true, true, true }, { true, true, true } }, string.Empty, new string[3, 3]{ { "WallDoodad3", "WallDoodad3", "WallDoodad3" }, { "WallDoodad3", "WallDoodad3", "WallDoodad3" }, { "WallDoodad3", "WallDoodad3", "WallDoodad3" } }, false, false));
+    this.gridDecoGroups.Add("AirWindowLarge", (IGridDecorator) new HasDoodadGridDecorator(new bool[3, 3]{ { true, true, true }, { true, true, true }, { true, true, true } }, string.Empty, new string[3, 3]{ { "WallDoodad3", "WallDoodad3", "WallDoodad3" }, { "WallDoodad3", "WallDoodad3", "WallDoodad3" }, { "WallDoodad3", "WallDoodad3", "WallDoodad3" } }, false, false));
     this.placementTests.Add((TileGridTest) new TerrainTypeTest(Tile.TerrainType.Wall));
     this.placementTests.Add((TileGridTest) AdjTileTest.NoConnectionSouth);
     this.placementTests.Add((TileGridTest) new HasDoodadTest(false, (string[]) null, "WallDoodad3"));
@@ -727,7 +727,7 @@ public class AirWindowLargeDeco : Decoration
     {
       conditionalRow = 0
     });
-    this.autoTilers.Add(new AutoTiler(new int[1]{ 1024 }, (int[]) null, (int[]) null, false, false, (System.Collections.Generic.Dictionary<int, uint>) null, "Wall", false, string.Empty, false, false, 1f, 1f, new Tile.TerrainType?()));
+    this.autoTilers.Add(new AutoTiler(new int[1]{ 1024 }, (string[]) null, (int[]) null, false, false, (GridTestGroup<TileGrid, Tile>) null, "Wall", false, string.Empty, false, false, 1f, 1f, new Tile.TerrainType?()));
   }
 }
 
@@ -738,7 +738,7 @@ public class AirWindowLargeDeco : Decoration
 public class ArcheryTargetDeco : Decoration
 {
   public ArcheryTargetDeco()
-    : base(0, 0, MapOrdinalDirections.SouthEast, (DecorationBase) null, 1f)
+    : base(0, 0, MapOrdinalDirections.SouthEast, (GridDimensions) null, 1f)
   {
     this.prefab = ChaosBundle.Get("Assets/Prefabs/Environment/Air/ArcheryTarget.prefab");
     this.spawnChance = 0.1f;
@@ -747,7 +747,7 @@ public class ArcheryTargetDeco : Decoration
     this.prefabWorldOffsetY = 1f;
     this.minDupeDistance = 2f;
     // Both cells are marked "FloorDoodad".
-    this.gridDecoGroups.Add("ArcheryTargetDeco", (GridDecorator) new HasDoodadGridDecorator(new bool[1, 2], string.Empty, new string[1, 2]{ { "FloorDoodad", "FloorDoodad" } }, true, false));
+    this.gridDecoGroups.Add("ArcheryTargetDeco", (IGridDecorator) new HasDoodadGridDecorator(new bool[1, 2], string.Empty, new string[1, 2]{ { "FloorDoodad", "FloorDoodad" } }, true, false));
     this.placementTests.Add((TileGridTest) TerrainTypeTest.Floor);
     this.placementTests.Add((TileGridTest) HasDoodadTest.NoFloorDoodadSetTest);
     this.placementTests.Add((TileGridTest) HasDoodadTest.NoFloorDoodad2SetTest);
@@ -792,7 +792,7 @@ public class BenchHorStoneDeco : BenchHorDecoration
 public class BronzeBustDeco : Decoration
 {
   public BronzeBustDeco()
-    : base(0, 0, MapOrdinalDirections.SouthEast, (DecorationBase) null, 1f)
+    : base(0, 0, MapOrdinalDirections.SouthEast, (GridDimensions) null, 1f)
   {
     this.dimensions = new GridDimensions(2, 2, 1, 1);
     this.prefab = ChaosBundle.Get("Assets/Prefabs/Environment/Air/BronzeBust.prefab");
@@ -803,7 +803,7 @@ public class BronzeBustDeco : Decoration
     this.minDupeDistance = 4f;
     // The decorator rows line up with the terrain tests below: "WallDoodad" on row 0 and
     // "FloorDoodad" on row 1.
-    this.gridDecoGroups.Add("ArmorDisplayDeco", (GridDecorator) new HasDoodadGridDecorator(new bool[2, 1], string.Empty, new string[2, 1]{ { "WallDoodad" }, { "FloorDoodad" } }, true, false));
+    this.gridDecoGroups.Add("ArmorDisplayDeco", (IGridDecorator) new HasDoodadGridDecorator(new bool[2, 1], string.Empty, new string[2, 1]{ { "WallDoodad" }, { "FloorDoodad" } }, true, false));
     this.placementTests.Add((TileGridTest) new TerrainTypeTest(Tile.TerrainType.Wall)
     {
       conditionalRow = 0
@@ -849,7 +849,7 @@ public class PotFancyVertDecoration : PotVertDecoration
 public class AirArrowCaseDeco : Decoration
 {
   public AirArrowCaseDeco()
-    : base(0, 0, MapOrdinalDirections.SouthEast, (DecorationBase) null, 1f)
+    : base(0, 0, MapOrdinalDirections.SouthEast, (GridDimensions) null, 1f)
   {
     this.prefab = ChaosBundle.Get("Assets/Prefabs/Environment/Air/AirArrowCase.prefab");
     this.spawnChance = 0.3f;
@@ -859,7 +859,7 @@ public class AirArrowCaseDeco : Decoration
     this.minDupeDistance = 4f;
     // All six cells (3 rows x 2 columns) are marked "WallDoodad", the layer checked at the line
     // below.
-    this.gridDecoGroups.Add("AirArrowBase", (GridDecorator) new HasDoodadGridDecorator(new bool[3, 2]{ { true, true }, { true, true }, { true, true } }, string.Empty, new string[3, 2]{ { "WallDoodad", "WallDoodad" }, { "WallDoodad", "WallDoodad" }, { "WallDoodad", "WallDoodad" } }, false, false));
+    this.gridDecoGroups.Add("AirArrowBase", (IGridDecorator) new HasDoodadGridDecorator(new bool[3, 2]{ { true, true }, { true, true }, { true, true } }, string.Empty, new string[3, 2]{ { "WallDoodad", "WallDoodad" }, { "WallDoodad", "WallDoodad" }, { "WallDoodad", "WallDoodad" } }, false, false));
     this.placementTests.Add((TileGridTest) new TerrainTypeTest(Tile.TerrainType.Wall));
     this.placementTests.Add((TileGridTest) new HasDoodadTest(false, (string[]) null, "WallDoodad3"));
     this.placementTests.Add((TileGridTest) new HasDoodadTest(false, (string[]) null, "WallDoodad2"));
@@ -889,7 +889,7 @@ public class AirArrowCaseDeco : Decoration
 public class ArchwayDecoration : Decoration
 {
   public ArchwayDecoration()
-    : base(0, 0, MapOrdinalDirections.SouthEast, (DecorationBase) null, 1f)
+    : base(0, 0, MapOrdinalDirections.SouthEast, (GridDimensions) null, 1f)
   {
     this.dimensions = new GridDimensions(5, 5, 6, 6);
     this.priority = 10;
@@ -901,7 +901,7 @@ public class ArchwayDecoration : Decoration
     this.prefabWorldOffsetY = 5f;
     // Only the edge columns (0 and 5) are marked: "OverlayDoodad" on rows 0 and 1, "WallDoodad" on
     // rows 2 to 4. The middle columns are "Ignore".
-    this.gridDecoGroups.Add("ArchwayDoodads", (GridDecorator) new HasDoodadGridDecorator(new bool[5, 6], string.Empty, new string[5, 6]{ { "OverlayDoodad", "Ignore", "Ignore", "Ignore", "Ignore", "OverlayDoodad" }, { "OverlayDoodad", "Ignore", "Ignore", "Ignore", "Ignore", "OverlayDoodad" }, { "WallDoodad", "Ignore", "Ignore", "Ignore", "Ignore", "WallDoodad" }, { "WallDoodad", "Ignore", "Ignore", "Ignore", "Ignore", "WallDoodad" }, { "WallDoodad", "Ignore", "Ignore", "Ignore", "Ignore", "WallDoodad" } }, true, false));
+    this.gridDecoGroups.Add("ArchwayDoodads", (IGridDecorator) new HasDoodadGridDecorator(new bool[5, 6], string.Empty, new string[5, 6]{ { "OverlayDoodad", "Ignore", "Ignore", "Ignore", "Ignore", "OverlayDoodad" }, { "OverlayDoodad", "Ignore", "Ignore", "Ignore", "Ignore", "OverlayDoodad" }, { "WallDoodad", "Ignore", "Ignore", "Ignore", "Ignore", "WallDoodad" }, { "WallDoodad", "Ignore", "Ignore", "Ignore", "Ignore", "WallDoodad" }, { "WallDoodad", "Ignore", "Ignore", "Ignore", "Ignore", "WallDoodad" } }, true, false));
     // Wall is required only where the decorator writes "WallDoodad": rows 2 to 4 of columns 0 and
     // 5.
     this.placementTests.Add((TileGridTest) new TerrainTypeTest(TerrainTypeTest.Wall)
@@ -937,7 +937,7 @@ public class ArchwayDecoration : Decoration
 public class BannerDecoration : Decoration
 {
   public BannerDecoration()
-    : base(0, 0, MapOrdinalDirections.SouthEast, (DecorationBase) null, 1f)
+    : base(0, 0, MapOrdinalDirections.SouthEast, (GridDimensions) null, 1f)
   {
     this.dimensions = new GridDimensions(3, 3, 2, 2);
     this.spawnChance = 0.04f;
@@ -954,7 +954,7 @@ public class BannerDecoration : Decoration
     this.placementTests.Add((TileGridTest) AdjTileTest.WallEast);
     this.placementTests.Add((TileGridTest) AdjTileTest.WallWest);
     // Writes "WallDoodad3", one of the layers the tests above require to be clear.
-    AutoTiler autoTiler = new AutoTiler((int[]) null, (int[]) null, (int[]) null, true, false, (System.Collections.Generic.Dictionary<int, uint>) null, "WallDoodad3", false, string.Empty, false, false, 1f, 1f, new Tile.TerrainType?());
+    AutoTiler autoTiler = new AutoTiler((int[]) null, (string[]) null, (int[]) null, true, false, (GridTestGroup<TileGrid, Tile>) null, "WallDoodad3", false, string.Empty, false, false, 1f, 1f, new Tile.TerrainType?());
     this.autoTilers.Add(autoTiler);
   }
 }

@@ -140,7 +140,7 @@ public class AirBoss : Boss {
     public static void PlaySpawnEffects(Vector3 spawnPos, Transform parentTrans) {
         // Spawn Effect
         Globals.ChaosInst<Animator>(SpawnEffectPrefab, null, spawnPos).Play("SpawnFull");
-        PoolManager.GetPoolItem<DustEmitter>().EmitCircle(40, 0.5f, position: spawnPos);
+        PoolManager.GetPoolItem<DustEmitter>().EmitCircle(40, 0.5f, emitPosition: spawnPos);
         SoundManager.PlayAudioWithDistance("Woosh", spawnPos);
     }
 
@@ -159,7 +159,7 @@ public class AirBoss : Boss {
             airBallFollow.enabled = false;
 
             // Ball Particles
-            PoolManager.GetPoolItem<ParticleEffect>("SpinningAirBurst").Emit(position: ballPosTrans.position - Vector3.up * 0.33f, trans: null);
+            PoolManager.GetPoolItem<ParticleEffect>("SpinningAirBurst").Emit(position: ballPosTrans.position - Vector3.up * 0.33f, followTransform: null);
             PoolManager.GetPoolItem<ParticleEffect>("SpinningCircleBurst").Emit(position: ballPosTrans.position);
             PoolManager.GetPoolItem<ParticleEffect>("WindBallSmallEffect").Emit(4, ballPosTrans.position, ParticleEffectOverrides.StartSpeed5, null);
         }
@@ -173,6 +173,11 @@ public class AirBoss : Boss {
         // Animation Constants
         public const float RevealDelay = 0.27f;
         private const float SpinDuration = 0.25f;
+        // Share of the SpinEnd and Taunt clips after which the next part starts early (twice this
+        // is frame 5 of TauntEnd).
+        private const float spinAnimProgressEnd = 0.4f;
+        // The taunt is left out once every player is down.
+        private bool FightOver { get { return GameController.AllPlayersDead(); } }
 
         // Animation Vars
         private bool bossRevealed, spinFinished, spinEndFinished, idlePausePlayed, tauntPlayed, tauntEndPlayed;
@@ -223,7 +228,7 @@ public class AirBoss : Boss {
                     spinStopwatch.IsRunning = true;
                     bossRevealed = true;
 
-                    PoolManager.GetPoolItem<DustEmitter>().EmitCircle(40, 0.5f, position: parent.transform.position);
+                    PoolManager.GetPoolItem<DustEmitter>().EmitCircle(40, 0.5f, emitPosition: parent.transform.position);
                     PoolManager.GetPoolItem<ParticleEffect>("WindBurstEffect").Emit(6, parent.transform.position + Vector3.up, null, null);
                     SoundManager.PlayWithDistAndSPR("TornadoEnd", parent.transform.position);
                 }
@@ -647,7 +652,7 @@ public class AirBoss : Boss {
             // Start spinning effect
             chargeEffect = PoolManager.GetPoolItem<ParticleEffect>("WindDrillEffect");
             chargeEffect.followTransform = parent.rightHandTrans;
-            chargeEffect.Play(startSpeed: 30,position: parent.rightHandTrans.position, startLifeTime: 0.15f, rotation: Globals.GetRotationVector(targetVector));
+            chargeEffect.Play(position: parent.rightHandTrans.position, overrides: new ParticleSystemOverride() { startSpeed = 30, startLifetime = 0.15f }, localEulerAngles: Globals.GetRotationVector(targetVector));
         }
 
         private void ShootRailArrow(Vector2 givenPosition, Vector2 givenVector) {
@@ -686,7 +691,7 @@ public class AirBoss : Boss {
                 currentPosition = parent.transform.position;
                 CameraController.ShakeCamera(0.3f);
 
-                PoolManager.GetPoolItem<DustEmitter>().EmitDirBurst(15, -Globals.GetRotationVector(currentCA.moveVector).z, position: currentPosition);
+                PoolManager.GetPoolItem<DustEmitter>().EmitDirBurst(15, -Globals.GetRotationVector(currentCA.moveVector).z, emitPosition: currentPosition);
                 PoolManager.GetPoolItem<SectionedTrailEmitter>("WindTrail").Emit(currAirPos + currentCA.moveVector, currAirPos + currentCA.moveVector * 5f,
                     -1, false, -1f, true);
 
@@ -1344,7 +1349,7 @@ public class AirBoss : Boss {
                 Vector3.forward * (Random.Range(-30f, 30f) + (Globals.RandBool ? 0f : 180f)));
 
             // Activation Dust ejection here
-            PoolManager.GetPoolItem<DustEmitter>().EmitCircle(30, 0.05f, position: parent.transform.position + (Vector3)givenVector * 0.5f);
+            PoolManager.GetPoolItem<DustEmitter>().EmitCircle(30, 0.05f, emitPosition: parent.transform.position + (Vector3)givenVector * 0.5f);
         }
     }
     #endregion
@@ -1420,7 +1425,7 @@ public class AirBoss : Boss {
                 }
 
                 vortexStopwatchID = ChaosStopwatch.Begin(vortexDuration);
-                vortexEffect.Play(20, parent.attackOriginTrans.position, Player.UseWhirlwind.VortexOverrideBGWorld, trans: parent.attackOriginTrans);
+                vortexEffect.Play(20, parent.attackOriginTrans.position, Player.UseWhirlwind.VortexOverrideBGWorld, followTransform: parent.attackOriginTrans);
 
                 SoundManager.PlayWithDistAndSPR("TornadoStart", parent.transform.position, 1.15f);
                 loopAudio = SoundManager.PlayAudioWithDistance("TornadoLoop", parent.transform.position);
@@ -1434,7 +1439,7 @@ public class AirBoss : Boss {
                     parent.anim.Play("SpinEnd");
 
                     // Dust ejection
-                    PoolManager.GetPoolItem<DustEmitter>().EmitCircle(40, 0.5f, position: parent.transform.position);
+                    PoolManager.GetPoolItem<DustEmitter>().EmitCircle(40, 0.5f, emitPosition: parent.transform.position);
                     StopVortexEffects();
                 }
                 SoundManager.PlayWithDistAndSPR("Woosh", parent.transform.position, 1.25f);
@@ -1696,7 +1701,7 @@ public class AirBoss : Boss {
                 currentCA.moveVector, true);
 
             // Dust burst at the boss
-            PoolManager.GetPoolItem<DustEmitter>().EmitDirBurst(15, -Globals.GetRotationVector(currentCA.moveVector).z, position: parent.transform.position);
+            PoolManager.GetPoolItem<DustEmitter>().EmitDirBurst(15, -Globals.GetRotationVector(currentCA.moveVector).z, emitPosition: parent.transform.position);
         }
     }
     #endregion

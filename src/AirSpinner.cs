@@ -79,7 +79,7 @@ public class AirSpinner : Projectile {
         if(isFinal == false) {
             PoolManager.GetPoolItem<ParticleEffect>("WindTwirlSmallEffect").Emit(1, transform.position, ParticleEffectOverrides.StartColorAlpha0p33, new Vector3(0, 0, Random.Range(-30f, 30f)));
             PoolManager.GetPoolItem<DustEmitter>().EmitCircle(
-                particleCount: 10, scaleMulti: 0.1f, centerTransform: transform.position
+                particleCount: 10, scale: 0.1f, emitPosition: transform.position
             );
         }
 

@@ -68,15 +68,15 @@ public class AirWave : Wave {
 
     var emit = PoolManager.GetPoolItem<ParticleEffect>("AirWaveShockwave");
     emit.Emit(
-        emitCount: 1,
+        particleCount: 1,
         position: wavePoolTrans[waveNo].position - moveVec * 0.75f,
-        emitOverride: ParticleEffectOverrides.StartColorAlpha0p25,
-        rotationVector: Globals.GetRotationVector(moveVec)
+        overrides: ParticleEffectOverrides.StartColorAlpha0p25,
+        localEulerAngles: Globals.GetRotationVector(moveVec)
     );
 
     if (useChimes) {
       var notes = PoolManager.GetPoolItem<ParticleEffect>("MusicNoteBurstEmitter");
-      notes.Emit(emitCount: 1, position: wavePoolTrans[waveNo].position - moveVec * 0.75f);
+      notes.Emit(particleCount: 1, position: wavePoolTrans[waveNo].position - moveVec * 0.75f);
     }
   }
 
@@ -93,7 +93,7 @@ public class AirWave : Wave {
 
   private void Respawn() {
     respawnWave = Globals.ChaosInst<AirWave>(Prefab, transform.parent, endPosition);
-    respawnWave.SetSkillData(waveSkillCategory, waveSkillID, isAtk: false, locked: false);
+    respawnWave.SetSkillData(waveSkillCategory, waveSkillID, isUltimate: false, apply: false);
 
     // The reversed vector sends the new wave back from the wall along the same line.
     respawnWave.moveVector = -moveVector;

@@ -45,17 +45,17 @@ public class AquaBeam : Beam {
     SoundManager.PlayAudioWithDistance("AquaBeamStart", null, transform);
     ogBeamThickness = beamThickness;
     
-    pEffect.Play(looping: true);
+    pEffect.Play(loop: true);
     for (int i = 0; i < waterStreakCount; i++) {
       waterStreakEffects[i].Initialize(beamTipTrans);
       waterStreakEffects[i].transform.localScale = widthScaleVec;
     }
 
     waterDropEffect = PoolManager.GetPoolItem<WaterDropEmitter>();
-    waterDropEffect.Emit(emitCount: 14, position: transform.position,
-        emitOverride: WaterDropEmitter.LargeWaterExplosionOverride);
+    waterDropEffect.Emit(particleCount: 14, position: transform.position,
+        overrides: WaterDropEmitter.LargeWaterExplosionOverride);
     waterDropEffect.Play(emissionRate: 40.0f, position: transform.position,
-        emitOverride: waterDropOverride, looping: true);
+        overrides: waterDropOverride, loop: true);
   }
 
   public override void Update() {

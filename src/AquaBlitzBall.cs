@@ -39,8 +39,8 @@ public class AquaBlitzBall : MonoBehaviour {
     resetStopwatch.IsRunning = true;
     
     var emit = PoolManager.GetPoolItem<WaterDropEmitter>();
-    emit.Emit(emitCount: 5, position: startPosition,
-        emitOverride: WaterDropEmitter.MedWaterExplosionOverride);
+    emit.Emit(particleCount: 5, position: startPosition,
+        overrides: WaterDropEmitter.MedWaterExplosionOverride);
     SoundManager.PlayWithDistAndSPR("AquaVortex", startPosition);
   }
 
@@ -96,14 +96,14 @@ public class AquaBlitzBall : MonoBehaviour {
       SoundManager.PlayWithDistAndSPR("AquaSplash", atkPosition);
       PoolManager.GetPoolItem<WaterHitEffect>()
           .EmitSingle(
-              emitCount: 1,
+              particleCount: 1,
               position: transform.position,
-              rotationVector: Globals.GetRotationVector(atkVector)
+              localEulerAngles: Globals.GetRotationVector(atkVector)
           );
       if (gameObject != null) Destroy(gameObject, 1.0f);
     } else {
       PoolManager.GetPoolItem<ParticleEffect>("WaterExplosion")
-          .Emit(emitCount: 1, position: transform.position);
+          .Emit(particleCount: 1, position: transform.position);
       SoundManager.PlayWithDistAndSPR("WaterExplode", transform.position);
       Destroy(gameObject);
     }

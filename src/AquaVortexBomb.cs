@@ -56,7 +56,7 @@ public class AquaVortexBomb : ThrownItem
     {
         base.InitThrow();
         // Continuous trail for the throw. It is stopped on landing.
-        waterDropEmitter.Play(25, stopLifetime: 4, isContinuous: true);
+        waterDropEmitter.Play(25, playTime: 4, loop: true);
     }
 
     public override void OnLanding()

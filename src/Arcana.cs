@@ -119,7 +119,7 @@ public class Arcana : MonoBehaviour, ICard
                 anim.Play("Spawn");
             }
 
-            SoundManager.PlayAudioWithDistance("Teleport", transform.position, range: 24f);
+            SoundManager.PlayAudioWithDistance("Teleport", transform.position, maxDistFromListener: 24f);
             CameraController.ShakeCamera();
 
             // The summoned object stays hidden until the card flips, and only then is it shown.

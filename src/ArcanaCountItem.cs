@@ -156,7 +156,7 @@ public class FireArcanaCountItem : EleArcanaUnlockCountItem
     private void CreateBurst(Vector2 givenPosition)
     {
         FlameBurst.CreateBurst(givenPosition);
-        SoundManager.PlayAudioWithDistance("BlazingBlitzEnd", givenPosition, volumeScale: 0.125f, pitch: SoundManager.StandardPitchRange);
+        SoundManager.PlayAudioWithDistance("BlazingBlitzEnd", givenPosition, overrideVol: 0.125f, overridePitch: SoundManager.StandardPitchRange);
     }
 }
 
@@ -237,7 +237,7 @@ public class AirArcanaCountItem : EleArcanaUnlockCountItem
 
             PoolManager.GetPoolItem<ParticleEffect>("SparkleAura")
                 .Emit(7, parentPlayer.attackOriginTrans.position);
-            SoundManager.PlayAudioWithDistance("MagicianSparkle", parentPlayer.attackOriginTrans.position, pitch: 1.25f);
+            SoundManager.PlayAudioWithDistance("MagicianSparkle", parentPlayer.attackOriginTrans.position, overridePitch: 1.25f);
         }
     }
 
@@ -422,8 +422,8 @@ public class WaterArcanaCountItem : EleArcanaUnlockCountItem
                     parentPlayer.assignedSkills[i].cooldownRef.ReduceTimePercentage(0.5f);
             }
             Vector2 spawnPosition = parentPlayer.transform.position + Vector3.up;
-            PoolManager.GetPoolItem<WaterHitEffect>().EmitSingle(1, spawnPosition, rVect: Globals.GetRotationVector(Vector2.down));
-            PoolManager.GetPoolItem<WaterHitEffect>().EmitSingle(1, spawnPosition + Vector2.up, rVect: Globals.GetRotationVector(Vector2.down));
+            PoolManager.GetPoolItem<WaterHitEffect>().EmitSingle(1, spawnPosition, localEulerAngles: Globals.GetRotationVector(Vector2.down));
+            PoolManager.GetPoolItem<WaterHitEffect>().EmitSingle(1, spawnPosition + Vector2.up, localEulerAngles: Globals.GetRotationVector(Vector2.down));
             SoundManager.PlayWithDistAndSPR("WaterArcBasic", spawnPosition, 0.8f);
         }
     }

@@ -16,7 +16,7 @@ public class ArmorHPUpWithCursedRelics : Item
 		healthMod = new NumVarStatMod(ID, 0, 10, VarStatModType.Additive);
 	}
 
-	protected override string ExtraInfo { get {return ChaosGlobals.PercentToStr(armorMod, "+") + " | + " + (int)healthMod.modValue;} }
+	protected override string ExtraInfo { get {return Globals.PercentToStr(armorMod, "+") + " | + " + (int)healthMod.modValue;} }
 
 	public static string staticID = "ArmorHPUpWithCursedRelics";
 	private static float armorIncrease = 0.01f;

@@ -10,7 +10,7 @@ public class ArmorUp : Item
 		armorMod = new NumVarStatMod(ID, 0.05f, 10, VarStatModType.Additive);
 	}
 
-	protected override string ExtraInfo {get {return ChaosGlobals.PercentToStr(armorMod, "+");}}
+	protected override string ExtraInfo {get {return Globals.PercentToStr(armorMod, "+");}}
 	
 	public static string staticID = "ArmorUp";
 

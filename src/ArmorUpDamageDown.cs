@@ -14,7 +14,7 @@ public class ArmorUpDamageDown : Item
 		damageMod = new NumVarStatMod(ID, -0.2f, 10, VarStatModType.Multiplicative);
 	}
 
-	protected override string ExtraInfo {get {return ChaosGlobals.PercentToStr(armorMod, "+") + " | " + ChaosGlobals.PercentToStr(damageMod, "-");}}
+	protected override string ExtraInfo {get {return Globals.PercentToStr(armorMod, "+") + " | " + Globals.PercentToStr(damageMod, "-");}}
 	
 	public static string staticID = "ArmorUpDamageDown";
 

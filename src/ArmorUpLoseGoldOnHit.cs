@@ -13,7 +13,7 @@ public class ArmorUpLoseGoldOnHit : OnTakeDamageItem
 		armorMod = new NumVarStatMod(ID, 0.12f, 10, VarStatModType.Additive);
 	}
 
-	protected override string ExtraInfo {get {return ChaosGlobals.PercentToStr(armorMod, "+");}}
+	protected override string ExtraInfo {get {return Globals.PercentToStr(armorMod, "+");}}
 
 	public static string staticID = "ArmorUpLoseGoldOnHit";
 

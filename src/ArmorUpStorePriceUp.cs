@@ -12,7 +12,7 @@ public class ArmorUpStorePriceUp : Item
 		costMod = new NumVarStatMod(ID, 0.5f, 10, VarStatModType.Multiplicative);
 	}
 
-	protected override string ExtraInfo {get {return ChaosGlobals.PercentToStr(armorMod, "+");}}
+	protected override string ExtraInfo {get {return Globals.PercentToStr(armorMod, "+");}}
 	
 	public static string staticID = "ArmorUpStorePriceUp";
 

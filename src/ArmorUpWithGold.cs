@@ -23,7 +23,7 @@ public class ArmorUpWithGold : HeadgearItem
 		}
 	}
 
-	protected override string ExtraInfo {get {return ChaosGlobals.PercentToStr(armorMod, "+");}}
+	protected override string ExtraInfo {get {return Globals.PercentToStr(armorMod, "+");}}
 
 	public static string staticID = "ArmorUpWithGold";
 	/// <summary>

@@ -9,7 +9,7 @@ public class ArmorUpWithInventoryCount : Item
 		armorMod = new NumVarStatMod(ID, 0, 10, VarStatModType.Additive);
 	}
 
-	protected override string ExtraInfo {get {return ChaosGlobals.PercentToStr(armorMod, "+");}}
+	protected override string ExtraInfo {get {return Globals.PercentToStr(armorMod, "+");}}
 
 	public static string staticID = "ArmorUpWithInventoryCount";
 

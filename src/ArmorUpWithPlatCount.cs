@@ -10,7 +10,7 @@ public class ArmorUpWithPlatCount : Item
 		armorMod = new NumVarStatMod(ID, 0, 10, VarStatModType.Additive);
 	}
 
-	protected override string ExtraInfo {get {return ChaosGlobals.PercentToStr(armorMod, "+");}}
+	protected override string ExtraInfo {get {return Globals.PercentToStr(armorMod, "+");}}
 
 	public static string staticID = "ArmorUpWithPlatCount";
 
@@ -68,7 +68,7 @@ public class ArmorUpWithPlatCount : Item
 		{
 			// Each platinum deposited also heals the living player by that amount.
 			parentPlayer.health.RestoreHealth(givenAmount, true, true, false, true);
-			Globals.ChaosInst(HealthPowerup.EffectPrefab, parentPlayer.transform, parentPlayer.transform.position);
+			Globals.ChaosInst<Transform>(HealthPowerup.EffectPrefab, parentPlayer.transform, parentPlayer.transform.position);
 		}
 	}
 

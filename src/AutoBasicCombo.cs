@@ -27,7 +27,7 @@ public class AutoBasicCombo : Item
 		SetModStatus(false);
 	}
 
-	protected override string ExtraInfo {get {return ChaosGlobals.PercentToStr(animSpeedMod, "+");}}
+	protected override string ExtraInfo {get {return Globals.PercentToStr(animSpeedMod, "+");}}
 	
 	private void SetModStatus(bool givenStatus)
 	{

@@ -42,7 +42,8 @@ public class AutoTiler
         int[] tileSetIDWeights = null, bool markAsDoodad = false, bool markAsObstacle = false,
         GridTestGroup<TileGrid, Tile> testGroup = null, string tileLayerName = "",
         bool markAsEnemy = false, string tileSetName = "", bool flipX = false, bool flipY = false,
-        float flipXChance = 1f, float flipYChance = 1f, Tile.TerrainType? terrain = null)
+        float flipXChance = 1f, float flipYChance = 1f, Tile.TerrainType? terrain = null,
+        bool includeHallways = true)
     {
         this.tileSetIDs = tileSetIDs;
 
@@ -83,6 +84,10 @@ public class AutoTiler
 
         if (terrain != null)
             this.terrain = terrain;
+
+        // A tiler that excludes hallways only applies where the tile is not in a hallway.
+        if (!includeHallways)
+            this.testGroup.Add(RoomStubTest.NotHallway);
     }   
     /// <summary>
     /// rowOffset, colOffset, rowCount and colCount are passed straight to the tests. The tile

@@ -16,7 +16,7 @@ public class BaseJumpSkillDamageUp : HeadgearItem
 		damageMod = new NumVarStatMod(ID, 0, 10, VarStatModType.Multiplicative);
 	}
 
-	protected override string ExtraInfo {get {return ChaosGlobals.PercentToStr(damageMod, "+");}}
+	protected override string ExtraInfo {get {return Globals.PercentToStr(damageMod, "+");}}
 
 	public static string staticID = "BaseJumpSkillDamageUp";
 	private static float damageInc = 0.15f;
@@ -61,7 +61,7 @@ public class BaseJumpSkillDamageUp : HeadgearItem
 	private void CheckActivatePowerup(Player.SkillState newSkill = null, int skillSlotNum = 0)
 	{
 		// Enabled only while the player owns a jump skill.
-		UpdateItemBar(parentPlayer != null && parentPlayer.HasSkillType(IsJumpSkill) ? ItemStatusBar.ItemState.Enabled : ItemStatusBar.ItemState.Disabled);
+		UpdateItemBar(parentPlayer != null && parentPlayer.HasSkillType(IsJumpSkill) ? ItemStatusBar.ItemState.Active : ItemStatusBar.ItemState.Disabled);
 	}
 
 	private void OnSkillEnter(Player.SkillState givenSkill)

@@ -10,7 +10,7 @@ public class BasicCancelIncreasesCrit : BasicCancelItem
 		critMod = new NumVarStatMod(ID, 0.2f, 10, VarStatModType.Additive);
 	}
 
-	protected override string ExtraInfo {get {return ChaosGlobals.PercentToStr(critMod, "+");}}
+	protected override string ExtraInfo {get {return Globals.PercentToStr(critMod, "+");}}
 	
 	public static string staticID = "BasicCancelIncreasesCrit";
 

@@ -12,7 +12,7 @@ public class BasicChargeTimeUp : Item
 		cdMod = new NumVarStatMod(ID, 0.5f, 10, VarStatModType.Multiplicative);
 	}
 
-	protected override string ExtraInfo {get {return ChaosGlobals.PercentToStr(dmgMod, "+") + " | " + ChaosGlobals.PercentToStr(cdMod, "+");}}
+	protected override string ExtraInfo {get {return Globals.PercentToStr(dmgMod, "+") + " | " + Globals.PercentToStr(cdMod, "+");}}
 	
 	public static string staticID = "BasicChargeTimeUp";
 

@@ -7,7 +7,7 @@ public class BasicDamageUp : Item
 		damageMod = new NumVarStatMod(ID, 0.25f, 10, VarStatModType.Multiplicative);
 	}
 
-	protected override string ExtraInfo {get {return ChaosGlobals.PercentToStr(damageMod, "+");}}
+	protected override string ExtraInfo {get {return Globals.PercentToStr(damageMod, "+");}}
 	
 	public static string staticID = "BasicDamageUp";
 

@@ -12,7 +12,7 @@ public class BasicDamageUpOtherDamageDown : Item
 		damageDownMod = new NumVarStatMod(ID, -0.4f, 10, VarStatModType.Multiplicative);
 	}
 
-	protected override string ExtraInfo {get {return ChaosGlobals.PercentToStr(damageUpMod, "+") + " | " + ChaosGlobals.PercentToStr(damageDownMod, "-");}}
+	protected override string ExtraInfo {get {return Globals.PercentToStr(damageUpMod, "+") + " | " + Globals.PercentToStr(damageDownMod, "-");}}
 
 	public static string staticID = "BasicDamageUpOtherDamageDown";
 	

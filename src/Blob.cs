@@ -73,7 +73,7 @@ public class Blob : Enemy
     {
       attackSkillID = "NeutralMiniBlobAttack";
       animSpeedHandler.Modify(new NumVarStatMod("MiniBlob",
-          0.5f, 10, VarStatModType.Multiplicative));
+          0.5f, 10, VarStatModType.Multiplicative), true);
       spriteRenderer.material.SetFloat("_PaletteIndex", 0);
     }
     else
@@ -323,7 +323,7 @@ public class Blob : Enemy
       }
 
       Vector2 spawnLocationTemp = GetAvailableNearbyLocation(spawnLocation,
-        allowNonPitSpawns: !divideMini);
+        randomize: !divideMini);
       // GetAvailableNearbyLocation returns zero for "no spot found", so the child then spawns on
       // the parent.
       spawnLocation = spawnLocationTemp == Vector2.zero

@@ -104,7 +104,7 @@ public class BlobSpitter : Enemy {
 			// Each blob lands at a random spot within attackRadius of the marked point, spreading
 			// the volley.
 			currentMB.ThrowToTargetVector(targetPosition + UnityEngine.Random.insideUnitCircle * attackRadius);
-			currentMB.ForceNewHeights(height:heighOffset);
+			currentMB.ForceNewHeights(givenStart:heighOffset);
 			PoolManager.GetPoolItem<ParticleEffect>("BlobEffect").Emit(2,shootPos);
 			SoundManager.PlayAudioWithDistance("BlobAttack",parent.transform.position);
 		}

@@ -184,7 +184,7 @@ public class BoltClaymore : Projectile
         // Two trails, the second shifted by 0.1, draw a doubled bolt from the blade to each target
         // hit.
         PoolManager.GetPoolItem<SectionedTrailEmitter>("LightningLine").Emit(transform.position, col.transform.position);
-        PoolManager.GetPoolItem<SectionedTrailEmitter>("LightningLine").Emit(transform.position, col.transform.position, timeShift: 0.1f);
+        PoolManager.GetPoolItem<SectionedTrailEmitter>("LightningLine").Emit(transform.position, col.transform.position, delayTime: 0.1f);
     }
 
     /// <summary>
@@ -216,7 +216,7 @@ public class BoltClaymore : Projectile
         strikePosition = transform.position;
 
         SpawnLightningStrike(strikePosition);
-        LightningBurst.CreateBurst(strikePosition, string.Empty, string.Empty, 1, circleRadius: atkRadius);
+        LightningBurst.CreateBurst(strikePosition, string.Empty, string.Empty, 1, givenScale: atkRadius);
 
         circleSprite.gameObject.SetActive(false);
 
@@ -227,8 +227,8 @@ public class BoltClaymore : Projectile
         for (var i = 0; i < 12; i++)
         {
             nextPosition = strikePosition + Globals.GetCirclePositionVector(12, i) * atkRadius;
-            PoolManager.GetPoolItem<SectionedTrailEmitter>("LightningLine").Emit(lastPosition, nextPosition, colorOverride: circleEffectColor);
-            PoolManager.GetPoolItem<SectionedTrailEmitter>("LightningLine").Emit(lastPosition, nextPosition, timeShift: 0.1f, colorOverride: circleEffectColor);
+            PoolManager.GetPoolItem<SectionedTrailEmitter>("LightningLine").Emit(lastPosition, nextPosition, startColor: circleEffectColor);
+            PoolManager.GetPoolItem<SectionedTrailEmitter>("LightningLine").Emit(lastPosition, nextPosition, delayTime: 0.1f, startColor: circleEffectColor);
             lastPosition = nextPosition;
         }
 
@@ -265,7 +265,7 @@ public class BoltClaymore : Projectile
 
         // A triggered detonation passes 4 instead of 2 to the second burst, which unlike the first
         // carries the skill category and ID.
-        LightningBurst currentLB = LightningBurst.CreateBurst(strikePosition, attackBox.atkInfo.skillCategory, attackBox.atkInfo.skillID, triggered ? 4 : 2, circleRadius: atkRadius);
+        LightningBurst currentLB = LightningBurst.CreateBurst(strikePosition, attackBox.atkInfo.skillCategory, attackBox.atkInfo.skillID, triggered ? 4 : 2, givenScale: atkRadius);
 
         yield return waitForStrikeDelay;
 

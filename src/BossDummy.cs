@@ -93,7 +93,7 @@ public class BossDummy : TrainingDummy {
 			} else {
 				// An active stun effect is retimed to the new stopwatch instead of spawning
 				// another.
-				stunEffect.Readjust(stopwatchID:hurtStopwatchID);
+				stunEffect.Readjust(givenStopwatchID:hurtStopwatchID);
 			}
 		}
 	}

@@ -460,7 +460,7 @@ public class BossRoomEventHandler : MonoBehaviour
             player.ToggleOverdriveEffects(false);
             player.ResetPlayerCooldowns();
             // Even-indexed players face west and odd ones east so they face each other.
-            player.facingDirection = i % 2 == 0 ? FacingDirection.West : FacingDirection.East; //flip players around
+            player.facingDirection = i % 2 == 0 ? FacingDirection.Left : FacingDirection.Right; //flip players around
             // Needs one start location per active player; fewer entries throw here.
             player.transform.position = playerPvpStartLoc[i];
 

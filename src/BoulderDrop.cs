@@ -113,7 +113,7 @@ public class BoulderDrop : MonoBehaviour
                 // effects.
                 spriteTrans.gameObject.SetActive(false);
                 explosionEmitter.Play();
-                PoolManager.GetPoolItem<DustEmitter>().EmitCircle(100, 1f, position: currentPosition);
+                PoolManager.GetPoolItem<DustEmitter>().EmitCircle(100, 1f, emitPosition: currentPosition);
                 SoundManager.PlayAudioWithDistance("GroundSlam", currentPosition);
                 PoolManager.GetPoolItem<ParticleEffect>("FloorCrater").Emit(1, currentPosition);
                 CameraController.ShakeCamera(0.3f);

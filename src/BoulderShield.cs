@@ -135,7 +135,7 @@ public class BoulderShield : MonoBehaviour
         {
             audioPlayed = true;
 
-            SoundManager.PlayAudioWithDistance("EarthDust", transform.position, pitchVariance: SoundManager.StandardPitchRange);
+            SoundManager.PlayAudioWithDistance("EarthDust", transform.position, overridePitch: SoundManager.StandardPitchRange);
             PoolManager.GetPoolItem<RockDebrisEmitter>().EmitSingle(5, transform.position);
         }
     }

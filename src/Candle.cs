@@ -57,11 +57,11 @@ public class Candle : Destructible {
 	/// </summary>
 	public void TakeDamageEventHandler(AttackInfo givenAtkInfo, Entity attackEntity=null) {
 		if (!off) {
-			if (givenAtkInfo != null && givenAtkInfo.elementType == ElementTypes.Ice) { return; }
+			if (givenAtkInfo != null && givenAtkInfo.elementType == ElementType.Ice) { return; }
 			off = true;
 			BlowOut();
 		}
-		if (givenAtkInfo != null && givenAtkInfo.elementType == ElementTypes.Ice) {
+		if (givenAtkInfo != null && givenAtkInfo.elementType == ElementType.Ice) {
 			Light();
 			off = false;
 		}

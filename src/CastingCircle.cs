@@ -23,7 +23,11 @@ public class CastingCircle : MonoBehaviour
 
     public SpriteRenderer spriteRenderer;
 
-    private float unitSize = 1f;
+    // Colour the circle takes once it has grown to its full size (the draw turning into the spin).
+    [HideInInspector] public Color? autoSpinColor;
+
+    private float unitSizeX = 1f;
+    private float unitSizeY = 1f;
     private float scale = 1f;
     private Vector3 parentOffset;
     private float lifeTimer;
@@ -94,7 +98,16 @@ public class CastingCircle : MonoBehaviour
     /// </summary>
     public void SetUnitSize(float radius)
     {
-        unitSize = radius * 2f;
+        SetUnitSize(radius, radius);
+    }
+
+    /// <summary>
+    /// Radius along each axis; a negative one mirrors the circle on that axis.
+    /// </summary>
+    public void SetUnitSize(float radiusX, float radiusY)
+    {
+        unitSizeX = radiusX * 2f;
+        unitSizeY = radiusY * 2f;
         ApplyScale();
     }
 
@@ -103,15 +116,20 @@ public class CastingCircle : MonoBehaviour
     /// </summary>
     public void SetScale(float givenScale)
     {
+        bool finishedGrowing = scale < 1f && givenScale >= 1f;
         scale = givenScale;
         ApplyScale();
+        if (finishedGrowing && autoSpinColor.HasValue)
+        {
+            SetColor(autoSpinColor.Value);
+        }
     }
 
     /// <summary>
     /// Takes the circle away: at once, or after a short fade with fadeOut. The parent ties are
     /// dropped so the pooled circle can be reused.
     /// </summary>
-    public void Reset(bool fadeOut)
+    public void Reset(bool fadeOut = false)
     {
         if (fadeOut && gameObject.activeInHierarchy && fadeTimer < 0f)
         {
@@ -124,6 +142,7 @@ public class CastingCircle : MonoBehaviour
         parentObj = null;
         trackParent = false;
         disableWithParent = false;
+        autoSpinColor = null;
         scale = 1f;
         SetAlpha(1f);
         gameObject.SetActive(false);
@@ -131,8 +150,8 @@ public class CastingCircle : MonoBehaviour
 
     private void ApplyScale()
     {
-        float size = unitSize * Mathf.Clamp01(scale);
-        transform.localScale = new Vector3(size, size, 1f);
+        float grown = Mathf.Clamp01(scale);
+        transform.localScale = new Vector3(unitSizeX * grown, unitSizeY * grown, 1f);
     }
 
     private void SetAlpha(float alphaMult)

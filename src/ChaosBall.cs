@@ -156,7 +156,7 @@ public class ChaosBall : Projectile
                         flyTime = 0.75f;
                         EnableColliders();
                         RefreshFlightTime();
-                        SoundManager.PlayAudioWithDistance("ChaosBall", transform.position, pitch: 0.75f);
+                        SoundManager.PlayAudioWithDistance("ChaosBall", transform.position, overridePitch: 0.75f);
                     }
                 }
                 else

@@ -95,7 +95,7 @@ public class ChaosBasic : Projectile
         base.ResetProjectile();
 
         ChaosBurst.Spawn(transform.position, 2);
-        SoundManager.PlayAudioWithDistance("EnemyDead", transform.position, pitch: Random.Range(1.1f, 1.2f));
+        SoundManager.PlayAudioWithDistance("EnemyDead", transform.position, overridePitch: Random.Range(1.1f, 1.2f));
     }
 
     //Other

@@ -47,7 +47,7 @@ public class ChaosBeam : Beam
 	{
 		// Initial hit schedule covers attackDuration; with 10 and a 0.125 interval that is
 		// CeilToInt(80) = 80 intervals, starting at once.
-		hitStopwatchID = ChaosStopwatch.Begin(0f, isLooping: true, hitInterval, Mathf.CeilToInt(attackDuration / hitInterval));
+		hitStopwatchID = ChaosStopwatch.Begin(0f, useInterval: true, hitInterval, Mathf.CeilToInt(attackDuration / hitInterval));
 		// Remove before add so the handler is never subscribed twice.
 		attack.entityCollisionEventHandlers -= OnTargetHit;
 		attack.entityCollisionEventHandlers += OnTargetHit;
@@ -121,7 +121,7 @@ public class ChaosBeam : Beam
 			targetHit = true;
 			// Restarts the hit schedule as maxHitCount intervals from the hit, replacing the
 			// duration-based count.
-			hitStopwatchID = ChaosStopwatch.Begin(hitInterval, isLooping: true, hitInterval, maxHitCount);
+			hitStopwatchID = ChaosStopwatch.Begin(hitInterval, useInterval: true, hitInterval, maxHitCount);
 			attack.entityCollisionEventHandlers -= OnTargetHit;
 		}
 	}

@@ -75,12 +75,12 @@ public class ChaosBeamOrb : MonoBehaviour
 	private void Start()
 	{
 		// One-shot aiming timer; the beam fires when its percentage reaches 1.
-		targetStopwatchID = ChaosStopwatch.Begin(targetTime, isLooping: false, 0f);
+		targetStopwatchID = ChaosStopwatch.Begin(targetTime, useInterval: false, 0f);
 		targetLine.aimVector = targetVector;
 		targetLine.line.sortingLayerName = "Effect";
 		if (!hideTargetLine)
 		{
-			targetLine.IsVisible();
+			targetLine.IsVisible(true);
 		}
 		Transform transform = Globals.ChaosInst<Transform>(RiftPrefab, base.transform, base.transform.position + riftOffset);
 		riftAnim = transform.GetComponent<Animator>();
@@ -96,7 +96,7 @@ public class ChaosBeamOrb : MonoBehaviour
 			if (timePercentage == 1f)
 			{
 				beamCreated = true;
-				targetLine.IsVisible(givenStatus: false);
+				targetLine.IsVisible(status: false);
 				CreateChaosBeam();
 				orbSprite.enabled = false;
 				shadowSprite.enabled = false;

@@ -52,7 +52,7 @@ public class ChaosCircle : MonoBehaviour
 	private void Start()
 	{
 		// Interval count from duration, e.g. 0.75 / 0.125 = 6 intervals.
-		hitStopwatchID = ChaosStopwatch.Begin(0f, isLooping: true, hitInterval, Mathf.CeilToInt(attackDuration / hitInterval));
+		hitStopwatchID = ChaosStopwatch.Begin(0f, useInterval: true, hitInterval, Mathf.CeilToInt(attackDuration / hitInterval));
 		SoundManager.PlayAudioWithDistance("ChaosStormStart", base.transform.position, null, 24f);
 	}
 
@@ -97,7 +97,7 @@ public class ChaosCircle : MonoBehaviour
 			targetHit = true;
 			// After the first real hit the schedule restarts with maxHitCount - 1 intervals,
 			// delayed one interval.
-			hitStopwatchID = ChaosStopwatch.Begin(hitInterval, isLooping: true, hitInterval, maxHitCount - 1);
+			hitStopwatchID = ChaosStopwatch.Begin(hitInterval, useInterval: true, hitInterval, maxHitCount - 1);
 		}
 	}
 

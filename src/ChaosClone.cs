@@ -66,7 +66,7 @@ public class ChaosClone : MonoBehaviour
 		{
 			enterAnimStr = givenEnter;
 			exitStateName = givenExit;
-			moveStopwatch.SetDelay(givenTime, loop: false, randomize: false);
+			moveStopwatch.SetDelay(givenTime, stopCurrent: false, autoStart: false);
 			speedMod.modValue = givenSpeed;
 		}
 
@@ -282,7 +282,7 @@ public class ChaosClone : MonoBehaviour
 		fsm.AddState(new CloneSlideState("Slide", fsm, this));
 		fsm.AddState(new CloneDeadState("Dead", fsm, this));
 		// Starts in Slide without resetting state time.
-		fsm.ChangeState("Slide", resetTimeInState: false);
+		fsm.ChangeState("Slide", allowSelfTransition: false);
 	}
 
 	protected virtual void Start()
@@ -350,7 +350,7 @@ public class ChaosClone : MonoBehaviour
 			else
 			{
 				// Copies the owner's dash by aiming 2.5 units ahead along the owner's dash vector.
-				moveVector = (parentPlayer.transform.position + parentPlayer.movement.dashVector * 2.5f - base.transform.position).normalized;
+				moveVector = ((Vector2)parentPlayer.transform.position + parentPlayer.movement.dashVector * 2.5f - (Vector2)base.transform.position).normalized;
 			}
 			movement.moveVector = moveVector;
 		}

@@ -148,7 +148,7 @@ public class ChaosCluster : ThrownItem
                 CreateSecondaryCluster(currentPosition, currentPosition + (Globals.GetRotatedCircleVector(clusterCount, i, seedVector) * Random.Range(2.75f, 5.5f)));
             }
             PoolManager.GetPoolItem<ParticleEffect>("ChaosLightningBurst").Emit(5, currentPosition);
-            PoolManager.GetPoolItem<DustEmitter>().EmitCircle(50, 0.33f, center: currentPosition);
+            PoolManager.GetPoolItem<DustEmitter>().EmitCircle(50, 0.33f, emitPosition: currentPosition);
             CameraController.ShakeCamera(0.4f);
             SoundManager.PlayAudioWithDistance("ChaosLightningCrackle", currentPosition);
             SoundManager.PlayAudioWithDistance("ChaosBeamStart", currentPosition);

@@ -52,11 +52,10 @@ public class ChaosCoilOrb : MonoBehaviour {
         );
         SoundManager.PlayAudioWithDistance(
             "ChaosLightningCrackle", lineStartPos,
-            attRad: 24f, volRate: Random.Range(0.8f, 1.2f)
+            maxDistFromListener: 24f, overridePitch: Random.Range(0.8f, 1.2f)
         );
         PoolManager.GetPoolItem<ParticleEffect>("ChaosBlobChargeEffect").Play(
-            20f, lineStartPos, time: targetTime * 0.3f,
-            offsetVector: new Vector3(0f, 0.15f, 0f)
+            20f, (Vector3)lineStartPos + new Vector3(0f, 0.15f, 0f), playTime: targetTime * 0.3f
         );
     }
 

@@ -238,7 +238,7 @@ public class ChaosDropClone : ChaosClone {
                     // Portal sits one unit above the raised sprite, where the clone seems to
                     // emerge.
                     currentPos = parent.sprite.transform.position + Vector3.up;
-                    PoolManager.GetPoolItem<AnimEffect>("ChaosPortal").Play(currentPos, "Spawn", 0.3f, angle: Globals.Vector3Angle90CW);
+                    PoolManager.GetPoolItem<AnimEffect>("ChaosPortal").Play(currentPos, "Spawn", 0.3f, localEulerAngles: Globals.Vector3Angle90CW);
                     ChaosBurst.Spawn(currentPos, 3);
                 }
                 return;

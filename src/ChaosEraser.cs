@@ -258,10 +258,10 @@ public class ChaosEraser : Projectile
     {
         effectStopwatchID = ChaosStopwatch.Begin(EffectDelay);
         PoolManager.GetPoolItem<ParticleEffect>("ChaosLightningBurst").Emit(2, transform.position);
-        SoundManager.PlayAudioWithDistance("ChaosLightningCrackle", transform.position, pitch: Random.Range(0.8f, 1.2f));
+        SoundManager.PlayAudioWithDistance("ChaosLightningCrackle", transform.position, overridePitch: Random.Range(0.8f, 1.2f));
         if (givenValue > 0)
         {
-            SoundManager.PlayAudioWithDistance(eraseMode ? "ChaosBarrier" : "EnemyDead", transform.position, pitch: Random.Range(1.1f, 1.2f));
+            SoundManager.PlayAudioWithDistance(eraseMode ? "ChaosBarrier" : "EnemyDead", transform.position, overridePitch: Random.Range(1.1f, 1.2f));
         }
     }
 

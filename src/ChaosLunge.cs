@@ -83,7 +83,7 @@ public class ChaosLunge : Projectile
         ChaosBurst.Spawn(transform.position, 2);
 
         SoundManager.PlayWithDistAndSPR("ChaosBall", currentPosition);
-        SoundManager.PlayAudioWithDistance("EnemyDead", transform.position, pitch: Random.Range(1.1f, 1.2f));
+        SoundManager.PlayAudioWithDistance("EnemyDead", transform.position, overridePitch: Random.Range(1.1f, 1.2f));
     }
     #endregion
 

@@ -156,7 +156,7 @@ public class ChaosSwordProjectile : Projectile
 
         followTarget = false;
         currentCS = Globals.ChaosInst<ChaosSwordSummon>(ChaosSwordSummon.Prefab,
-            position: detonateLocation);
+            givenPosition: detonateLocation);
         currentCS.attack.SetAttackInfo(attackBox.GetAtkInfoAtLevel(2));
         currentCS.isUltimate = isUltimate;
 

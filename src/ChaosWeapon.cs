@@ -334,7 +334,7 @@ public class ChaosWeapon : Projectile
             // fire
             case 1:
                 PoolManager.GetPoolItem<FireBurst>()
-                .EmitSingle(emitOverride: 3, position: skillVec, rotation: Globals.GetRotationVector(relVec));
+                .EmitSingle(particleCount: 3, position: skillVec, localEulerAngles: Globals.GetRotationVector(relVec));
                 SoundManager.PlayAudioWithDistance("FireballCast", skillVec);
                 break;
             // wind

@@ -161,7 +161,7 @@ public class ChessPiece : Entity
 
       parent.attack.ChangeAttackInfoLevel(2);
       parent.thrownItem.ThrowToTargetVector(parent.landingPosition);
-      SoundManager.PlayAudioWithDistance("StandardJump", parent.transform.position, pitchRange: SoundManager.StandardPitchRange);
+      SoundManager.PlayAudioWithDistance("StandardJump", parent.transform.position, overridePitch: SoundManager.StandardPitchRange);
       // This is measured at takeoff against the target point with a 0.125 radius on the pit layer.
       // Its result decides what happens on landing.
       landingIsSafe = Globals.CheckCircle(parent.landingPosition, 0.125f, ChaosCollisions.layerPit);
@@ -203,7 +203,7 @@ public class ChessPiece : Entity
       delayStopwatchID = ChaosStopwatch.Begin(parent.jumpDelay);
 
       PoolManager.GetPoolItem<DustEmitter>().EmitCircle(40, 0.25f, -1, -1, parent.transform.position + Vector3.down * 0.25f);
-      SoundManager.PlayAudioWithDistance("RockExplode", parent.transform.position, pitchRange: SoundManager.StandardPitchRange);
+      SoundManager.PlayAudioWithDistance("RockExplode", parent.transform.position, overridePitch: SoundManager.StandardPitchRange);
 
       if(parent.empoweredJump) {
         // The empowered second jump ends here. The burst deals the damage, and the piece destroys
@@ -270,7 +270,7 @@ public class ChessPiece : Entity
       if (parent.empoweredJump)
         fsm.ChangeState("Jump");
       else if (parent.gameObject != null) {
-        SoundManager.PlayAudioWithDistance("RockExplode", parent.transform.position, pitchRange: SoundManager.StandardPitchRange);
+        SoundManager.PlayAudioWithDistance("RockExplode", parent.transform.position, overridePitch: SoundManager.StandardPitchRange);
         GameObject.Destroy(parent.gameObject);
       }
     }

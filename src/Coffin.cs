@@ -44,7 +44,7 @@ public class Coffin : Enemy {
 		// of the landing spot.
 		if(!Globals.CheckCircle(transform.position,0.25f, ChaosCollisions.layerPit)) return;
 		CameraController.ShakeCamera();
-		PoolManager.GetPoolItem<DustEmitter>().EmitCircle(40,0.5f,position:transform.position);
+		PoolManager.GetPoolItem<DustEmitter>().EmitCircle(40,0.5f,emitPosition:transform.position);
 		PoolManager.GetPoolItem<ParticleEffect>("FloorCrater").Emit(1,transform.position);
 	}
 	public class CoffinAttackState : State <Coffin> {

@@ -24,7 +24,7 @@ public class CollectorNpc : Npc
   }
 
   public override void SpawnCompassTrigger() {
-    CompassIndicatorTrigger.Spawn(Compass.CompassIndicatorType.CollectorRoom, transform.position, transform, sizeMult: 1f);
+    CompassIndicatorTrigger.Spawn(Compass.CompassIndicatorType.CollectorRoom, transform.position, transform, scaleOverride: 1f);
   }
 
   #endregion

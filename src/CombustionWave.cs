@@ -145,12 +145,12 @@ public class CombustionWave : Wave
         PoolManager.GetPoolItem<FireBurst>().EmitSingle(
             10,
             activationPosition,
-            normal: Vector3.up);
+            localEulerAngles: Vector3.up);
 
         PoolManager.GetPoolItem<ParticleEffect>("SmokeEmitter").Emit(
                 4,
                 activationPosition + Vector2.up,
                 SmokeEmitter.SmokeSmallOverride,
-                randomRadius: 0.15f);
+                delayTime: 0.15f);
     }
 }

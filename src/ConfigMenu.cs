@@ -485,7 +485,7 @@ public class ConfigMenu : MonoBehaviour {
 				// one.
 				iSettings.inputKeyDict [key] = InputMapHelper.GetActionKeyCode(InputStrToActionName[key], true, (!key.Contains("Down") && !key.Contains("Left")));
 			} else {
-				iSettings.inputKeyDict [key] = InputMapHelper.GetActionKeyCode(InputStrToActionName[key]);
+				iSettings.inputKeyDict [key] = InputMapHelper.GetActionKeyCode(InputStrToActionName[key], false);
 			}
 		}
 			

@@ -593,7 +593,7 @@ public class Contestant : Enemy {
 
             // The y component is negated before the angle is taken for the dust burst.
             float angle = Globals.Vector3AngleWithPivot(Vector3.up, Vector3.zero, new Vector3(parent.movement.dashVector.x, -parent.movement.dashVector.y, 0f));
-            parent.dustEmitter.EmitDirBurst(ParticleType.Dash, angle);
+            parent.dustEmitter.EmitDirBurst(15, angle);
 
             Vector3 dir = Entity.GetFacingDirectionVector(parent.facingDirection);
             PoolManager.GetPoolItem<DashAirBurst>().Burst(parent.hurtBoxTransform.position, dir,
@@ -677,7 +677,7 @@ public class Contestant : Enemy {
             swordThrown = false;
             // The aim is fixed on entry, so the blade flies toward where the target was when the
             // cast began.
-            targetVector = (parent.closestTargetInfo.hurtBoxPosition - (Vector2)parent.hurtBoxTransform.position).normalized;
+            targetVector = ((Vector2)parent.closestTargetInfo.hurtBoxPosition - (Vector2)parent.hurtBoxTransform.position).normalized;
         }
 
         public override void Update() {
@@ -719,7 +719,7 @@ public class Contestant : Enemy {
             parent.movement.EndMovement();
             parent.anim.PlayDirectional("Cast" + parent.facingDirection);
             // As with the blade, the fireball aims at the target's position when the cast began.
-            targetVector = (parent.closestTargetInfo.hurtBoxPosition - (Vector2)parent.hurtBoxTransform.position).normalized;
+            targetVector = ((Vector2)parent.closestTargetInfo.hurtBoxPosition - (Vector2)parent.hurtBoxTransform.position).normalized;
         }
 
         public override void Update() {

@@ -128,14 +128,14 @@ public class CreepingTendril : MonoBehaviour
 
             SoundManager.PlayAudioWithDistance(
                 "WaterArcBasic",
-                originPoint: transform);
+                originTrans: transform);
         }
         else
         {
             PlayAnim("Expand");
             SoundManager.PlayAudioWithDistance(
                 "AquaPrisonImpact",
-                originPoint: transform);
+                originTrans: transform);
         }
     }
 
@@ -236,8 +236,7 @@ public class CreepingTendril : MonoBehaviour
                     waterDropEffect.reqFollowTrans = true;
                     waterDropEffect.Play(
                         24f,
-                        waterEmitTrans.position,
-                        reqFollowTrans: true);
+                        waterEmitTrans.position);
                 }
             }
             return;

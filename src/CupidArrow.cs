@@ -26,7 +26,7 @@ public class CupidArrow : Projectile
             heartEmitter.Emit(10);
         }
         SoundManager.PlayAudioWithDistance("PopClear", transform.position);
-        SoundManager.PlayAudioWithDistance("WindArrowStart", transform.position, pitch: SoundManager.StandardPitchRange);
+        SoundManager.PlayAudioWithDistance("WindArrowStart", transform.position, overridePitch: SoundManager.StandardPitchRange);
     }
 
     public override void ResetProjectile()

@@ -51,7 +51,7 @@ public class CurrentBurst : Projectile
 	{
 		base.Start();
 		currentPos = transform.position;
-		PoolManager.GetPoolItem<ParticleEffect>("LightningAuraEffect").Play(5f,currentPos,followTrans: true, followTransform: this.transform);
+		PoolManager.GetPoolItem<ParticleEffect>("LightningAuraEffect").Play(5f,currentPos,followTransform: this.transform);
 		PoolManager.GetPoolItem<ParticleEffect>("LightningHitEffect").Emit(5,currentPos);
 		SoundManager.PlayAudioWithDistance("BallLightningEnd", currentPos);
 	}

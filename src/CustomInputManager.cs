@@ -5,4 +5,4 @@ using UnityEngine;
 /// Order matters if stored as integers.
 /// </summary>
 public enum ControllerPlatform { PS4, Switch, Xbox }
-public enum ControllerLayoutType { TypeA, TypeB }
+public enum ControllerLayoutType { TypeA, TypeB, L1R1BumpersR3Stick }

@@ -205,7 +205,7 @@ public class Cyclops : Enemy {
     }
 
     public void InitLaser() {
-        currentLaser = Globals.ChaosInst<Laser>(Laser.Prefab, position: transform.position);
+        currentLaser = Globals.ChaosInst<Laser>(Laser.Prefab, givenPosition: transform.position);
         currentLaser.maxRange = 20F;
         currentLaser.timeTilMaxRange = 1F;
 

@@ -45,7 +45,7 @@ public class DecoyDash : Entity
 		// Backup lifetime at twice the summon duration, so the decoy is removed even if it never
 		// reaches the idle countdown, e.g. stuck dashing.
 		lifeStopwatchID = ChaosStopwatch.Begin(summonDuration*2);
-		TogglePreventFallCollider();
+		TogglePreventFallCollider(true);
 		fsm.ChangeState("Dash");
 	}
 	private void InitFSM()

@@ -198,7 +198,7 @@ public class Destructible : Entity {
         }
 
         if(destroyedAudioID != String.Empty) {
-            SoundManager.PlayAudioWithDistance(destroyedAudioID, transform.position, randomPitchAmount: UnityEngine.Random.Range(0.8f, 1.2f));
+            SoundManager.PlayAudioWithDistance(destroyedAudioID, transform.position, overridePitch: UnityEngine.Random.Range(0.8f, 1.2f));
         }
 
         if(dropLoot) {
@@ -232,7 +232,7 @@ public class Destructible : Entity {
                     Vector3 pos = col.transform.position;
                     CameraController.ShakeCamera(0.125f);
                     PoolManager.GetPoolItem<HitSparkEmitter>().EmitSingle(HitSparkType.Small, pos, pos);
-                    SoundManager.PlayAudioWithDistance("ImpactPhysicalLight", pos, randomPitchAmount: SoundManager.StandardPitchRange);
+                    SoundManager.PlayAudioWithDistance("ImpactPhysicalLight", pos, overridePitch: SoundManager.StandardPitchRange);
                     Break();
                 }
             }

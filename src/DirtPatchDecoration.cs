@@ -7,7 +7,7 @@ public class DirtPatchDecoration : Decoration
 
   public DirtPatchDecoration() : base(0, 0, MapOrdinalDirections.SouthEast, null, 1f)
   {
-    decoTemplate = new TileSetIDGridDecoTemplate(floor: "FloorDoodad");
+    decoTemplate = new TileSetIDGridDecoTemplate(tileLayerName: "FloorDoodad");
     placementTests.Add(TerrainTypeTest.Floor);
     placementTests.Add(AdjTileTest.FloorSurround);
     placementTests.Add(HasDoodadTest.NoFloorDoodadSetTest);

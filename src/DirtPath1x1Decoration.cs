@@ -8,7 +8,7 @@ public class DirtPath1x1Decoration : Decoration
     spawnChance = 0.25f;
     minDupeDistance = 3f;
 
-    var tilesetID = new TileSetIDGridDecoTemplate(floor: "Floor");
+    var tilesetID = new TileSetIDGridDecoTemplate(tileLayerName: "Floor");
     gridDecoGroups.Add("DirtPath1x1_0", tilesetID.Factory(new int[,] {{919}}));
     gridDecoGroups.Add("DirtPath1x1_1", tilesetID.Factory(new int[,] {{920}}));
     gridDecoGroups.Add("DirtPath1x1_2", tilesetID.Factory(new int[,] {{951}}));

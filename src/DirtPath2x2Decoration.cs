@@ -8,7 +8,7 @@ public class DirtPath2x2Decoration : Decoration
     spawnChance = 0.2f;
     minDupeDistance = 8f;
 
-    var tilesetID = new TileSetIDGridDecoTemplate(floor: "Floor");
+    var tilesetID = new TileSetIDGridDecoTemplate(tileLayerName: "Floor");
     gridDecoGroups.Add("DirtPath2x2_0", tilesetID.Factory(new int[,] {{917, 918}, {949, 950}}));
     gridDecoGroups.Add("DirtPath2x2_1", tilesetID.Factory(new int[,] {{981, 982}, {1013, 1014}}));
 

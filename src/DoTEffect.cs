@@ -111,7 +111,7 @@ public class DoTEffect
 		firstHit = true;
 		// The level is clamped to the range of 1 to 5 that the stat tables cover.
 		skillLevel = Mathf.Clamp(skillLevel, 1, 5);
-		atkInfo = AttackInfo.GetInfoFromData(attackEntity, statData, skillLevel);
+		atkInfo = AttackInfo.GetInfoFromData(attackEntity, statData, skillLevel, false);
 		baseShowDamageEffect = atkInfo.showDamageEffect;
 		damageInterval = statData.GetValue<float>(StatData.intervalStr, skillLevel);
 		// Truncates the count: a 5 s duration with a 1.5 s interval gives 3 hits.

@@ -43,7 +43,7 @@ public class DoctorNpc : Npc
   #endregion
 
   public override void Start() {
-    CompassIndicatorTrigger.Spawn(Compass.CompassIndicatorType.NurseRoom, transform.position, transform, sizeMult: 1f);
+    CompassIndicatorTrigger.Spawn(Compass.CompassIndicatorType.NurseRoom, transform.position, transform, scaleOverride: 1f);
   }
 
   public override bool HandleConditionalInteraction() {

@@ -19,7 +19,7 @@ public class Dove : Enemy {
         }
 
         public override void Update() {
-            parent.closestTargetInfo = GetClosestTarget(target: parent.targetGroup, maxRange: 4.50F, position: parent.transform.position);
+            parent.closestTargetInfo = GetClosestTarget(targetList: parent.targetGroup, range: 4.50F, originatorPosition: parent.transform.position);
             if (parent.closestTargetInfo != null) {
                 parent.fsm.ChangeState("Fly");
                 return;
@@ -228,7 +228,7 @@ public class Dove : Enemy {
     }
 
     public Vector2 GetRandomMoveVector() {
-        var tempVec = (Vector3)GetAvailableNearbyLocation((Vector2)transform.position, walls: true, obst: true);
+        var tempVec = (Vector3)GetAvailableNearbyLocation((Vector2)transform.position, excludeOrigin: true, randomize: true);
         var newMoveVector = (tempVec - transform.position).normalized;
         // Up to 0.2 of jitter per axis is added after normalising, so the result is not exactly
         // unit length.

@@ -173,8 +173,8 @@ public class DragonBreath : MonoBehaviour
 
             Globals.ChaosInst<Animator>(
                 TornadoKick.WindPillarPrefab,
-                position: transform.position + attackVector * 1f,
-                rotation: Globals.GetRotationQuaternion(attackVector))
+                givenPosition: transform.position + attackVector * 1f,
+                givenQuaternion: Globals.GetRotationQuaternion(attackVector))
                 .Play("SwirlReverse", -1, 0.3f);
             PoolManager.GetPoolItem<SectionedTrailEmitter>("WindTrail").Emit(
                 transform.position + attackVector * 6f,
@@ -202,7 +202,7 @@ public class DragonBreath : MonoBehaviour
         SoundManager.PlayAudioWithDistance(
             "FireBlast",
             transform.position,
-            pitch: UnityEngine.Random.Range(1.1f, 1.2f));
+            overridePitch: UnityEngine.Random.Range(1.1f, 1.2f));
 
         PoolManager.GetPoolItem<ParticleEffect>("AirWaveShockwave").Emit(
             1,
@@ -288,7 +288,7 @@ public class DragonBreath : MonoBehaviour
                 startPosition,
                 reverseKBMod
                     ? distToOther * -5.5f
-                    : Mathf.Lerp(80F, 5f, distToOther * 0.167f));
+                    : Mathf.Lerp(80F, 5f, distToOther * 0.167f), false);
 
         givenEnt.ApplyKnockback(onHitInfo);
     }

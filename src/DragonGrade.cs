@@ -125,7 +125,7 @@ public class DragonGrade : MonoBehaviour
     {
         ChaosExplosion cap = Globals.ChaosInst<ChaosExplosion>(
             ChaosExplosion.Prefab,
-            position: currentPosition);
+            givenPosition: currentPosition);
         cap.attack.SetAttackInfo(
             skillCat,
             skillID,
@@ -138,7 +138,7 @@ public class DragonGrade : MonoBehaviour
     {
         ChaosPillar cap = Globals.ChaosInst<ChaosPillar>(
             ChaosPillar.Prefab,
-            position: currentPosition + Vector2.up * 0.625f);
+            givenPosition: currentPosition + Vector2.up * 0.625f);
         cap.readyTime = 0.05f;
         cap.attackDuration = 0.25f;
         cap.useCastCircle = false;
@@ -152,7 +152,7 @@ public class DragonGrade : MonoBehaviour
     {
         ChaosCircle cap = Globals.ChaosInst<ChaosCircle>(
             ChaosCircle.Prefab,
-            position: currentPosition);
+            givenPosition: currentPosition);
         cap.finalAttackLevel = 1;
         cap.attackDuration = 0.4f;
         cap.hitInterval = 0.1f;

@@ -8,6 +8,9 @@ using UnityEngine;
 public class DustEmitter : MonoBehaviour
 {
 
+    // The particle count of a standard circle outburst, EmitCircle's own default.
+    public const int DefaultOutburstAmount = 40;
+
     static GameObject prefab;
 
     public static GameObject Prefab

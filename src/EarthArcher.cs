@@ -69,7 +69,7 @@ public class EarthArcher : Archer {
             newPoisonBomb.explosionDelay = StdWindupTime * 2F;
             newPoisonBomb.poisonType = PoisonType.Purple;
 
-            SoundManager.PlayAudioWithDistance("StandardThrow", parent.transform.position, pitchRange: SoundManager.StandardPitchRange);
+            SoundManager.PlayAudioWithDistance("StandardThrow", parent.transform.position, overridePitch: SoundManager.StandardPitchRange);
         }
     }
 

@@ -88,7 +88,7 @@ public class EarthAxe : ThrownItem {
 
         //Play Audio
         audioStopwatch.IsRunning = true;
-        SoundManager.PlayAudioWithDistance("StandardSpinSingle", transform.position, pitch: isEmpowered ? Random.Range(0.7f, 0.75f) : SoundManager.StandardPitchRange);
+        SoundManager.PlayAudioWithDistance("StandardSpinSingle", transform.position, overridePitch: isEmpowered ? Random.Range(0.7f, 0.75f) : SoundManager.StandardPitchRange);
     }
 
     public override void FixedUpdate() {
@@ -154,7 +154,7 @@ public class EarthAxe : ThrownItem {
 
     //Reusable Methods
     private void CreateBurst(Vector2 givenPos, int givenLv, float givenRadius) {
-        earthBurst = EarthBurst.CreateBurst(givenPos, radius: givenRadius);
+        earthBurst = EarthBurst.CreateBurst(givenPos, givenScale: givenRadius);
 
         //Reduced Effect Settings
         if (useRedusedEffects) {
@@ -177,7 +177,7 @@ public class EarthAxe : ThrownItem {
         SoundManager.PlayWithDistAndSPR("EarthExplosion", givenPos, 0.9f);
 
         //Dust and Debris
-        PoolManager.GetPoolItem<DustEmitter>().EmitCircle(100, 1, position: givenPos);
+        PoolManager.GetPoolItem<DustEmitter>().EmitCircle(100, 1, emitPosition: givenPos);
 
         if (!hitPit) {
             if (useCrack)

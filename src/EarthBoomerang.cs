@@ -188,7 +188,7 @@ public class EarthBoomerang : Projectile
 		base.ResetProjectile();
 		PlayEffects(transform.position);
 		DustEmitter dustEmitter = PoolManager.GetPoolItem<DustEmitter>();
-		dustEmitter.EmitCircle(30, 0.05f, position: transform.position);
+		dustEmitter.EmitCircle(30, 0.05f, emitPosition: transform.position);
 
 		SoundManager.PlayWithDistAndSPR("VineWaveEnd",transform.position);
 		if(fxList!=null)

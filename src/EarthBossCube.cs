@@ -72,7 +72,7 @@ public class EarthBossCube : MonoBehaviour
 		dropTimer = new ChaosQuickStopwatch(dropDelay);
 		RiseUp();
 		PoolManager.GetPoolItem<RockDebrisEmitter>().EmitSingle(2, spritePosition);
-		PoolManager.GetPoolItem<FloorCrackEffect>().Crack(spriteTrans.transform.position, 0f, 0.75f, 0.5f, useSmallCrack ? FloorCrackEffectType.Small: FloorCrackEffectType.Normal);
+		PoolManager.GetPoolItem<FloorCrackEffect>().Crack(spriteTrans.transform.position, 0f, 0.75f, 0.5f, useSmallCrack ? FloorCrackEffectType.Small: FloorCrackEffectType.Default);
 	}
 
 	// Update is called once per frame

@@ -65,7 +65,7 @@ public class EarthCascade : Projectile
 			{
 				released=true;
 				// Debris points along the launch direction.
-				PoolManager.GetPoolItem<RockBurstDirectionalEffect>("RockBurstDirectionalEffect").EmitSingle(RockDebrisType.Dark,position: transform.position,overrideType: null,rotationVector: Globals.GetRotationVector(moveVector));
+				PoolManager.GetPoolItem<RockBurstDirectionalEffect>("RockBurstDirectionalEffect").EmitSingle(RockDebrisType.Dark,position: transform.position,overrides: null,localEulerAngles: Globals.GetRotationVector(moveVector));
 				ReleaseProjectile();
 			}
 			else

@@ -128,7 +128,7 @@ public class EarthDrillProjectile : Projectile
 		}
 		else
 		{
-			PoolManager.GetPoolItem<RockBurstDirectionalEffect>("RockBurstDirectionalEffect").EmitSingle(RockDebrisType.Default,2,transform.position,rotationVector: Globals.GetRotationVector(moveVector));
+			PoolManager.GetPoolItem<RockBurstDirectionalEffect>("RockBurstDirectionalEffect").EmitSingle(RockDebrisType.Default,2,transform.position,localEulerAngles: Globals.GetRotationVector(moveVector));
 			SoundManager.PlayWithDistAndSPR("EarthDust",p);
 		}
 		partSys.Stop();

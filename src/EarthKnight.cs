@@ -179,7 +179,7 @@ public class EarthKnight : Knight
             ((Component) this.currentPB).transform.position = this.followTrans.position;
             if (this.spinSFXStopwatch.IsRunning)
                 return;
-            SoundManager.PlayAudioWithDistance("Spin", new Vector2?((Vector2) ((Component) this.parent).transform.position), (Object) null, 24f, -1f, SoundManager.StandardPitchRange, false);
+            SoundManager.PlayAudioWithDistance("Spin", new Vector2?((Vector2) ((Component) this.parent).transform.position), (Transform) null, 24f, -1f, SoundManager.StandardPitchRange, false);
             // The stopwatch runs 0.2 s before the next spin sound may play.
             this.spinSFXStopwatch.IsRunning = true;
         }
@@ -194,7 +194,7 @@ public class EarthKnight : Knight
             this.currentPB.moveVector = this.targetVector;
             this.currentPB.ReleaseBolas();
             this.parent.anim.Play("Forehand", -1, 0.5f);
-            SoundManager.PlayAudioWithDistance("StandardThrow", new Vector2?((Vector2) ((Component) this.parent).transform.position), (Object) null, 24f, -1f, 1f, false);
+            SoundManager.PlayAudioWithDistance("StandardThrow", new Vector2?((Vector2) ((Component) this.parent).transform.position), (Transform) null, 24f, -1f, 1f, false);
         }
 
         private void PlayAnim()

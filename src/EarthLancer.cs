@@ -141,14 +141,14 @@ public class EarthLancer : Lancer
         {
             base.ExecuteSkill();
             this.parent.anim.PlayDirectional("Attack" + this.parent.facingDirection, -1, 1f);
-            PoolManager.GetPoolItem<DustEmitter>().EmitDirBurst(30, Globals.GetRotationVector((Vector3) -this.targetVector).z, -1f, -1f, -1f, new Vector3?(((Component) this.parent).transform.position));
+            PoolManager.GetPoolItem<DustEmitter>().EmitDirBurst(30, Globals.GetRotationVector((Vector3)(-this.targetVector)).z, -1f, -1f, -1f, new Vector3?(((Component) this.parent).transform.position));
             // Floor contact is turned off so the charge is not stopped by floor handling; OnExit
             // turns it back on.
             this.parent.ToggleFloorContact(false);
             // Speed is 60 times the dash duration stat times 5 along the target vector; with the
             // stat at 0.2 this gives 60.
             this.parent.rigidbody2D.velocity = (Vector2) this.targetVector * this.dashVelocity * this.parent.movement.dashDurationStat.CurrentValue * 5f;
-            SoundManager.PlayAudioWithDistance("StandardHeavySwing", new Vector2?((Vector2) ((Component) this.parent).transform.position), (Object) null, 24f, -1f, SoundManager.StandardPitchRange, false);
+            SoundManager.PlayAudioWithDistance("StandardHeavySwing", new Vector2?((Vector2) ((Component) this.parent).transform.position), (Transform) null, 24f, -1f, SoundManager.StandardPitchRange, false);
             if (this.currentED != null)
             {
                 this.currentED.Activate();

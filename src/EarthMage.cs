@@ -135,7 +135,7 @@ public class EarthMage : Mage {
             parent.anim.Play("Backhand", -1, 1.0f);
             PoolManager.GetPoolItem<DashAirBurst>().Burst(currentSR.transform.position, targetVector);
             CameraController.ShakeCamera(0.25f);
-            SoundManager.PlayAudioWithDistance("RockPunchImpact", parent.transform.position, volume: UnityEngine.Random.Range(0.5f, 0.6f));
+            SoundManager.PlayAudioWithDistance("RockPunchImpact", parent.transform.position, overrideVol: UnityEngine.Random.Range(0.5f, 0.6f));
         }
 
         private void SummonBoulder(Vector2 givenLocation) {
@@ -150,9 +150,9 @@ public class EarthMage : Mage {
             currentSR.rotation = true;
             currentSR.playAudio = true;
             SoundManager.PlayAudioWithDistance("EarthCrumble", givenLocation);
-            PoolManager.GetPoolItem<FloorCrackEmitter>().Emit(positionOverride: givenLocation);
+            PoolManager.GetPoolItem<FloorCrackEmitter>().Emit(position: givenLocation);
             PoolManager.GetPoolItem<RockDebrisEmitter>().EmitSingle(10, givenLocation);
-            PoolManager.GetPoolItem<DustEmitter>().EmitCircle(positionOverride: currentSR.transform.position);
+            PoolManager.GetPoolItem<DustEmitter>().EmitCircle(emitPosition: currentSR.transform.position);
             CameraController.ShakeCamera(0.5f);
         }
 
@@ -211,7 +211,7 @@ public class EarthMage : Mage {
             base.ExecuteSkill();
             parent.anim.Play("Forehand", -1, 0.5f);
             CameraController.ShakeCamera(0.75f);
-            PoolManager.GetPoolItem<DustEmitter>().EmitCircle(positionOverride: parent.transform.position);
+            PoolManager.GetPoolItem<DustEmitter>().EmitCircle(emitPosition: parent.transform.position);
         }
 
         public override void ExitTransition() {
@@ -296,7 +296,7 @@ public class EarthMage : Mage {
             currentTB.targetPosition = targetPosition;
             currentTB.riseHeight = riseHeight;
             currentTB.riseTime = windupTime;
-            PoolManager.GetPoolItem<DustEmitter>().EmitCircle(positionOverride: currentTB.transform.position);
+            PoolManager.GetPoolItem<DustEmitter>().EmitCircle(emitPosition: currentTB.transform.position);
         }
     }
 }

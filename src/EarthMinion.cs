@@ -189,7 +189,7 @@ public class EarthMinion : BasicMinion
         if (parent.spriteRenderer == null) return; //dunno how this is happening but just being safe
 
         PoolManager.GetPoolItem<ParticleEffect>("RockFormEffect").Emit(5, parent.spriteRenderer.transform.position,
-            RockDebrisEmitter.SmallFormEffect, followTrans: parent.spriteRenderer.transform);
+            RockDebrisEmitter.SmallFormEffect, followTransform: parent.spriteRenderer.transform);
       }
 
     }

@@ -131,7 +131,7 @@ public class EarthRogue : Rogue {
             }
             if (!exploded) {
                 exploded = true;
-                PoolManager.GetPoolItem<ParticleEffect>("FloorCraterMed").Emit(positionOverride: parent.transform.position);
+                PoolManager.GetPoolItem<ParticleEffect>("FloorCraterMed").Emit(position: parent.transform.position);
                 parent.anim.Play("PointUp");
                 // Stealth ends at the eruption, making the rogue visible and hittable again for
                 // the exit time.

@@ -29,7 +29,7 @@ public class EarthSpikeBall : MonoBehaviour
         anim.Play("Spawn");
         // The form particles use the same follow target, so they stay attached if the ball moves
         // with its target.
-        PoolManager.GetPoolItem<ParticleEffect>("RockFormEffect").Play(offset: transform.position, particleOverrides: FormEffectSettings, randomness: 0.2f, followTransform: followTransform);
+        PoolManager.GetPoolItem<ParticleEffect>("RockFormEffect").Play(position: transform.position, overrides: FormEffectSettings, followTransform: followTransform);
     }
 
     public void Activate()

@@ -14,8 +14,8 @@ public class EarthSproutDecoration : Decoration
     prefabWorldOffsetY = 1f;
 
     // All four cells are marked as floor doodads once placed.
-    gridDecoGroups.Add("2x2", new HasDoodadGridDecorator(paramTest: new [,] {{true, true},{true, true}},
-      floorID: "FloorDoodad"));
+    gridDecoGroups.Add("2x2", new HasDoodadGridDecorator(hasDoodadMatrix: new [,] {{true, true},{true, true}},
+      tileLayerName: "FloorDoodad"));
     placementTests.Add(TerrainTypeTest.Floor);
     placementTests.Add(ObstacleTest.IsNotObstacleTest);
     placementTests.Add(AdjTileTest.FloorSurround2);

@@ -92,7 +92,7 @@ public class EarthSummoner : Summoner
 			spawnPosition = givenPosition + Random.insideUnitCircle.normalized * 0.75f;
 			spawnPosition = Globals.GetLinecastVector(givenPosition, spawnPosition, ChaosCollisions.layerAll);
 
-			currentES = Projectile.CreateProjectile<EarthShot>(parent, EarthShot.Prefab, spawnPosition);
+			currentES = (EarthShot)Projectile.CreateProjectile(parent, EarthShot.Prefab, spawnPosition);
 			currentES.attackBox.SetAttackInfo(parent.skillCategory, skillID);
 			currentES.targetVector = givenVector;
 			currentES.moveSpeed = 24f;

@@ -29,11 +29,11 @@ public class EarthWallArchDeco : Decoration
     // Row 0 needs overlay on the three tiles north of it.
     placementTests.Add(new AdjTileTest((Tile t) => t.overlay != Tile.OverlayType.None,
         MapOrdinalDirections.North, new OrdinalMagnitude(3)) { conditionalRow = 0});
-    placementTests.Add(new HasDoodadTest(false, null, decoID: "WallDoodad3")
+    placementTests.Add(new HasDoodadTest(false, null, tileLayerName: "WallDoodad3")
         {conditionalRows = new int[] {0, 1, 2}});
-    placementTests.Add(new HasDoodadTest(false, null, decoID: "WallDoodad2")
+    placementTests.Add(new HasDoodadTest(false, null, tileLayerName: "WallDoodad2")
         {conditionalRows = new int[] {0, 1, 2}});
-    placementTests.Add(new HasDoodadTest(false, null, decoID: "WallDoodad")
+    placementTests.Add(new HasDoodadTest(false, null, tileLayerName: "WallDoodad")
         {conditionalRows = new int[] {0, 1, 2}});
   }
 }

@@ -16,17 +16,17 @@ public class EarthWallVineDeco : Decoration
 
     // Two wall rows over one floor row, marked as wall and floor doodads.
     gridDecoGroups.Add("EarthWallVine0", new HasDoodadGridDecorator(
-      paramDeco: new [,] {{"WallDoodad3"},{"WallDoodad3"},{"FloorDoodad"}},
-      paramTest: new[,] {{true},{true},{true}}));
+      tileLayerNames: new [,] {{"WallDoodad3"},{"WallDoodad3"},{"FloorDoodad"}},
+      hasDoodadMatrix: new[,] {{true},{true},{true}}));
 
     // Row 2 must be floor, rows 0 and 1 wall.
     placementTests.Add(new TerrainTypeTest(Tile.TerrainType.Floor) { conditionalRow = 2 });
     placementTests.Add(new TerrainTypeTest(Tile.TerrainType.Wall) { conditionalRows = new[] {0, 1} });
     placementTests.Add(TerrainTypeTest.NotPit);
     placementTests.Add(AdjTileTest.NoPitSurround2);
-    placementTests.Add(new HasDoodadTest(false, null, decoID: "WallDoodad3")
+    placementTests.Add(new HasDoodadTest(false, null, tileLayerName: "WallDoodad3")
       { conditionalRows = new[] {0, 1}});
-    placementTests.Add(new HasDoodadTest(false, null, decoID: "FloorDoodad")
+    placementTests.Add(new HasDoodadTest(false, null, tileLayerName: "FloorDoodad")
       { conditionalRow = 2 });
   }
 }

@@ -41,7 +41,7 @@ public class EarthWard : Ward
         // The spawn burst uses the attack collider's radius, so the burst covers the same area as
         // the ward's hit.
         EarthBurst.CreateBurst(spawnPosition, "", "", 1, attackCollider.radius);
-        PoolManager.GetPoolItem<RockBurstDirectionalEffect>("RockBurstDirectionalEffect").EmitSingle(RockDebrisType.Default, 8, spawnPosition, offset: Vector3.zero);
+        PoolManager.GetPoolItem<RockBurstDirectionalEffect>("RockBurstDirectionalEffect").EmitSingle(RockDebrisType.Default, 8, spawnPosition, localEulerAngles: Vector3.zero);
         SoundManager.PlayWithDistAndSPR("GroundSlam", spawnPosition);
     }
 

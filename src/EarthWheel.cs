@@ -169,7 +169,7 @@ public class EarthWheel : MonoBehaviour
         attack.entityCollisionEventHandlers += EntityHit;
         atkCollider.enabled = true;
 
-        SoundManager.PlayAudioWithDistance("EarthCrumble", transform.position, pitch: 1.1f);
+        SoundManager.PlayAudioWithDistance("EarthCrumble", transform.position, overridePitch: 1.1f);
     }
 
     private void Update()
@@ -307,12 +307,12 @@ public class EarthWheel : MonoBehaviour
             }
 
             trailTimer.IsRunning = true;
-            PoolManager.GetPoolItem<SectionedTrailEmitter>("FloorRift").Emit(startPos: givenPosition + targetVector, endingPos: givenPosition - targetVector);
+            PoolManager.GetPoolItem<SectionedTrailEmitter>("FloorRift").Emit(startPos: givenPosition + targetVector, endPos: givenPosition - targetVector);
             
         }
 
         // The sound is only started when it is not already playing, and the returned source is
         // kept so Disable can stop it.
-        wheelAudio = SoundManager.PlayIfNotPlaying("Drill", wheelAudio, transform, pitch:0.1f);
+        wheelAudio = SoundManager.PlayIfNotPlaying("Drill", wheelAudio, transform, overridePitch:0.1f);
     }
 }

@@ -14,15 +14,15 @@ public class EarthWindowDeco : Decoration
     prefabWorldOffsetY = 0f;
     minDupeDistance = 8f;
     
-    gridDecoGroups.Add("EarthWindow", new HasDoodadGridDecorator(paramDeco: 
+    gridDecoGroups.Add("EarthWindow", new HasDoodadGridDecorator(tileLayerNames: 
       new [,] {{"WallDoodad3", "WallDoodad3", "WallDoodad3"},{"WallDoodad3", "WallDoodad3", "WallDoodad3"},
         {"WallDoodad3", "WallDoodad3", "WallDoodad3"}}, 
-      paramTest: new[,] {{true, true, true}, {true, true, true},{true, true, true}})); 
+      hasDoodadMatrix: new[,] {{true, true, true}, {true, true, true},{true, true, true}})); 
 
     placementTests.Add(new TerrainTypeTest(Tile.TerrainType.Wall));
-    placementTests.Add(new HasDoodadTest(false, null, decoID: "WallDoodad3"));
-    placementTests.Add(new HasDoodadTest(false, null, decoID: "WallDoodad2"));
-    placementTests.Add(new HasDoodadTest(false, null, decoID: "WallDoodad"));
+    placementTests.Add(new HasDoodadTest(false, null, tileLayerName: "WallDoodad3"));
+    placementTests.Add(new HasDoodadTest(false, null, tileLayerName: "WallDoodad2"));
+    placementTests.Add(new HasDoodadTest(false, null, tileLayerName: "WallDoodad"));
     placementTests.Add(new AdjTileTest(AdjTileTest.WallEast) { conditionalRows = new int[] { 0, 1, 2}});
     placementTests.Add(new AdjTileTest(AdjTileTest.WallWest) { conditionalRows = new int[] { 0, 1, 2}});
     placementTests.Add(TerrainTypeTest.NotPit);

@@ -47,7 +47,7 @@ public class ElectricAura : MonoBehaviour {
         atkStopwatch.IsRunning = true;
 
         lightEmitter = PoolManager.GetPoolItem<ParticleEffect>("LightningAuraEffect");
-        lightEmitter.Play(offset: transform.position, followTransform: transform);
+        lightEmitter.Play(position: transform.position, followTransform: transform);
         
         SoundManager.PlayAudioWithDistance("LightningStrike", transform.position);
     }
@@ -95,7 +95,7 @@ public class ElectricAura : MonoBehaviour {
         if (!isEmpowered && ChaosStopwatch.Check(audioStopwatchID))
         {
             audioStopwatchID = ChaosStopwatch.Begin(0.2f);
-            SoundManager.PlayAudioWithDistance(audioID, transform.position, pitch:Random.Range(1.1f,1.25f));
+            SoundManager.PlayAudioWithDistance(audioID, transform.position, overridePitch:Random.Range(1.1f,1.25f));
         }
     }
 

@@ -123,7 +123,7 @@ public class EndingRoomEventHandler : MonoBehaviour
 				// Louder the further this object sits above the camera: 0 units gives 0.02, and 8
 				// or more units above gives the full 0.125.
 				float volume = Mathf.Lerp(a, b, Mathf.Clamp01((y - position.y) * 0.125f));
-				crowdAudio = SoundManager.PlayAudio("CrowdCheer", 1f, loop: false, volume);
+				crowdAudio = SoundManager.PlayAudio("CrowdCheer", 1f, ignoreTimeRestriction: false, volume);
 			}
 		}
 		else if (crowdAudio != null)
@@ -270,8 +270,8 @@ public class EndingRoomEventHandler : MonoBehaviour
 				{
 					// A chime plays each 0.35–0.5 s with a random pitch while the item's spawn
 					// animation runs.
-					qSW.SetDelay(Random.Range(0.35f, 0.5f), isCopy: false, play: true);
-					SoundManager.PlayAudio("Chime", Random.Range(1f, 1.5f), loop: false, -1f);
+					qSW.SetDelay(Random.Range(0.35f, 0.5f), stopCurrent: false, autoStart: true);
+					SoundManager.PlayAudio("Chime", Random.Range(1f, 1.5f), ignoreTimeRestriction: false, -1f);
 				}
 				yield return null;
 			}
@@ -291,7 +291,7 @@ public class EndingRoomEventHandler : MonoBehaviour
 			{
 				// The second argument saves the unlock; it is only called when the item is still
 				// locked.
-				Item.IsUnlocked(PlayerWinItem.staticID, saveUnlock: true);
+				Item.IsUnlocked(PlayerWinItem.staticID, setUnlocked: true);
 			}
 			finalBoss.anim.Play("SummonRecovery", -1, 0f);
 			yield return new WaitForSeconds(1.5f);
@@ -310,7 +310,7 @@ public class EndingRoomEventHandler : MonoBehaviour
 			}
 			// Runs only when skipping was not allowed, which includes every case where a locked
 			// arcana was found.
-			GameController.activePlayers[0].HandleSkillUnlock(currentChaosID, isSave: true);
+			GameController.activePlayers[0].HandleSkillUnlock(currentChaosID, isSignature: true);
 			AchievementManager.UnlockAchievement(Achievement.UnlockThreeChaos);
 			yield return new WaitForSeconds(1.5f);
 		}
@@ -322,14 +322,14 @@ public class EndingRoomEventHandler : MonoBehaviour
 				yield return null;
 			}
 		}
-		cameraControl.OverrideAndMoveCameraToLocation(null, center, 1f, snapVelocityUponFinish: false, doNotOverride: true, horizontal, vertical);
+		cameraControl.OverrideAndMoveCameraToLocation(null, center, 1f, followPlayer: false, setLocks: true, horizontal, vertical);
 		// Players stay paused until the camera override ends, plus 0.15 s.
 		while (cameraControl.overrideCameraUpdate)
 		{
 			yield return null;
 		}
 		yield return Globals.waitFor0p15;
-		GameController.PauseAllPlayers(pause: false);
+		GameController.PauseAllPlayers(state: false);
 	}
 
 	/// <summary>

@@ -109,6 +109,13 @@ public class Enemy : Entity
             RegisterSkill(newAuto);
         }
 
+        // A skill that its owner enters by name itself (bosses, attack checks): not registered with
+        // the AI's skill list or the cooldowns.
+        public SkillState(string newName, FSM newFSM, Enemy newEnt) : base(newName, newFSM, newEnt)
+        {
+            skillID = newName;
+        }
+
         #region StaticProperties
         /// <summary>
         /// The three global multipliers are created lazily, starting at 1, and are shared by every

@@ -22,7 +22,7 @@ public class EnemyTurret : Enemy
 		{
 			// Idle search ignores walls for the iris; line of sight only blocks through the layer
 			// mask.
-			parent.closestTargetInfo = Entity.GetClosestTarget(parent.targetGroup, parent.transform.position, parent.attackRadius, checkForWallBlock: false, null, null, noStun: true, parent.lineOfSightLayerMask);
+			parent.closestTargetInfo = Entity.GetClosestTarget(parent.targetGroup, parent.transform.position, parent.attackRadius, playerTagOnly: false, null, null, requireLOS: true, parent.lineOfSightLayerMask);
 			if (parent.closestTargetInfo != null)
 			{
 				// Iris offset is the unit direction scaled by 0.0825, keeping it within the eye.
@@ -93,7 +93,7 @@ public class EnemyTurret : Enemy
 			if (!atkCDReady)
 			{
 				// While waiting, losing a wall-checked target returns to Idle.
-				if (parent.UpdateTargetInfo(parent.attackRadius, checkForWallBlock: true) == null)
+				if (parent.UpdateTargetInfo(parent.attackRadius, reqLOS: true) == null)
 				{
 					fsm.ChangeState(fsm.defaultStateName);
 				}
@@ -104,7 +104,7 @@ public class EnemyTurret : Enemy
 				}
 				return;
 			}
-			parent.UpdateTargetInfo(parent.attackRadius, checkForWallBlock: true);
+			parent.UpdateTargetInfo(parent.attackRadius, reqLOS: true);
 			if (parent.closestTargetInfo == null || parent.closestTargetInfo.hurtBoxTransform == null)
 			{
 				if (lastValidTargetInfo == null || lastValidTargetInfo.hurtBoxTransform == null)
@@ -133,7 +133,7 @@ public class EnemyTurret : Enemy
 				barrageTimerStarted = true;
 				// Fires barrageCount shots shotDelay apart; with the defaults, one shot 0.25
 				// seconds after the warning.
-				shotDelayStopwatchID = ChaosStopwatch.Begin(0f, isSet: true, shotDelay, barrageCount);
+				shotDelayStopwatchID = ChaosStopwatch.Begin(0f, useInterval: true, shotDelay, barrageCount);
 			}
 			switch (ChaosStopwatch.CheckInterval(shotDelayStopwatchID))
 			{

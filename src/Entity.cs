@@ -1339,7 +1339,7 @@ public class Entity : MonoBehaviour
                 {
                     // Overrides the anim speed to 1 during the hurt animation; OnExit removes the
                     // override unless the next state is Hurt again.
-                    parent.animSpeedHandler.Modify(animSpeedMod);
+                    parent.animSpeedHandler.Modify(animSpeedMod, true);
                 }
 
                 parent.anim.PlayDirectional(hurtAnimStr);

@@ -7,7 +7,7 @@ public enum TreasureChestType { Standard, Mini, MiniBoss, Boss, Elemental, Party
 /// <summary>
 /// Done is -1, so Running and Ready keep 0 and 1.
 /// </summary>
-public enum StopwatchState { Done = -1, Running = 0, Ready = 1 }
+public enum StopwatchState { Done = -1, Running = 0, Ready = 1, NotRunning = 2 }
 public enum DecorationMode { Room, Global }
 public enum CritType { Default, Heal }
 public enum FacingDirection { Up, Right, Down, Left, Neutral }

@@ -138,7 +138,7 @@ public class Epilogue : MonoBehaviour
 		{
 			yield return null;
 		}
-		GameController.PauseAllPlayers(pause: false);
+		GameController.PauseAllPlayers(state: false);
 		wakeUpEventDone = true;
 	}
 

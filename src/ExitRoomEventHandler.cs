@@ -273,7 +273,7 @@ public class ExitRoomEventHandler : MonoBehaviour {
 	}
 
 	void PortalSpawnEffect (Vector2 givenPosition, float givenScale = 1) {
-		PoolManager.GetPoolItem<AnimEffect>("TeleportEffect").Play(givenPosition + Vector2.up * 0.5f, string.Empty, 0.25f * 0.5f, scale: givenScale);
+		PoolManager.GetPoolItem<AnimEffect>("TeleportEffect").Play(givenPosition + Vector2.up * 0.5f, string.Empty, 0.25f * 0.5f, givenScale: givenScale);
 	}
 
 	public void Activate () {

@@ -54,7 +54,7 @@ public class ExplosiveBarrel : Destructible {
 
         PoolManager.GetPoolItem<ParticleEffect>("BurnMarkLargeEmitter").Emit(1, transform.position, ParticleEffectOverrides.StartLifeTimeOne);
 
-        SoundManager.PlayAudioWithDistance("BlazingBlitzEnd", transform.position, randomPitchAmount: SoundManager.StandardPitchRange);
+        SoundManager.PlayAudioWithDistance("BlazingBlitzEnd", transform.position, overridePitch: SoundManager.StandardPitchRange);
         PoolManager.GetPoolItem<WoodBreakEffect>("WoodBreakEffect").EmitSingle(20, transform.position);
         PoolManager.GetPoolItem<ParticleEffect>("SmokeSmallEmitter").Emit(4, transform.position + Vector3.up * 1.5f);
         PoolManager.GetPoolItem<ParticleEffect>("SmokeSmallEmitter").Emit(4, transform.position + Vector3.up * 2f);

@@ -95,7 +95,7 @@ public class Fall : ComponentBase {
 					ignoreFallStarted = true;
 					ignoreFallStopwatchID = ChaosStopwatch.Begin(ignoreFallDuration);
 					if(playerHUD != null && playerHUD.castBar != null) {
-						playerHUD.castBar.StartCast(ignoreFallStopwatchID);
+						playerHUD.castBar.StartCast(ignoreFallStopwatchID, false);
 					}
 					return;
 				}

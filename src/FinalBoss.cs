@@ -3633,7 +3633,7 @@ public class FinalBoss : Boss
         void CreateChaosCluster()
         {
             currentCC = this.ChaosInst<ChaosCluster>(ChaosCluster.Prefab, (Vector2)parent.attackOriginTrans.position + targetVector * 0.5f);
-            currentCC.SetSkillInfo(parent.skillCategory, skillID);
+            currentCC.SetSkillInfo(parent.skillCategory, skillID, 1, false);
             currentCC.baseFlightTime = 0.125f;
             currentCC.ThrowToTargetVector(throwPos);
         }

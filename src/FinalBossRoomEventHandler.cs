@@ -200,7 +200,7 @@ public class FinalBossRoomEventHandler : BossRoomEventHandler
         boss.health.invulnerable = true;
         boss.health.showDamageNumbers = false;
 
-        LootManager.DropPlat(boss.transform.position);
+        LootManager.DropPlat(boss.transform.position, Level.isBossRushMode ? 50 : 25);
 
         if (playBossDialog)
         {

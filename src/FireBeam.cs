@@ -29,7 +29,7 @@ public class FireBeam : Beam {
 	public override void Start() {
 		base.Start();
 		anim.Play("Active", -1, 0);
-		SoundManager.PlayAudioWithDistance("VacuumExplosion", transform: transform, maxDistance: 24, pitch: UnityEngine.Random.Range(0.85f, 0.95f));
+		SoundManager.PlayAudioWithDistance("VacuumExplosion", originTrans: transform, maxDistFromListener: 24, overridePitch: UnityEngine.Random.Range(0.85f, 0.95f));
 
 		// Cached before any change so the emitter offsets below use the thickness at spawn.
 		ogBeamThickness = beamThickness;
@@ -113,7 +113,7 @@ public class FireBeam : Beam {
 	void HandleAudio(bool status = true) {
 		if(status) {
 			if(beamAudio == null || !beamAudio.isPlaying)
-				beamAudio = SoundManager.PlayAudioWithDistance("IgnitionOrbLoop", transform.position, maxDistance: 24);
+				beamAudio = SoundManager.PlayAudioWithDistance("IgnitionOrbLoop", transform.position, maxDistFromListener: 24);
 		}
 		else {
 			if(beamAudio != null) {

@@ -48,7 +48,7 @@ public class FireBlast : MonoBehaviour {
 		// false.
 		attack.disableKnockbackOverwrite = true;
 		anim.Play("CircleBlast", -1, 0);
-		SoundManager.PlayAudioWithDistance("FireBlastODStart", transform.position, maxDistance: 24);
+		SoundManager.PlayAudioWithDistance("FireBlastODStart", transform.position, maxDistFromListener: 24);
 	}
 
 	public void Breath() {

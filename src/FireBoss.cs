@@ -194,7 +194,7 @@ public class FireBoss : Boss
     public static void PlaySpawnEffects(Vector3 spawnPos)
     {
         PoolManager.GetPoolItem<ParticleEffect>("FloorFlameBurstEffect").Emit(30, spawnPos);
-        PoolManager.GetPoolItem<DustEmitter>().EmitCircle(70, 0.5f, origin: spawnPos);
+        PoolManager.GetPoolItem<DustEmitter>().EmitCircle(70, 0.5f, emitPosition: spawnPos);
         SoundManager.PlayAudioWithDistance("FireBlast", spawnPos);
         CameraController.ShakeCamera(1f, false);
     }
@@ -284,7 +284,7 @@ public class FireBoss : Boss
         }
     }
 
-    public class FireBossOutroState : FSM.State<FireBoss>
+    public class FireBossOutroState : State<FireBoss>
     {
         private float stompDelay = 0.4f;
         private float hideDelay = 0.2f;
@@ -563,7 +563,7 @@ public class FireBoss : Boss
 
                     // Fire is emitted ahead along the move vector but rotated to face backward, as
                     // a trail streaming off the boss.
-                    currentFB.EmitSingle(5, parent.attackOriginTrans.position + (Vector3)parent.movement.moveVector * 1.5f, rotationVector: Globals.GetRotationVector(-parent.movement.moveVector));
+                    currentFB.EmitSingle(5, parent.attackOriginTrans.position + (Vector3)parent.movement.moveVector * 1.5f, localEulerAngles: Globals.GetRotationVector(-parent.movement.moveVector));
                 }
             }
 
@@ -690,7 +690,7 @@ public class FireBoss : Boss
             parent.anim.Play("Stomp", -1, 0.5f);
             parent.PlayFireEffect(parent.transform.position);
 
-            PoolManager.GetPoolItem<DustEmitter>().EmitCircle(70, 0.5f, origin: parent.transform.position);
+            PoolManager.GetPoolItem<DustEmitter>().EmitCircle(70, 0.5f, emitPosition: parent.transform.position);
         }
 
         private void CreateVacuumExplosion(Vector2 givenPosition)
@@ -758,7 +758,7 @@ public class FireBoss : Boss
 
         public override void WindupUpdate()
         {
-            PoolManager.GetPoolItem<FireBurst>().EmitDouble(1, parent.transform.position, rotationVector: fireRotationVector);
+            PoolManager.GetPoolItem<FireBurst>().EmitDouble(1, parent.transform.position, localEulerAngles: fireRotationVector);
 
             if (isDashing == false)
             {

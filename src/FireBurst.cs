@@ -121,4 +121,16 @@ public class FireBurst : ParticleEffect
     // The cast truncates, so 10 particles gives a second wave of 6.
     this.Emit(nullable2.HasValue ? new int?((int) nullable2.Value) : new int?(), position, overrides, localEulerAngles, 0.05f, sortYOffset);
   }
+
+  /// <summary>
+  /// Draws the burst and its secondary system on the given sorting layer, for this and every later
+  /// call (the recorded settings take the layer too, so an emit does not put the old one back).
+  /// </summary>
+  public void SetSortLayer(string layerName)
+  {
+    foreach (ParticleSystemRenderer pSysRenderer in this.GetComponentsInChildren<ParticleSystemRenderer>())
+      pSysRenderer.sortingLayerName = layerName;
+    if (this.initialSettings != null)
+      this.initialSettings.sortingLayer = layerName;
+  }
 }

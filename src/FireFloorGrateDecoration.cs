@@ -34,11 +34,11 @@ public class FireFloorGrateDecoration : Decoration
         // Both auto tilers spawn the prefab on every tile, one on the FloorDoodad2 layer and one
         // on FloorDoodad.
         AutoTiler dirtWestHole = new AutoTiler(
-            spawnPrefabOnEveryTile: true,
-            doodadLayer: "FloorDoodad2");
+            markAsDoodad: true,
+            tileLayerName: "FloorDoodad2");
         AutoTiler dirtLowerHole = new AutoTiler(
-            spawnPrefabOnEveryTile: true,
-            doodadLayer: "FloorDoodad");
+            markAsDoodad: true,
+            tileLayerName: "FloorDoodad");
         
         autoTilers.Add(dirtWestHole);
         autoTilers.Add(dirtLowerHole);

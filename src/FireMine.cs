@@ -75,7 +75,7 @@ public class FireMine : Projectile {
 			smokeEmitter.Stop();
 		}
 		FireExplosion.SpawnExplosion(transform.position, 0.5f, 0.5f);
-		SoundManager.PlayAudioWithDistance("FireArcEnd", transform.position, maxDistance: 24, pitch: UnityEngine.Random.Range(1, 1.1f));
+		SoundManager.PlayAudioWithDistance("FireArcEnd", transform.position, maxDistFromListener: 24, overridePitch: UnityEngine.Random.Range(1, 1.1f));
 
 		base.ResetProjectile();
 	}

@@ -140,7 +140,7 @@ public class FireMinion : BasicMinion
         private void FireProjectile(Vector2 givenPosition, Vector2 givenVector)
         {
             currentProj = Globals.ChaosInst<Projectile>(FireMinionProjectile.Prefab, parent.transform.parent,
-                position: givenPosition, rotation: Globals.GetRotationQuaternion(givenVector));
+                givenPosition: givenPosition, givenQuaternion: Globals.GetRotationQuaternion(givenVector));
             currentProj.parentEntity = parent;
             currentProj.parentObject = parent.gameObject;
             currentProj.attackBox.SetAttackInfo(parent.skillCategory, parent.skillID, parent.atkLevel, false);

@@ -120,7 +120,7 @@ public class FirePillar : MonoBehaviour {
 
 	void PlayAudio() {
 		if(audioSource == null || !audioSource.isPlaying)
-			audioSource = SoundManager.PlayAudioWithDistance("FireWallLoop", transform.position, maxDistance: 24);
+			audioSource = SoundManager.PlayAudioWithDistance("FireWallLoop", transform.position, maxDistFromListener: 24);
 	}
 
 	/// <summary>

@@ -41,7 +41,7 @@ public class FireWard : Ward {
 
 		base.OnPulseActivate();
 		firePartSys.Emit(100);
-		SoundManager.PlayAudioWithDistance("HomingMissile", spawnPosition, pitch: 1.15f);
+		SoundManager.PlayAudioWithDistance("HomingMissile", spawnPosition, overridePitch: 1.15f);
 	}
 
 	public override void DestroyWard() {

@@ -95,7 +95,7 @@ public class FlameArcher : Archer
         public override void HoldProjectile()
         {
             currentPosition = parent.arrowSpawn.position;
-            currentRotation = GetRotationVector(aimVector);
+            currentRotation = Globals.GetRotationVector(aimVector);
 
             for (int i = 0; i < projectileCount; i++)
             {
@@ -118,10 +118,10 @@ public class FlameArcher : Archer
                         currentFA.transform.position = currentPosition + (Vector2)aimVector * offsetRange;
                         break;
                     case 1:
-                        currentFA.transform.position = currentPosition + GetPerpendicular(aimVector, true) * offsetRange;
+                        currentFA.transform.position = currentPosition + Globals.GetPerpendicular(aimVector, true) * offsetRange;
                         break;
                     case 2:
-                        currentFA.transform.position = currentPosition + GetPerpendicular(aimVector, false) * offsetRange;
+                        currentFA.transform.position = currentPosition + Globals.GetPerpendicular(aimVector, false) * offsetRange;
                         break;
                     default:
                         break;
@@ -186,10 +186,10 @@ public class FlameArcher : Archer
                 switch (i)
                 {
                     case 1:
-                        currentFA.transform.position = currentPosition + GetPerpendicular(aimVector, true) * offsetRange * 2;
+                        currentFA.transform.position = currentPosition + Globals.GetPerpendicular(aimVector, true) * offsetRange * 2;
                         break;
                     case 2:
-                        currentFA.transform.position = currentPosition + GetPerpendicular(aimVector, false) * offsetRange * 2;
+                        currentFA.transform.position = currentPosition + Globals.GetPerpendicular(aimVector, false) * offsetRange * 2;
                         break;
                     default:
                         break;
@@ -241,7 +241,7 @@ public class FlameArcher : Archer
             boomerang.parentObject = parent.gameObject;
             boomerang.parentTrans = parent.hurtBoxTransform;
             // Launched at a right angle to targetVector rather than straight at the target.
-            boomerang.moveVector = GetPerpendicular(targetVector, false);
+            boomerang.moveVector = Globals.GetPerpendicular(targetVector, false);
 
             // With no target, or no target hurt box, targetLocation is left unset on the disc.
             if (parent.closestTargetInfo != null && parent.closestTargetInfo.hurtBoxTransform != null)

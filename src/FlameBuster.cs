@@ -147,7 +147,7 @@ public class FlameBuster : Projectile
 			this.halfCount = (int)((float)this.calcCount * 0.5f);
 			for (int i = 0; i < this.calcCount; i++)
 			{
-				this.spawnedVector = Globals.GetRotatedCircleVector((float)this.busterSpreadValue, (float)(i - this.halfCount), this.moveVector);
+				this.spawnedVector = Globals.GetRotatedCircleVector(this.busterSpreadValue, i - this.halfCount, this.moveVector);
 				this.spawnedFB = Globals.ChaosInst<FlameBuster>(FlameBuster.Prefab, this.transform.parent, new Vector3?(this.spawnPosition + this.spawnedVector * 0.5f), new Quaternion?(Globals.GetRotationQuaternion(this.spawnedVector)));
 				this.spawnedFB.parentObject = this.parentObject;
 				this.spawnedFB.parentEntity = this.parentEntity;

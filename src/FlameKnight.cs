@@ -96,9 +96,9 @@ public class FlameKnight : Knight
 
         public IEnumerator CreateFlameShield()
         {
-            PoolManager.GetPoolItem<SmallFireballExplosion>().EmitSingle(position: parent.hurtBoxTransform.position);
-            currentFS = ChaosInst<FlameShield>(FlameShield.Prefab, parent.transform.parent, parent.hurtBoxTransform.position);
-            currentFS.attack.SetAttackInfo(parent.skillCategory, skillID, attackPower: 1, exhaustable: false);
+            PoolManager.GetPoolItem<SmallFireballExplosion>().EmitSingle(position: parent.hurtBoxTransform.position, element: ElementType.Neutral);
+            currentFS = Globals.ChaosInst<FlameShield>(FlameShield.Prefab, parent.transform.parent, parent.hurtBoxTransform.position);
+            currentFS.attack.SetAttackInfo(parent.skillCategory, skillID, newSkillLevel: 1, newIsUltimate: false);
             currentFS.followTrans = parent.hurtBoxTransform;
             currentFS.duration = shieldDuration;
             currentFS.parentEntity = parent;
@@ -175,7 +175,7 @@ public class FlameKnight : Knight
             CreateCombustionWave(targetVector);
 
             DeactivatePowerUpEffect();
-            PoolManager.GetPoolItem<DustEmitter>().EmitCircle(30, 0.5f, position: parent.transform.position);
+            PoolManager.GetPoolItem<DustEmitter>().EmitCircle(30, 0.5f, emitPosition: parent.transform.position);
         }
 
         private void CreateWarning()
@@ -201,7 +201,7 @@ public class FlameKnight : Knight
         /// </summary>
         private void CreateCombustionWave(Vector2 givenVector)
         {
-            currentCW = ChaosInst<CombustionWave>(CombustionWave.Prefab, parent.transform.parent, parent.transform.position);
+            currentCW = Globals.ChaosInst<CombustionWave>(CombustionWave.Prefab, parent.transform.parent, parent.transform.position);
             currentCW.SetSkillData(parent.skillCategory, skillID);
             currentCW.moveVector = targetVector;
             currentCW.maxWaveCount = waveCount;
@@ -238,7 +238,7 @@ public class FlameKnight : Knight
             windupStopwatchID = ChaosStopwatch.Begin(windupTime);
 
             currentPosition = parent.transform.position;
-            perpendVector = GetPerpendicular(targetVector);
+            perpendVector = Globals.GetPerpendicular(targetVector);
 
             // Cleared before the circles are spawned, so OnExit resets only the circles from this
             // use.

@@ -191,7 +191,7 @@ public class FlameLancer : Lancer
 			windupStopwatchID = ChaosStopwatch.Begin(windupTime, false);
 			
 			//face our target when starting our attack
-			parent.FaceTarget(parent.transform.position + targetVector, SkEnemy.FaceType.Update, false);
+			parent.FaceTarget(parent.transform.position + (Vector3)targetVector, parent.animFacingDirections, false);
 			// The animation name is built from facingDirection, so the facing must be updated
 			// first.
 			parent.anim.PlayDirectional("Attack" + parent.facingDirection);

@@ -123,17 +123,17 @@ public partial class Player
             CleanUpEffect();
 
             // Create / play the berserk effect.
-            currentEffect = Globals.ChaosInst<ParticleEffect>(Player.BerserkState.EffectPrefab, parent: null, position: parent.transform.position);
+            currentEffect = Globals.ChaosInst<ParticleEffect>(Player.BerserkState.EffectPrefab, parentTransform: null, givenPosition: parent.transform.position);
             // Spawned unparented, then moved by followTransform so the player's rotation or scale
             // does not affect it.
             currentEffect.Emit(20);
 
             // Initializes the transform setting and plays the effect.
             currentEffect.followTransform = parent.transform;
-            currentEffect.Play(followPos: true);
+            currentEffect.Play();
 
             // A single particle with a 1s life marks the moment of charge.
-            FlameBurst.CreateBurst(parent.attackOriginTrans.position, emitCount: 1, particleLife: 1f);
+            FlameBurst.CreateBurst(parent.attackOriginTrans.position, skillLevel: 1, givenScale: 1f);
         }
 
         #endregion Action methods

@@ -99,7 +99,7 @@ public class FlameZoneEnemy : ZoneEnemy
                     // A normalized random direction times a distance of 1 to attackRadius lands
                     // each fireball in a ring around the enemy, never closer than 1 unit.
                     CreateThrownFireball(currentPosition, UnityEngine.Random.insideUnitCircle.normalized * UnityEngine.Random.Range(1f, parent.attackRadius));
-                    PoolManager.GetPoolItem<DustEmitter>().EmitCircle(20, .1f, 4f, position: currentPosition);
+                    PoolManager.GetPoolItem<DustEmitter>().EmitCircle(20, .1f, 4f, emitPosition: currentPosition);
                     break;
                 case StopwatchState.Done:
                     // Only after all throws are done does the base attack logic run, which handles

@@ -33,7 +33,7 @@ public class FloorSpike : MonoBehaviour
     void Start()
     {
         // Static spikes read different skill data from moving ones.
-        attack.atkInfo = attack.GenerateAttackInfo(StatManager.GetSkillData(Enemy.globalEnemySkillCategory, mode == FloorSpikeMode.Static ? "FloorSpikeStatic" : "FloorSpike"));
+        attack.atkInfo = attack.GenerateAttackInfo(StatManager.GetSkillData(Enemy.globalEnemySkillCategory, mode == FloorSpikeMode.Static ? "FloorSpikeStatic" : "FloorSpike"), 1, false);
 
         switch (currentState)
         {

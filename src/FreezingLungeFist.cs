@@ -94,8 +94,8 @@ public class FreezingLungeFist : MonoBehaviour {
 		StopEffects();
 		currentPosition = transform.position;
 		PoolManager.GetPoolItem<ParticleEffect>("IcicleBreakEffect").Emit(10, currentPosition, ParticleEffectOverrides.StartSpeed10);
-		SoundManager.PlayAudioWithDistance(colliders: null, givenName: "IceExplode", givenPos: currentPosition, maxDistance: 24f, givenPitchModifier: SoundManager.StandardPitchRange);
-		SoundManager.PlayAudioWithDistance(colliders: null, givenName: "IceSolidify", givenPos: currentPosition, maxDistance: 24f, givenPitchModifier: SoundManager.StandardPitchRange);
+		SoundManager.PlayAudioWithDistance(originTrans: null, audioID: "IceExplode", soundOrigin: currentPosition, maxDistFromListener: 24f, overridePitch: SoundManager.StandardPitchRange);
+		SoundManager.PlayAudioWithDistance(originTrans: null, audioID: "IceSolidify", soundOrigin: currentPosition, maxDistFromListener: 24f, overridePitch: SoundManager.StandardPitchRange);
 		if (gameObject != null) {
 			Destroy(gameObject, 0.5f);
 		}
@@ -113,7 +113,7 @@ public class FreezingLungeFist : MonoBehaviour {
 			// Index i - 1 centres the spread: with three shards they fly at -30, 0 and +30 degrees
 			// around attackVec.
 			spawnVector = Globals.GetRotatedCircleVector(30, i - 1, attackVec);
-			spawnedProj = Globals.ChaosInst<IceDaggerProjectile>(prefab: IceDaggerProjectile.Prefab, position: currentPosition, rotation: Globals.GetRotationQuaternion(spawnVector));
+			spawnedProj = Globals.ChaosInst<IceDaggerProjectile>(givenPrefab: IceDaggerProjectile.Prefab, givenPosition: currentPosition, givenQuaternion: Globals.GetRotationQuaternion(spawnVector));
 			spawnedProj.parentObject = parentObject;
 			spawnedProj.parentEntity = parentEntity;
 			spawnedProj.moveSpeed = 48f;

@@ -26,7 +26,7 @@ public class FrostBlast : MonoBehaviour {
 	}
 
 	void Start() {
-		SoundManager.PlayAudioWithDistance(colliders: null, givenName: "FrostBlast", givenPos: transform.position, maxDistance: 24f, givenPitchModifier: 1f);
+		SoundManager.PlayAudioWithDistance(originTrans: null, audioID: "FrostBlast", soundOrigin: transform.position, maxDistFromListener: 24f, overridePitch: 1f);
 	}
 
 	public void Blast() {

@@ -43,8 +43,8 @@ public class FrostField : MonoBehaviour {
 
 	void Start() {
 		atkBox = Globals.ChaosInst<Attack>( 
-			prefab: Attack.CirclePrefab,
-			parent: transform
+			givenPrefab: Attack.CirclePrefab,
+			parentTransform: transform
 		);
 		// Example: scale 0.25 keeps the freeze pulse a small circle around the chosen target.
 		atkBox.collider.transform.localScale = new Vector3(0.25f, 0.25f, 1f);

@@ -120,7 +120,7 @@ public class FrostLancer : Lancer
             currentIW = this.ChaosInst<IceWaveBase>(IceWaveBase.Prefab, parent.transform.position);
             // Opposite side of the prefab
             currentIW.moveVector = targetVector;
-            currentIW.SetSkillData(parent.skillCategory, skillID, -1, ownerFriendly: false, playSoundEmit: false);
+            currentIW.SetSkillData(parent.skillCategory, skillID, -1, isUltimate: false, apply: false);
             // Modifications, aesthetics
             currentIW.spawnAtOrigin = true;
             currentIW.spacing = 1.25f;

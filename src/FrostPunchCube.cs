@@ -81,6 +81,6 @@ public class FrostPunchCube : MonoBehaviour {
 
 	void Explode() {
 		exploded = true;
-		SoundManager.PlayAudioWithDistance(colliders: null, givenName: "IceBlast", givenPos: transform.position, maxDistance: 24f, givenPitchModifier: 1f);
+		SoundManager.PlayAudioWithDistance(originTrans: null, audioID: "IceBlast", soundOrigin: transform.position, maxDistFromListener: 24f, overridePitch: 1f);
 	}
 }

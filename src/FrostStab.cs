@@ -27,7 +27,7 @@ public class FrostStab : MonoBehaviour {
 		if (ChaosStopwatch.Check(attackStopwatchID)) {
 			attackCompleted = true;
 			anim.Play("Stab", -1, 0f);
-			SoundManager.PlayAudioWithDistance(colliders: null, givenName: "IceSwordSwing", givenPos: transform.position, maxDistance: 24f, givenPitchModifier: SoundManager.StandardPitchRange);
+			SoundManager.PlayAudioWithDistance(originTrans: null, audioID: "IceSwordSwing", soundOrigin: transform.position, maxDistFromListener: 24f, overridePitch: SoundManager.StandardPitchRange);
 		}
 	}
 

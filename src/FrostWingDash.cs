@@ -106,7 +106,7 @@ public partial class Player
 
             // The wing object is made once, parented to the player, and reused by later dashes.
             if (frostWing == null)
-                frostWing = this.ChaosInst<FrostWing>(FrostWing.Prefab, givenPosition, Globals.GetRotationQuaternion(inputVector), parent: parent.playerObjTrans);
+                frostWing = this.ChaosInst<FrostWing>(FrostWing.Prefab, givenPosition, Globals.GetRotationQuaternion(inputVector), parentTransform: parent.playerObjTrans);
 
             // Rotation is reset each use since the reused wing may have faced another way.
             frostWing.transform.localEulerAngles = Globals.GetRotationVector(inputVector);

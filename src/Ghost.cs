@@ -350,7 +350,7 @@ public class Ghost : Entity
                 // The player is reset before being placed. The ghost's spot is used only when it
                 // has line of sight to the partner within 15 units; otherwise the player goes to
                 // the partner, or onto the partner's exact position as a last resort.
-                parent.parentPlayer.ResetPlayer(restartScene: false, resetElement: false, resetStats: true, resetToSpawnPoint: true, healthPercentage: parent.respawnHealthPercentage);
+                parent.parentPlayer.ResetPlayer(originPosition: false, fullyRestoreHealth: false, resetState: true, resetOverdrive: true, restoreHealthPercentage: parent.respawnHealthPercentage);
 
                 //try to find an unoccupied spot to spawn at
                 if (Entity.HasLineOfSight(parent.transform.position, parent.otherPlayer.transform.position, 15f, ChaosCollisions.layerAllWall, false))

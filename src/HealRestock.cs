@@ -34,7 +34,7 @@ public class HealRestock : Item
         }
         if (healItem.priceMarker != null && healItem.priceMarker.gameObject != null)
         {
-            Destroy(healItem.priceMarker.gameObject);
+            Object.Destroy(healItem.priceMarker.gameObject);
         }
         // Parented under the merchant's parent, so the new potion is not owned by the potion being
         // destroyed.

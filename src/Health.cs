@@ -702,7 +702,7 @@ public class Health : ComponentBase
                 if (showHitSpark)
                 {
                     // The spark size steps up at 25 and at 50 damage.
-                    PoolManager.GetPoolItem<HitSparkEmitter>().EmitSingle(currentAtkInfo.damage > 49 ? HitSparkType.Big : currentAtkInfo.damage > 24 ? HitSparkType.Mid : HitSparkType.Small, currentAtkInfo.attackerPosition, currentPosition, playerEntity == null ? null : playerHitSparkPSysOverride);
+                    PoolManager.GetPoolItem<HitSparkEmitter>().EmitSingle(currentAtkInfo.damage > 49 ? HitSparkType.Large : currentAtkInfo.damage > 24 ? HitSparkType.Medium : HitSparkType.Small, currentAtkInfo.attackerPosition, currentPosition, playerEntity == null ? null : playerHitSparkPSysOverride);
                 }
 
                 if (!attackShielded && flashRedOnHit)
@@ -782,7 +782,7 @@ public class Health : ComponentBase
         {
             if (enemyEntity != null && attackEntity != null && attackEntity is Player)
             {
-                (attackEntity as Player).stats.ModifyValue(currentAtkInfo.skillID.Contains("Basic") ? PlayerEndStats.Stat.Basic : PlayerEndStats.Stat.Skill, currentAtkInfo.damage);
+                (attackEntity as Player).stats.ModifyValue(currentAtkInfo.skillID.Contains("Basic") ? PlayerEndStats.Stat.Basic : PlayerEndStats.Stat.Spell, currentAtkInfo.damage);
             }
             else if (playerEntity != null && currentAtkInfo.skillCategory.Contains("Enemy"))
             {
@@ -1311,7 +1311,7 @@ public class Health : ComponentBase
             Transform parentTransform = entityScript.hurtBoxTransform;
             bool isLarger = isCriticalHeal;
             float scale = isCriticalHeal ? 2f : 1f;
-            CritType critType = isCriticalHeal ? CritType.HealCritNumber : CritType.Default;
+            CritType critType = isCriticalHeal ? CritType.Heal : CritType.Default;
 
             OverheadNumberPool.DisplayOverheadNumber(text, attackerPosition, textColor, borderColor, worldPosition, parentTransform, scale, isLarger, OverheadNumberIcon.None, critType);
         }

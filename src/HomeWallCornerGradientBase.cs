@@ -26,7 +26,7 @@ public class HomeLeftWallCornerGradientDecoration : HomeWallCornerGradientBase {
 		}, MapOrdinalDirections.East) { conditionalRow = 0 });
 
 		// Only the left variant adds this auto-tiler.
-		autoTilers.Add(new AutoTiler(name: "WallDoodad4"));
+		autoTilers.Add(new AutoTiler(tileLayerName: "WallDoodad4"));
 	}
 }
 

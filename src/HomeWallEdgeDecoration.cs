@@ -17,7 +17,7 @@ public class HomeLeftWallEdgeDecoration : HomeWallEdgeDecoration {
 		// The bottom row, 2, must face floor to the east.
 		placementTests.Add(new AdjTileTest(AdjTileTest.FloorEast) { conditionalRow = 2 });
 
-		autoTilers.Add(new AutoTiler(name: "WallDoodad3"));
+		autoTilers.Add(new AutoTiler(tileLayerName: "WallDoodad3"));
 	}
 }
 

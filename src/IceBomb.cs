@@ -85,7 +85,7 @@ public class IceBomb : MonoBehaviour
         particleSystem.enableEmission = true;
         particleSystem.Emit(150);
         SoundManager.PlayAudioWithDistance("IceBlast", transform.position);
-        SoundManager.PlayAudioWithDistance("BlizzardShort", transform.position, pitchRange: Random.Range(1.1f, 1.2f));
+        SoundManager.PlayAudioWithDistance("BlizzardShort", transform.position, overridePitch: Random.Range(1.1f, 1.2f));
         PoolManager.GetPoolItem<ParticleEffect>("IcicleBreakEffect").Emit(50, transform.position);
 
         bombLight.intensity = 1.5f;

@@ -30,7 +30,7 @@ public class IceField : MonoBehaviour
 	private void Start()
 	{
 		// Interval count is duration divided by hitInterval, rounded: 10 / 0.5 gives 20 pulses.
-		durationStopwatchID = ChaosStopwatch.Begin(0f, isSet: true, hitInterval, Mathf.RoundToInt(duration / hitInterval));
+		durationStopwatchID = ChaosStopwatch.Begin(0f, useInterval: true, hitInterval, Mathf.RoundToInt(duration / hitInterval));
 		SoundManager.PlayAudioWithDistance("IceField", base.transform.position, null, 24f);
 	}
 

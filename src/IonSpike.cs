@@ -68,7 +68,7 @@ public class IonSpike : MonoBehaviour
 
         lightningEmitter                = PoolManager.GetPoolItem<ParticleEffect>("LightningAuraEffect");
         lightningEmitter.reqFollowTrans = true;
-        lightningEmitter.Play(0, orbSprite.transform.position, LightningAuraEffect.SmallFGAuraOverride, followTrans: orbSprite.transform);
+        lightningEmitter.Play(0, orbSprite.transform.position, LightningAuraEffect.SmallFGAuraOverride, followTransform: orbSprite.transform);
 
         followScript = GetComponent<FollowTransform>();
     }

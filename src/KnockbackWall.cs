@@ -182,7 +182,7 @@ public class KnockbackWall : Destructible
         // Runs the setter again so currentSkillID matches any value set before Start.
         IgnoreWallToWallCollisions = ignoreWallToWallCollisions;
 
-        SoundManager.PlayAudioWithDistance("EarthCrumble", transform.position, range: 24f);
+        SoundManager.PlayAudioWithDistance("EarthCrumble", transform.position, maxDistFromListener: 24f);
 
         attack.collider.enabled = false;
         summoned = false;
@@ -224,7 +224,7 @@ public class KnockbackWall : Destructible
                 summoned = true;
                 IsRooted = true;
 
-                SoundManager.PlayAudioWithDistance("ExplosionShort", transform.position, range: 24f);
+                SoundManager.PlayAudioWithDistance("ExplosionShort", transform.position, maxDistFromListener: 24f);
 
                 // Random horizontal flip for visual variety.
                 if (Random.value > 0.5f)
@@ -391,7 +391,7 @@ public class KnockbackWall : Destructible
         rigidbody2D.isKinematic = false;
 
         PoolManager.GetPoolItem<RockMedDebrisEmitter>().EmitSingle(3, transform.position + new Vector3(0, 1.25f, 0));
-        SoundManager.PlayAudioWithDistance("EarthCrumble", transform.position, range: 24f);
+        SoundManager.PlayAudioWithDistance("EarthCrumble", transform.position, maxDistFromListener: 24f);
 
         base.Break();
     }

@@ -23,7 +23,7 @@ public class LargeFloorTileDecoration : Decoration
         312,
         313
       }
-        }, (string[,])null, (string[,])null, (string[,])null, new bool?()));
+        }, (string)null, (string)null, (string[,])null, new bool?()));
         this.gridDecoGroups.Add("LargeFloorTile1", this.decoTemplate.Factory(new int[2, 2]
         {
       {
@@ -34,7 +34,7 @@ public class LargeFloorTileDecoration : Decoration
         314,
         315
       }
-        }, (string[,])null, (string[,])null, (string[,])null, new bool?()));
+        }, (string)null, (string)null, (string[,])null, new bool?()));
         this.placementTests.Add((TileGridTest)TerrainTypeTest.Floor);
         this.placementTests.Add((TileGridTest)AdjTileTest.FloorSurround);
         // Floor already redrawn by another decoration is left alone, so patterns do not overlap.

@@ -11,25 +11,25 @@ public class LavaVarDeco : Decoration
 
         // Every group made from this template applies to Pit terrain only.
         TileSetIDGridDecoTemplate lavaVarTsidDecoTemplate = new TileSetIDGridDecoTemplate(
-            terrain: "Pit");
+            tileLayerName: "Pit");
 
-        gridDecoGroups.Add("LavaVarDeco0", lavaVarTsidDecoTemplate.Factory(contents: new[,]
+        gridDecoGroups.Add("LavaVarDeco0", lavaVarTsidDecoTemplate.Factory(tileSetIDs: new[,]
         {
             {706}
         }));
 
-        gridDecoGroups.Add("LavaVarDeco1", lavaVarTsidDecoTemplate.Factory(contents: new[,]
+        gridDecoGroups.Add("LavaVarDeco1", lavaVarTsidDecoTemplate.Factory(tileSetIDs: new[,]
         {
             {707}
         }));
 
-        gridDecoGroups.Add("LavaVarDeco2", lavaVarTsidDecoTemplate.Factory(contents: new[,]
+        gridDecoGroups.Add("LavaVarDeco2", lavaVarTsidDecoTemplate.Factory(tileSetIDs: new[,]
         {
             {737, 738, 739, 740},
             {769, 770, 771, 772}
         }));
 
-        gridDecoGroups.Add("LavaVarDeco3", lavaVarTsidDecoTemplate.Factory(contents: new[,]
+        gridDecoGroups.Add("LavaVarDeco3", lavaVarTsidDecoTemplate.Factory(tileSetIDs: new[,]
         {
             {741, 742},
             {773, 774}
@@ -41,7 +41,7 @@ public class LavaVarDeco : Decoration
         placementTests.Add(
             new AdjTileTest(t => t.terrain == Tile.TerrainType.Pit,
                 MapOrdinalDirections.North,
-                4)
+                new OrdinalMagnitude(4))
         );
     }
 }

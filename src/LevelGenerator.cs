@@ -141,7 +141,7 @@ public class LevelGenerator
 		Level.tileGrid.FinalizeTerrain();
 		UpdateLoadingScreenMessage();
 
-		inst.StartCoroutine(OverlayGenerator.GenerateOverlay(Level.tileGrid));
+		inst.StartCoroutine(OverlayGenerator.GenerateOverlay(Level.tileGrid, LayoutGenerator.stagePadding));
 		while(OverlayGenerator.overlayGenerationInProgress) { 
 			yield return null;
 		}

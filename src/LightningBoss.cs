@@ -721,8 +721,8 @@ public class LightningBoss : Boss
             parent.Partner.QueueMode("Ready", parent.transform.position);
 
             PoolManager.GetPoolItem<ParticleEffect>("LightningAuraEffect").Emit(2, parent.transform.position);
-            PoolManager.GetPoolItem<ParticleEffect>("LightningAuraEffect").Emit(1, parent.transform.position + Vector3.up, startDelay: 0.1f);
-            PoolManager.GetPoolItem<ParticleEffect>("LightningAuraEffect").Emit(1, parent.transform.position + Vector3.up * 1.5f, startDelay: 0.2f);
+            PoolManager.GetPoolItem<ParticleEffect>("LightningAuraEffect").Emit(1, parent.transform.position + Vector3.up, delayTime: 0.1f);
+            PoolManager.GetPoolItem<ParticleEffect>("LightningAuraEffect").Emit(1, parent.transform.position + Vector3.up * 1.5f, delayTime: 0.2f);
         }
     }
 
@@ -1172,7 +1172,7 @@ public class LightningBoss : Boss
 
             parent.anim.Play("GroundSlam", -1, 0.0f);
 
-            parent.Partner.SpawnTeleportEffect(parent.Partner.transform.position, includeSound: true, followBoss: true);
+            parent.Partner.SpawnTeleportEffect(parent.Partner.transform.position, isLanding: true, skipLandingStrike: true);
             parent.Partner.QueueMode("Takeoff", Vector2.zero);
             parent.Partner.takeoffState.jumpTime = windupTime;
 
@@ -1309,8 +1309,8 @@ public class LightningBoss : Boss
             CameraController.ShakeCamera(0.25f);
             ParticleEffect pe = PoolManager.GetPoolItem<ParticleEffect>("LightningAuraEffect");
             pe.Emit(2, spawnPosition);
-            pe.Emit(1, spawnPosition + Vector2.up, startDelay: 0.1f);
-            pe.Emit(1, spawnPosition + Vector2.up * 1.5f, startDelay: 0.2f);
+            pe.Emit(1, spawnPosition + Vector2.up, delayTime: 0.1f);
+            pe.Emit(1, spawnPosition + Vector2.up * 1.5f, delayTime: 0.2f);
 
             landStarted = false;
             landCompleted = false;

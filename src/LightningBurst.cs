@@ -45,7 +45,7 @@ public class LightningBurst : ElementalBurst
 	}
 	public static LightningBurst CreateBurst (Vector3 givenPosition, string skillCategory = "", string skillID = "", int skillLevel = 1, float givenScale = 1f, bool givenUlt = false)
 	{
-		return CreateBurst (Prefab, givenPosition, skillCategory: skillCategory, skillID: skillID, skillLevel: skillLevel, givenScale: givenScale, givenUlt: givenUlt) as LightningBurst;
+		return CreateBurst (Prefab, givenPosition, skillCategory: skillCategory, skillID: skillID, skillLevel: skillLevel, givenScale: givenScale, isUltimate: givenUlt) as LightningBurst;
     }
 	public static LightningBurst CreateBurst(Vector3 givenPosition, AttackInfo givenAtkInfo, float givenScale = 1f)
 	{

@@ -79,9 +79,9 @@ public class LightningComboProjectile : Projectile
 		if (!targetHit || targetEntity == null)
 		{
 			base.ResetProjectile ();
-			SoundManager.PlayAudioWithDistance ("BallLightningEnd", transform.position, givenPitch: SoundManager.StandardPitchRange);
+			SoundManager.PlayAudioWithDistance ("BallLightningEnd", transform.position, overridePitch: SoundManager.StandardPitchRange);
 			ParticleEffect particleEffect = PoolManager.GetPoolItem<ParticleEffect> ("LightningHitEffect");
-			particleEffect.Emit (givenCount: 5, givenPosition: transform.position);
+			particleEffect.Emit (particleCount: 5, position: transform.position);
         }
     }
 	private void OnTargetHit(Entity hitEntity)
@@ -97,7 +97,7 @@ public class LightningComboProjectile : Projectile
 		// collide with walls.
 		wallCollider.enabled = false;
 		attackBox.collider.enabled = false;
-		hitStopwatchID = ChaosStopwatch.Begin (hitInterval, begun: true, delay: hitInterval, maxStackNum: maxHitCount);
+		hitStopwatchID = ChaosStopwatch.Begin (hitInterval, useInterval: true, intervalTime: hitInterval, totalIntervals: maxHitCount);
 		rigidbody2D.velocity = Vector2.zero;
 		projectileSpriteRenderer.enabled = false;
 		// curHitCount is incremented after each shadow, so CreateShadow places shadow i at slot i
@@ -105,7 +105,7 @@ public class LightningComboProjectile : Projectile
 		for (int i = 0; i < maxHitCount; i++)
 		{
 			ParticleEffect particleEffect = PoolManager.GetPoolItem<ParticleEffect> ("LightningHitEffect");
-			particleEffect.Emit (givenCount: 4, givenPosition: targetEntity.hurtBoxTransform.position);
+			particleEffect.Emit (particleCount: 4, position: targetEntity.hurtBoxTransform.position);
 			CreateShadow ();
 			curHitCount++;
         }

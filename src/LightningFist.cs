@@ -50,7 +50,7 @@ public class LightningFist : MonoBehaviour
 	private void Start()
 	{
 		lifeStopwatch.IsRunning = true;
-		SoundManager.PlayAudioWithDistance ("BallLightningEnd", transform.position, givenPitch: 0.8f);
+		SoundManager.PlayAudioWithDistance ("BallLightningEnd", transform.position, overridePitch: 0.8f);
 	}
 	private void FixedUpdate()
 	{
@@ -118,7 +118,7 @@ public class LightningFist : MonoBehaviour
 		{
 			anim.Play ("AttackUlt", -1, 0f);
 			ultEffect.reqFollowTrans = true;
-			ultEffect.Play (60f, givenSplitEmis: true, givenFollowTrans: transform);
+			ultEffect.Play (60f, followTransform: transform);
 		}
 		else if (isEmpowered)
 		{
@@ -128,7 +128,7 @@ public class LightningFist : MonoBehaviour
 		{
 			anim.Play ("Attack", -1, 0f);
 		}
-		hitStopwatchID = ChaosStopwatch.Begin (hitInterval, begun: true, delay: hitInterval, maxStackNum: maxHitCount);
+		hitStopwatchID = ChaosStopwatch.Begin (hitInterval, useInterval: true, intervalTime: hitInterval, totalIntervals: maxHitCount);
 		attack.collider.enabled = true;
 		if (lightPartSys != null)
 		{
@@ -139,7 +139,7 @@ public class LightningFist : MonoBehaviour
 		LightningBurst.CreateBurst (transform.position, givenScale: 2f);
 		if (isUltimate)
 		{
-			ultSpawnStopwatchID = ChaosStopwatch.Begin (hitInterval, begun: true, delay: hitInterval, maxStackNum: maxHitCount);
+			ultSpawnStopwatchID = ChaosStopwatch.Begin (hitInterval, useInterval: true, intervalTime: hitInterval, totalIntervals: maxHitCount);
         }
 		// Child fists skip the camera shake and the first sound so several together do not stack
 		// them.
@@ -162,7 +162,7 @@ public class LightningFist : MonoBehaviour
 		// lightPartSys is dereferenced here without the null check used in Activate.
 		lightPartSys.Stop ();
 		ParticleEffect particleEffect = PoolManager.GetPoolItem<ParticleEffect> ("LightningHitEffect");
-		particleEffect.Emit (givenCount: 10, givenPosition: transform.position, overrides: ParticleEffectOverrides.RadiusOne, givenFollowTrans: null);
+		particleEffect.Emit (particleCount: 10, position: transform.position, overrides: ParticleEffectOverrides.RadiusOne, followTransform: null);
 		Vector3 position = transform.position;
 		float scale = isEmpowered ? 1.75f : 1.25f;
 		LightningBurst.CreateBurst (position, givenScale: scale);
@@ -172,8 +172,8 @@ public class LightningFist : MonoBehaviour
 	}
 	private void PlayEffects()
 	{
-		SoundManager.PlayAudioWithDistance ("LightningBurst", transform.position, givenPitch: UnityEngine.Random.Range (0.85f, 1.15f));
+		SoundManager.PlayAudioWithDistance ("LightningBurst", transform.position, overridePitch: UnityEngine.Random.Range (0.85f, 1.15f));
 		ParticleEffect particleEffect = PoolManager.GetPoolItem<ParticleEffect> ("LightningHitEffect");
-		particleEffect.Emit (givenCount: 4, givenPosition: transform.position, overrides: ParticleEffectOverrides.Radius0p75, givenFollowTrans: null);
+		particleEffect.Emit (particleCount: 4, position: transform.position, overrides: ParticleEffectOverrides.Radius0p75, followTransform: null);
 	}
 }

@@ -82,7 +82,7 @@ public class LightningFistBasic : MeleeAttackObject
 		{
 			CameraController.ShakeCamera (0.25f);
 			burstStarted = true;
-			hitStopwatchID = ChaosStopwatch.Begin (hitInterval, begun: true, delay: hitInterval, maxStackNum: hitCount);
+			hitStopwatchID = ChaosStopwatch.Begin (hitInterval, useInterval: true, intervalTime: hitInterval, totalIntervals: hitCount);
 			burstEffect.Emit (emitCount);
 			PlayEffects ();
 			attackCol.enabled = false;
@@ -91,7 +91,7 @@ public class LightningFistBasic : MeleeAttackObject
 			useAnimTime = false;
 			useLifeTime = true;
 			// Lifetime covers all burst hits plus half a second; three hits at 0.15 s give 0.95 s.
-			lifeStopwatchID = ChaosStopwatch.Begin (hitInterval * hitCount + 0.5f, begun: false, maxStackNum: 0);
+			lifeStopwatchID = ChaosStopwatch.Begin (hitInterval * hitCount + 0.5f, useInterval: false, totalIntervals: 0);
         }
 		else
 		{
@@ -102,7 +102,7 @@ public class LightningFistBasic : MeleeAttackObject
 	private void PlayEffects()
 	{
 		ParticleEffect particleEffect = PoolManager.GetPoolItem<ParticleEffect> ("LightningHitEffect");
-		particleEffect.Emit (givenCount: 8, givenPosition: transform.position, overrides: ParticleEffectOverrides.Radius0p5, givenFollowTrans: null);
-		SoundManager.PlayAudioWithDistance ("LightningBurst", transform.position, givenPitch: UnityEngine.Random.Range (0.85f, 1.15f));
+		particleEffect.Emit (particleCount: 8, position: transform.position, overrides: ParticleEffectOverrides.Radius0p5, followTransform: null);
+		SoundManager.PlayAudioWithDistance ("LightningBurst", transform.position, overridePitch: UnityEngine.Random.Range (0.85f, 1.15f));
     }
 }

@@ -266,7 +266,7 @@ public class LightningGirl: MonoBehaviour {
         // whatever the airborne flag says.
         if(isLanding) {
             if(!skipLandingStrike) {
-                Globals.ChaosInst<LightningStrike>(LightningStrike.Prefab, position: spawnPos);
+                Globals.ChaosInst<LightningStrike>(LightningStrike.Prefab, givenPosition: spawnPos);
                 SoundManager.PlayWithDistAndSPR("ThunderClap", spawnPos, 1f);
             }
             curTPEffect.Play("Land", -1, 0f);
@@ -420,7 +420,7 @@ public class LightningGirl: MonoBehaviour {
             parent.HandleAttacks();
             // The strike goes to targetPosition even though the landing teleport already spawns
             // one, so a landing here makes two strikes.
-            Globals.ChaosInst<LightningStrike>(LightningStrike.Prefab, position: parent.targetPosition);
+            Globals.ChaosInst<LightningStrike>(LightningStrike.Prefab, givenPosition: parent.targetPosition);
         }
     }
 

@@ -61,7 +61,7 @@ public class LightningMinion : BasicMinion
         lightningEmitter = PoolManager.GetPoolItem<ParticleEffect>("LightningAuraEffect");
         lightningEmitter.reqFollowTrans = true;
         // The aura loops and follows coreTrans; the dead state stops it.
-        lightningEmitter.Play(8, position: coreTrans.position, particleSystemOverride: LightningAuraEffect.SmallAuraOverride, followTrans: coreTrans, loop: true);
+        lightningEmitter.Play(8, position: coreTrans.position, overrides: LightningAuraEffect.SmallAuraOverride, followTransform: coreTrans, loop: true);
     }
 
     public override void PlaySpawnEffect(Vector2 givenPosition)
@@ -71,7 +71,7 @@ public class LightningMinion : BasicMinion
             return;
         }
         PoolManager.GetPoolItem<ParticleEffect>("LightningHitEffect").Emit(10, coreTrans.position);
-        SoundManager.PlayAudioWithDistance("TeleStrike", coreTrans.position, pitch: 1.25f);
+        SoundManager.PlayAudioWithDistance("TeleStrike", coreTrans.position, overridePitch: 1.25f);
     }
 
     public class LightningMinionDeadState : MinionDeadState
@@ -91,7 +91,7 @@ public class LightningMinion : BasicMinion
                 parent.lightningEmitter.Stop();
             }
             PoolManager.GetPoolItem<ParticleEffect>("LightningHitEffect").Emit(10, parent.coreTrans.position);
-            SoundManager.PlayAudioWithDistance("LightningBurst", parent.coreTrans.position, pitch: Random.Range(0.7f, 0.8f));
+            SoundManager.PlayAudioWithDistance("LightningBurst", parent.coreTrans.position, overridePitch: Random.Range(0.7f, 0.8f));
         }
     }
 
@@ -195,13 +195,13 @@ public class LightningMinion : BasicMinion
 
         private void CreateLightningWarning(Vector2 givenStart, Vector2 givenEnd)
         {
-            LightningWarning temp = Globals.ChaosInst<LightningWarning>(LightningWarning.Prefab, position: givenStart);
+            LightningWarning temp = Globals.ChaosInst<LightningWarning>(LightningWarning.Prefab, givenPosition: givenStart);
             temp.Init(givenStart, givenEnd, parent.atkWindTime);
         }
 
         private void FireLightningStream(Vector2 givenPosition, Vector2 givenEnd)
         {
-            currentLS = Globals.ChaosInst<LightningStream>(LightningStream.Prefab, position: givenPosition);
+            currentLS = Globals.ChaosInst<LightningStream>(LightningStream.Prefab, givenPosition: givenPosition);
             currentLS.targetLocation = givenEnd;
             // With flipStartEndPos set, the stream's start and end positions are swapped.
             currentLS.flipStartEndPos = true;

@@ -50,7 +50,7 @@ public class LightningShadow : MonoBehaviour
 		attack.SetAttackInfo (skillCat, skillID, 1, false);
 		attack.knockbackOverwriteVector = targetVector;
 		sprite.material.SetFloat ("_PaletteIndex", 6f);
-		dashStopwatch.SetDelay (dashTime, reverse: false, begun: false);
+		dashStopwatch.SetDelay (dashTime, stopCurrent: false, autoStart: false);
     }
 	private void UpdateFacingDir()
 	{
@@ -71,7 +71,7 @@ public class LightningShadow : MonoBehaviour
 		anim.PlayDirectional ((reverseSpawnAnim ? "SpawnReverse" : "Spawn") + facingDirStr, normalizedTime: 0f);
 		dashStopwatch.IsRunning = true;
 		ParticleEffect particleEffect = PoolManager.GetPoolItem<ParticleEffect> ("LightningAuraEffect");
-		particleEffect.Play (10f, transform.position + Vector3.up * 0.5f, LightningAuraEffect.EffectBGOverride, 0.12f, givenSplitEmis: true);
+		particleEffect.Play (10f, transform.position + Vector3.up * 0.5f, LightningAuraEffect.EffectBGOverride, 0.12f);
 		SoundManager.PlayWithDistAndSPR ("BallLightningLoop", transform.position);
 	}
 	private void Update()
@@ -89,7 +89,7 @@ public class LightningShadow : MonoBehaviour
 		// shadow dashes half of targetVector from where it stands.
 		targetPosition = targetVector * 0.5f + ((targetTrans == null || Vector2.SqrMagnitude(transform.position - targetTrans.position) > 100f) ? currentPosition : (Vector2)targetTrans.position);
 		ParticleEffect particleEffect = PoolManager.GetPoolItem<ParticleEffect> ("LightningHitEffect");
-		particleEffect.Emit (givenCount: 5, givenPosition: currentPosition, overrides: ParticleEffectOverrides.Radius0p75);
+		particleEffect.Emit (particleCount: 5, position: currentPosition, overrides: ParticleEffectOverrides.Radius0p75);
 		// Trails last a fifth of the dash delay, 0.02 s for a shadow with 0.05 s plus 0.05 s.
 		PoolManager.GetPoolItem<SectionedTrailEmitter> ("LightningLine").Emit (currentPosition, targetPosition, -1, false, -1f, true, -1f, dashTime * 0.2f);
 		PoolManager.GetPoolItem<SectionedTrailEmitter> ("LightningCompactTrail").Emit (currentPosition, targetPosition, -1, true, -1f, true, -1f, dashTime * 0.2f);
@@ -114,7 +114,7 @@ public class LightningShadow : MonoBehaviour
 		if (useBurst)
 		{
 			LightningBurst.CreateBurst (currentPosition, skillCat, skillID, burstLevRadius, givenScale: burstLevRadius);
-			PoolManager.GetPoolItem<ParticleEffect> ("LightningHitEffect").Emit (givenCount: 5, givenPosition: currentPosition, overrides: ParticleEffectOverrides.RadiusOne);
+			PoolManager.GetPoolItem<ParticleEffect> ("LightningHitEffect").Emit (particleCount: 5, position: currentPosition, overrides: ParticleEffectOverrides.RadiusOne);
 		}
 		SoundManager.PlayWithDistAndSPR ("IonSpike", currentPosition);
 		if (gameObject != null)

@@ -103,11 +103,11 @@ public class LightningStream : MonoBehaviour
                     // always runs from this object toward the target.
                     if (flipStartEndPos)
                     {
-                        GetEmitter(streamType).Emit(transform.position, targetLocation, doLerpDissipate:useEndEmitter);
+                        GetEmitter(streamType).Emit(transform.position, targetLocation, useEndEmitter:useEndEmitter);
                     }
                     else
                     {
-                        GetEmitter(streamType).Emit(targetLocation, transform.position, doLerpDissipate:useEndEmitter);
+                        GetEmitter(streamType).Emit(targetLocation, transform.position, useEndEmitter:useEndEmitter);
                     }
                 }
 

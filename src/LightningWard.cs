@@ -31,7 +31,7 @@ public class LightningWard : Ward
             false);
         Globals.ChaosInst<LightningStrike>(LightningStrike.Prefab, transform.parent,
             (Vector3)spawnPosition);
-        SoundManager.PlayAudioWithDistance("BoltClaymore", spawnPosition, volume: 1.25f);
+        SoundManager.PlayAudioWithDistance("BoltClaymore", spawnPosition, overrideVol: 1.25f);
     }
 
     public override void OnPulseActivate()

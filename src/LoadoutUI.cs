@@ -521,7 +521,7 @@ public class LoadoutUI : MonoBehaviour
         // The old signature loses its signature and empowered state before being cleared. The last
         // AssignSkillSlot call passes true, true for the new signature.
         tempSkill.isSignature = false;
-        tempSkill.SetEmpowered(false);
+        tempSkill.SetEmpowered(false, EmpowerStatMods.DefaultEmpowerMod);
 
         // Six skill slots are cleared, which is independent of MaxLoadouts.
         for (int i = 0; i < 6; i++)
@@ -584,7 +584,7 @@ public class LoadoutUI : MonoBehaviour
     {
         curInputDir = Globals.GetInputDirection(inputDev.GetMoveVector());
 
-        if (curInputDir == InputDirection.Center)
+        if (curInputDir == InputDirection.None)
         {
             initNavDelayReset = true;
             navTimer.IsRunning = false;

@@ -64,7 +64,7 @@ public class LowerWallFurnaceDecoration : Decoration
         placementTests.Add(
             new AdjTileTest(t => t.terrain != Tile.TerrainType.Pit,
                 MapOrdinalDirections.Everything,
-                2)
+                new OrdinalMagnitude(2))
         );
 
         // The wall rows must be free on all three wall doodad layers, while the floor row is

@@ -68,7 +68,7 @@ public class MineTrackBotLeftDeco : Decoration
         // a wall or another section.
         placementTests.Add(new AdjTileTest(t => t.terrain == Tile.TerrainType.Wall ||
                                                 t.overlay != Tile.OverlayType.None,
-            MapOrdinalDirections.West, 4)
+            MapOrdinalDirections.West, new OrdinalMagnitude(4))
         {
             conditionalCol = 0
         }); // (West)

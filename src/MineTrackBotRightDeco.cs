@@ -64,7 +64,7 @@ public class MineTrackBotRightDeco : Decoration
         // or overlay.
         placementTests.Add(new AdjTileTest(t => t.terrain == Tile.TerrainType.Wall ||
                                                 t.overlay != Tile.OverlayType.None,
-            MapOrdinalDirections.East, 4)
+            MapOrdinalDirections.East, new OrdinalMagnitude(4))
         {
             conditionalCol = -1
         }); // (East)

@@ -356,7 +356,7 @@ public class MiniBoss : Enemy {
     /// it. The outline shows while armored. Break particles appear only when armor drops outside a
     /// Dead state.
     /// </summary>
-    public virtual void AllowHurtState(bool status, bool skipBreakEffect = false, bool skipOutline = false) {
+    public virtual void AllowHurtState(bool status = true, bool skipBreakEffect = false, bool skipOutline = false) {
         if(health == null) {
             return; //For Debug Reset.
         }

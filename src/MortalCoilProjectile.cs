@@ -127,7 +127,7 @@ public class MortalCoilProjectile : Projectile
         hitPositionList.Clear();
 
         ChaosBurst.Spawn(transform.position, 5);
-        SoundManager.PlayAudioWithDistance("EnemyDead", transform.position, pitch: Random.Range(1.1f, 1.2f));
+        SoundManager.PlayAudioWithDistance("EnemyDead", transform.position, overridePitch: Random.Range(1.1f, 1.2f));
     }
 
     private void OnTargetHit(Entity hitEntity)

@@ -18,6 +18,9 @@ public class Movement : MonoBehaviour
     [HideInInspector] public Vector2 dashVector;
     [HideInInspector] public float dashTimer = -1f;    // time left in the current dash; below zero when no dash runs
     [HideInInspector] public bool preventUpMovement;   // drops any upward part of the velocity (e.g. held by the camera edge)
+    [HideInInspector] public bool preventDownMovement;
+    [HideInInspector] public bool preventLeftMovement;
+    [HideInInspector] public bool preventRightMovement;
 
     // Orbit
     public bool orbit;
@@ -143,6 +146,33 @@ public class Movement : MonoBehaviour
     }
 
     /// <summary>
+    /// The same with the start given as an angle in radians, measured from straight up and turning
+    /// clockwise, as Globals.GetCirclePositionVector places points on a circle.
+    /// </summary>
+    public void InitOrbitAngle(float startAngle, bool counterClockwise = true)
+    {
+        InitOrbitAngle(new Vector2(Mathf.Sin(startAngle), Mathf.Cos(startAngle)), counterClockwise);
+    }
+
+    /// <summary>
+    /// Lifts the movement limits: the left and right ones with horizontal, the up and down ones
+    /// with vertical.
+    /// </summary>
+    public void RemoveAllPrevents(bool horizontal = true, bool vertical = true)
+    {
+        if (horizontal)
+        {
+            preventLeftMovement = false;
+            preventRightMovement = false;
+        }
+        if (vertical)
+        {
+            preventUpMovement = false;
+            preventDownMovement = false;
+        }
+    }
+
+    /// <summary>
     /// One physics step around the centre at orbitSpeed degrees per second and orbitRadius. With
     /// snapToOrbit the object is put on the orbit at once; otherwise the body is moved there through
     /// its velocity.
@@ -170,9 +200,13 @@ public class Movement : MonoBehaviour
 
     private void SetVelocity(Vector2 velocity)
     {
-        if (preventUpMovement && velocity.y > 0f)
+        if ((preventUpMovement && velocity.y > 0f) || (preventDownMovement && velocity.y < 0f))
         {
             velocity.y = 0f;
+        }
+        if ((preventRightMovement && velocity.x > 0f) || (preventLeftMovement && velocity.x < 0f))
+        {
+            velocity.x = 0f;
         }
         if (rigidbody2D == null)
         {

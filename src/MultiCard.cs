@@ -55,7 +55,7 @@ public class MultiCard : MonoBehaviour, ICard
         cards = new Card[cardCount];
         // Fires Ready once per 0.1 s interval up to cardCount times, then Done, so exactly four
         // cards are spawned.
-        spawnStopwatchID = ChaosStopwatch.Begin(0, autoRemoveOnReady: true, interval: 0.1f, intervalLimit: cardCount);
+        spawnStopwatchID = ChaosStopwatch.Begin(0, useInterval: true, intervalTime: 0.1f, totalIntervals: cardCount);
     }
     //Main
     public void Update()
@@ -102,7 +102,7 @@ public class MultiCard : MonoBehaviour, ICard
                     // advanced it to cardCount.
                     cardIndex = 0;
                     // A second stopwatch drives the staggered flips with the same 0.1 s spacing.
-                    spawnStopwatchID = ChaosStopwatch.Begin(0, autoRemoveOnReady: true, interval: 0.1f, intervalLimit: cardCount);
+                    spawnStopwatchID = ChaosStopwatch.Begin(0, useInterval: true, intervalTime: 0.1f, totalIntervals: cardCount);
                 }
                 return;
             }

@@ -42,7 +42,7 @@ public class MultiShotArrow : Projectile
 
             Destroy(gameObject, 0.25f);
 
-            PoolManager.GetPoolItem<ParticleEffect>("WindWallHitEffect").Emit(maxEmitters: 1, pos: transform.position, rot: Globals.GetRotationVector(moveVector));
+            PoolManager.GetPoolItem<ParticleEffect>("WindWallHitEffect").Emit(particleCount: 1, position: transform.position, localEulerAngles: Globals.GetRotationVector(moveVector));
         }
     }
 

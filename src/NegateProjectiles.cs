@@ -126,7 +126,7 @@ public class NegateProjectiles : MonoBehaviour
             otherAttack.atkInfo.targetNames.Add(Globals.allyHBStr);
             otherAttack.atkInfo.targetNames.Add(Globals.enemyHBStr);
 
-            PoolManager.GetPoolItem<ParticleEffect>("ReflectEffect").Emit(maxEmitters: 1, pos: otherScript.transform.position - ((Vector3)otherScript.moveVector * 0.66f), cloneSettings: new ParticleSystemOverride(){ localEulerAngles = Globals.GetRotationVector(otherScript.moveVector) });
+            PoolManager.GetPoolItem<ParticleEffect>("ReflectEffect").Emit(particleCount: 1, position: otherScript.transform.position - ((Vector3)otherScript.moveVector * 0.66f), overrides: new ParticleSystemOverride(){ localEulerAngles = Globals.GetRotationVector(otherScript.moveVector) });
             SoundManager.PlayAudioWithDistance("ImpactReflect", transform.position);
 
             if (globalReflectEventHandlers != null)

@@ -470,7 +470,7 @@ public class NpcWizard : Entity
 
 			fireArc.attackBox.knockbackOverwriteVector = parent.inputVector;
 
-			PoolManager.GetPoolItem<FireBurst>().EmitSingle(3, parent.attackOriginTrans.position, rotVector: Globals.GetRotationVector(parent.inputVector));
+			PoolManager.GetPoolItem<FireBurst>().EmitSingle(3, parent.attackOriginTrans.position, localEulerAngles: Globals.GetRotationVector(parent.inputVector));
 		}
 	}
 }

@@ -418,11 +418,11 @@ public class OptionsMenu : MonoBehaviour
 
 		// Confirm acts on button down while Cancel acts on button up, so the release of Cancel is
 		// not seen by the parent menu as a new press.
-		if (InputController.GetAnyDeviceButtonDown("Confirm"))
+		if (InputController.GetAnyDeviceButtonDown("Confirm") != null)
 		{
 			inputReceived = true;
 		}
-		else if (InputController.GetAnyDeviceButtonUp("Cancel"))
+		else if (InputController.GetAnyDeviceButtonUp("Cancel") != null)
 		{
 			releaseControlToParent = true;
 			return;

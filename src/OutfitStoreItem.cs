@@ -128,7 +128,7 @@ public class OutfitStoreItem : StoreItem
 		// Fixed world position where the wardrobe appears.
 		var effectPosition = new Vector2(21.75f, 27.5f);
 		PoolManager.GetPoolItem<AnimEffect>("TeleportEffect").
-			Play(effectPosition, animIndex: 1);
+			Play(effectPosition);
 
 		Globals.ChaosInst<WardrobeNpc>(WardrobeNpc.Prefab, null, effectPosition);
 

@@ -105,7 +105,7 @@ public class OverheadNumber : MonoBehaviour
         {
             switch (critType)
             {
-                case CritType.Normal:
+                case CritType.Default:
                 default:
                     healCritSplash.enabled = false;
                     critSplash.enabled = true;

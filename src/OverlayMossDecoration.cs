@@ -11,7 +11,7 @@ public class OverlayMossDecoration : Decoration
         spawnChance = .4f;
 
         // mustBeEvenInterval is false, so these groups are not held to an even interval.
-        TileSetIDGridDecoTemplate overlayTemplate = new TileSetIDGridDecoTemplate("OverlayDoodad", tileSetName: "EarthTileSet", mustBeEvenInterval: false);
+        TileSetIDGridDecoTemplate overlayTemplate = new TileSetIDGridDecoTemplate("OverlayDoodad", tileSetName: "EarthTileSet", markHasDoodad: false);
 
         // Each row of a group may have a different width, but a C# rectangular array pads every
         // row to the same column count with zeros.
@@ -31,7 +31,7 @@ public class OverlayMossDecoration : Decoration
         TerrainTypeTest floorRowTest = new TerrainTypeTest(Tile.TerrainType.Wall) { conditionalRow = 1 };
         placementTests.Add(floorRowTest);
 
-        AutoTiler mossTiler = new AutoTiler(includeHallways: true, tileLayer : "OverlayDoodad");
+        AutoTiler mossTiler = new AutoTiler(includeHallways: true, tileLayerName: "OverlayDoodad");
         // Limits the auto tiler to grid row 0 of the placement.
         mossTiler.testGroup.Add(new TileGridRowTest(0, true, IntComparisonType.Equals));
         autoTilers.Add(mossTiler);

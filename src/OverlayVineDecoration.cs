@@ -10,7 +10,7 @@ public class OverlayVineDecoration : Decoration
         // Has a 0.5 spawn chance, against 0.4 for moss.
         spawnChance = .5f;
 
-        TileSetIDGridDecoTemplate overlayTemplate = new TileSetIDGridDecoTemplate("OverlayDoodad", tileSetName: "EarthTileSet", mustBeEvenInterval: false);
+        TileSetIDGridDecoTemplate overlayTemplate = new TileSetIDGridDecoTemplate("OverlayDoodad", tileSetName: "EarthTileSet", markHasDoodad: false);
 
         gridDecoGroups.Add("Vine_0", overlayTemplate.Factory(new int[,] { { 641, 673,674, 643}, { 0, 705, 706, 0 }, { 0, 737, 0, 0 } }));
         gridDecoGroups.Add("Vine_1", overlayTemplate.Factory(new int[,] { { 641, 675, 678, 643 }, { 0, 707, 0, 0 }, { 0, 739, 0, 0 } }));
@@ -26,7 +26,7 @@ public class OverlayVineDecoration : Decoration
         TerrainTypeTest floorRowTest = new TerrainTypeTest(Tile.TerrainType.Wall) { conditionalRow = 1 };
         placementTests.Add(floorRowTest);
 
-        AutoTiler vineTiler = new AutoTiler(includeHallways: true, tileLayer: "OverlayDoodad");
+        AutoTiler vineTiler = new AutoTiler(includeHallways: true, tileLayerName: "OverlayDoodad");
         // Limits the auto tiler to grid row 0 of the placement.
         vineTiler.testGroup.Add(new TileGridRowTest(0, true, IntComparisonType.Equals));
         autoTilers.Add(vineTiler);

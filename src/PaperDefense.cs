@@ -30,7 +30,7 @@ public class PaperDefense : OnTakeDamageItem {
 	/// <summary>
 	/// Ignores non-positive hits and stops growing once the stored damage reaches 1000.
 	/// </summary>
-	public override		void				OnTakeDamageActual	(AttackInfo givenAtkInfo, Entity givenEnt) { if (parentPlayer == null || givenAtkInfo == null || givenAtkInfo.damage <= 0 || DamageValue >= maxDamageValue) return; ApplyDefenseMod(applyMod: true, givenAtkInfo.damage); }
+	public override		void				OnTakeDamageActual	(AttackInfo givenAtkInfo, Entity givenEnt) { if (parentPlayer == null || givenAtkInfo == null || givenAtkInfo.damage <= 0 || DamageValue >= maxDamageValue) return; ApplyDefenseMod(givenStatus: true, givenAtkInfo.damage); }
 	public override		void				SetHandlers				(bool givenStatus) { base.SetHandlers(givenStatus); SetModStatus(givenStatus); }
 			/// <summary>
 			/// parentID must be set before ApplyDefenseMod, because DamageValue is keyed on it.

@@ -22,7 +22,7 @@ public class ParryHeal : OnParryItem {
 		// threshold.
 		if (!IsNewParry || parentPlayer.health.HealthPercentage > PlayerStatusBar.healthBlinkThreshold) return;
 
-		parentPlayer.health.RestoreHealth(10, showPopup: true, extraText: true, showEffect: false, playSound: true);
+		parentPlayer.health.RestoreHealth(10, showDisplayText: true, playSound: true, fullyRestoreHealth: false, useHealEnterEvent: true);
 		UnityEngine.Object.Instantiate(HealthPowerup.EffectPrefab, parentPlayer.transform.position, Quaternion.identity, parentPlayer.transform);
 	}
 

@@ -25,7 +25,7 @@ public class ParrySet : OnParryItem {
 	public override void OnParry(AttackInfo givenInfo, Vector2 givenInputVec) {
 		if (!IsNewParry) return;
 
-		parentPlayer.health.RestoreHealth(15, showPopup: true, extraText: true, showEffect: false, playSound: true);
+		parentPlayer.health.RestoreHealth(15, showDisplayText: true, playSound: true, fullyRestoreHealth: false, useHealEnterEvent: true);
 		UnityEngine.Object.Instantiate(HealthPowerup.EffectPrefab, parentPlayer.transform.position, Quaternion.identity, parentPlayer.transform);
 		StunBurst burst = Globals.ChaosInst<StunBurst>(StunBurst.Prefab, null, parentPlayer.attackOriginTrans.position);
 		burst.attack.SetAttackInfo(parentPlayer.skillCategory, ID, 1, false);

@@ -11,7 +11,7 @@ public class ParryTrio : OnParryItem {
 	public override void OnParry(AttackInfo givenInfo, Vector2 givenInputVec) {
 		if (!IsNewParry) return;
 
-		parentPlayer.health.RestoreHealth(20, showPopup: true, extraText: true, showEffect: false, playSound: true);
+		parentPlayer.health.RestoreHealth(20, showDisplayText: true, playSound: true, fullyRestoreHealth: false, useHealEnterEvent: true);
 		UnityEngine.Object.Instantiate(HealthPowerup.EffectPrefab, parentPlayer.transform.position, Quaternion.identity, parentPlayer.transform);
 		// Flattened to 2D so the stun burst, ice burst and sound all share one point.
 		Vector2 burstPos = (Vector2)parentPlayer.attackOriginTrans.position;

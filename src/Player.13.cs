@@ -236,7 +236,7 @@ public partial class Player : Entity
 
         void CreateDrillProjectile(Vector2 givenPos, Vector2 givenVec)
         {
-            currentDP = (EarthDrillProjectile)CreateProjectile(EarthDrillProjectile.Prefab, givenPos, Globals.GetRotationQuaternion(givenVec), realTime : true);
+            currentDP = (EarthDrillProjectile)CreateProjectile(EarthDrillProjectile.Prefab, givenPos, Globals.GetRotationQuaternion(givenVec));
             currentDP.isEmpowered = useEmp;
             currentDP.speedTime = 0.2f;
             currentDP.atkCount = 10;
@@ -513,7 +513,7 @@ public partial class Player : Entity
                 currentEB.projectileCollisionModifier = 20f;
             }
 
-            FireProjectile(currentEB, inputVector, soundID: "StandardThrow");
+            FireProjectile(currentEB, inputVector, audioString: "StandardThrow");
             CameraController.ShakeCamera(0.125f);
         }
     }

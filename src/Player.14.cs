@@ -158,8 +158,8 @@ public partial class Player : Entity
             }
 
             PoolManager.GetPoolItem<ParticleEffect>("IcicleFloorBreakEffect")
-                       .Emit(emitCount:      100,
-                             givenPosition:  atkPos);
+                       .Emit(particleCount:      100,
+                             position:  atkPos);
 
             SoundManager.PlayWithDistAndSPR("IceFormQuick", atkPos);
 
@@ -196,7 +196,7 @@ public partial class Player : Entity
 
         private void CreateIceChakram(Vector2 givenVec)
         {
-            currentIC = ChaosInst<IceChakram>(IceChakram.Prefab, position: atkPos + givenVec);
+            currentIC = ChaosInst<IceChakram>(IceChakram.Prefab, givenPosition: atkPos + givenVec);
             currentIC.name += parent.gameObject.name;
             currentIC.parentTrans = parent.attackOriginTrans;
             currentIC.movement.InitOrbitAngle(givenVec);
@@ -344,7 +344,7 @@ public partial class Player : Entity
         public override void OnCharged()
         {
             IceBurst.CreateBurst(parent.attackOriginTrans.position, string.Empty,
-                                 visualOverrideName: string.Empty, sizeType: 1, radiusMult: 1f);
+                                 skillID: string.Empty, skillLevel: 1, givenScale: 1f);
 
             if (firstSword != null)
                 firstSword.OnCharged();
@@ -357,9 +357,9 @@ public partial class Player : Entity
                                            bool    isDouble,
                                            bool    isFlipped)
         {
-            currentIS = ChaosInst<IceChargeSword>(attackPrefab, position: parent.attackOriginTrans.position,
-                                                 rotation: Globals.GetRotationQuaternion(rotationVector),
-                                                 parent: parent.attackOriginTrans);
+            currentIS = ChaosInst<IceChargeSword>(attackPrefab, givenPosition: parent.attackOriginTrans.position,
+                                                 givenQuaternion: Globals.GetRotationQuaternion(rotationVector),
+                                                 parentTransform: parent.attackOriginTrans);
             currentIS.Init(parent.skillCategory, skillID, level, inputVector, IsEmpowered, isPrimary, isDouble);
             if (isFlipped) currentIS.transform.localScale = Globals.ScaleVecFlipX;
 
@@ -401,7 +401,7 @@ public partial class Player : Entity
         public void CreateProj(Vector2 givenPos, Vector2 givenVec)
         {
             curProj = (LightningComboProjectile)CreateProjectile(LightningComboProjectile.Prefab,
-                                            position: givenPos + (givenVec * 0.5f));
+                                            givenPosition: givenPos + (givenVec * 0.5f));
             curProj.facingDir = parent.facingDirection;
             curProj.isEmpowered = IsEmpowered;
 
@@ -446,7 +446,7 @@ public partial class Player : Entity
 
             // Initialize Lightning Fist Component
             curLightningFist = ChaosInst<LightningFist>(LightningFist.Prefab,
-                                                        position: (Vector2)parent.attackOriginTrans.position
+                                                        givenPosition: (Vector2)parent.attackOriginTrans.position
                                                                     - inputVector);
             curLightningFist.attack.SetAttackInfo(parent.skillCategory, staticID, isUltimate ? 2 : 1, isUltimate);
             curLightningFist.maxHitCount = MaxHitCount;
@@ -575,15 +575,15 @@ public partial class Player : Entity
 
             // Spawn Particle Effect
             if (auraEffect == null)
-                auraEffect = PoolManager.GetPoolItem<ParticleEffect>("LightningAuraEffect")
-                                        .Play(followTrans: parent.rightHandTransform,
-                                              sPSOverride: LightningAuraEffect.EffectBGOverride);
+                (auraEffect = PoolManager.GetPoolItem<ParticleEffect>("LightningAuraEffect"))
+                                        .Play(followTransform: parent.rightHandTransform,
+                                              overrides: LightningAuraEffect.EffectBGOverride);
 
             if (chargeEffect == null)
-                chargeEffect = PoolManager.GetPoolItem<ParticleEffect>("LightningChargeEffect")
-                                          .Play(duration:    2 * GameManager.FPS,
+                (chargeEffect = PoolManager.GetPoolItem<ParticleEffect>("LightningChargeEffect"))
+                                          .Play(playTime:    2f,
                                                 position:    parent.rightHandTransform.position,
-                                                followTrans: parent.rightHandTransform);
+                                                followTransform: parent.rightHandTransform);
 
             // The emission rate rises from 4 at no charge to 10 at full charge; for example, 50%
             // charge gives 7.
@@ -620,25 +620,25 @@ public partial class Player : Entity
 
             // Do burst
             PoolManager.GetPoolItem<ParticleEffect>("LightningHitEffect")
-                       .Emit(emitCount:       10,
-                             givenPosition:   parent.rightHandTransform.position,
-                             sPSOverride:     ParticleEffectOverrides.Radius0p5);
+                       .Emit(particleCount:       10,
+                             position:   parent.rightHandTransform.position,
+                             overrides:     ParticleEffectOverrides.Radius0p5);
 
             // Update/replace particle effects
-            auraEffect?.Play(lifetime: 2 * GameManager.FPS);
+            auraEffect?.Play(playTime: 2f);
 
             if (chargeEffect != null)
             {
                 // The charge emitter is cleared, sent a small burst, then restarted at a larger
                 // start size to show the charged state.
                 chargeEffect.effectEmitter.Clear();
-                chargeEffect.Emit(emitCount:      2,
-                                  givenPosition:  parent.rightHandTransform.position);
+                chargeEffect.Emit(particleCount:      2,
+                                  position:  parent.rightHandTransform.position);
 
-                chargeEffect.Play(duration:    2 * GameManager.FPS,
+                chargeEffect.Play(playTime:    2f,
                                   position:    parent.rightHandTransform.position,
-                                  followTrans: parent.rightHandTransform,
-                                  sPSOverride: ParticleEffectOverrides.StartSize3);
+                                  followTransform: parent.rightHandTransform,
+                                  overrides: ParticleEffectOverrides.StartSize3);
             }
         }
 
@@ -735,7 +735,7 @@ public partial class Player : Entity
         {
             currentIS = ChaosInst<IonSpike>(
                 IonSpike.Prefab,
-                position: Globals.GetSafeLinecastVector(
+                givenPosition: Globals.GetSafeLinecastVector(
                     spawnPos,
                     givenVec,
                     1,
@@ -846,8 +846,8 @@ public partial class Player : Entity
         /// </summary>
         private void CreateDashAttack()
         {
-            currentAtk = ChaosInst<Attack>(Attack.CirclePrefab, parent: parent.attackOriginTrans);
-            currentAtk.SetAttackInfo(parent.skillCategory, skillID, level: 3);
+            currentAtk = ChaosInst<Attack>(Attack.CirclePrefab, parentTransform: parent.attackOriginTrans);
+            currentAtk.SetAttackInfo(parent.skillCategory, skillID, newSkillLevel: 3);
             // The handler is removed before it is added, so a repeated call never subscribes it
             // twice.
             currentAtk.entityCollisionEventHandlers -= SetHitTarget;
@@ -932,8 +932,8 @@ public partial class Player : Entity
         {
             currentTO = ChaosInst<Tornado>(Tornado.Prefab, parent.attackOriginTrans.position);
             currentTO.attackBox.knockbackOverwriteVector = inputVector;
-            currentTO.attackBox.SetAttackInfo(parent.skillCategory, skillID, level: 1,
-                                              isUltimate: isFinal && IsEmpowered);
+            currentTO.attackBox.SetAttackInfo(parent.skillCategory, skillID, newSkillLevel: 1,
+                                              newIsUltimate: isFinal && IsEmpowered);
             currentTO.specialLastHit = isFinal;
             currentTO.hitDelay = 0.125f;
             // The final tornado hits once as a special last hit; the jump tornado can hit up to 5

@@ -10,6 +10,7 @@ using Rewired;
 public partial class Player : Entity {
     public partial class UsePentaVortex : BaseJumpState {
         public static string staticID = "UsePentaVortex";
+        public UsePentaVortex(FSM fsm, Player parentPlayer) : base(staticID,fsm,parentPlayer) {}
 
         void ExecuteAirAttack(Vector3 targetPos) {
             parent.movement.moveVector = inputVector;
@@ -27,7 +28,7 @@ public partial class Player : Entity {
             Emit(1,targetPos,null,new Vector3(0,0,-33),0,null);     
             PoolManager.GetPoolItem<ParticleEffect>("WindTwirlEffect").
             Emit(1,targetPos,null,null,0,null);     
-            SoundManager.PlayAudioWithDistance("StandardHeavySwing",targetPos, pitchRange:1.4f);
+            SoundManager.PlayAudioWithDistance("StandardHeavySwing",targetPos, overridePitch:1.4f);
             Attack currentAtk = Globals.ChaosInst<Attack>(Attack.CirclePrefab,null,targetPos);
             // The vortex uses a shared circle prefab, so its radius is set on each use and the
             // hitbox is live for a single frame.
@@ -90,6 +91,13 @@ public partial class Player : Entity {
         private Vector2 currentPosition;
         private StatData ultSkillData;
         private string calcSkillID;
+        public UsePhantomKnights(FSM fsm, Player parentPlayer) : base(staticID,fsm,parentPlayer) {
+            empoweredStat.SetInitialBaseValue(true);
+            SetAnimTimes(0.15f,0.2f,0.3f,0.6f,0.8f,1);
+            // One level per knight (PhantomKnight levels run 1 to 5), shuffled on each ultimate cast.
+            skillLevelList = new List<int> { 1, 2, 3, 4, 5 };
+            ultSkillData = StatManager.GetSkillData(parent.skillCategory, ultSkillID);
+        }
         public override void ExecuteSkill() {
             base.ExecuteSkill();
             currentPosition = parent.transform.position;
@@ -450,11 +458,11 @@ public partial class Player : Entity {
             mainLS = CreateLightningStream(atkPosition,streamHitCount,LightningStreamType.Default);
             LightningBurst.CreateBurst(atkPosition);
             PoolManager.GetPoolItem<ParticleEffect>("LightningHitEffect").
-            Emit(10,atkPosition,Color.black);
+            Emit(10,atkPosition,new ParticleSystemOverride(){ startColor = Color.black });
             PoolManager.GetPoolItem<SectionedTrailEmitter>("LightningSectionedTrail").
             Emit(atkPosition,mainLS.targetLocation);
             lightFXArr[0] = PoolManager.GetPoolItem<ParticleEffect>("LightningStart");
-            lightFXArr[0].Play(8,atkPosition - inputVector * 0.1f,rotation:Globals.GetRotationVector(inputVector),stickToOwner:true);
+            lightFXArr[0].Play(8,atkPosition - inputVector * 0.1f,localEulerAngles:Globals.GetRotationVector(inputVector));
             CreateLightningStrike(0,atkPosition - inputVector * 0.25f,inputVector);
             if (isUltimate) {
                 SoundManager.PlayAudioWithDistance("ThunderClap",atkPosition);
@@ -471,9 +479,9 @@ public partial class Player : Entity {
                 LightningStreamType.Default,true,(inputVector - prependVec * 0.3f).normalized);
 
                 lightFXArr[1] = PoolManager.GetPoolItem<ParticleEffect>("LightningStart");
-                lightFXArr[1].Play(8, atkPosition + prependVec*0.5f - inputVector*0.5f, rotation:Globals.GetRotationVector(inputVector), stickToOwner:true);
+                lightFXArr[1].Play(8, atkPosition + prependVec*0.5f - inputVector*0.5f, localEulerAngles:Globals.GetRotationVector(inputVector));
                 lightFXArr[2] = PoolManager.GetPoolItem<ParticleEffect>("LightningStart");
-                lightFXArr[2].Play(8, atkPosition - prependVec*0.5f - inputVector*0.5f, rotation:Globals.GetRotationVector(inputVector), stickToOwner:true);
+                lightFXArr[2].Play(8, atkPosition - prependVec*0.5f - inputVector*0.5f, localEulerAngles:Globals.GetRotationVector(inputVector));
 
                 CreateLightningStrike(1,atkPosition + prependVec - inputVector*0.5f,(inputVector - prependVec*0.04f).normalized);
                 CreateLightningStrike(2,atkPosition - prependVec - inputVector*0.5f,(inputVector + prependVec*0.04f).normalized);

@@ -147,7 +147,7 @@ public partial class Player : Entity
                 parent.rigidbody2D.velocity = inputVector * dashVelocity;
                 if (currentSC != null)
                 {
-                    currentSC.SetAttackStatus();
+                    currentSC.SetAttackStatus(true);
                 }
 
                 SoundManager.PlayAudioWithDistance("EarthCrumble", (Vector2)parent.transform.position, null, 24.0f, -1.0f, 1.1f);

@@ -655,7 +655,7 @@ public partial class Player : Entity
         // unlocked.
         if (signatureState || skillState)
         {
-            GameController.unlockNotifier.Notify(givenSkill.skillID, isSignature ? UnlockNotifier.NoticeType.UnlockSignature : UnlockNotifier.NoticeType.UnlockArcana);
+            GameController.unlockNotifier.Notify(givenSkill.skillID, isSignature ? UnlockNotifier.NoticeType.Signature : UnlockNotifier.NoticeType.Spell);
             GameDataManager.Save(true, false);
             GameDataManager.gameData.PullSkillData();
 

@@ -49,7 +49,7 @@ public partial class Player {
                 currentAS.TargetsHitList.AddRange(parent.playerSummonsList);
             }
             FireProjectile(currentAS, inputVector);
-            "WindArrowStart".PlayAudioWithDistance((Vector2)parent.transform.position, pitch: 1.1f);
+            "WindArrowStart".PlayAudioWithDistance((Vector2)parent.transform.position, overridePitch: 1.1f);
             PoolManager.GetPoolItem<DashAirBurst>().Burst(parent.attackOriginTrans.position, inputVector);
         }
 

@@ -32,7 +32,7 @@ public partial class Player {
                 // The loop retriggers faster as charge grows, from every 0.2 s to every 0.1 s.
                 audioStopwatchID = ChaosStopwatch.Begin(Mathf.Lerp(0.2f, 0.1f, currentBL.chargeProgress));
                 chargeAudioSource = chargeAudioID.PlayAudioWithDistance(parent.attackOriginTrans.position,
-                    pitch: 1f, loop: true);
+                    overridePitch: 1f, loop: true);
             }
         }
 

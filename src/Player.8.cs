@@ -70,13 +70,13 @@ public partial class Player : Entity
         {
             BaseOnEnter();
 
-            inputVector = GetInputVector(useWorldVector: true, dashIfPostAnim: true, allowStoredInputVector: true);
+            inputVector = GetInputVector();
 
             // Summon bookkeeping is cleaned before a new decoy is added.
             parent.CleanUpPlayerSummonsList();
             // The decoy spawns one input-vector length from the player and dashes along that
             // vector.
-            currentDecoy = TransformObject.Instantiate(decoyDashPrefab, parent.transform.position + (Vector3)inputVector, Quaternion.identity);
+            currentDecoy = UnityEngine.Object.Instantiate(decoyDashPrefab, parent.transform.position + (Vector3)inputVector, Quaternion.identity);
             // The name carries the skill category, keeping decoys from different categories apart
             // by name.
             currentDecoy.name = decoyDashPrefab.name + parent.skillCategory;
@@ -439,7 +439,7 @@ public partial class Player : Entity
 
         private bool swingStarted;
 
-        private BoolVarStatMod skillIgnoreMod = new BoolVarStatMod("iceSwordIgnoreMod", true, modPriority: 10);
+        private BoolVarStatMod skillIgnoreMod = new BoolVarStatMod("iceSwordIgnoreMod", true, priority: 10);
         public SummonIceSwordState(FSM parentFSM, Player parentEntity)
             :base (staticID, parentFSM, parentEntity)
         {

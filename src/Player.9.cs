@@ -574,7 +574,7 @@ public partial class Player : Entity
 				// The duration covers the hit count minus one interval. For example, 8 hits at
 				// 0.075 s give 0.525 s, which matches the spacing of the hits.
 				durationStopwatchID = ChaosStopwatch.Begin((calcCount - 1) * hitInterval);
-				parent.hud.castBar.StartCast(durationStopwatchID);
+				parent.hud.castBar.StartCast(durationStopwatchID, false);
 			}
 
 			if (!gustFistStarted)
@@ -783,7 +783,7 @@ public partial class Player : Entity
 				// Rotates in 1/24-circle steps (15°) per arc index, away from the aim direction.
 				givenVector = Globals.GetRotatedCircleVector(24, positiveArc ? -givenCount : givenCount, givenVector);
 			}
-			FireProjectile(currentST, givenVector, sfxToPlay: "GaleBoomerang");
+			FireProjectile(currentST, givenVector, audioString: "GaleBoomerang");
 		}
 	}
 

@@ -20,6 +20,11 @@ public partial class Player
         /// Dash time in seconds; 0 or less uses the movement's dash duration stat.
         /// </summary>
         public float dashDuration = -1f;
+        /// <summary>
+        /// Holds the dash time of the current dash (modValue, set on entry), for the objects a dash
+        /// spawns that last as long as the dash.
+        /// </summary>
+        public NumVarStatMod dashDurationMod;
         public bool showEffects = true;
         public bool playSFX = true;
 
@@ -28,6 +33,7 @@ public partial class Player
             isDash = true;
             isMovementSkill = true;
             startCooldownOnEnter = false;
+            dashDurationMod = new NumVarStatMod(newName, dashDuration, 10, VarStatModType.OverrideWithMods);
         }
 
         /// <summary>
@@ -61,6 +67,7 @@ public partial class Player
             parent.movement.EndMovement();
             parent.movement.dashVector = inputVector;
             parent.movement.dashTimer = dashDuration > 0 ? dashDuration : parent.movement.dashDurationStat.CurrentValue;
+            dashDurationMod.modValue = parent.movement.dashTimer;
             parent.TogglePreventFallCollider(false);
 
             if (showEffects)

@@ -24,6 +24,15 @@ public partial class Player
         /// </summary>
         public float jumpBalance = 0.5f;
         /// <summary>
+        /// Horizontal speed of the jump in units per second; 0 keeps the fixed jumpTime.
+        /// </summary>
+        public float jumpSpeed = 0f;
+        /// <summary>
+        /// When true (and jumpSpeed is above 0), the flight time is calculated from the distance
+        /// actually jumped (after walls) over jumpSpeed; when false the fixed jumpTime is used.
+        /// </summary>
+        public bool useCalcValues = true;
+        /// <summary>
         /// Seconds after landing before the player can move again.
         /// </summary>
         public float landingDelay = 0.25f;
@@ -71,7 +80,10 @@ public partial class Player
 
             SetThrowValues();
             startPosition = parent.transform.position;
-            parentThrow.ThrowToTargetVector(Globals.GetSafeLinecastVector(startPosition, inputVector, jumpRange, ChaosCollisions.layerAllWallAndObst));
+            Vector2 targetPosition = Globals.GetSafeLinecastVector(startPosition, inputVector, jumpRange, ChaosCollisions.layerAllWallAndObst);
+            if (useCalcValues && jumpSpeed > 0f && targetPosition != startPosition)
+                parentThrow.baseFlightTime = Vector2.Distance(startPosition, targetPosition) / jumpSpeed;
+            parentThrow.ThrowToTargetVector(targetPosition);
             landingStopwatch.SetDelay(landingDelay);
             hasLanded = false;
             ToggleObjects(false);

@@ -43,7 +43,7 @@ public partial class Player : Entity
             parent.movement.EndMovement();
             inputVector = GetFacingDirectionVector(parent.facingDirection);
             // The center is cast one movementUnit ahead and stops short of walls and obstacles.
-            spawnCenter = Globals.GetSafeLinecastVector(transform.position, inputVector, movementUnit, ChaosCollisions.layerAllWallAndObst);
+            spawnCenter = Globals.GetSafeLinecastVector(parent.transform.position, inputVector, movementUnit, ChaosCollisions.layerAllWallAndObst);
             perpendVec = Globals.GetPerpendicular(inputVector) * movementUnit;
         }
 
@@ -56,7 +56,7 @@ public partial class Player : Entity
                 CreateChessPiece(GetChessVars(parent.facingDirection, i), delayTimes[i]);
             }
 
-            PoolManager.GetPoolItem<DustEmitter>().EmitCircle(100, 0.25f, -1, -1, transform.position);
+            PoolManager.GetPoolItem<DustEmitter>().EmitCircle(100, 0.25f, -1, -1, parent.transform.position);
             SoundManager.PlayAudioWithDistance("ChessPiece", spawnCenter);
             SoundManager.PlayAudioWithDistance("RockForm", spawnCenter);
         }

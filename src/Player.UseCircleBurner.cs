@@ -22,7 +22,7 @@ public partial class Player : Entity
 
         public override void ExecuteSkill() {
             base.ExecuteSkill();
-            currentCB = this.ChaosInst<CircleBurner>(CircleBurner.Prefab, transform.position);
+            currentCB = this.ChaosInst<CircleBurner>(CircleBurner.Prefab, parent.transform.position);
             // Empowered casts attack at level 2, normal casts at level 1.
             currentCB.attack.SetAttackInfo(parent.skillCategory, skillID, IsEmpowered ? 2 : 1);
             currentCB.isEmpowered = IsEmpowered;

@@ -69,7 +69,7 @@ public partial class Player : Entity
                 // The interval stopwatch ticks every chargeTime, up to maxChargeReq times. The
                 // cast bar covers all of them plus a margin: 0.125 × 3 + 0.025 = 0.4 s.
                 chargeStopwatchID = ChaosStopwatch.Begin(chargeTime, true, chargeTime, maxChargeReq);
-                parent.hud.castBar.StartCast(ChaosStopwatch.Begin(chargeTime * maxChargeReq + 0.025f));
+                parent.hud.castBar.StartCast(ChaosStopwatch.Begin(chargeTime * maxChargeReq + 0.025f), true);
             }
             
             if(chargeCompleted == false){

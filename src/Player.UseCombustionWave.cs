@@ -24,7 +24,7 @@ public partial class Player : Entity
 
         public override void ExecuteSkill() {
             base.ExecuteSkill();
-            currentCW = this.ChaosInst<CombustionWave>(CombustionWave.Prefab, transform.position);
+            currentCW = this.ChaosInst<CombustionWave>(CombustionWave.Prefab, parent.transform.position);
             currentCW.SetSkillData(parent.skillCategory, skillID);
             currentCW.moveVector = inputVector;
             // Five waves spawned 0.0625 s apart, so the last one appears roughly 0.3 s after the

@@ -94,7 +94,7 @@ public partial class Player : Entity
                 atkVec = inputVector;
                 atkPos = parent.attackOriginTrans.position;
                 atkQuat = Globals.GetRotationQuaternion(atkVec);
-                currPos = transform.position;
+                currPos = parent.transform.position;
                 perpendVec = Globals.GetPerpendicular(atkVec);
             }
 

@@ -144,7 +144,7 @@ public partial class Player
             // Emission starts at 11 particles and drops by one each physics step until it bottoms
             // out at 2, so the trail thins out behind the player.
             particleCounter = Mathf.Max(2, particleCounter - 1);
-            fireBurst.EmitSingle(particleCounter, givenPosition, rotation: currentRotation);
+            fireBurst.EmitSingle(particleCounter, givenPosition, localEulerAngles: currentRotation);
         }
 
         public override void OnExit()
@@ -212,7 +212,7 @@ public partial class Player
             // The blast spawns half a unit behind givenPosition, and the explosion and effects one
             // unit ahead of it.
             currentFB = this.ChaosInst<FireBlast>(FireBlast.Prefab,
-                givenPosition - inputVector * 0.5f, rotation: Globals.GetRotationQuaternion(inputVector));
+                givenPosition - inputVector * 0.5f, givenQuaternion: Globals.GetRotationQuaternion(inputVector));
 
             currentFB.attack.knockbackOverwriteVector = inputVector;
             currentFB.anim.speed = 2f;
@@ -233,7 +233,7 @@ public partial class Player
             }
 
             this.ChaosInst<FlameWolfEffect>(FlameWolfEffect.Prefab,
-                givenPosition, rotation: Globals.GetRotationQuaternion(inputVector));
+                givenPosition, givenQuaternion: Globals.GetRotationQuaternion(inputVector));
 
             FlameBurst.CreateBurst(givenPosition, string.Empty, string.Empty, 1, 1f, true);
 

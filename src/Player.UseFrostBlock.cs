@@ -33,7 +33,7 @@ public partial class Player
             parent.health.SetInvulnerabilityDuration(blockDuration + 0.1f);
 
             blockStopwatchID = ChaosStopwatch.Begin(blockDuration);
-            parent.hud.castBar.StartCast(blockStopwatchID);
+            parent.hud.castBar.StartCast(blockStopwatchID, false);
             parent.ToggleEnemyFloorCollisions(false);
             CreateFrostBlock();
 

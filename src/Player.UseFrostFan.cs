@@ -154,7 +154,7 @@ public partial class Player
         private void ThrowFrostFanProjectile(Vector2 givenPosition, Vector2 givenVector)
         {
             currentFP = (FrostFanProjectile)CreateProjectile(FrostFanProjectile.Prefab, 
-                givenPosition + givenVector, Globals.GetRotationQuaternion(givenVector), createObjWithLevel: true);
+                givenPosition + givenVector, Globals.GetRotationQuaternion(givenVector), setAtkInfo: true);
 
             if (IsEmpowered)
             {

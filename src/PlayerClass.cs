@@ -181,7 +181,7 @@ public partial class Player : Entity {
             if (useCastBar && !fullyCharged) {
                 // Bar length is the whole charge, e.g. 0.2 s × (10 − 5) = 1 s.
                 var castStopwatchID = ChaosStopwatch.Begin(calcChargeTime * (maxCharge - minCharge));
-                parent.hud.castBar.StartCast(castStopwatchID);
+                parent.hud.castBar.StartCast(castStopwatchID, true);
             }
             PlayChargeEffects();
         }
@@ -226,7 +226,7 @@ public partial class Player : Entity {
             // Must start before base.CreateHoldProjectile, and calcChargeTime must already be set
             // by OnEnter; one iteration per charge step.
             chargeStopwatchID = ChaosStopwatch.Begin(calcChargeTime, true,
-                interval: calcChargeTime, iterations: maxCharge - minCharge);
+                intervalTime: calcChargeTime, totalIntervals: maxCharge - minCharge);
             return base.CreateHoldProjectile();
         }
 
@@ -293,10 +293,10 @@ public partial class Player : Entity {
                         firstAnim = false;
                         AnnounceSkillExecuteEvent();
                     } else if (updateInput) {
-                        checkAimVec = GetInputVector(normalize:false, normOctagon:true);
+                        checkAimVec = GetInputVector(ignoreZero:false);
                         // Aim updates only when a direction is pressed; with no input the previous
                         // direction is kept.
-                        if (checkAimVec != Vector2.zero) { inputVector = GetInputVector(normOctagon:true); }
+                        if (checkAimVec != Vector2.zero) { inputVector = GetInputVector(); }
                         parent.anim.PlayDirectional(OnHoldAnimStr, -1, animExecTime);
                     }
                     if (cooldownRef.chargeCount > 0) { cooldownRef.chargeCount--; }
@@ -330,7 +330,7 @@ public partial class Player : Entity {
                 if (!parent.anim.AnimPlayed(animExecTime)) { return false; }
                 attackStarted = true;
                 // Shot count is fixed to the charges held when the volley starts.
-                shotStopwatchID = ChaosStopwatch.Begin(0f, true, interval:shotDelay, iterations:cooldownRef.chargeCount);
+                shotStopwatchID = ChaosStopwatch.Begin(0f, true, intervalTime:shotDelay, totalIntervals:cooldownRef.chargeCount);
             }
             return true;
         }

@@ -258,7 +258,7 @@ public partial class Player : Entity
     {
       base.ExecuteSkill();
       spawnPosition = (Vector2)parent.transform.position;
-      currentCC = ChaosInst<ChaosCluster>(ChaosCluster.Prefab, spawnPosition + inputVector * 0.25f, playerObjTrans: parent.playerObjTrans);
+      currentCC = ChaosInst<ChaosCluster>(ChaosCluster.Prefab, spawnPosition + inputVector * 0.25f, parentTransform: parent.playerObjTrans);
       currentCC.SetSkillInfo(parent.skillCategory, this.skillID, 1, isUltimate);
       // The cluster is aimed at a point 7 units along the input vector from the player, while it
       // spawns only 0.25 units ahead.
@@ -627,7 +627,7 @@ public partial class Player : Entity
           {
             chargedStarted = true;
             chargedStopwatch.IsRunning = true;
-            parent.hud.castBar.StartCast(chargedStopwatch.ID);
+            parent.hud.castBar.StartCast(chargedStopwatch.ID, true);
           }
           else if (!chargedStopwatch.IsRunning) holdReleased = true;
         }
@@ -850,7 +850,7 @@ public partial class Player : Entity
     {
       SetBuffStatus(true);
       durationStopwatch.IsRunning = true;
-      parent.hud.castBar.StartCast(durationStopwatch.ID);
+      parent.hud.castBar.StartCast(durationStopwatch.ID, false);
       // WhileBuffActive runs at once and then at most every 0.25 seconds until the duration ends;
       // the coroutine runs on the player, so it keeps going after this state exits.
       while (durationStopwatch.IsRunning)

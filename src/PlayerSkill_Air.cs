@@ -63,10 +63,10 @@ public partial class Player
             {
                 vortexEffect0 = PoolManager.GetPoolItem<ParticleEffect>("AirVortex");
                 vortexEffect0.reqFollowTrans = true;
-                vortexEffect0.Play(24f, parent.attackOriginTrans.position, VortexOverrideBG, followTrans: parent.attackOriginTrans);
+                vortexEffect0.Play(24f, parent.attackOriginTrans.position, VortexOverrideBG, followTransform: parent.attackOriginTrans);
                 twirlEffect0 = PoolManager.GetPoolItem<ParticleEffect>("WindTwirlEffect");
                 twirlEffect0.reqFollowTrans = true;
-                twirlEffect0.Play(2f, parent.attackOriginTrans.position, ParticleEffectOverrides.StartLifeTime0p25, followTrans: parent.attackOriginTrans, rotation: new Vector3(0, 0, 25f));
+                twirlEffect0.Play(2f, parent.attackOriginTrans.position, ParticleEffectOverrides.StartLifeTime0p25, followTransform: parent.attackOriginTrans, localEulerAngles: new Vector3(0, 0, 25f));
             }
 
             // Enemy floor collisions are switched off while spinning, and OnExit always switches
@@ -142,7 +142,7 @@ public partial class Player
                         intervalThresholdHit = ((float)ChaosStopwatch.GetRemainingIntervals(hitStopwatchID) / (float)maxHitCount) <= intervalThreshold;
                         currentAtk.collider.enabled = false;
 
-                        PoolManager.GetPoolItem<DustEmitter>().EmitCircle(80, 0.25f, pos: parent.transform.position);
+                        PoolManager.GetPoolItem<DustEmitter>().EmitCircle(80, 0.25f, emitPosition: parent.transform.position);
                         break;
                     // The stopwatch has used up all maxHitCount intervals. Update sees
                     // movementDone and hands off to SlideState, keeping the last input as the dash
@@ -205,8 +205,8 @@ public partial class Player
         {
             if (givenStatus)
             {
-                spinAudio = SoundManager.PlayAudioWithDistance("TornadoLoop", parentTransform: parent.transform, spatialAmount: 24f, pitchAmount: 1.2f);
-                SoundManager.PlayAudioWithDistance("TornadoStart", parent.transform.position, spatialAmount: 24f, pitchAmount: 1.2f);
+                spinAudio = SoundManager.PlayAudioWithDistance("TornadoLoop", originTrans: parent.transform, maxDistFromListener: 24f, overridePitch: 1.2f);
+                SoundManager.PlayAudioWithDistance("TornadoStart", parent.transform.position, maxDistFromListener: 24f, overridePitch: 1.2f);
             }
             else
             {
@@ -216,7 +216,7 @@ public partial class Player
                 {
                     spinAudio.Stop();
                     spinAudio = null;
-                    SoundManager.PlayAudioWithDistance("TornadoEnd", parent.transform.position, spatialAmount: 24f);
+                    SoundManager.PlayAudioWithDistance("TornadoEnd", parent.transform.position, maxDistFromListener: 24f);
                 }
             }
         }
@@ -252,13 +252,13 @@ public partial class Player
             {
                 vortexEffect1 = PoolManager.GetPoolItem<ParticleEffect>("AirVortex");
                 vortexEffect1.reqFollowTrans = true;
-                vortexEffect1.Play(isUltimate ? 3f : 6f, parent.attackOriginTrans.position, VortexOverride, followTrans: parent.attackOriginTrans);
+                vortexEffect1.Play(isUltimate ? 3f : 6f, parent.attackOriginTrans.position, VortexOverride, followTransform: parent.attackOriginTrans);
                 vortexEffect2 = PoolManager.GetPoolItem<ParticleEffect>("AirVortex");
                 vortexEffect2.reqFollowTrans = true;
-                vortexEffect2.Play(isUltimate ? 10f : 20f, parent.attackOriginTrans.position, VortexOverrideBGWorld, followTrans: parent.attackOriginTrans);
+                vortexEffect2.Play(isUltimate ? 10f : 20f, parent.attackOriginTrans.position, VortexOverrideBGWorld, followTransform: parent.attackOriginTrans);
                 twirlEffect1 = PoolManager.GetPoolItem<ParticleEffect>("WindTwirlEffect");
                 twirlEffect1.reqFollowTrans = true;
-                twirlEffect1.Play(isUltimate ? 1f : 2f, parent.attackOriginTrans.position, ParticleEffectOverrides.StartLifeTime0p25, followTrans: parent.attackOriginTrans, rotation: new Vector3(0f, 0f, -25f));
+                twirlEffect1.Play(isUltimate ? 1f : 2f, parent.attackOriginTrans.position, ParticleEffectOverrides.StartLifeTime0p25, followTransform: parent.attackOriginTrans, localEulerAngles: new Vector3(0f, 0f, -25f));
             }
         }
     }
@@ -309,7 +309,7 @@ public partial class Player
                 currentWB.released = true;
             // Dust bursts backwards, opposite the throw direction, from half a unit ahead of the
             // player.
-            PoolManager.GetPoolItem<DustEmitter>().EmitDirBurst(15, Globals.GetRotationVector(-inputVector).z, 12f, pos: parent.transform.position + ((Vector3)(inputVector * 0.5f)));
+            PoolManager.GetPoolItem<DustEmitter>().EmitDirBurst(15, Globals.GetRotationVector(-inputVector).z, 12f, emitPosition: parent.transform.position + ((Vector3)(inputVector * 0.5f)));
             CameraController.ShakeCamera(0.25f, false);
         }
 
@@ -388,9 +388,9 @@ public partial class Player
                 empStatus = IsEmpowered;
                 parent.overheadPrompt.PlayShakeAnalog(2f);
                 SoundManager.PlayAudioWithDistance("WindArrowStart", currentPosition);
-                SoundManager.PlayAudioWithDistance("TornadoEnd", currentPosition, pitchAmount: Random.Range(0.25f, 0.85f));
-                PoolManager.GetPoolItem<DustEmitter>().EmitCircle(100, 0.5f, pos: currentPosition);
-                PoolManager.GetPoolItem<ParticleEffect>("WindBurstEffect").Emit(count: 5, position: attackPosition, setOverride: ParticleEffectOverrides.StartSpeed1p5);
+                SoundManager.PlayAudioWithDistance("TornadoEnd", currentPosition, overridePitch: Random.Range(0.25f, 0.85f));
+                PoolManager.GetPoolItem<DustEmitter>().EmitCircle(100, 0.5f, emitPosition: currentPosition);
+                PoolManager.GetPoolItem<ParticleEffect>("WindBurstEffect").Emit(particleCount: 5, position: attackPosition, overrides: ParticleEffectOverrides.StartSpeed1p5);
             }
             else
             {
@@ -408,7 +408,7 @@ public partial class Player
                 }
 
                 PoolManager.GetPoolItem<ParticleEffect>("WindBurstEffect").Emit(6, attackPosition);
-                SoundManager.PlayAudioWithDistance("TornadoEnd", currentPosition, pitchAmount: Random.Range(0.25f, 0.85f));
+                SoundManager.PlayAudioWithDistance("TornadoEnd", currentPosition, overridePitch: Random.Range(0.25f, 0.85f));
             }
         }
 
@@ -420,7 +420,7 @@ public partial class Player
             // as soon as the player stops moving.
             if (evadeStatus)
             {
-                SoundManager.PlayAudioWithDistance("WindCircle", parent.transform.position, pitchAmount: Random.Range(0.9f, 1.1f));
+                SoundManager.PlayAudioWithDistance("WindCircle", parent.transform.position, overridePitch: Random.Range(0.9f, 1.1f));
 
                 if (!ParentIsMoving)
                 {
@@ -472,15 +472,15 @@ public partial class Player
 
             // The effect is created lazily on the first toggle and reused until the buff ends.
             if (currentEffect == null)
-                currentEffect = Globals.ChaosInst<ParticleEffect>(EffectPrefab, position: parent.hurtBoxTransform.position);
+                currentEffect = Globals.ChaosInst<ParticleEffect>(EffectPrefab, givenPosition: parent.hurtBoxTransform.position);
 
             if (givenStatus)
             {
                 // The effect emits a burst on activation before continuous playback starts
                 // following the hurtbox.
-                currentEffect.Emit(30, overrideValues: evadeEffectOverride);
+                currentEffect.Emit(30, overrides: evadeEffectOverride);
                 currentEffect.followTransform = parent.hurtBoxTransform;
-                currentEffect.Play(overrideValues: evadeEffectOverride);
+                currentEffect.Play(overrides: evadeEffectOverride);
             }
             else
                 currentEffect.Stop();
@@ -635,7 +635,7 @@ public partial class Player
             parentThrow.ThrowToTargetVector(Globals.GetSafeLinecastVector(startPosition, inputVector, this.jumpRange, ChaosCollisions.layerAllWallAndObst));
             landingStopwatch.SetDelay(landingDelay);
             SoundManager.PlayAudioWithDistance("StandardJump", startPosition);
-            PoolManager.GetPoolItem<DustEmitter>().EmitCircle(50, pos: startPosition);
+            PoolManager.GetPoolItem<DustEmitter>().EmitCircle(50, emitPosition: startPosition);
             hasLanded = false;
             collidersEnabled = false;
             // Removing the handler before adding it keeps OnLanding from being subscribed more

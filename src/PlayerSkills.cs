@@ -609,7 +609,7 @@ public partial class Player
                         checkAimVec = GetInputVector();
                         if(checkAimVec != Vector2.zero)
                         {
-                            inputVector = GetInputVector(keyRead:true);
+                            inputVector = GetInputVector();
                         }
                         parent.anim.PlayDirectional(parent.NextHandAnimStr, -1, animExecTime);
                         CreateFireball(parent.attackOriginTrans.position);

@@ -114,7 +114,7 @@ public class PlayerWinItem : Item
         critDmgMod.modValue = counter * critDmgInc;
 
         UpdateItemBar(counter > 0 ? ItemStatusBar.ItemState.Active :
-            ItemStatusBar.ItemState.Hidden);
+            ItemStatusBar.ItemState.Disabled);
 
         // The outfit and aura only switch on at 7 or more chaos skills.
         ToggleOutfit(counter >= 7);

@@ -224,7 +224,7 @@ public partial class Player : Entity
             spawnCount = 0;
             SoundManager.PlayWithDistAndSPR("StandardJump", currentPosition, 1);
             SoundManager.PlayWithDistAndSPR("VacuumExplosion", currentPosition, UnityEngine.Random.Range(1.1f, 1.2f));
-            FlameBurst.CreateBurst(currentPosition, burstRadius:atkRadius * odPauseValue);
+            FlameBurst.CreateBurst(currentPosition, givenScale:atkRadius * odPauseValue);
         }
 
         public override void FixedUpdate()
@@ -359,7 +359,7 @@ public partial class Player : Entity
 
         private void StopVortexEffects()
         {
-            FlameBurst.CreateBurst(parent.transform.position, burstRadius: atkRadius * odPauseValue);
+            FlameBurst.CreateBurst(parent.transform.position, givenScale: atkRadius * odPauseValue);
             for (int a = 0; a < vortexCount; a++)
             {
                 // Slots are nulled after stopping, so a second call does no double stop.
@@ -446,9 +446,9 @@ public partial class Player : Entity
                 CreateBoulderDrop(spawnPos);
             }
 
-            SoundManager.PlayAudioWithDistance(SFXList.GroundSlam, spawnPos);
+            SoundManager.PlayAudioWithDistance("GroundSlam", spawnPos);
             PoolManager.GetPoolItem<RockDebrisEmitter>().EmitSingle(10, parent.transform.position, RockDebrisEmitter.MedCircleExplosionOverride);
-            PoolManager.GetPoolItem<DustEmitter>().EmitCircle(40, 0.25f, position: spawnPos + (Vector2.down * 0.25f));
+            PoolManager.GetPoolItem<DustEmitter>().EmitCircle(40, 0.25f, emitPosition: spawnPos + (Vector2.down * 0.25f));
             CameraController.ShakeCamera();
         }
 
@@ -586,7 +586,7 @@ public partial class Player : Entity
             currentRT.attackBox.transform.localScale = calcScaleVector * scaleValue;
             PoolManager.GetPoolItem<DashAirBurst>().Burst(currentRT.transform.position + (Vector3)inputVector, inputVector);
             PoolManager.GetPoolItem<RockBurstDirectionalEffect>("RockBurstDirectionalEffect").EmitSingle(RockDebrisType.Default, 3,
-                currentRT.transform.position, rotation: Globals.GetRotationVector(inputVector));
+                currentRT.transform.position, localEulerAngles: Globals.GetRotationVector(inputVector));
 
             if (isDoubleShot)
             {

@@ -44,10 +44,10 @@ public partial class Player : Entity {
       if (cooldownReady) {
         ApplyStopElement();
         
-        atkStopwatchID = ChaosStopwatch.Begin(time: 0f, 
-          isInterval: true, 
+        atkStopwatchID = ChaosStopwatch.Begin(timeValue: 0f, 
+          useInterval: true, 
           intervalTime: 0.025f, 
-          maxCount: 6);
+          totalIntervals: 6);
           
         // The emitter is fetched only when cooldownReady, and FixedUpdate and OnExit use it under
         // the same check.
@@ -63,8 +63,8 @@ public partial class Player : Entity {
       if (swc == StopwatchState.Ready) {
       spawnPosition = parent.attackOriginTrans.position;
       
-      dropEmitter.Emit(emitCount: 2, position: spawnPosition, 
-        particleOverride: WaterDropEmitter.MedWaterExplosionLightOverride);
+      dropEmitter.Emit(particleCount: 2, position: spawnPosition, 
+        overrides: WaterDropEmitter.MedWaterExplosionLightOverride);
       
       // Each interval tick fires one bubble in a random direction inside the unit circle, so
       // trickle bubbles vary in speed and angle.
@@ -79,14 +79,14 @@ public partial class Player : Entity {
       if (cooldownReady) {
       spawnPosition = parent.attackOriginTrans.position;
       
-      dropEmitter.Emit(emitCount: 5, position: spawnPosition,
-        particleOverride: WaterDropEmitter.MedWaterExplosionLightOverride);
+      dropEmitter.Emit(particleCount: 5, position: spawnPosition,
+        overrides: WaterDropEmitter.MedWaterExplosionLightOverride);
         
       // The exit burst is six bubbles spaced evenly around a circle, rotated so one lines up with
       // the input vector.
       for (int i = 0; i < 6; i++) {
         CreateBubbleProjectile(Globals.GetRotatedCircleVector(
-          circleResolution: 6, circleIndex: i, basisVector: inputVector));
+          totalCount: 6, position: i, givenVector: inputVector));
       }      
       }
     }

@@ -34,8 +34,8 @@ public partial class Player : Entity {
       if (cooldownReady) {
         // The delay grows with remaining charges: 0 charges gives 1 s, 2 gives 1.5 s, 4 or more
         // caps at 2 s.
-        chainStopwatch.SetDelay(delay: 1 + Mathf.Min(1, cooldownRef.chargeCount * 0.25f), 
-          readyAtStart: true, startRunning: true);
+        chainStopwatch.SetDelay(newDelay: 1 + Mathf.Min(1, cooldownRef.chargeCount * 0.25f), 
+          stopCurrent: true, autoStart: true);
         
         // Orbs may have been destroyed since the last dash; drop those references before reading
         // the list's last entry.

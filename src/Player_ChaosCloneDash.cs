@@ -31,7 +31,7 @@ public partial class Player : Entity {
       // The dash attack spawns even without a charge; only the two clones need cooldownReady.
       CreateDashAttack();
       if (cooldownReady) {
-        Vector2 perpVector = inputVector.GetPerpendicular(drawFromLeft: true);
+        Vector2 perpVector = inputVector.GetPerpendicular(horizontal: true);
         // Clones fan out on both sides: input plus and minus its perpendicular, normalised, giving
         // roughly 45 degrees each way.
         CreateClone(perpVector);

@@ -83,7 +83,7 @@ public partial class Player : Entity {
       
       if (givenStart) {
         PoolManager.GetPoolItem<AnimEffect>("ChaosPortal").Play(effectPosition, "Depart",
-          rotation: new Vector3(0, 0, Random.Range(0, 360)));
+          localEulerAngles: new Vector3(0, 0, Random.Range(0, 360)));
         }
       else {
         PoolManager.GetPoolItem<AnimEffect>("ChaosPortal").Play(effectPosition, "Spawn");

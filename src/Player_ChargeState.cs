@@ -104,11 +104,11 @@ public partial class Player : Entity {
       parent.hud.castBar.StartCast(
         ChaosStopwatch.Begin(hitCount * timeBetweenHits), false);
       
-      int durationStopwatchID = ChaosStopwatch.Begin(time: 0, 
-        isInterval: true, intervalTime: timeBetweenHits, maxCount: hitCount);
+      int durationStopwatchID = ChaosStopwatch.Begin(timeValue: 0, 
+        useInterval: true, intervalTime: timeBetweenHits, totalIntervals: hitCount);
       
       // The skill button cannot cancel the charge during the first second.
-      int minimumStopwatchID = ChaosStopwatch.Begin(time: 1);
+      int minimumStopwatchID = ChaosStopwatch.Begin(timeValue: 1);
       
       skillIsActive = true;
       

@@ -14,11 +14,11 @@ public partial class Player : Entity {
       allowSelfTransition = true;
       allowRepeating = true;
       
-      SetAnimTimes(attackStart: 0.15f, attackContact: 0.2f, cancelTime: 0.3f, runTime: 0.6f);
+      SetAnimTimes(newStart: 0.15f, newHold: 0.2f, newExecute: 0.3f, newCancel: 0.6f);
       
-      InitChargeSkillSettings(chargeCount: 2, 
-        cooldown: 0f, 
-        skillData: skillData, 
+      InitChargeSkillSettings(maxCharges: 2, 
+        delayBetweenCharges: 0f, 
+        statData: skillData, 
         skillState: this);
     }
     

@@ -42,7 +42,7 @@ public partial class Player : Entity {
         currentEW.playSoundOnce = true;
         
         SoundManager.PlayAudioWithDistance("RockExplode", 
-          (Vector2)parent.transform.position, sprRange: 24, pitch: 1.1f);
+          (Vector2)parent.transform.position, maxDistFromListener: 24, overridePitch: 1.1f);
       }
     }
     

@@ -131,7 +131,7 @@ public partial class Player : Entity {
           CameraController.ShakeCamera(0.17f);
           PoolManager.GetPoolItem<RockBurstDirectionalEffect>("RockBurstDirectionalEffect").EmitSingle(
             RockDebrisType.Default, 5, parent.attackOriginTrans.position, null, 
-            rotation: ((Vector3)inputVector).GetRotationVector());
+            localEulerAngles: ((Vector3)inputVector).GetRotationVector());
         }
       }
       

@@ -13,6 +13,9 @@ public partial class Player : Entity
 
         public static int MaxSkillFlags = 8;
 
+        // Skill levels by name, for the skills that pick a level of their StatData per hit.
+        public const int skillLvOne = 1, skillLvTwo = 2, skillLvThree = 3, skillLvFour = 4;
+
         /// <summary>
         /// Checks run in priority order: a skill cancel first, then running on held input, then
         /// returning to the default state. Returns true once a state change was requested, so

@@ -17,7 +17,7 @@ public partial class Player : Entity {
 			currentEDP.lifeTime = 1.5f;
 			PoolManager.GetPoolItem<DashAirBurst>().Burst(currentEDP.transform.position + (Vector3)drillVector, drillVector);
 			PoolManager.GetPoolItem<RockBurstDirectionalEffect>("RockBurstDirectionalEffect")
-				.EmitSingle(RockDebrisType.Default, count:3, position: parent.attackOriginTrans.position + (Vector3)drillVector * 0.25f, rotation: Globals.GetRotationVector(drillVector));
+				.EmitSingle(RockDebrisType.Default, particleCount:3, position: parent.attackOriginTrans.position + (Vector3)drillVector * 0.25f, localEulerAngles: Globals.GetRotationVector(drillVector));
 		}
 		void CreateEarthDrill(bool givenEmp)
 		{

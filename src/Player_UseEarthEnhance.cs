@@ -38,14 +38,14 @@ public partial class Player : Entity {
 				currentEffect = PoolManager.GetPoolItem<ParticleEffect>("ReflectEffect");
 				currentEffect.followTransform = parent.transform;
 				currentEffect.reqFollowTrans = true;
-				currentEffect.Play(2f, psOverride: reflectEffectOverride);
+				currentEffect.Play(2f, overrides: reflectEffectOverride);
 				PoolManager.GetPoolItem<RockDebrisEmitter>()
 					.EmitSingle(9, currentPosition, RockMedDebrisEmitter.FloorExplosionOverrideR2);
 				PoolManager.GetPoolItem<RockDebrisEmitter>()
 					.EmitSingle(5, attackPosition, RockMedDebrisEmitter.CircleExplosionOverride);
 				PoolManager.GetPoolItem<DustEmitter>()
-					.EmitCircle(100, 0.5f, position: currentPosition);
-				SoundManager.PlayAudioWithDistance("ImpactEarthAlt", attackPosition, maxDistance: 24f);
+					.EmitCircle(100, 0.5f, emitPosition: currentPosition);
+				SoundManager.PlayAudioWithDistance("ImpactEarthAlt", attackPosition, maxDistFromListener: 24f);
 
 				// The empowered burst places 16 shots evenly on a 2-unit circle, each aimed along
 				// the tangent, so they fan outward in a ring.
@@ -92,7 +92,7 @@ public partial class Player : Entity {
 				PoolManager.GetPoolItem<ParticleEffect>("ReflectEffect")
 					.Emit(1, currentES.transform.position, shootEffectOverride);
 			}
-			SoundManager.PlayAudioWithDistance("EarthPebble", spawnPosition, pitchRange: SoundManager.StandardPitchRange);
+			SoundManager.PlayAudioWithDistance("EarthPebble", spawnPosition, overridePitch: SoundManager.StandardPitchRange);
 			PoolManager.GetPoolItem<RockBurstDirectionalEffect>()
 				.Emit(2, spawnPosition - Vector2.up);
 			PoolManager.GetPoolItem<FloorCrackEffect>()

@@ -62,16 +62,16 @@ public partial class Player : Entity {
 				return;
 
 			currentPosition = parent.transform.position;
-			SoundManager.PlayAudioWithDistance("StandardJump", currentPosition, maxDistance: 24f);
-			SoundManager.PlayAudioWithDistance("SummonRock", currentPosition, maxDistance: 24f);
+			SoundManager.PlayAudioWithDistance("StandardJump", currentPosition, maxDistFromListener: 24f);
+			SoundManager.PlayAudioWithDistance("SummonRock", currentPosition, maxDistFromListener: 24f);
 			PoolManager.GetPoolItem<ParticleEffect>("EarthJumpPlatformEmitter")
 				.Emit(1, currentPosition + Vector2.up * 0.5f);
 			PoolManager.GetPoolItem<RockMedDebrisEmitter>()
-				.EmitSingle(3, currentPosition + Vector2.up * 0.7f, speedRange: odPauseValue);
+				.EmitSingle(3, currentPosition + Vector2.up * 0.7f, delayTime: odPauseValue);
 			PoolManager.GetPoolItem<RockMedDebrisEmitter>()
 				.EmitSingle(2, currentPosition, RockDebrisEmitter.FloorExplosionOverride);
 			PoolManager.GetPoolItem<RockDebrisEmitter>()
-				.EmitSingle(2, currentPosition, speedRange: odPauseValue);
+				.EmitSingle(2, currentPosition, delayTime: odPauseValue);
 			PoolManager.GetPoolItem<RockDebrisEmitter>()
 				.EmitSingle(2, currentPosition, rockEmitterOverride);
 			PoolManager.GetPoolItem<FloorCrackEmitter>()

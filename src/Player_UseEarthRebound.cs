@@ -191,9 +191,9 @@ public partial class Player : Entity {
 			// Throws player
 			parent.throwScript.ThrowToTargetVector(Globals.GetLinecastVector(startPosition,
 				startPosition - inputVector * jumpRange, ChaosCollisions.layerAllWallAndObst) + inputVector * 0.5f);
-			SoundManager.PlayAudioWithDistance("StandardJump", startPosition, maxDistance: 24f);
+			SoundManager.PlayAudioWithDistance("StandardJump", startPosition, maxDistFromListener: 24f);
 			PoolManager.GetPoolItem<DustEmitter>()
-				.EmitCircle(50, 0.25f, position: startPosition + Vector2.up * 0.5f);
+				.EmitCircle(50, 0.25f, emitPosition: startPosition + Vector2.up * 0.5f);
 
 			// Set throw sim states
 			hasLanded = false;

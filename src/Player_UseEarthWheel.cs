@@ -37,7 +37,7 @@ public partial class Player : Entity {
 			for(int i = -spawnCount; i <= spawnCount; i++)
 				CreateEarthWheel(currentPosition, perpendVec, spawnRange * i);
 
-			PoolManager.GetPoolItem<DustEmitter>().EmitCircle(20, 0.25f, position: currentPosition);
+			PoolManager.GetPoolItem<DustEmitter>().EmitCircle(20, 0.25f, emitPosition: currentPosition);
 			SoundManager.PlayWithDistAndSPR("GroundSlam", currentPosition);
 			CameraController.ShakeCamera(0.5f);
 		}

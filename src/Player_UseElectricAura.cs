@@ -39,7 +39,7 @@ public partial class Player : Entity {
         void CreateElectricAura()
 		{
             // Parented to the sprite transform so the aura moves with the player.
-            ChaosInst<ElectricAura>(ElectricAura.Prefab, parent: parent.spriteRenderer.transform)
+            ChaosInst<ElectricAura>(ElectricAura.Prefab, parentTransform: parent.spriteRenderer.transform)
 				.Init(parent.skillCategory, skillID, buffDuration, IsEmpowered);
 		}
 	}

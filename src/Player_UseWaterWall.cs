@@ -26,7 +26,7 @@ public partial class Player
         {
             base.OnEnter();
 
-            inputVector = GetInputVector(top: true, bottom: true, left: true);
+            inputVector = GetInputVector(faceInputVector: true, useAimVector: true, ignoreZero: true);
 
             parent.anim.PlayDirectional(parent.isFacingRight ? parent.ForehandAnimStr : parent.BackhandAnimStr, -1, animStartTime);
 

@@ -274,7 +274,7 @@ public partial class Player
                     currentWB.anim.Play("IdleLarge", -1, 0f);
 
                     // The ball is mirrored when facing right in any direction other than forward.
-                    if (parent.isFacingRight && parent.facingDirection != FacingDirections.Forward)
+                    if (parent.isFacingRight && parent.facingDirection != FacingDirection.Down)
                         currentWB.transform.localScale = Globals.Vector3NegativeX;
                     #endregion
 

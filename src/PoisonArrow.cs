@@ -78,6 +78,6 @@ public class PoisonArrow : Projectile
         // Starts the emit sound again whenever the previous clip has finished, so it loops until
         // stopAudio is set.
         if (poisonEffectAudio == null || (poisonEffectAudio != null && !poisonEffectAudio.isPlaying))
-            poisonEffectAudio = SoundManager.PlayAudioWithDistance("PoisonEmit", transform: transform, pitch: SoundManager.StandardPitchRange);
+            poisonEffectAudio = SoundManager.PlayAudioWithDistance("PoisonEmit", originTrans: transform, overridePitch: SoundManager.StandardPitchRange);
     }
 }

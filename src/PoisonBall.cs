@@ -29,13 +29,13 @@ public class PoisonBall : Projectile
         // Offsets the effect a third of the move vector ahead; it is set in Start, after
         // moveVector is known.
         poisonEffect.followOffset = moveVector * 0.33f;
-        SoundManager.PlayAudioWithDistance("ImpactPoison", transform.position, pitch: SoundManager.StandardPitchRange);
+        SoundManager.PlayAudioWithDistance("ImpactPoison", transform.position, overridePitch: SoundManager.StandardPitchRange);
     }
 
     public override void ResetProjectile()
     {
         base.ResetProjectile();
 
-        SoundManager.PlayAudioWithDistance("ImpactPoison", transform.position, pitch: SoundManager.StandardPitchRange);
+        SoundManager.PlayAudioWithDistance("ImpactPoison", transform.position, overridePitch: SoundManager.StandardPitchRange);
     }
 }

@@ -122,7 +122,7 @@ public class PoisonBolasProjectile : Projectile
                 attackCompleted = true;
                 spriteObject.SetActive(false);
                 attackBox.collider.enabled = false;
-                PoolManager.GetPoolItem<LeafEmitter>("FallingLeafBurstEmitter").EmitSingle(pos: transform.position, maxEmitters: 10, leafColor: LeafEmitter.LeafColor.LightGreen);
+                PoolManager.GetPoolItem<LeafEmitter>("FallingLeafBurstEmitter").EmitSingle(position: transform.position, particleCount: 10, leafColor: LeafEmitter.LeafColor.LightGreen);
             }
 
             if (!resetStopwatch.IsRunning)
@@ -293,6 +293,6 @@ public class PoisonBolasProjectile : Projectile
     {
         // Restarts the spin sound whenever it is not playing.
         if (spinningAudioSource == null || !spinningAudioSource.isPlaying)
-            spinningAudioSource = SoundManager.PlayAudioWithDistance("StandardSpin", transform: transform);
+            spinningAudioSource = SoundManager.PlayAudioWithDistance("StandardSpin", originTrans: transform);
     }
 }

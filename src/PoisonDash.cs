@@ -19,7 +19,7 @@ public partial class Player {
                 // Empowered adds a second bomb six units ahead along the dash.
                 if (IsEmpowered) { CreatePoisonBomb(currentPosition + (inputVector * 6f)); }
                 "StandardThrow".PlayWithDistAndSPR(currentPosition);
-                PoolManager.GetPoolItem<LeafEmitter>("FallingLeafBurstEmitter").EmitSingle(7, parent.attackOriginTrans.position, colorSet: LeafEmitter.LeafColor.Green);
+                PoolManager.GetPoolItem<LeafEmitter>("FallingLeafBurstEmitter").EmitSingle(7, parent.attackOriginTrans.position, leafColor: LeafEmitter.LeafColor.Green);
 			}
         }
 

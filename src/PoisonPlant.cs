@@ -99,7 +99,7 @@ public class PoisonPlant : Enemy
             parent.closestTargetInfo = Entity.GetClosestTarget(parent.targetGroup,
                                                                 parent.transform.position,
                                                                 parent.attackRadius,
-                                                                lineOfSightLayerMask: parent.lineOfSightLayerMask);
+                                                                LOSLayerMask: parent.lineOfSightLayerMask);
             if (parent.closestTargetInfo != null &&
                 parent.closestTargetInfo.hurtBoxTransform != null)
             {

@@ -31,7 +31,7 @@ public class ResurrectItem : Item {
 
     public virtual void FindOtherPlayer() {
         this.otherPlayer = null;
-        List<Player> list = GameController.activePlayers;
+        Player[] list = GameController.activePlayers;
         foreach (Player player in list) {
             // The first living player other than the holder is the target; anyone in the "Dead"
             // state is skipped.

@@ -249,12 +249,12 @@ public class Room : MonoBehaviour, ISerializationCallbackReceiver
         // Global decoration pass 0 runs before enemies and room props; pass 1 runs after them.
         Decorator.DecorateByTileSet(tileSetName, tileGrid, DecorationMode.Global, this, 0);
 
-        EnemyDecorator.InitializeDecorator();
+        LevelGenerator.EnemyDecorator.InitializeDecorator();
 
         if (type != RoomType.Hallway)
         {
             if (randomEnemies)
-                EnemyDecorator.Decorate(tileGrid, this);
+                LevelGenerator.EnemyDecorator.Decorate(tileGrid, this);
 
             if (randomInteractables)
                 Decorator.DecorateByTileSet(tileSetName, tileGrid, DecorationMode.Room, this);

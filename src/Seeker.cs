@@ -140,7 +140,7 @@ public class Seeker : Entity
             
             durationBar = Globals.ChaosInst<CastBar>(CastBar.Prefab, null);
             durationBar.parentTrans = transform;
-            durationBar.SetBarDimensions(lMin: 0.46F, lMax: 0.54F, bMin: 0.44F, bMax: 0.45F);
+            durationBar.SetBarDimensions(xMin: 0.46F, xMax: 0.54F, yMin: 0.44F, yMax: 0.45F);
             durationBar.StartCast(durationStopwatch.ID, false);
         }
     }

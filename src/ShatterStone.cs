@@ -79,7 +79,7 @@ public class ShatterStone : MonoBehaviour
         EarthBurst burst = EarthBurst.CreateBurst(shatterPosition, attack.atkInfo, burstScale);
         burst.attack.knockbackOverwriteVector = attack.knockbackOverwriteVector;
         burst.gameObject.AddComponent<NegateProjectiles>();
-        PoolManager.GetPoolItem<DustEmitter>().EmitCircle(DustEmitter.DefaultOutburstAmount, xPosOverride: originPosition);
+        PoolManager.GetPoolItem<DustEmitter>().EmitCircle(DustEmitter.DefaultOutburstAmount, emitPosition: originPosition);
         SoundManager.PlayWithDistAndSPR("ShatterStone", shatterPosition, 1);
         CameraController.ShakeCamera();
         BreakStone();

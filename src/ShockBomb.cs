@@ -78,7 +78,7 @@ public class ShockBomb : MonoBehaviour
 
         //Lightning Field
         currentLF = PoolManager.GetPoolItem<ParticleEffect>("LightningField");
-        currentLF.Play(objRadius: 10f, objPosition: currentPosition);
+        currentLF.Play(emissionRate: 10f, position: currentPosition);
         lfOverride = new ParticleSystemOverride { simulationSpace = ParticleSystemSimulationSpace.Local, radius = 0.25f };
 
         delayStopwatchID = ChaosStopwatch.Begin(delayTime);
@@ -133,7 +133,7 @@ public class ShockBomb : MonoBehaviour
 
             if (currentLF != null)
             {
-                currentLF.Emit(objCount: 3, objPosition: currentPosition, overrides: lfOverride);
+                currentLF.Emit(particleCount: 3, position: currentPosition, overrides: lfOverride);
             }
 
             if (playAudio)

@@ -233,7 +233,7 @@ public class ShockBurstOrb : MonoBehaviour
                 anim.Play("TargetMorph", -1, 0f);
 
                 currentPosition = transform.position;
-                PoolManager.GetPoolItem<DustEmitter>().EmitCircle(30, 0.15f, startPosition: currentPosition + Vector2.down);
+                PoolManager.GetPoolItem<DustEmitter>().EmitCircle(30, 0.15f, emitPosition: currentPosition + Vector2.down);
                 PoolManager.GetPoolItem<ParticleEffect>("MetalSparkEmitter").Emit(4, currentPosition);
                 SoundManager.PlayWithDistAndSPR("MetalClang", currentPosition, 1.2f);
             }

@@ -172,7 +172,7 @@ public class ShockLace : MonoBehaviour {
 
     //For creating particle effects.
     void CreateParticleEffect(Vector2 givenPosition, int givenCount = 3) {
-        PoolManager.GetPoolItem<ParticleEffect>("LightningField").Emit(givenCount, givenPosition, lfOverride, emitOffsetRange: 0);
+        PoolManager.GetPoolItem<ParticleEffect>("LightningField").Emit(givenCount, givenPosition, lfOverride, sortYOffset: 0);
     }
 
     /// <summary>

@@ -36,7 +36,7 @@ public class ShockNetOrb : ThrownItem {
         attackStopwatchID = ChaosStopwatch.Begin(GetFlightTime + initDelay);
 
         //Play sound
-        SoundManager.PlayAudioWithDistance("StaticCrackle", transform.position, pitch: SoundManager.StandardPitchRange);
+        SoundManager.PlayAudioWithDistance("StaticCrackle", transform.position, overridePitch: SoundManager.StandardPitchRange);
     }
 
     public override void Update() {

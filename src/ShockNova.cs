@@ -85,7 +85,7 @@ public class ShockNova : MonoBehaviour {
         lightningField = PoolManager.GetPoolItem<ParticleEffect>("LightningField");
         lightningField.Play(shockRadius * 4f, transform.position, new ParticleSystemOverride() {
             radius = shockRadius
-        }, useRadius: true);
+        });
     }
 
 
@@ -185,11 +185,11 @@ public class ShockNova : MonoBehaviour {
             }
 
             if (playAudio) {
-                SoundManager.PlayAudioWithDistance("BallLightningEnd", transform.position, pitchRange: SoundManager.StandardPitchRange);
+                SoundManager.PlayAudioWithDistance("BallLightningEnd", transform.position, overridePitch: SoundManager.StandardPitchRange);
             }
         } else { //Otherwise, it's a buildup effect.
             if (playAudio) {
-                SoundManager.PlayAudioWithDistance("BallLightningLoop", transform.position, pitchRange: 1.2f);
+                SoundManager.PlayAudioWithDistance("BallLightningLoop", transform.position, overridePitch: 1.2f);
             }
         }
     }
@@ -197,6 +197,6 @@ public class ShockNova : MonoBehaviour {
 
     void CreateTrail(Vector2 givenStart, Vector2 givenEnd, bool useInnerColor = false) {
         PoolManager.GetPoolItem<SectionedTrailEmitter>("LightningLine").Emit(
-            givenStart, givenEnd, -1, frameLerp: false, givenColor: useInnerColor ? particleColorInner : particleColor, sortingLayer: "Shadow"); //Create trail of a line between them.
+            givenStart, givenEnd, -1, emitEveryOther: false, startColor: useInnerColor ? particleColorInner : particleColor, sortingLayer: "Shadow"); //Create trail of a line between them.
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Chaos;
 using Chaos.ListExtensions;
+using Chaos.ArrayExtensions;
 
 /// <summary>
 /// Trades a shuffler token or a random skill for a shuffle of five face-down skill cards, of which

@@ -335,7 +335,7 @@ public class SkillStoreItem : StoreItem
 			costStat.Initialize(LootManager.GetPrice(skillID), true);
 			costStat.AddMod(StoreItem.SaleMod);
 			topText.text = TextManager.GetUIText("storeItem-sale");
-			topText.color = StoreItem.saleColor;
+			topText.color = saleColor;
 		}
 		else
 		{

@@ -51,7 +51,7 @@ public class SlicingBarrageField : MonoBehaviour {
                         break;
                     case StopwatchState.Ready:
                         atkCollider.enabled = true;
-                        PoolManager.GetPoolItem<DustEmitter>().EmitCircle(20, 0.25f, centerPos: transform.position);
+                        PoolManager.GetPoolItem<DustEmitter>().EmitCircle(20, 0.25f, emitPosition: transform.position);
                         SoundManager.PlayWithDistAndSPR("MetalSlash", transform.position, 1f); //Play an audio!
                         break;
                     case StopwatchState.Done: //Attack is completed

@@ -17,6 +17,7 @@ public class SpellBookUI : MonoBehaviour
 		Info,
 		Tab,
 		Player,
+		None,
 	}
 
 	public enum SkillEquipType
@@ -1390,7 +1391,7 @@ public class SpellBookUI : MonoBehaviour
 	{
 		// No direction output
 		// Earlier nav inputs are allowed
-		if (givenInputDir == InputDirection.Neutral)
+		if (givenInputDir == InputDirection.None)
 		{
 			// Releasing the direction clears both timers, so the next press moves at once and
 			// counts again as a first move.

@@ -173,7 +173,7 @@ public class Spider : Enemy
 
         public override void Update()
         {
-            this.parent.closestTargetInfo = Entity.GetClosestTarget(this.parent.targetGroup, this.parent.transform.position);
+            this.parent.closestTargetInfo = Entity.GetClosestTarget(this.parent.targetGroup, this.parent.transform.position, float.MaxValue);
             if (this.parent.closestTargetInfo != null)
             {
                 FacingDirection prevFacingDir = this.parent.facingDirection;

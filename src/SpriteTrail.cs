@@ -83,11 +83,11 @@ public class SpriteTrail : MonoBehaviour {
 		// sampling rate follows trailInterval and not the frame rate.
 		if (ChaosStopwatch.Check(trailIntervalStopwatchID)) {
 			trailIntervalStopwatchID = ChaosStopwatch.Begin(
-				delay: trailInterval,
-				isRealTime: false,
-				t: 0f,
-				fadeIn: 0,
-				fadeOut: 0
+				timeValue: trailInterval,
+				useInterval: false,
+				intervalTime: 0f,
+				totalIntervals: 0,
+				startingCharges: 0
 			);
 			trailLocations.Enqueue(new SpriteTrailSnapshot(
 				newPos: spriteRenderer.transform.position,

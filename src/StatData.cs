@@ -1,4 +1,5 @@
 using System;
+using Chaos.DictionaryExtensions;
 using UnityEngine;
 using System.Collections.Generic;
 

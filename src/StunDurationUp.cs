@@ -24,6 +24,6 @@ public class StunDurationUp : Item
     private void SetModStatus(bool givenStatus)
     {
         // The same call with false removes the modifier, so Activate and Deactivate stay paired.
-        StatManager.ModifyAllStatData(stunMod, parentSkillCategory, nameof(StatManager.hitStunDurationModifier), IgnoreStatusConditional, givenStatus);
+        StatManager.ModifyAllStatData(stunMod, parentSkillCategory, StatData.stunDurStr, IgnoreStatusConditional, givenStatus);
     }
 }

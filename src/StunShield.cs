@@ -48,7 +48,7 @@ public class StunShield : OnTakeDamageItem
         parentPlayer.StartCoroutine(StartCooldownTimer());
         Vector2 originPos = parentPlayer.attackOriginTrans.position;
         // The burst has no parent so it stays where it spawned; it can't be parried.
-        Globals.ChaosInst<StunBurst>(StunBurst.Prefab, null, originPos).attack.SetAttackInfo(parentSkillCategory, ID, 1, isParriable: false);
+        Globals.ChaosInst<StunBurst>(StunBurst.Prefab, null, originPos).attack.SetAttackInfo(parentSkillCategory, ID, 1, newIsUltimate: false);
         ParticleEffect effect = PoolManager.GetPoolItem<ParticleEffect>("SparkleAura");
         effect.Emit(7, originPos);
         effect.Emit(3, originPos + Random.insideUnitCircle * 2f);

@@ -183,7 +183,7 @@ public class Summoner : Mage
 
         public override void SummonEnemy(Vector2 givenPosition)
         {
-            SoundManager.PlayAudioWithDistance("StandardThrow", givenPosition, distance: 24f);
+            SoundManager.PlayAudioWithDistance("StandardThrow", givenPosition, maxDistFromListener: 24f);
 
             // The seeker spawns at the summoner and is thrown toward the chosen point, unlike
             // minions that appear at it.

@@ -226,7 +226,7 @@ public class SuperBlob : Blob {
     public override void Start() {
         base.Start();
 
-        animSpeedHandler.Modify(animSpeedMod);
+        animSpeedHandler.Modify(animSpeedMod, true);
         // The container is a sibling of the slime rather than a child, so destroying the slime
         // does not take its child blobs with it.
         childBlobContainer = new GameObject("SuperBlobChildren").transform;

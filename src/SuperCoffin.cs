@@ -54,7 +54,7 @@ public class SuperCoffin : MiniBoss {
 
     public override void StartAura() {
         auraEmitter.Play(2f, transform.position, spriteRenderer.transform);
-        auraEmitter.followScript.followOffset = Vector3.up;
+        auraEmitter.followOffset = Vector3.up;
     }
 
     /// <summary>

@@ -230,7 +230,7 @@ public class SuperKnight : MiniBoss {
 			parent.movement.EndMovement();
 			CameraController.ShakeCamera(1, false);
 			EmitDustBurst(parent.transform.position, targetVector, 50, 50);
-			SoundManager.PlayAudioWithDistance("GroundSlam", parent.transform.position, SoundManager.StandardPitchRange);
+			SoundManager.PlayAudioWithDistance("GroundSlam", parent.transform.position, overridePitch: SoundManager.StandardPitchRange);
 
 			// The second lunge fires only while a target still exists within 1.25 times the
 			// activation radius; re-entering this state runs OnEnter with the repeat timings.

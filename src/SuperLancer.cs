@@ -248,7 +248,7 @@ public class SuperLancer : MiniBoss {
 			jumpLocation = parent.transform.position;
 			PoolManager.GetPoolItem<ParticleEffect>("FloorCrater").Emit(1, jumpLocation);
 			PoolManager.GetPoolItem<DustEmitter>().EmitCircle(100, 0.25f, -1, -1, jumpLocation);
-			SoundManager.PlayAudioWithDistance("GroundSlam", jumpLocation, SoundManager.StandardPitchRange);
+			SoundManager.PlayAudioWithDistance("GroundSlam", jumpLocation, overridePitch: SoundManager.StandardPitchRange);
 			parent.AllowHurtState();
 
 			CameraController.ShakeCamera(0.5f, false);

@@ -28,7 +28,7 @@ public class SuperMage : MiniBoss
 		public override void ExitTransition()
 		{
 			// Go instantly in case there is an obstacle 
-			Enemy.IEnemyTargetStateInfo possibleTargetInfo = parent.UpdateTargetInfo(-1f, false);
+			TargetInfo possibleTargetInfo = parent.UpdateTargetInfo(-1f, false);
 
 			if (possibleTargetInfo != null)
 			{
@@ -282,7 +282,7 @@ public class SuperMage : MiniBoss
 			if (base.CreateAllProjectiles())
 			{
 				// Area Of Effect
-				DustEmitter.GetInstance().EmitCircle(140, 0.05f, -1f, -1f, parent.transform.position);
+				PoolManager.GetPoolItem<DustEmitter>().EmitCircle(140, 0.05f, -1f, -1f, parent.transform.position);
 				return true;
 			}
 			return false;

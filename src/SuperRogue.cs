@@ -213,7 +213,7 @@ public class SuperRogue : MiniBoss
             // cloneCount 4, spawnCount is 12 and slots i = 0, 3, 6, 9 are taken.
             for (int i = 0; i < spawnCount; i = i + circles)
             {
-                spawnPosition = parent.myOrigin + (Globals.GetCirclePositionVector(spawnCount, (i + startIndex)) * 10.0f);
+                spawnPosition = (Vector2)parent.myOrigin + (Globals.GetCirclePositionVector(spawnCount, (i + startIndex)) * 10.0f);
                 // Each point is pulled back along a linecast from the origin so no clone or boss
                 // lands inside a wall or obstacle.
                 spawnPosition = Globals.GetLinecastVector(parent.myOrigin, spawnPosition, ChaosCollisions.layerAllWallAndObst);
@@ -253,7 +253,7 @@ public class SuperRogue : MiniBoss
             if (status)
             {
                 parent.auraEmitter.Stop();
-                parent.auraEmitter.Clear();
+                parent.auraEmitter.ClearAll();
             }
 
             else

@@ -176,7 +176,7 @@ public class SuperSummoner : MiniBoss
                 Vector3 angleVec = Globals.GetRotationVector(-targetVector);
                 float angle = angleVec.z;
 
-                theDE.EmitDirBurst(num, angle, emitPos: parent.transform.position);
+                theDE.EmitDirBurst(num, angle, emitPosition: parent.transform.position);
             }
 
             else if (
@@ -263,7 +263,7 @@ public class SuperSummoner : MiniBoss
 
                 // Forced reset to the default state so an orb already attacking takes the new
                 // queued attack.
-                currentOC.fsm.ChangeState(currentOC.fsm.defaultStateName, forceChange: true);
+                currentOC.fsm.ChangeState(currentOC.fsm.defaultStateName, allowSelfTransition: true);
                 currentOC.QueueAttackState(targetVector, true);
 
                 // Linecast from the middle point keeps each orb on this side of any wall.
@@ -293,7 +293,7 @@ public class SuperSummoner : MiniBoss
 
                 CreatePortalEffect(currentOC);
 
-                currentOC.fsm.ChangeState(currentOC.fsm.defaultStateName, forceChange: true);
+                currentOC.fsm.ChangeState(currentOC.fsm.defaultStateName, allowSelfTransition: true);
 
                 // Recalled orbs are spread evenly on a circle of radius 6 around the boss, clipped
                 // at walls.
@@ -610,7 +610,7 @@ public class SuperSummoner : MiniBoss
                 Vector3 angleVec = Globals.GetRotationVector(-targetVector);
                 float angle = angleVec.z;
 
-                theDE.EmitDirBurst(num, angle, emitPos: parent.transform.position);
+                theDE.EmitDirBurst(num, angle, emitPosition: parent.transform.position);
 
                 CameraController.ShakeCamera();
 

@@ -8,6 +8,9 @@ public class SyncedNumVarStat : NumVarStat
     public SyncedNumVarStat() : base(0f) { }
     public SyncedNumVarStat(float newBaseVal) : base(newBaseVal) { }
 
-    //Setting it only re-syncs to the modified value and announces the change
-    public override float CurrentValue { get { return ModifiedValue; } set { base.CurrentValue = ModifiedValue; } }
+    //While true the current value follows the modified value; false lets the current value be set on its own
+    public bool syncCurrentToModMax = true;
+
+    //Setting it (while synced) only re-syncs to the modified value and announces the change
+    public override float CurrentValue { get { return syncCurrentToModMax ? ModifiedValue : base.CurrentValue; } set { base.CurrentValue = syncCurrentToModMax ? ModifiedValue : value; } }
 }

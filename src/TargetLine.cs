@@ -171,6 +171,14 @@ public class TargetLine : MonoBehaviour {
         }
         lineVisible = status;
     }
+
+    /// <summary>
+    /// Aims the line along the given vector at once, before the next LateUpdate turns it.
+    /// </summary>
+    public void PointTowards(Vector2 givenVector) {
+        aimVector = givenVector;
+        transform.localEulerAngles = Globals.GetRotationVector(givenVector);
+    }
     
     /// <summary>
     /// Rebuilds the mask from walls and obstacles each call, so earlier destructible or enemy bits

@@ -32,7 +32,7 @@ public partial class Player : Entity {
           atkStartPos = parent.attackOriginTrans.position;
 
           base.ExecuteSkill();
-          currentAtk = this.ChaosInst(Attack.CirclePrefab, atkStartPos, Globals.GetRotationQuaternion(inputVector));
+          currentAtk = this.ChaosInst<Attack>(Attack.CirclePrefab, atkStartPos, Globals.GetRotationQuaternion(inputVector));
           currentAtk.SetAttackInfo(parent.skillCategory, skillID, currentLevel, isUltimate);
 
           // Unsubscribing first keeps the handler attached exactly once, even if this attack

@@ -101,14 +101,14 @@ public class ThrownBoulder : ThrownItem {
 
         //Debris Related
         PoolManager.GetPoolItem<RockMedDebrisEmitter>().EmitSingle(10, landPosition, RockMedDebrisEmitter.FloorExplosionOverrideR1);
-        PoolManager.GetPoolItem<DustEmitter>().EmitCircle(100, 1.5f, position: landPosition);
+        PoolManager.GetPoolItem<DustEmitter>().EmitCircle(100, 1.5f, emitPosition: landPosition);
         PoolManager.GetPoolItem<FloorCrackEffect>().Crack(landPosition, 0, 0.75f, 0.5f, FloorCrackEffectType.Default);
 
         //Larger Crater
         PoolManager.GetPoolItem<ParticleEffect>("FloorCrater").Emit(1, landPosition);
 
         //Sound
-        SoundManager.PlayAudioWithDistance("EarthExplosion", landPosition, pitch: SoundManager.StandardPitchRange);
+        SoundManager.PlayAudioWithDistance("EarthExplosion", landPosition, overridePitch: SoundManager.StandardPitchRange);
 
         //Shake Camera
         CameraController.ShakeCamera(1);

@@ -107,15 +107,15 @@ public class ThrownCoffinBlock : ThrownItem {
         //Burst Effect
         Vector2 currentPosition = transform.position;
 
-        PoolManager.GetPoolItem<DustEmitter>().EmitCircle(80, 1, position: currentPosition);
+        PoolManager.GetPoolItem<DustEmitter>().EmitCircle(80, 1, emitPosition: currentPosition);
         PoolManager.GetPoolItem<ParticleEffect>("FloorCraterSmall").Emit(1, currentPosition);
-        SoundManager.PlayAudioWithDistance("EarthExplosion", currentPosition, pitch: SoundManager.StandardPitchRange);
+        SoundManager.PlayAudioWithDistance("EarthExplosion", currentPosition, overridePitch: SoundManager.StandardPitchRange);
         // Five debris bursts stacked upward: i=1 emits 4 at height 6.5, falling to 0 at height 2.5
         // for i=5.
         for (int i = 1; i <= 5; i++) {
             Vector2 randomPosition = currentPosition +
                     (Vector2.up * (2.5f + (5 - i)));
-            PoolManager.GetPoolItem<RockMedDebrisEmitter>().EmitSingle(0, 5 - i, randomPosition, RockMedDebrisEmitter.SmallCircleSlowExplosionOverride);
+            PoolManager.GetPoolItem<RockMedDebrisEmitter>().EmitSingle(0, 5 - i, randomPosition, RockDebrisEmitter.SmallCircleSlowExplosionOverride);
         }
         // i takes -1 and 1 for left and right; j sets offsets 0.75 and 1.5 with 2 and 1 emits.
         for (int i = -1; i <= 1; i += 2) {

@@ -130,7 +130,7 @@ public class ThrownItem : MonoBehaviour
         targetPosition = transform.position;
         heightOffsetPosition = transform.position;
 
-        ignoreFallMod = new BoolVarStatMod(name + "thrownItem", true, VarModType.Override);
+        ignoreFallMod = new BoolVarStatMod(name + "thrownItem", true, Globals.varStatDefaultPriority, VarStatModType.Override);
     }
 
     public virtual void Start()

@@ -65,7 +65,7 @@ public class ThunderArcher : Archer
                 currentLF = PoolManager.GetPoolItem<ParticleEffect>("LightningField");
                 // The field is parented to the given transform with local simulation, so it
                 // follows the archer.
-                currentLF.Play(givenCount, givenTrans.position, lfOverride, setParent: givenTrans);
+                currentLF.Play(givenCount, givenTrans.position, lfOverride, followTransform: givenTrans);
             }
         }
 
@@ -143,7 +143,7 @@ public class ThunderArcher : Archer
             SoundManager.PlayWithDistAndSPR("BallLightningEnd", currentProjectile.transform.position, 1.2f);
 
             ParticleEffect heRef = PoolManager.GetPoolItem<ParticleEffect>("LightningHitEffect");
-            heRef.Emit(emitCount: 5, emitPosition: currentProjectile.transform.position, psOverride: LightningAuraEffect.SmallMedAuraOverride, setParent: null);
+            heRef.Emit(particleCount: 5, position: currentProjectile.transform.position, overrides: LightningAuraEffect.SmallMedAuraOverride, followTransform: null);
         }
     }
 
@@ -220,7 +220,7 @@ public class ThunderArcher : Archer
 
         private ThunderAnchor CreateThunderAnchor(Vector2 givenPosition, Vector2 givenVector)
         {
-            currentTA = this.ChaosInst(ThunderAnchor.Prefab, givenPosition + (givenVector * .25f)) as ThunderAnchor;
+            currentTA = this.ChaosInst<ThunderAnchor>(ThunderAnchor.Prefab, givenPosition + (givenVector * .25f)) as ThunderAnchor;
             currentTA.lifeTime = 4;
             currentTA.SetSkillInfo(parent.skillCategory, skillID);
             currentTA.positionOffset = -givenVector * 0.75f;
@@ -307,7 +307,7 @@ public class ThunderArcher : Archer
 
         private void CreateLightWarning(Vector2 givenStart, Vector2 givenEnd)
         {
-            (this.ChaosInst(LightningWarning.Prefab, givenStart) as LightningWarning).Init(givenStart, givenEnd, windupTime * 0.75f);
+            (this.ChaosInst<LightningWarning>(LightningWarning.Prefab, givenStart) as LightningWarning).Init(givenStart, givenEnd, windupTime * 0.75f);
             SoundManager.PlayWithDistAndSPR("StaticCrackle", givenStart);
         }
 

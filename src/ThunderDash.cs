@@ -44,7 +44,7 @@ public partial class Player : Entity {
       // position.
       yield return Globals.waitForQuarter;
 
-      currentLS = this.ChaosInst(LightningStrike.Prefab, givenPosition);
+      currentLS = this.ChaosInst<LightningStrike>(LightningStrike.Prefab, givenPosition);
       currentLS.attack.SetAttackInfo(parent.skillCategory, skillID, currentLevel);
       currentLS.spawnLightningBurst = true;
       currentLS.lightningBurstScale = burstRadius;

@@ -90,7 +90,7 @@ public class ThunderFanBall : Projectile
     {
         // Spawned unparented, one unit out from the ball along givenVector, travelling outward at
         // full speed with no slowdown.
-        currentFP = Globals.ChaosInst<ThunderFanProjectile>(ThunderFanProjectile.Prefab, null, (Vector3) (Vector2) transform.position + givenVector);
+        currentFP = Globals.ChaosInst<ThunderFanProjectile>(ThunderFanProjectile.Prefab, null, (Vector3) (Vector2) transform.position + (Vector3)givenVector);
         currentFP.parentEntity = parentEntity;
         currentFP.parentObject = parentObject;
         currentFP.attackBox.SetAttackInfo(shootAtkInfo, -1);

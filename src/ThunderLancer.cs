@@ -396,7 +396,7 @@ public class ThunderLancer : Lancer
 				case StopwatchState.Ready:
 					// Each strike lands at a random point within one unit of the locked target
 					// position.
-					CreateGroundShock(parent.transform.position.ToVector2() + lanceOffset, targetPosition + Random.insideUnitCircle);
+					CreateGroundShock(parent.transform.position.ToVector2() + (Vector2)lanceOffset, targetPosition + Random.insideUnitCircle);
 					break;
 				case StopwatchState.Done:
 					DeactivatePowerUpEffect(false);

@@ -284,8 +284,8 @@ public class ThunderRogue : Rogue
 			currentLF = PoolManager.GetPoolItem<ParticleEffect>("LightningField");
 			// The field follows the hurt box and lasts up to 20 s longer; DeactivatePowerUpEffect
 			// stops it when the throw happens.
-			currentLF.Play(addedLifetime: 20f, startPosition: parent.hurtBoxTransform.position, 
-				overrides: lfOverride, targetID: parent.hurtBoxTransform, positionType: 0);
+			currentLF.Play(playTime: 20f, position: parent.hurtBoxTransform.position, 
+				overrides: lfOverride, followTransform: parent.hurtBoxTransform);
 			
 			parent.targetLine.aimVector = targetVector;
 			parent.targetLine.maxRange = 14f;

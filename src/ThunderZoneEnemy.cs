@@ -12,8 +12,8 @@ public class ThunderZoneEnemy : ZoneEnemy
 		base.InitFSM();
 		// "Fall" is added here alongside the attack state, while "Hurt" swaps out the base hurt
 		// state, so it replaces rather than duplicates that state name.
-		this.fsm.AddState(new ThunderZoneEnemy.ThunderZoneAttackState("Attack", this.fsm, this), false);
-		this.fsm.AddState(new Enemy.EnemyFallState("Fall", this.fsm, this), false);
+		this.fsm.AddState(new ThunderZoneEnemy.ThunderZoneAttackState("Attack", this.fsm, this));
+		this.fsm.AddState(new Enemy.EnemyFallState("Fall", this.fsm, this));
 		this.fsm.ReplaceState(new ThunderZoneEnemy.ThunderZoneHurtState("Hurt", this.fsm, this));
 	}
 

@@ -40,7 +40,8 @@ public class Tile {
         Floor,
         Wall,
         Impassable,
-        Pit //not sure about this one
+        Pit, //not sure about this one
+        Blocked
     }
 
     public TerrainType terrain;

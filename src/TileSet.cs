@@ -553,7 +553,7 @@ public class TileSet {
 	/// continue.
 	/// </summary>
 	public int PitOverrideToTileSetID(int tileRow, int tileCol, TileGrid tileGrid) {
-		if (this.pitOverrideTiles == null || this.pitOverrideTiles.Length == 0 || tileGrid[tileRow, tileCol].pitOverrideType == PitOverride.PitOverrideType.None) {
+		if (this.pitOverrideTiles == null || this.pitOverrideTiles.Length == 0 || tileGrid[tileRow, tileCol].pitOverrideType == Tile.FloorType.None) {
 			return -1;
 		}
 

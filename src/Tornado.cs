@@ -71,7 +71,7 @@ public class Tornado : MonoBehaviour
             return;
         }
 
-        switch(ChaosStopwatch.CheckInterval(hitStopwatchID, restart: true))
+        switch(ChaosStopwatch.CheckInterval(hitStopwatchID, getCharge: true))
         {
             case StopwatchState.Running:
 

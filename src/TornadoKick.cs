@@ -82,7 +82,7 @@ public class TornadoKick : MonoBehaviour
             return;
         }
 
-        switch(ChaosStopwatch.CheckInterval(hitStopwatchID, restart: true))
+        switch(ChaosStopwatch.CheckInterval(hitStopwatchID, getCharge: true))
         {
             case StopwatchState.Running:
 

@@ -82,7 +82,7 @@ public class TornadoKickBase : MonoBehaviour
 
         if (targetHit)
         {
-            switch (ChaosStopwatch.CheckInterval(hitStopwatchID, restart: true))
+            switch (ChaosStopwatch.CheckInterval(hitStopwatchID, getCharge: true))
             {
                 case StopwatchState.Running:
 
@@ -131,7 +131,7 @@ public class TornadoKickBase : MonoBehaviour
         if(!audioStopwatch.IsRunning)
         {
             audioStopwatch.IsRunning = true;
-            SoundManager.PlayAudioWithDistance("WindCircle", transform.position, pitchOverride: Random.Range(0.75f, 0.9f));
+            SoundManager.PlayAudioWithDistance("WindCircle", transform.position, overridePitch: Random.Range(0.75f, 0.9f));
         }
     }
 

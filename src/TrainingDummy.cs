@@ -43,10 +43,10 @@ public class TrainingDummy : Enemy
 	{
 		this.fsm = new FSM();
 		this.fsm.defaultStateName = "Idle";
-		this.fsm.AddState(new TrainingDummy.IdleState("Idle", this.fsm, this), false);
-		this.fsm.AddState(new Enemy.EnemyFrozenState("Frozen", this.fsm, this), false);
-		this.fsm.AddState(new TrainingDummy.TrainingDummyHurtState("Hurt", this.fsm, this), false);
-		this.fsm.AddState(new TrainingDummy.TrainingDummyFallState("Fall", this.fsm, this), false);
+		this.fsm.AddState(new TrainingDummy.IdleState("Idle", this.fsm, this));
+		this.fsm.AddState(new Enemy.EnemyFrozenState("Frozen", this.fsm, this));
+		this.fsm.AddState(new TrainingDummy.TrainingDummyHurtState("Hurt", this.fsm, this));
+		this.fsm.AddState(new TrainingDummy.TrainingDummyFallState("Fall", this.fsm, this));
 		this.fsm.ChangeState(this.fsm.defaultStateName, false);
 	}
 

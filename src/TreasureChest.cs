@@ -60,7 +60,7 @@ public class TreasureChest : Destructible
                 if (Random.value < partyChance)
                 {
                     Destroy(gameObject);
-                    Globals.ChaosInst<TreasureChestParty>(prefabPath: TreasureChestParty.Prefab, parent: transform.parent, spawnPos: transform.position);
+                    Globals.ChaosInst<TreasureChestParty>(givenPrefab: TreasureChestParty.Prefab, parentTransform: transform.parent, givenPosition: transform.position);
                     return;
                 }
 
@@ -68,7 +68,7 @@ public class TreasureChest : Destructible
                 if (Random.value < elementalChance)
                 {
                     Destroy(gameObject);
-                    Globals.ChaosInst<TreasureChestElemental>(prefabPath: TreasureChestElemental.Prefab, parent: transform.parent, spawnPos: transform.position);
+                    Globals.ChaosInst<TreasureChestElemental>(givenPrefab: TreasureChestElemental.Prefab, parentTransform: transform.parent, givenPosition: transform.position);
                     return;
                 }
             }
@@ -105,7 +105,7 @@ public class TreasureChest : Destructible
         else
         {
             anim.Play("Spawning" + chestType, -1, 0f);
-            SoundManager.PlayAudioWithDistance("StandardChestSpawn", transform.position, range: 24f);
+            SoundManager.PlayAudioWithDistance("StandardChestSpawn", transform.position, maxDistFromListener: 24f);
         }
 
      if (compassTrigger == null)
@@ -181,7 +181,7 @@ public class TreasureChest : Destructible
         // The confetti and sound come from 1.2 units above the loot spot.
         spawnLocation.y += 1.2f;
         PoolManager.GetPoolItem<ConfettiEffect>().EmitSingle(50, spawnLocation);
-        SoundManager.PlayAudioWithDistance("StandardChestOpen", spawnLocation, range: 24f);
+        SoundManager.PlayAudioWithDistance("StandardChestOpen", spawnLocation, maxDistFromListener: 24f);
     }
 
     public void PlaySpawnEffect()

@@ -138,7 +138,7 @@ public class TremorLance : MonoBehaviour
 
         PoolManager.GetPoolItem<ParticleEffect>("FloorCrater").Emit(1, targetPosition);
 
-        SoundManager.PlayAudioWithDistance("GroundSlam", targetPosition, pitchOverride: SoundManager.StandardPitchRange);
+        SoundManager.PlayAudioWithDistance("GroundSlam", targetPosition, overridePitch: SoundManager.StandardPitchRange);
 
         //Hit Waves
         EarthExplosion earthExpEffect = Globals.ChaosInst<EarthExplosion>(EarthExplosion.Prefab, null, targetPosition);

@@ -326,7 +326,7 @@ public class Turret : Entity
             durationBar = Instantiate(ChaosBundle.Get("Assets/Prefabs/UI/CastBar.prefab")).GetComponent<CastBar>();
             durationBar.parentTrans = transform;
             durationBar.SetBarDimensions(0.44f, 0.56f, 0.45f, 0.46f);
-            durationBar.StartCast(ChaosStopwatch.Begin(curTurretProp.lifeTime));
+            durationBar.StartCast(ChaosStopwatch.Begin(curTurretProp.lifeTime), false);
         }
 
         // A stopwatch id of -1 is what lets Idle pass its cooldown check before any barrage has

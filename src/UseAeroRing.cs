@@ -29,7 +29,7 @@ public partial class Player : Entity {
       if (currentAR != null)
         currentAR.Reset();
 
-      currentAR = this.ChaosInst(AeroRing.Prefab);
+      currentAR = this.ChaosInst<AeroRing>(AeroRing.Prefab);
       currentAR.Init(parent.attackOriginTrans, parent.skillCategory, skillID, IsEmpowered);
 
       // If the buff is already running, setting IsRunning again restarts the duration instead of

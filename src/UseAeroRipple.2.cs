@@ -30,9 +30,9 @@ public partial class Player
             FireProjectile(
                 currentAR,
                 givenVector,
-                doPass: true,
-                customSpeed: speedArr[givenIndex],
-                customMaxTime: timeArr[givenIndex]);
+                setKnockbackVector: true,
+                newMoveSpeed: speedArr[givenIndex],
+                newFlyTime: timeArr[givenIndex]);
         }
 
         void PlayAudio(Vector2 givenPosition, bool useBlast = true)

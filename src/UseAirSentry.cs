@@ -34,14 +34,14 @@ public partial class Player
             // The cap goes to the sentry together with the shared summon list, so the summon limit
             // can be enforced across casts.
             sentry.Init(
-                sumList: parent.playerSummonsList,
-                category: parent.skillCategory,
-                skillID: skillID,
-                maxSummonCount: sentryCount);
+                givenList: parent.playerSummonsList,
+                givenCat: parent.skillCategory,
+                givenID: skillID,
+                givenCount: sentryCount);
             FireProjectile(
                 projectile: sentry,
-                passedVec: inputVector,
-                doPass: true);
+                moveVector: inputVector,
+                setKnockbackVector: true);
             CameraController.ShakeCamera(0.25f);
         }
     }

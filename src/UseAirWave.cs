@@ -63,7 +63,7 @@ public partial class Player
                 Globals.GetRotationVector(
                     -inputVector).z,
                 16f,
-                startPosition: (parent.transform.position + 
+                emitPosition: (parent.transform.position + 
                     ((Vector3)inputVector * 0.5f)));
 
             CameraController.ShakeCamera(0.25f);

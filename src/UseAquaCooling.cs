@@ -60,18 +60,16 @@ public partial class Player
                 // player; the normal one only plays the visual.
                 if (IsEmpowered)
                 {
-                    currentEffect.Play(particleScale: 18f,
-                                       particleMod: ParticleEffectOverrides
-                                            .Radius0p75,
-                                       overrideDefault: true);
+                    currentEffect.Play(emissionRate: 18f,
+                                       overrides: ParticleEffectOverrides
+                                            .Radius0p75);
 
                     LowerEquippedCDs();
                     CreateWaterBurst(parent.transform.position);
                 }
                 else
                 {
-                    currentEffect.Play(particleScale: 10f,
-                                       overrideDefault: true);
+                    currentEffect.Play(emissionRate: 10f);
 
                     PlayVisual(parent.transform.position);
                 }
@@ -122,7 +120,7 @@ public partial class Player
             {
                 // Each equipped skill and the stock skill lose 1.75 s of remaining cooldown.
                 givenSkill.cooldownRef.ReduceRemainingTime(
-                    amount: 1.75f);
+                    givenValue: 1.75f);
             }
         }
 

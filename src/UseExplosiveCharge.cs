@@ -40,7 +40,7 @@ public partial class Player {
          parent.TogglePreventFallCollider(false);
          parent.ToggleEnemyFloorCollisions(false);
          parent.movement.moveVector = inputVector;
-         parent.movement.MoveToMoveVector(movementSpeed: 40f);
+         parent.movement.MoveToMoveVector(speedOverride: 40f);
          CreateAttack();
       }
 
@@ -81,10 +81,10 @@ public partial class Player {
          currentAtk.entityCollisionEventHandlers += OnTargetHit;
          CameraController.ShakeCamera();
 
-         PoolManager.GetPoolItem<FireBurst>().EmitSingle(skillLvThree, parent.attackOriginTrans.position + (Vector3)inputVector * 0.5f, Globals.GetRotationVector(inputVector));
+         PoolManager.GetPoolItem<FireBurst>().EmitSingle(skillLvThree, parent.attackOriginTrans.position + (Vector3)inputVector * 0.5f, localEulerAngles: Globals.GetRotationVector(inputVector));
          effectEmitter = PoolManager.GetPoolItem<ParticleEffect>("FlameCircleBurstEmitter");
          effectEmitter.reqFollowTrans = true;
-         effectEmitter.Play(overdriveMaxValue, parent.attackOriginTrans.position, pSysOverride, followTrans: parent.attackOriginTrans, enableEmission: true);
+         effectEmitter.Play(overdriveMaxValue, parent.attackOriginTrans.position, pSysOverride, followTransform: parent.attackOriginTrans);
 
          SoundManager.PlayWithDistAndSPR("FireWallStart", parent.transform.position);
       }

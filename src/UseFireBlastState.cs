@@ -29,7 +29,7 @@ public partial class Player {
       public override void ExecuteSkill() {
          base.ExecuteSkill();
 
-         currentFB = this.ChaosInst<FireBlast>(FireBlast.Prefab, rotation: Globals.GetRotationQuaternion(inputVector));
+         currentFB = this.ChaosInst<FireBlast>(FireBlast.Prefab, givenQuaternion: Globals.GetRotationQuaternion(inputVector));
          // Attack level is 3 for the ultimate, 2 when empowered and 1 otherwise.
          currentFB.attack.SetAttackInfo(parent.skillCategory, skillID, isUltimate ? 3 : IsEmpowered ? 2 : 1, isUltimate);
          currentFB.attack.knockbackOverwriteVector = inputVector;

@@ -67,7 +67,7 @@ public partial class Player {
             CameraController.ShakeCamera(0.1f);
          }
 
-         PoolManager.GetPoolItem<FireBurst>().EmitSingle(5, (Vector3)spawnPos, Globals.GetRotationVector(inputVector));
+         PoolManager.GetPoolItem<FireBurst>().EmitSingle(5, (Vector3)spawnPos, localEulerAngles: Globals.GetRotationVector(inputVector));
       }
 
       void CreateFlameReturner(Vector2 givenPosition, bool givenArc, bool givenFinal = false) {

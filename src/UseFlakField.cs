@@ -20,7 +20,7 @@ public partial class Player {
          Vector2 tempPos = parent.attackOriginTrans.position;
          CreateProj(tempPos, inputVector);
 
-         PoolManager.GetPoolItem<FireBurst>().EmitSingle(3, tempPos, Globals.GetRotationVector(inputVector));
+         PoolManager.GetPoolItem<FireBurst>().EmitSingle(3, tempPos, localEulerAngles: Globals.GetRotationVector(inputVector));
          PoolManager.GetPoolItem<ParticleEffect>("SmokeEmitter").Emit(4, tempPos + inputVector);
 
          SoundManager.PlayWithDistAndSPR("FireballCast", tempPos);

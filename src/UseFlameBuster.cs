@@ -144,13 +144,13 @@ public partial class Player
                 currentFB.transform.position += (inputVector * 0.5f).ToVector3();
 
                 FireBurst fireEmitter = PoolManager.GetPoolItem<FireBurst>();
-                fireEmitter.EmitSingle(10, (atkPosition - inputVector * odPauseValue).ToVector3(), rotationVector: Globals.GetRotationVector(inputVector));
+                fireEmitter.EmitSingle(10, (atkPosition - inputVector * odPauseValue).ToVector3(), localEulerAngles: Globals.GetRotationVector(inputVector));
             }
             else
             {
                 currentFB.primaryAtkObj = primaryAtkObj;
                 FireBurst fireEmitter = PoolManager.GetPoolItem<FireBurst>();
-                fireEmitter.EmitSingle(5, atkPosition.ToVector3(), rotationVector: Globals.GetRotationVector(inputVector));
+                fireEmitter.EmitSingle(5, atkPosition.ToVector3(), localEulerAngles: Globals.GetRotationVector(inputVector));
             }
 
             FireProjectile(currentFB, inputVector);

@@ -41,9 +41,9 @@ public partial class Player
             parent.anim.PlayDirectional(parent.JumpAnimStr, animStartTime: animStartTime);
 
             currentPosition = parent.transform.position;
-            FireExplosion.SpawnExplosion(currentPosition.ToVector3(), scale: 1f, pauseValue: 1f, particleCount: 30);
+            FireExplosion.SpawnExplosion(currentPosition.ToVector3(), newScale: 1f, particleSizeMod: 1f, firstEmitCount: 30);
             SoundManager.PlayWithDistAndSPR("StandardJump", currentPosition);
-            SoundManager.PlayAudioWithDistance("FireBlast", currentPosition, maxRange: 24f);
+            SoundManager.PlayAudioWithDistance("FireBlast", currentPosition, maxDistFromListener: 24f);
             CameraController.ShakeCamera(.2f);
 
             // The offset is 0.35 on each side of the aim line, so the two walls are 0.7 units

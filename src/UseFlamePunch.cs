@@ -280,11 +280,11 @@ public partial class Player
             // The jump target is behind the player: the linecast stops the jump at walls or
             // obstacles, and then the target is pushed .5 units back toward the aim side.
             parent.throwScript.ThrowToTargetVector(Globals.GetLinecastVector(startPosition, startPosition - inputVector * jumpRange,
-                mask: ChaosCollisions.layerAllWallAndObst) + inputVector * .5f);
-            SoundManager.PlayAudioWithDistance("StandardJump", startPosition, maxRange: 24f);
+                layerMask: ChaosCollisions.layerAllWallAndObst) + inputVector * .5f);
+            SoundManager.PlayAudioWithDistance("StandardJump", startPosition, maxDistFromListener: 24f);
 
             DustEmitter particleEmitter = PoolManager.GetPoolItem<DustEmitter>();
-            particleEmitter.EmitCircle(50, adjRadius: .25f, worldPosition: startPosition + Vector2.up * .5f);
+            particleEmitter.EmitCircle(50, scale: .25f, emitPosition: startPosition + Vector2.up * .5f);
 
             hasLanded = false;
             collidersEnabled = false;

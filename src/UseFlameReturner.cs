@@ -129,7 +129,7 @@ public partial class Player
 
             FireProjectile(currentFR, inputVector);
 
-            fireEmitter.EmitSingle(3, givenPosition.ToVector3(), rotationVector: rotationVec);
+            fireEmitter.EmitSingle(3, givenPosition.ToVector3(), localEulerAngles: rotationVec);
         }
     }
 }

@@ -67,7 +67,7 @@ public partial class Player : Entity
 
             // A strike is also spawned at the start point, so the leap visibly leaves from where
             // the player stood.
-            Globals.ChaosInst<LightningStrike>(LightningStrike.Prefab, shootPosition: startPosition);
+            Globals.ChaosInst<LightningStrike>(LightningStrike.Prefab, givenPosition: startPosition);
             PoolManager.GetPoolItem<ParticleEffect>("LightningHitEffect").Emit(10, parent.attackOriginTrans.position);
         }
 
@@ -90,7 +90,7 @@ public partial class Player : Entity
                         ToggleVisuals(true);
                         PlayAnim(0.2f);
                         PoolManager.GetPoolItem<ParticleEffect>("LightningHitEffect").Emit(
-                            10, parent.spriteRenderer.transform.position, offsetY: -jumpHeight);
+                            10, parent.spriteRenderer.transform.position, sortYOffset: -jumpHeight);
                     }
                 }
             }
@@ -113,12 +113,12 @@ public partial class Player : Entity
                     //Instantiate visual stuff.
                     CameraController.ShakeCamera(1f);
                     SoundManager.PlayAudioWithDistance("ThunderClap", dropPosition, null, 24, -1, 1);
-                    Globals.ChaosInst<LightningStrike>(LightningStrike.Prefab, shootPosition: dropPosition);
+                    Globals.ChaosInst<LightningStrike>(LightningStrike.Prefab, givenPosition: dropPosition);
                     if (IsEmpowered)
                     {
                         // Powered-up forms add a second, delayed blast on the same spot, using
                         // attack index 2.
-                        currentTB = this.ChaosInst<ThunderBlast>(ThunderBlast.Prefab, position: dropPosition);
+                        currentTB = this.ChaosInst<ThunderBlast>(ThunderBlast.Prefab, givenPosition: dropPosition);
                         currentTB.SetSkillData(parent.skillCategory, skillID, 2, isUltimate);
                         currentTB.delayTime = odPauseValue;
                     }
@@ -253,7 +253,7 @@ public partial class Player : Entity
 
         private void CreateThunderJavelin(Vector2 givenPosition)
         {
-            currentTJ = this.ChaosInst<ThunderJavelin>(ThunderJavelin.Prefab, position: givenPosition);
+            currentTJ = this.ChaosInst<ThunderJavelin>(ThunderJavelin.Prefab, givenPosition: givenPosition);
             currentTJ.baseFlightTime = 0.0625f;
             currentTJ.delayTime = 0.25f;
             currentTJ.landRadius = 3;

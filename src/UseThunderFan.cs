@@ -24,7 +24,7 @@ public partial class Player : Entity
         public UseThunderFan(FSM parentFSM, Player parentEntity) : base(staticID, parentFSM, parentEntity)
         {
             hasSignatureVariant = true;
-            SetAnimTimes(0.15f, 0.2f, 0.3f, 0.5f, culminationTime: odPauseValue);
+            SetAnimTimes(0.15f, 0.2f, 0.3f, 0.5f, newRun: odPauseValue);
         }
 
         public override void OnEnter()
@@ -124,7 +124,7 @@ public partial class Player : Entity
         private void ThrowFanProjectile(Vector2 givenPosition, Vector2 givenVector)
         {
             currentFP = (ThunderFanProjectile)CreateProjectile(ThunderFanProjectile.Prefab, 
-                position: givenPosition + givenVector, forward: Globals.GetRotationQuaternion(givenVector));
+                givenPosition: givenPosition + givenVector, givenQuaternion: Globals.GetRotationQuaternion(givenVector));
             // Every shot in a volley shares one speed stopwatch, restarted per volley, so they
             // accelerate together.
             currentFP.speedStopwatchID = speedStopwatch.ID;
@@ -132,7 +132,7 @@ public partial class Player : Entity
             currentFP.empTrans = parent.attackOriginTrans;
             FireProjectile(currentFP, givenVector, true);
             PoolManager.GetPoolItem<ParticleEffect>("LightningStart").Emit(
-                1, givenPosition + givenVector, forward: Globals.GetRotationVector(givenVector));
+                1, givenPosition + givenVector, localEulerAngles: Globals.GetRotationVector(givenVector));
         }
     }
 }

@@ -95,9 +95,9 @@ public partial class Player : Entity
                     //Plays visual effects.
                     PoolManager.GetPoolItem<DashAirBurst>().Burst(currentPosition + inputVector, inputVector);
                     PoolManager.GetPoolItem<ParticleEffect>("AirWaveShockwave").Emit(1, currentPosition + inputVector * 0.5f,
-                        forward: Globals.GetRotationVector(inputVector));
+                        localEulerAngles: Globals.GetRotationVector(inputVector));
                     PoolManager.GetPoolItem<SectionedTrailEmitter>("WindTrail").Emit(
-                        currentPosition, currentPosition + inputVector * 5f, childInterval: 0.5f);
+                        currentPosition, currentPosition + inputVector * 5f, roundUpValue: 0.5f);
                     //Creates attack.
                     CreateDashAttack();
                     //Plays animation.
@@ -180,7 +180,7 @@ public partial class Player : Entity
 
         private void CreateDashAttack()
         {
-            currentAtk = this.ChaosInst<Attack>(Attack.CirclePrefab, position: AttackPosition);
+            currentAtk = this.ChaosInst<Attack>(Attack.CirclePrefab, givenPosition: AttackPosition);
             currentAtk.SetAttackInfo(parent.skillCategory, skillID, 2);
             currentAtk.knockbackOverwriteVector = inputVector;
             currentAtk.entityCollisionEventHandlers += OnTargetHit;

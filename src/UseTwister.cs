@@ -30,7 +30,7 @@ public partial class Player : Entity
             PoolManager.GetPoolItem<ParticleEffect>("WindTwirlEffect").Emit(
                 1, atkPosition, ParticleEffectOverrides.FlipX,
                 new Vector3(0, 0, Random.Range(-30, 30) + (Globals.RandBool ? 0 : 180)));
-            PoolManager.GetPoolItem<DustEmitter>().EmitCircle(30, 0.05f, center: parent.transform.position);
+            PoolManager.GetPoolItem<DustEmitter>().EmitCircle(30, 0.05f, emitPosition: parent.transform.position);
             CameraController.ShakeCamera(0.4f);
         }
     }

@@ -9,7 +9,7 @@ public partial class Player
 		public static string staticID = "UseVineJump";
 
 		private void CreateVineJump() {
-			currentVJ = this.ChaosInst(VineJumpWhip.Prefab, (Vector2)parent.attackOriginTrans.position, Globals.GetRotationQuaternion(inputVector));
+			currentVJ = this.ChaosInst<VineJumpWhip>(VineJumpWhip.Prefab, (Vector2)parent.attackOriginTrans.position, Globals.GetRotationQuaternion(inputVector));
 			if (IsEmpowered) {
 				currentVJ.transform.localScale *= 1.25f;
 			}

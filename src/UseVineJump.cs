@@ -114,7 +114,7 @@ public partial class Player : Entity
                 currentAtk.attackCollisionEventHandlers += OnKickHit;
                 PoolManager.GetPoolItem<DustEmitter>().EmitCircle(
                     50, 0.25f, 
-                    center: startPosition + Vector2.up * 0.5f
+                    emitPosition: startPosition + Vector2.up * 0.5f
                 );
                 SoundManager.PlayAudioWithDistance("StandardJump", startPosition);
             }

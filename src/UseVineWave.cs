@@ -45,7 +45,7 @@ public partial class Player
 		}
 
 		void CreateVineWave(Vector2 givenPosition, Vector2 givenVector, int givenCount, bool spawnAtPosition = true) {
-			currentVW = this.ChaosInst(VineWave.Prefab, givenPosition);
+			currentVW = this.ChaosInst<VineWave>(VineWave.Prefab, givenPosition);
 			// Empowered waves also use skill level 2 and grow from two to three vines per wave.
 			currentVW.SetSkillData(parent.skillCategory, skillID, IsEmpowered ? 2 : 1);
 			currentVW.maxWaveCount = givenCount;

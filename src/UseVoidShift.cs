@@ -90,7 +90,7 @@ public partial class Player
 				DetonateVS();
 			} else {
 				attackPosition = parent.attackOriginTrans.position;
-				parent.hud.castBar.StartCast(ChaosStopwatch.Begin(openTime));
+				parent.hud.castBar.StartCast(ChaosStopwatch.Begin(openTime), false);
 				PoolManager.GetPoolItem<ParticleEffect>("ChaosLightningBurst").Emit(3, attackPosition + (inputVector * 0.5f));
 				SoundManager.PlayWithDistAndSPR("ChaosLightningCrackle", attackPosition, 1f);
 				CreateVoidShift();
@@ -102,7 +102,7 @@ public partial class Player
 			currentPosition = parent.transform.position;
 			attackPosition = parent.attackOriginTrans.position;
 			for (int i = 0; i < vsIndexCount; i++) {
-				currentVS = this.ChaosInst(VoidShift.Prefab, currentPosition);
+				currentVS = this.ChaosInst<VoidShift>(VoidShift.Prefab, currentPosition);
 				currentVS.attack.SetAttackInfo(parent.skillCategory, skillID, 1, isUltimate);
 				currentVS.isMain = true;
 				// Each later shift opens 0.125 s after the previous one, e.g. the sixth at 2.625

@@ -69,7 +69,7 @@ public partial class Player
 		}
 
 		private VortexOrbital CreateVortexOrbital(Vector2 givenPos, Vector2 givenVec) {
-			currentVO = this.ChaosInst(VortexOrbital.Prefab, givenPos + givenVec);
+			currentVO = this.ChaosInst<VortexOrbital>(VortexOrbital.Prefab, givenPos + givenVec);
 			currentVO.attack.SetAttackInfo(parent.skillCategory, skillID, 1);
 			currentVO.orbitTrans = parent.transform;
 			currentVO.orbitInitVec = givenVec; 

@@ -20,7 +20,7 @@ public partial class Player
 
 		public override void ExecuteSkill() {
 			base.ExecuteSkill();
-			VortexWave vortexWave = this.ChaosInst(VortexWave.Prefab, (Vector2)parent.transform.position + (inputVector * 0.5f));
+			VortexWave vortexWave = this.ChaosInst<VortexWave>(VortexWave.Prefab, (Vector2)parent.transform.position + (inputVector * 0.5f));
 			vortexWave.SetSkillData(parent.skillCategory, skillID, -1);
 			vortexWave.moveVector = inputVector;
 			vortexWave.stopLayerMask = ChaosCollisions.layerAllWallAndObst;

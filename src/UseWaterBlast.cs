@@ -94,7 +94,7 @@ public partial class Player
 					waveStopwatchID = ChaosStopwatch.Begin(0f, true, 0.1f, maxWaveCount);
 					if (IsEmpowered && empoweredWB != null) {
 						empoweredWB.Blast();
-						PoolManager.GetPoolItem<WaterDropEmitter>().Emit(8, empoweredWB.transform.position, waterDropEmitterOverride: WaterDropEmitter.LargeWaterExplosionOverride);
+						PoolManager.GetPoolItem<WaterDropEmitter>().Emit(8, empoweredWB.transform.position, overrides: WaterDropEmitter.LargeWaterExplosionOverride);
 					}
 				}
 
@@ -206,11 +206,11 @@ public partial class Player
 				// upper wall or obstacle, so it does not spawn past one.
 				givenPosition = Globals.GetLinecastVector(givenPosition, givenPosition + (givenVector * 2.75f), ChaosCollisions.layerUpperWallAndObst);
 			}
-			currentWB = this.ChaosInst(WaterBlast.Prefab, givenPosition, Globals.GetRotationQuaternion(givenVector));
+			currentWB = this.ChaosInst<WaterBlast>(WaterBlast.Prefab, givenPosition, Globals.GetRotationQuaternion(givenVector));
 			currentWB.attack.SetAttackInfo(parent.skillCategory, skillID, 1, isUltimate);
 			currentWB.attack.knockbackOverwriteVector = givenVector;
 			currentWB.blastSkillLevel = givenLevel;
-			PoolManager.GetPoolItem<WaterDropEmitter>().Emit(10, givenPosition, waterDropEmitterOverride: WaterDropEmitter.MedWaterExplosionOverride);
+			PoolManager.GetPoolItem<WaterDropEmitter>().Emit(10, givenPosition, overrides: WaterDropEmitter.MedWaterExplosionOverride);
 			return currentWB;
 		}
 	}

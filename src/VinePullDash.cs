@@ -30,7 +30,7 @@ public partial class Player : Entity
 			ApplyStopElement();
 
 			targetList = GetAllTargetsInRange(GameController.enemies, parent.transform.position,
-				4.25f, false, layerMask: ChaosCollisions.layerUpperWallAndObst);
+				4.25f, false, LOSLayerMask: ChaosCollisions.layerUpperWallAndObst);
 
 			SoundManager.PlayWithDistAndSPR("VineSwing", parent.transform.position);
 

@@ -20,7 +20,7 @@ public class LeftWallCornerGradientDecoration : WallCornerGradientBase
     placementTests.Add(new AdjTileTest((Tile t) => t.overlay != Tile.OverlayType.None,
       MapOrdinalDirections.East) {conditionalRow = 0});
     // Only the left variant adds an auto-tiler for "WallDoodad4"; the right variant adds none.
-    autoTilers.Add(new AutoTiler(tileSetID: "WallDoodad4"));
+    autoTilers.Add(new AutoTiler(tileLayerName: "WallDoodad4"));
   }
 }
 

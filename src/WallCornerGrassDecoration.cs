@@ -13,19 +13,19 @@ public class WallCornerGrassDecorationBase : Decoration
             new int[,] {
                 { 141 },
                 { 0 },
-            }, tileLayer: "WallDoodad"));
+            }, tileLayerName: "WallDoodad"));
 
         gridDecoGroups.Add("WallCornerGrass0", new TileSetIDGridDecorator(
             new int[,] {
                 { 98 },
                 { 0 },
-            }, tileLayer: "Wall"));
+            }, tileLayerName: "Wall"));
 
         gridDecoGroups.Add("WallCornerGrass0", new TileSetIDGridDecorator(
             new int[,] {
                 { 0 },
                 { 130 },
-            }, tileLayer: "Floor"));
+            }, tileLayerName: "Floor"));
 
         placementTests.Add(HasDoodadTest.NoWallDoodadSetTest);
         placementTests.Add(PitOverrideTest.NoPitOverride);
@@ -47,8 +47,8 @@ public class LeftWallCornerGrassDecoration : WallCornerGrassDecorationBase
         placementTests.Add(new AdjTileTest((Tile t) => t.terrain == Tile.TerrainType.Wall || t.overlay != Tile.OverlayType.None, MapOrdinalDirections.East | MapOrdinalDirections.SouthEast) { conditionalRow = -1 });
 
         // Only the left version adds these auto tilers for the WallDoodad and Floor layers.
-        autoTilers.Add(new AutoTiler(includeHallways: false, tileLayer: "WallDoodad", growTileTypeAsSecondary:false, tileMapPadding: 1));
-        autoTilers.Add(new AutoTiler(includeHallways: false, tileLayer: "Floor", growTileTypeAsSecondary: false, tileMapPadding: 1));
+        autoTilers.Add(new AutoTiler(includeHallways: false, tileLayerName: "WallDoodad", flipY: false, flipXChance: 1));
+        autoTilers.Add(new AutoTiler(includeHallways: false, tileLayerName: "Floor", flipY: false, flipXChance: 1));
     }
 }
 

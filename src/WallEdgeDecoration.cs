@@ -7,7 +7,7 @@ public class WallEdgeDecoration : Decoration
 
   public WallEdgeDecoration() : base(0, 0, MapOrdinalDirections.SouthEast, null, 1f)
   {
-    decoTemplate = new TileSetIDGridDecoTemplate(neighbor: new [,] {{"WallDoodad3"},{"WallDoodad3"},{"WallDoodad3"}});
+    decoTemplate = new TileSetIDGridDecoTemplate(tileLayerNames: new [,] {{"WallDoodad3"},{"WallDoodad3"},{"WallDoodad3"}});
     // Tile ids run down one column, one per row: rows 0, 1, 2.
     gridDecoGroups.Add("WallEdge", decoTemplate.Factory(new int[,] {{173},{205},{237}}));
 
@@ -22,7 +22,7 @@ public class LeftWallEdgeDecoration : WallEdgeDecoration
   {
     // Left edge also needs floor east of row 2; only it adds the "WallDoodad3" auto-tiler.
     placementTests.Add(new AdjTileTest(AdjTileTest.FloorEast) {conditionalRow = 2});
-    autoTilers.Add(new AutoTiler(tileSetID: "WallDoodad3"));
+    autoTilers.Add(new AutoTiler(tileLayerName: "WallDoodad3"));
   }
 }
 

@@ -11,7 +11,7 @@ public class WallPillarDecoration : Decoration
     minDupeDistance = 3f;
 
     decoTemplate = new TileSetIDGridDecoTemplate(
-        neighbor: new [,] {{"OverlayDoodad"},{"WallDoodad3"},{"WallDoodad3"},{"WallDoodad3"},
+        tileLayerNames: new [,] {{"OverlayDoodad"},{"WallDoodad3"},{"WallDoodad3"},{"WallDoodad3"},
           {"FloorDoodad"}});
     // Each group is one column of five tiles, one id per row.
     gridDecoGroups.Add("WallPillar0", decoTemplate.Factory(new int[,] {{18},{50},{82},{114},{146}}));
@@ -29,14 +29,14 @@ public class WallPillarDecoration : Decoration
     placementTests.Add(new AdjTileTest((Tile t) => t.overlay != Tile.OverlayType.None,
       MapOrdinalDirections.North, new OrdinalMagnitude(3)) {conditionalRow = 0});
     // Column 0 of rows 1 to 3 must carry no wall doodad of any kind yet.
-    placementTests.Add(new HasDoodadTest(false, null, decoID: "WallDoodad3")
+    placementTests.Add(new HasDoodadTest(false, null, tileLayerName: "WallDoodad3")
       {conditionalRows = new int[] {1, 2, 3}, conditionalCol = 0});
-    placementTests.Add(new HasDoodadTest(false, null, decoID: "WallDoodad")
+    placementTests.Add(new HasDoodadTest(false, null, tileLayerName: "WallDoodad")
       {conditionalRows = new int[] {1, 2, 3}, conditionalCol = 0});
-    placementTests.Add(new HasDoodadTest(false, null, decoID: "WallDoodad2")
+    placementTests.Add(new HasDoodadTest(false, null, tileLayerName: "WallDoodad2")
       {conditionalRows = new int[] {1, 2, 3}, conditionalCol = 0});
-    placementTests.Add(new HasDoodadTest(false, null, decoID: "OverlayDoodad") { conditionalRow = 0});
+    placementTests.Add(new HasDoodadTest(false, null, tileLayerName: "OverlayDoodad") { conditionalRow = 0});
     // The floor row below must be free of floor doodads.
-    placementTests.Add(new HasDoodadTest(false, null, decoID: "FloorDoodad") { conditionalRow = -1});
+    placementTests.Add(new HasDoodadTest(false, null, tileLayerName: "FloorDoodad") { conditionalRow = -1});
   }
 }

@@ -25,7 +25,7 @@ public class WaterBlast : MonoBehaviour
     private void Start()
     {
         lifeStopwatch.IsRunning = true;
-        SoundManager.PlayAudioWithDistance("AquaPrisonImpact", transform.position, pitchRange: SoundManager.StandardPitchRange);
+        SoundManager.PlayAudioWithDistance("AquaPrisonImpact", transform.position, overridePitch: SoundManager.StandardPitchRange);
     }
 
     private void Update()
@@ -59,7 +59,7 @@ public class WaterBlast : MonoBehaviour
         // Extra Effects
         PoolManager.GetPoolItem<WaterDropEmitter>().Emit(8, transform.position,
                 WaterDropEmitter.LargeWaterExplosionOverride);
-        SoundManager.PlayAudioWithDistance("DelugeBomb", transform.position, pitchRange: SoundManager.StandardPitchRange);
+        SoundManager.PlayAudioWithDistance("DelugeBomb", transform.position, overridePitch: SoundManager.StandardPitchRange);
 
         // Destroy after the animation
         Destroy(gameObject, 1f);

@@ -94,7 +94,7 @@ public class WaterBomb : ThrownItem
 		// Repeating stopwatch: hitCount ticks spaced hitDelay apart, 5 ticks at 0.05s by default.
 		hitStopwatchID = ChaosStopwatch.Begin(hitDelay, true, hitDelay, hitCount);
 		
-		PoolManager.GetPoolItem<AnimEffect>("WaterBombExplosion").Play(transform.position, blastScale: blastScale);
+		PoolManager.GetPoolItem<AnimEffect>("WaterBombExplosion").Play(transform.position, givenScale: blastScale);
 		PoolManager.GetPoolItem<WaterDropEmitter>().Emit(60, transform.position + Vector3.up * 2f, pSysOverride);
 
 		SoundManager.PlayWithDistAndSPR("DelugeBomb", transform.position);

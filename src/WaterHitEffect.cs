@@ -5,6 +5,9 @@ using UnityEngine;
 /// </summary>
 public class WaterHitEffect : ParticleEffect
 {
+	// The explosion looks a caller can pick; the value is the particle count handed to EmitSingle.
+	public enum ChosenExplosion { ExplosionA, ExplosionB }
+
 	public Transform secondaryEmitterTrans;
 	private ParticleSystemOverride pSysOverride;
 

@@ -31,7 +31,7 @@ public class WaterWard : Ward
         // that applies.
         attackRadius = attackCollider.radius;
 
-        IceBurst.CreateBurst(spawnPosition, radius: attackRadius);
+        IceBurst.CreateBurst(spawnPosition, givenScale: attackRadius);
         SoundManager.PlayWithDistAndSPR("IceTrapArm", spawnPosition);
     }
 
@@ -60,7 +60,7 @@ public class WaterWard : Ward
             (18, spawnPosition, ParticleEffectOverrides.Radius2p5);
 
         // Play Audio
-        SoundManager.PlayAudioWithDistance("IceFormQuick", spawnPosition, pitchRange: UnityEngine.Random.Range(1.15f, 1.25f));    
+        SoundManager.PlayAudioWithDistance("IceFormQuick", spawnPosition, overridePitch: UnityEngine.Random.Range(1.15f, 1.25f));    
 
     }
 

@@ -138,7 +138,7 @@ public class WinTokenTest : MonoBehaviour
             {
                 // Beams are spaced evenly around beamRot, and each one is jittered by ±45°. For
                 // example, with 3 beams and beamRot 10, beam 1 lands between 85° and 175°.
-                PoolManager.GetPoolItem<AnimEffect>("LightBeam").Play(transform.position, string.Empty, Random.Range(0f, 0.15f), scale: Random.Range(0.5f, 1.25f), rotOverride: new Vector3(0, 0, Random.Range(beamRot + j * (360f / currentBeams) - 45, beamRot + j * (360f / currentBeams) + 45)));
+                PoolManager.GetPoolItem<AnimEffect>("LightBeam").Play(transform.position, string.Empty, Random.Range(0f, 0.15f), givenScale: Random.Range(0.5f, 1.25f), localEulerAngles: new Vector3(0, 0, Random.Range(beamRot + j * (360f / currentBeams) - 45, beamRot + j * (360f / currentBeams) + 45)));
             }
             yield return new WaitForSeconds(Random.Range(0.08f, 0.15f));
         }

@@ -7,26 +7,26 @@ public class WindArcher : Archer
 	{
 		this.fsm = new FSM();
 		this.fsm.defaultStateName = "Idle";
-		this.fsm.AddState(new Enemy.IdleState("Idle", this.fsm, this), false);
-		this.fsm.AddState(new Enemy.GoBackState("GoBack", this.fsm, this), false);
-		this.fsm.AddState(new Enemy.ChaseState("Chase", this.fsm, this), false);
-		this.fsm.AddState(new Enemy.EnemyDeadState("Dead", this.fsm, this), false);
-		this.fsm.AddState(new Enemy.EnemyHurtState("Hurt", this.fsm, this), false);
-		this.fsm.AddState(new Enemy.EnemyFallState("Fall", this.fsm, this), false);
-		this.fsm.AddState(new Enemy.EnemyFrozenState("Frozen", this.fsm, this), false);
+		this.fsm.AddState(new Enemy.IdleState("Idle", this.fsm, this));
+		this.fsm.AddState(new Enemy.GoBackState("GoBack", this.fsm, this));
+		this.fsm.AddState(new Enemy.ChaseState("Chase", this.fsm, this));
+		this.fsm.AddState(new Enemy.EnemyDeadState("Dead", this.fsm, this));
+		this.fsm.AddState(new Enemy.EnemyHurtState("Hurt", this.fsm, this));
+		this.fsm.AddState(new Enemy.EnemyFallState("Fall", this.fsm, this));
+		this.fsm.AddState(new Enemy.EnemyFrozenState("Frozen", this.fsm, this));
 		this.fsm.AddState(new Enemy.DashState("Dash", this.fsm, this, 1, 10, 0f, 5f, 3f, true)
 		{
 			dashAway = true,
 			dashOverPits = true,
 			randomOffSet = 1f,
 			castingAnimName = "Dash"
-		}, false);
+		});
 		this.attackSkillID = "WindArcherChargedArrow";
-		this.fsm.AddState(new WindArcher.WindArcherChargedArrowState("Attack", this.fsm, this), false);
+		this.fsm.AddState(new WindArcher.WindArcherChargedArrowState("Attack", this.fsm, this));
 		// Wind trap: needs 1, priority 5, range 3 to alertRadius, 10 s cooldown.
-		this.fsm.AddState(new WindArcher.WindArcherWindTrapState("WindArcherWindTrap", this.fsm, this, 1, 5, 3f, this.alertRadius, 10f), false);
+		this.fsm.AddState(new WindArcher.WindArcherWindTrapState("WindArcherWindTrap", this.fsm, this, 1, 5, 3f, this.alertRadius, 10f));
 		// Volley: needs 2, priority 6, range 0 to 8, 7 s cooldown.
-		this.fsm.AddState(new WindArcher.WindArcherWindVolleyState("WindArcherWindVolley", this.fsm, this, 2, 6, 0f, 8f, 7f), false);
+		this.fsm.AddState(new WindArcher.WindArcherWindVolleyState("WindArcherWindVolley", this.fsm, this, 2, 6, 0f, 8f, 7f));
 		this.fsm.ChangeState(this.fsm.defaultStateName, false);
 	}
 

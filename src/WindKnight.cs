@@ -62,10 +62,10 @@ public class WindKnight : Knight {
 			DeactivatePowerUpEffect();
 			
 			PoolManager.GetPoolItem<ParticleEffect>("WindBurstEffect").Emit(5, parent.hurtBoxTransform.position, ParticleEffectOverrides.StartSpeed1p5);
-			PoolManager.GetPoolItem<DustEmitter>().EmitCircle(100, 0.5f, position: parent.transform.position);
+			PoolManager.GetPoolItem<DustEmitter>().EmitCircle(100, 0.5f, emitPosition: parent.transform.position);
 			CameraController.ShakeCamera(0.3f);
 			SoundManager.PlayAudioWithDistance("WindArrowStart", parent.transform.position);
-			SoundManager.PlayAudioWithDistance("TornadoEnd", parent.transform.position, pitch: Random.Range(0.75f, 0.85f));
+			SoundManager.PlayAudioWithDistance("TornadoEnd", parent.transform.position, overridePitch: Random.Range(0.75f, 0.85f));
 			parent.StartCoroutine(EvadeOn());
 		}
 		
@@ -76,7 +76,7 @@ public class WindKnight : Knight {
 		/// </summary>
 		void OnEvade() {
 			PoolManager.GetPoolItem<ParticleEffect>("WindBurstEffect").Emit(6, parent.hurtBoxTransform.position);
-			SoundManager.PlayAudioWithDistance("TornadoEnd", parent.transform.position, pitch: Random.Range(0.75f, 0.85f));
+			SoundManager.PlayAudioWithDistance("TornadoEnd", parent.transform.position, overridePitch: Random.Range(0.75f, 0.85f));
 			
 			if (parent.health != null) {
 				parent.health.evadeEventHandlers -= OnEvade;
@@ -109,7 +109,7 @@ public class WindKnight : Knight {
 				Object.Destroy(currentEffect.gameObject, 1.5f);
 			}
 			
-			SoundManager.PlayAudioWithDistance("TornadoEnd", parent.transform.position, pitch: Random.Range(0.75f, 0.85f));
+			SoundManager.PlayAudioWithDistance("TornadoEnd", parent.transform.position, overridePitch: Random.Range(0.75f, 0.85f));
 			StartCooldown();
 		}
 		
@@ -129,7 +129,7 @@ public class WindKnight : Knight {
 			currentEffect = Globals.ChaosInst<ParticleEffect>(Player.UseWindDefense.EffectPrefab, parent.hurtBoxTransform, parent.hurtBoxTransform.position);
 			currentEffect.Emit(30, null, Player.UseWindDefense.evadeEffectOverride);
 			currentEffect.followTransform = parent.hurtBoxTransform;
-			currentEffect.Play(evadeOverride: Player.UseWindDefense.evadeEffectOverride);
+			currentEffect.Play(overrides: Player.UseWindDefense.evadeEffectOverride);
 			
 			durationStopwatch.IsRunning = true;
 			while (durationStopwatch.IsRunning && evadeActive) {
@@ -138,7 +138,7 @@ public class WindKnight : Knight {
 				if (!audioStopwatch.IsRunning) {
 					audioStopwatch.IsRunning = true;
 					SoundManager.PlayAudioWithDistance("WindCircle", parent.transform.position, 
-					pitch: Random.Range(0.9f, 1.1f), maxDistancePlayTimeDelta: 0.075f);
+					overridePitch: Random.Range(0.9f, 1.1f));
 				}
 				yield return null;
 			}
@@ -192,11 +192,10 @@ public class WindKnight : Knight {
 			windupStopwatchID = ChaosStopwatch.Begin(StdWindupTime * 1.375f);
 			exitTime = StdExitTime;
 			
-			spinningAirBurstEffect = PoolManager.GetPoolItem<ParticleEffect>("SpinningAirBurst", 
-			parent.rightHandTrans);
+			spinningAirBurstEffect = PoolManager.GetPoolItem<ParticleEffect>("SpinningAirBurst");
 			spinningAirBurstEffect.reqFollowTrans = true;
 			spinningAirBurstEffect.Play(10f, parent.rightHandTrans.position, 
-			targetTrans: parent.rightHandTrans);
+			followTransform: parent.rightHandTrans);
 		}
 		
 		public override void WindupUpdate() {
@@ -218,7 +217,7 @@ public class WindKnight : Knight {
 			}
 			
 			currentWindSlash = ChaosInst<WindSlashProjectile>(WindSlashProjectile.Prefab, 
-			rotation: Globals.GetRotationQuaternion(targetVector));
+			givenQuaternion: Globals.GetRotationQuaternion(targetVector));
 			currentWindSlash.transform.position = parent.hurtBoxTransform.position;
 			
 			currentWindSlash.moveVector = targetVector;

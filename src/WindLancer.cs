@@ -125,7 +125,7 @@ public class WindLancer : Lancer
 					parent.ToggleFloorContact(true);
 					parent.movement.moveVector = targetVector;
 					// Adds a short follow-through push after the dash.
-					parent.movement.MoveToMoveVector(speedMod: 10);
+					parent.movement.MoveToMoveVector(speedOverride: 10);
 
 					lanceReleased = true;
 					if (currentWL != null)
@@ -369,7 +369,7 @@ public class WindLancer : Lancer
 			parent.anim.Play("JumpWindup");
 
 			SoundManager.PlayAudioWithDistance
-				("WindWindup", jumpLocation, maxDistance: 24, scaleWithPrevSP: false, volumeScale: 0.75f);
+				("WindWindup", jumpLocation, maxDistFromListener: 24, overrideVol: 0.75f);
 		}
 
 		public override void Update()
@@ -387,7 +387,7 @@ public class WindLancer : Lancer
 					currentPosition = parent.transform.position;
 					PoolManager.GetPoolItem<DustEmitter>().EmitCircle(50, 0.25f, -1, -1, currentPosition);
 					SoundManager.PlayAudioWithDistance
-						("StandardJump", currentPosition, maxDistance: 24, scaleWithPrevSP: false, volumeScale: SoundManager.StandardPitchRange);
+						("StandardJump", currentPosition, maxDistFromListener: 24, overrideVol: SoundManager.StandardPitchRange);
 					ToggleObjects(false);
 
 					Animator newPillar = ChaosInst<Animator>(TornadoKick.WindPillarPrefab, parent.transform.position);

@@ -105,13 +105,13 @@ public class WindMage : Mage
 			effectPos = parent.hurtBoxTransform.position + targetVector.ToVector3() * 0.5f;
 
 			miniTornadoEffect = PoolManager.GetPoolItem<ParticleEffect>("MiniTornadoEffect");
-			miniTornadoEffect.Play(14, effectPos, maxTime: effectTime, rotationOverride: shootVector);
+			miniTornadoEffect.Play(14, effectPos, playTime: effectTime, localEulerAngles: shootVector);
 
 			spinBurstEffect = PoolManager.GetPoolItem<ParticleEffect>("SpinningCircleBurst");
-			spinBurstEffect.Play(4, effectPos, maxTime: effectTime, rotationOverride: shootVector);
+			spinBurstEffect.Play(4, effectPos, playTime: effectTime, localEulerAngles: shootVector);
 
 			dustSuctionEffect = PoolManager.GetPoolItem<DustSuctionEffect>();
-			dustSuctionEffect.Play(60, effectPos, maxTime: effectTime, rotationOverride: shootVector);
+			dustSuctionEffect.Play(60, effectPos, playTime: effectTime, localEulerAngles: shootVector);
 		}
 
 		public override bool CreateAllProjectiles()

@@ -127,7 +127,7 @@ public class ZoneEnemy : Enemy {
 			// Choose new location
 			targetLocation = Globals.GetLinecastVector(parent.transform.position,(Vector2)parent.myOrigin+(Random.insideUnitCircle*maxRange),parent.lineOfSightLayerMask);
 			// Turn towards it
-			parent.FaceTarget(targetLocation,TransitTypes.Running,false);
+			parent.FaceTarget(targetLocation,parent.animFacingDirections,false);
 		}
 		
 		public override void FixedUpdate(){

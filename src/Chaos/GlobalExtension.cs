@@ -63,4 +63,104 @@ public static class GlobalExtension
     {
         return VectorExtension.Randomize(vec, range, radius, minRadius);
     }
+
+    /// <summary>
+    /// Instantiates the prefab (the receiver) through Globals.ChaosInst: under parentTransform, at
+    /// the position and rotation if given, else at the origin with no rotation.
+    /// </summary>
+    public static T ChaosInst<T>(this GameObject givenPrefab, Transform parentTransform = null, Vector3? givenPosition = null, Quaternion? givenQuaternion = null)
+    {
+        return Globals.ChaosInst<T>(givenPrefab, parentTransform, givenPosition, givenQuaternion);
+    }
+
+    /// <summary>
+    /// Instantiates the prefab (the receiver) at the position, with no parent, through
+    /// Globals.ChaosInst.
+    /// </summary>
+    public static T ChaosInst<T>(this GameObject givenPrefab, Vector3 givenPosition, Quaternion? givenQuaternion = null)
+    {
+        return Globals.ChaosInst<T>(givenPrefab, null, givenPosition, givenQuaternion);
+    }
+
+    /// <summary>
+    /// The vector turned a quarter turn, through Globals.GetPerpendicular (horizontal true: to the
+    /// left, false: to the right).
+    /// </summary>
+    public static Vector2 GetPerpendicular(this Vector2 givenVector, bool horizontal = true)
+    {
+        return Globals.GetPerpendicular(givenVector, horizontal);
+    }
+
+    /// <summary>
+    /// The Z rotation (euler angles) that points up along the direction, through Globals.GetRotationVector.
+    /// </summary>
+    public static Vector3 GetRotationVector(this Vector3 input)
+    {
+        return Globals.GetRotationVector(input);
+    }
+
+    public static Vector3 GetRotationVector(this Vector2 input)
+    {
+        return Globals.GetRotationVector(input);
+    }
+
+    /// <summary>
+    /// The rotation that points up along the (normalized) direction, through Globals.GetRotationQuaternion.
+    /// </summary>
+    public static Quaternion GetRotationQuaternion(this Vector2 normalizedTargetVector)
+    {
+        return Globals.GetRotationQuaternion(normalizedTargetVector);
+    }
+
+    /// <summary>
+    /// The facing direction of the vector's larger axis, through Globals.GetPrimaryDirection.
+    /// </summary>
+    public static FacingDirection GetPrimaryDirection(this Vector3 givenVector, bool ignoreY = false, bool ignoreX = false)
+    {
+        return Globals.GetPrimaryDirection(givenVector, ignoreY, ignoreX);
+    }
+
+    /// <summary>
+    /// The point up to givenRange along givenDir from this start, kept off walls on givenLayer,
+    /// through Globals.GetSafeLinecastVector.
+    /// </summary>
+    public static Vector2 GetSafeLinecastVector(this Vector2 givenStart, Vector2 givenDir, float givenRange, LayerMask givenLayer)
+    {
+        return Globals.GetSafeLinecastVector(givenStart, givenDir, givenRange, givenLayer);
+    }
+
+    /// <summary>
+    /// Plays the sound with this ID at the position (or the transform's), through
+    /// SoundManager.PlayAudioWithDistance; loop makes the started source repeat.
+    /// </summary>
+    public static AudioSource PlayAudioWithDistance(this string audioID, Vector2? soundOrigin = null, Transform originTrans = null,
+        float maxDistFromListener = 24f, float overrideVol = -1f, float overridePitch = 1f, bool ignoreTimeRestriction = false, bool loop = false)
+    {
+        AudioSource source = SoundManager.PlayAudioWithDistance(audioID, soundOrigin, originTrans, maxDistFromListener, overrideVol,
+            overridePitch, ignoreTimeRestriction);
+        if (source != null && loop)
+        {
+            source.loop = true;
+        }
+        return source;
+    }
+
+    /// <summary>
+    /// Plays the sound with this ID at the position with the standard random pitch, through
+    /// SoundManager.PlayWithDistAndSPR.
+    /// </summary>
+    public static AudioSource PlayWithDistAndSPR(this string givenID, Vector2 givenPosition, float pitchMod = 1f)
+    {
+        return SoundManager.PlayWithDistAndSPR(givenID, givenPosition, pitchMod);
+    }
+
+    /// <summary>
+    /// Starts the sound with this ID looping at originTrans unless givenAudio still plays, through
+    /// SoundManager.PlayIfNotPlaying.
+    /// </summary>
+    public static AudioSource PlayIfNotPlaying(this string audioID, AudioSource givenAudio, Transform originTrans,
+        bool useStdPitchOverride = true, float overridePitch = -1f, float overrideVolume = -1f)
+    {
+        return SoundManager.PlayIfNotPlaying(audioID, givenAudio, originTrans, useStdPitchOverride, overridePitch, overrideVolume);
+    }
 }

@@ -49,5 +49,14 @@ namespace Chaos.ArrayExtensions
                 array[j] = temp;
             }
         }
+
+        /// <summary>
+        /// Whether the array holds the value (compared by Equals); a null array holds nothing.
+        /// </summary>
+        public static bool Contains<T>(this T[] array, T value)
+        {
+            if (array == null) { return false; }
+            return System.Array.IndexOf(array, value) >= 0;
+        }
     }
 }

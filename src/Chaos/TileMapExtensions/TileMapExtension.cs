@@ -266,7 +266,7 @@ namespace Chaos.TileMapExtensions
                 // East is y+1.
                 int row = (int)nextTile.x;
                 int col = (int)nextTile.y;
-                var tileAdjacency = TileSet.CheckAdjacentTiles(row, col, tileMap: tileMap, match: groupTest, ordinal: false);
+                var tileAdjacency = TileSet.CheckAdjacentTiles(row, col, tileMap: tileMap, comparisonFunc: groupTest, cardinalOnly: false);
                 if (tileAdjacency == MapOrdinalDirections.None)
                 {
                     continue;

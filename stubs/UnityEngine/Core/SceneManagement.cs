@@ -3,7 +3,7 @@
 // loads in the next frame): the objects not kept by DontDestroyOnLoad are destroyed, the scene is
 // named, its objects are built from the view data/Scenes/<name>.json when there is one (else the
 // scene is empty; see ViewLoader for the format), then sceneLoaded is raised and OnLevelWasLoaded
-// is sent. Build indices come from data/Scenes/BuildSettings.txt (one scene name a line) when present.
+// is sent (as in the engine, not for the first scene that the application starts in). Build indices come from data/Scenes/BuildSettings.txt (one scene name a line) when present.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -36,6 +36,7 @@ namespace UnityEngine.SceneManagement
 		static Scene s_Active = new Scene { m_Name = string.Empty, m_BuildIndex = -1, m_Loaded = false };
 		static string s_PendingName;
 		static AsyncOperation s_PendingOp;
+		static bool s_StartSceneLoaded;
 
 		public static event Action<Scene, LoadSceneMode> sceneLoaded;
 
@@ -87,7 +88,9 @@ namespace UnityEngine.SceneManagement
 					catch (Exception e) { EngineHost.HandleException(e); }
 				}
 			}
-			EngineHost.BroadcastToAll("OnLevelWasLoaded", s_Active.m_BuildIndex);
+			// The engine sends the message for levels loaded later on, not for the scene it starts in.
+			if (s_StartSceneLoaded) EngineHost.BroadcastToAll("OnLevelWasLoaded", s_Active.m_BuildIndex);
+			s_StartSceneLoaded = true;
 		}
 
 		static int BuildIndexOf(string sceneName)
@@ -111,6 +114,7 @@ namespace UnityEngine.SceneManagement
 			s_Active = new Scene { m_Name = string.Empty, m_BuildIndex = -1, m_Loaded = false };
 			s_PendingName = null;
 			s_PendingOp = null;
+			s_StartSceneLoaded = false;
 			sceneLoaded = null;
 		}
 	}

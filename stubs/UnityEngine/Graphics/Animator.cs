@@ -129,6 +129,32 @@ namespace UnityEngine
 			Layers[l] = st;
 		}
 
+		// By hash: 0 (or the hash of the running state) plays the running state again from the given
+		// time, from its start when none is given; another hash starts that state, whose name is
+		// unknown here.
+		public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)
+		{
+			int l = layer < 0 ? 0 : layer;
+			LayerState cur;
+			Layers.TryGetValue(l, out cur);
+			var st = new LayerState();
+			if (cur != null && (stateNameHash == 0 || stateNameHash == cur.shortHash || stateNameHash == cur.fullHash))
+			{
+				st.stateName = cur.stateName;
+				st.shortHash = cur.shortHash;
+				st.fullHash = cur.fullHash;
+				st.length = cur.length;
+			}
+			else
+			{
+				st.shortHash = stateNameHash;
+				st.fullHash = stateNameHash;
+			}
+			st.startNormalized = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime;
+			st.startClock = Time.time;
+			Layers[l] = st;
+		}
+
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
 			var info = new AnimatorStateInfo();

@@ -35,7 +35,7 @@ namespace UnityEngine
 		}
 
 		// Width over height of the camera's part of the screen.
-		float aspect
+		public float aspect
 		{
 			get
 			{

@@ -44,6 +44,25 @@ namespace UnityEngine
 			}
 		}
 
+		// Missing art: a material asset that the code loads (AssetStore) is a placeholder that
+		// carries a blank main texture, as every material asset of the game has a texture sheet;
+		// code that measures the sheet (tile sets: 16-px tiles, 32 to a row) then gets a size.
+		const int PlaceholderSheetSize = 512;
+
+		[System.Runtime.CompilerServices.ModuleInitializer]
+		internal static void RegisterPlaceholder()
+		{
+			AssetStore.RegisterFactory(typeof(Material), assetName =>
+			{
+				Material m = new Material();
+				m.name = assetName;
+				Texture2D sheet = new Texture2D(PlaceholderSheetSize, PlaceholderSheetSize);
+				sheet.name = assetName;
+				m.mainTexture = sheet;
+				return m;
+			});
+		}
+
 		public Material() { name = "Default-Material"; }
 		public Material(Shader shader) { name = shader == null ? "" : shader.name; }
 		public Material(Material source)

@@ -23,13 +23,13 @@ namespace UnityEngine
 		{
 			base.width = Math.Max(0, width);
 			base.height = Math.Max(0, height);
-			m_Pixels = new Color[base.width * base.height];
 		}
 
 		// Coordinates are clamped to the edge, as with a clamped texture; a texture without pixels reads clear.
 		public Color GetPixel(int x, int y)
 		{
-			if (m_Pixels.Length == 0) return new Color(0f, 0f, 0f, 0f);
+			// Pixels are kept once one is set; until then every pixel reads clear.
+			if (m_Pixels == null || m_Pixels.Length == 0) return new Color(0f, 0f, 0f, 0f);
 			x = Math.Min(Math.Max(x, 0), width - 1);
 			y = Math.Min(Math.Max(y, 0), height - 1);
 			return m_Pixels[y * width + x];
@@ -39,6 +39,7 @@ namespace UnityEngine
 		internal void SetPixel(int x, int y, Color color)
 		{
 			if (x < 0 || y < 0 || x >= width || y >= height) return;
+			if (m_Pixels == null) m_Pixels = new Color[width * height];
 			m_Pixels[y * width + x] = color;
 		}
 	}

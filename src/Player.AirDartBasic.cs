@@ -1,0 +1,66 @@
+using UnityEngine;
+
+public partial class Player : Entity
+{
+    /// <summary>
+    /// Air basic, constructor and attack half: each hit of the combo throws air darts along the
+    /// aim, side by side across it, one more dart per hit (1, 2, 3; empowered 2, 3, 4).
+    /// </summary>
+    public partial class AirDartBasic : MeleeAttackState
+    {
+        public static string staticID = "AirDartBasic";
+        static float dartSpacing = 0.4f;
+
+        public AirDartBasic(FSM parentFSM, Player parentEntity) : base(staticID, parentFSM, parentEntity)
+        {
+            isBasic = true;
+            isProjectileSkill = true;
+
+            setParent = false;
+            destroyAttackObjectOnExit = false;
+
+            maxComboCount = 3;
+            animStartTime = 0.2f;
+            animExecTime = 0.3f;
+
+            baseCancelThreshold = 0.45f;
+            finalCancelThreshold = 0.55f;
+            baseRunThreshold = 0.65f;
+            finalRunThreshold = 0.7f;
+            baseExitThreshold = 1;
+            finalExitThreshold = 1;
+
+            dartStartCount = 1;
+        }
+
+        public override void ExecuteAttack()
+        {
+            HandleComboCount(comboCounter);
+            HandleSelfTransition(comboCounter);
+
+            AnnounceSkillExecuteEvent();
+
+            dartCounter = (IsEmpowered ? dartStartCount + 1 : dartStartCount) + (maxComboCount - 1 - calcComboCounter);
+            perpendVec = Globals.GetPerpendicular(inputVector);
+            spawnPosition = parent.attackOriginTrans.position;
+            for (int i = 0; i < dartCounter; i++)
+            {
+                // Darts are centred on the aim line: two darts sit at -0.2 and +0.2 across it.
+                spawnOffset = perpendVec * ((i - (dartCounter - 1) * 0.5f) * dartSpacing);
+                CreateAirDart(spawnPosition + spawnOffset);
+            }
+            dartInitialized = true;
+        }
+
+        void CreateAirDart(Vector2 givenPosition)
+        {
+            currentAD = (AirDart)Projectile.CreateProjectile(parent, AirDart.Prefab,
+                givenPosition + inputVector * 0.25f, Globals.GetRotationQuaternion(inputVector));
+
+            currentAD.attackBox.SetAttackInfo(parent.skillCategory, skillID, calcComboCounter == 0 ? 2 : 1);
+            currentAD.attackBox.knockbackOverwriteVector = inputVector;
+            currentAD.moveVector = inputVector;
+            currentAD.UpdateCalculatedDamage();
+        }
+    }
+}

@@ -1,0 +1,56 @@
+using UnityEngine;
+
+public partial class Player : Entity {
+    /// <summary>
+    /// Water basic: each hit of the combo fires an aqua crest along the aim, which drips water as
+    /// it flies; empowered, the final hit fires two more crests fanned to either side.
+    /// </summary>
+    public class AquaCrestBasic : MeleeAttackState {
+        public static string staticID = "AquaCrestBasic";
+        AquaCrest currentAC;
+
+        public AquaCrestBasic(FSM parentFSM, Player parentEntity) : base(staticID, parentFSM, parentEntity) {
+            isBasic = true;
+            isProjectileSkill = true;
+
+            setParent = false;
+            destroyAttackObjectOnExit = false;
+
+            maxComboCount = 3;
+            animStartTime = 0.2f;
+            animExecTime = 0.3f;
+
+            baseCancelThreshold = 0.45f;
+            finalCancelThreshold = 0.55f;
+            baseRunThreshold = 0.65f;
+            finalRunThreshold = 0.7f;
+            baseExitThreshold = 1;
+            finalExitThreshold = 1;
+
+            alwaysStartForehand = true;
+            flipObjectForBackhand = false;
+        }
+
+        public override void ExecuteAttack() {
+            HandleComboCount(comboCounter);
+            HandleSelfTransition(comboCounter);
+
+            AnnounceSkillExecuteEvent();
+            CreateAquaCrest(parent.attackOriginTrans.position, inputVector);
+            if (IsEmpowered && calcComboCounter == 0) {
+                CreateAquaCrest(parent.attackOriginTrans.position, Globals.GetRotatedCircleVector(12, 1, inputVector));
+                CreateAquaCrest(parent.attackOriginTrans.position, Globals.GetRotatedCircleVector(12, -1, inputVector));
+            }
+        }
+
+        void CreateAquaCrest(Vector2 givenPosition, Vector2 givenVector) {
+            currentAC = (AquaCrest)Projectile.CreateProjectile(parent, AquaCrest.Prefab,
+                givenPosition + givenVector * 0.25f, Globals.GetRotationQuaternion(givenVector));
+
+            currentAC.attackBox.SetAttackInfo(parent.skillCategory, skillID, calcComboCounter == 0 ? 2 : 1);
+            currentAC.attackBox.knockbackOverwriteVector = givenVector;
+            currentAC.moveVector = givenVector;
+            currentAC.UpdateCalculatedDamage();
+        }
+    }
+}

@@ -1,0 +1,41 @@
+using Steamworks;
+using UnityEngine;
+using Xunit;
+
+// Job 17: achievements set on Steam only once their requirement holds, and only once.
+public class AchievementTests
+{
+	public AchievementTests() { TestEnv.Fresh(); }
+
+	static bool Has(string key) { bool got; SteamUserStats.GetAchievement(key, out got); return got; }
+
+	[Fact]
+	public void Job17_AchievementSetOnlyWhenRequirementHolds()
+	{
+		SteamManager.SetInitialized(true);
+		try
+		{
+			GameController.activePlayers = new Player[0];
+			GameDataManager.gameData = new GameData();
+			MonoBehaviour host = new GameObject("Host").AddComponent<AchievementTestHost>();
+			AchievementManager.Initialize(host, true);
+			EngineHost.RunFrames(2);
+
+			AchievementManager.UnlockAchievement(Achievement.DefeatFireBoss);
+			Assert.False(Has("DEFEAT_FIREBOSS"));
+
+			GameDataManager.gameData.gameStats.EnemyDefeated("FireBoss");
+			AchievementManager.UnlockAchievement(Achievement.DefeatFireBoss);
+			Assert.True(Has("DEFEAT_FIREBOSS"));
+
+			// Requirement never met: only a forced unlock sets it.
+			AchievementManager.UnlockAchievement(Achievement.HitSpellCombo);
+			Assert.False(Has("ULTRA_COMBO"));
+			AchievementManager.UnlockAchievement(Achievement.HitSpellCombo, true);
+			Assert.True(Has("ULTRA_COMBO"));
+		}
+		finally { SteamManager.SetInitialized(false); }
+	}
+}
+
+public class AchievementTestHost : MonoBehaviour { }

@@ -1,0 +1,79 @@
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>The game booted from its first scene with the shipped data/, once per process, then
+/// brought back to the title screen for each test that needs it.</summary>
+static class Booted
+{
+	public static TitleScreen Title()
+	{
+		TitleScreen old = null;
+		if (GameController.Instance == null)
+		{
+			TestEnv.Fresh();
+			System.Environment.SetEnvironmentVariable("GAME_DATA_DIR", null);
+			string first = File.Exists(Path.Combine(Application.dataRoot, "Scenes", "InitialLoad.json")) ? "InitialLoad" : "TitleScreen";
+			SceneManager.LoadScene(first);
+		}
+		else
+		{
+			// A fresh title for each test: back through the game's own level loading.
+			old = Object.FindObjectOfType<TitleScreen>();
+			GameController.optionsMenu.gameObject.SetActive(false);
+			GameController.LoadLevel("TitleScreen");
+		}
+		Assert.True(EngineHost.RunUntil(() => { TitleScreen t = Object.FindObjectOfType<TitleScreen>(); return t != null && t != old; }, 900), "title screen never shown");
+		EngineHost.RunFrames(5);
+		SoundManager.muteAudio = false;
+		return Object.FindObjectOfType<TitleScreen>();
+	}
+
+	/// <summary>One press of an action on player 1: down for a frame, then released.</summary>
+	public static void Press(string action, int framesAfter = 2)
+	{
+		Rewired.ReInput.players.GetPlayer(0).SetButton(action, true);
+		EngineHost.RunFrames(1);
+		Rewired.ReInput.players.GetPlayer(0).SetButton(action, false);
+		EngineHost.RunFrames(framesAfter);
+	}
+
+	/// <summary>From the title's standby prompt into its menu, then down to the given entry.</summary>
+	public static void OpenMenuAt(int index)
+	{
+		Press("Confirm");
+		for (int i = 0; i < index; i++)
+		{
+			Rewired.ReInput.players.GetPlayer(0).SetAxis("MoveVertical", -1f);
+			EngineHost.RunFrames(1);
+			Rewired.ReInput.players.GetPlayer(0).SetAxis("MoveVertical", 0f);
+			EngineHost.RunFrames(1);
+		}
+	}
+
+	public static bool RunUntilScene(string name, int frames = 900)
+	{
+		return EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == name, frames);
+	}
+
+	/// <summary>Title -> single player -> player room, where player 1 joins with Confirm.</summary>
+	public static Player JoinedPlayer()
+	{
+		Title();
+		GameDataManager.gameData.tutorialCleared = true;
+		OpenMenuAt(0);
+		Press("Confirm");
+		Assert.True(RunUntilScene("PlayerRoom"), "player room never loaded");
+		Assert.True(EngineHost.RunUntil(() => !LoadingScreen.loading, 900));
+		Press("Confirm", 5);
+		Assert.True(EngineHost.RunUntil(() => GameController.activePlayers.Length == 1, 300), "player never joined");
+		EngineHost.RunFrames(10);
+		return GameController.activePlayers[0];
+	}
+
+	public static AttackInfo Hit(int damage, Entity from = null)
+	{
+		return new AttackInfo { damage = damage, entity = from, critHitChance = 0f };
+	}
+}

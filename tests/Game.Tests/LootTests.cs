@@ -1,0 +1,64 @@
+using Xunit;
+
+// Job 14: gold and platinum, purchases and prices; the wallet and drop-row rules they rest on.
+public class LootTests
+{
+	public LootTests() { TestEnv.Fresh(); }
+
+	[Fact]
+	public void Job14_PurchaseRefusedWhenGoldIsShort()
+	{
+		Player.goldWallet = new GoldWallet(50);
+		int spent = 0;
+		Player.goldWallet.withdrawEventHandlers += a => spent += a;
+
+		Assert.False(StoreUI.TryPurchase(null, 60));
+		Assert.Equal(50, Player.goldWallet.balance);
+		Assert.Equal(0, spent);
+
+		Assert.True(StoreUI.TryPurchase(null, 50));
+		Assert.Equal(0, Player.goldWallet.balance);
+		Assert.Equal(50, spent);
+	}
+
+	[Fact]
+	public void Wallet_DepositTrimmedAtCap_PreDepositHandlersFirst_WithdrawIfAnyTakesRest()
+	{
+		PlatWallet plat = new PlatWallet(990);
+		int deposited = -1;
+		plat.depositEventHandlers += a => deposited = a;
+		plat.preDepositEventHandlers += (ref int a) => a *= 2;
+		Assert.True(plat.Deposit(10)); // doubled to 20, trimmed to 9
+		Assert.Equal(999, plat.balance);
+		Assert.Equal(9, deposited);
+		Assert.False(plat.Deposit(1)); // full
+		Assert.True(plat.WithdrawIfAny(5000));
+		Assert.Equal(0, plat.balance);
+		Assert.False(plat.WithdrawIfAny(1));
+	}
+
+	[Fact]
+	public void DropRow_MinOnlyRowsDropExactly_RangesStayInside_ElementsParsed()
+	{
+		DropTableEntry row = new DropTableEntry { goldMin = 7, platMin = 1, platMax = 3, skillElements = new[] { "fire", "Water", "bogus" } };
+		row.SetMaxValues();
+		UnityEngine.Random.InitState(3);
+		for (int i = 0; i < 50; i++)
+		{
+			Assert.Equal(7, row.GoldAmount);
+			Assert.InRange(row.PlatAmount, 1, 3);
+		}
+		Assert.Equal(new[] { ElementType.Fire, ElementType.Water }, row.SkillElementSet);
+		Assert.Null(new DropTableEntry().SkillElementSet);
+	}
+
+	[Fact]
+	public void Prices_FromDataTimes25_UnknownIdCostsTheBase()
+	{
+		using (new TestEnv.OwnData().Add("Assets/Data/Loot/StorePrices.json", "{\"storePrices\":[{\"name\":\"ArmorUp\",\"price\":3}]}"))
+		{
+			Assert.Equal(25, LootManager.GetPrice("NoSuchRelic"));
+			Assert.Equal(75, LootManager.GetPrice("ArmorUp"));
+		}
+	}
+}
