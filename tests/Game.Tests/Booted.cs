@@ -1,4 +1,3 @@
-using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -14,8 +13,7 @@ static class Booted
 		{
 			TestEnv.Fresh();
 			System.Environment.SetEnvironmentVariable("GAME_DATA_DIR", null);
-			string first = File.Exists(Path.Combine(Application.dataRoot, "Scenes", "InitialLoad.json")) ? "InitialLoad" : "TitleScreen";
-			SceneManager.LoadScene(first);
+			SceneManager.LoadScene("TitleScreen"); // the first scene, as example/Start loads it
 		}
 		else
 		{
@@ -30,26 +28,20 @@ static class Booted
 		return Object.FindObjectOfType<TitleScreen>();
 	}
 
-	/// <summary>One press of an action on player 1: down for a frame, then released.</summary>
-	public static void Press(string action, int framesAfter = 2)
+	/// <summary>One key press on the keyboard (read through the Rewired maps): down for a frame, then up.</summary>
+	public static void Press(KeyCode key, int framesAfter = 2)
 	{
-		Rewired.ReInput.players.GetPlayer(0).SetButton(action, true);
+		Rewired.ReInput.controllers.Keyboard.SetKey(key, true);
 		EngineHost.RunFrames(1);
-		Rewired.ReInput.players.GetPlayer(0).SetButton(action, false);
+		Rewired.ReInput.controllers.Keyboard.SetKey(key, false);
 		EngineHost.RunFrames(framesAfter);
 	}
 
-	/// <summary>From the title's standby prompt into its menu, then down to the given entry.</summary>
+	/// <summary>From the title's standby prompt into its menu (Return), then down (S) to the given entry.</summary>
 	public static void OpenMenuAt(int index)
 	{
-		Press("Confirm");
-		for (int i = 0; i < index; i++)
-		{
-			Rewired.ReInput.players.GetPlayer(0).SetAxis("MoveVertical", -1f);
-			EngineHost.RunFrames(1);
-			Rewired.ReInput.players.GetPlayer(0).SetAxis("MoveVertical", 0f);
-			EngineHost.RunFrames(1);
-		}
+		Press(KeyCode.Return);
+		for (int i = 0; i < index; i++) Press(KeyCode.S, 1);
 	}
 
 	public static bool RunUntilScene(string name, int frames = 900)
@@ -63,10 +55,10 @@ static class Booted
 		Title();
 		GameDataManager.gameData.tutorialCleared = true;
 		OpenMenuAt(0);
-		Press("Confirm");
+		Press(KeyCode.Return);
 		Assert.True(RunUntilScene("PlayerRoom"), "player room never loaded");
 		Assert.True(EngineHost.RunUntil(() => !LoadingScreen.loading, 900));
-		Press("Confirm", 5);
+		Press(KeyCode.Return, 5);
 		Assert.True(EngineHost.RunUntil(() => GameController.activePlayers.Length == 1, 300), "player never joined");
 		EngineHost.RunFrames(10);
 		return GameController.activePlayers[0];

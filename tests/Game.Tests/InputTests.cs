@@ -3,11 +3,18 @@ using UnityEngine;
 using Xunit;
 
 // Job 3: keyboard remapping and conflicts through InputMapHelper on the Rewired maps.
-public class InputTests
+public class InputTests : System.IDisposable
 {
 	public InputTests()
 	{
 		TestEnv.Fresh();
+		ReInput.Reset();
+		InputMapHelper.InitAllMaps();
+	}
+
+	// The bindings are process-wide: later tests start from the defaults again.
+	public void Dispose()
+	{
 		ReInput.Reset();
 		InputMapHelper.InitAllMaps();
 	}

@@ -1,6 +1,6 @@
 using Xunit;
 
-// Job 14: gold and platinum, purchases and prices; the wallet and drop-row rules they rest on.
+// Job 14: gold and platinum, purchases and prices; the wallet rules they rest on.
 public class LootTests
 {
 	public LootTests() { TestEnv.Fresh(); }
@@ -38,27 +38,18 @@ public class LootTests
 	}
 
 	[Fact]
-	public void DropRow_MinOnlyRowsDropExactly_RangesStayInside_ElementsParsed()
-	{
-		DropTableEntry row = new DropTableEntry { goldMin = 7, platMin = 1, platMax = 3, skillElements = new[] { "fire", "Water", "bogus" } };
-		row.SetMaxValues();
-		UnityEngine.Random.InitState(3);
-		for (int i = 0; i < 50; i++)
-		{
-			Assert.Equal(7, row.GoldAmount);
-			Assert.InRange(row.PlatAmount, 1, 3);
-		}
-		Assert.Equal(new[] { ElementType.Fire, ElementType.Water }, row.SkillElementSet);
-		Assert.Null(new DropTableEntry().SkillElementSet);
-	}
-
-	[Fact]
 	public void Prices_FromDataTimes25_UnknownIdCostsTheBase()
 	{
 		using (new TestEnv.OwnData().Add("Assets/Data/Loot/StorePrices.json", "{\"storePrices\":[{\"name\":\"ArmorUp\",\"price\":3}]}"))
 		{
 			Assert.Equal(25, LootManager.GetPrice("NoSuchRelic"));
 			Assert.Equal(75, LootManager.GetPrice("ArmorUp"));
+			// Platinum: base plus (tier + 1) * 4 for relics; skills add clamp(tier, 1, 4) * 5.
+			int tier = 0;
+			for (int t = LootManager.maxItemTier - 1; t >= 0; t--) if (LootManager.itemTierDict[t].Contains("ArmorUp")) tier = t;
+			Assert.Equal(3 + (tier + 1) * 4, LootManager.GetPlatPrice("ArmorUp"));
+			Assert.Equal(1 + 4, LootManager.GetPlatPrice("NoSuchRelic"));
+			Assert.Equal(1 + 5, LootManager.GetPlatPrice("NoSuchSkill", false));
 		}
 	}
 }

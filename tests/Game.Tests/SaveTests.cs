@@ -64,4 +64,53 @@ public class SaveTests
 		Assert.True(GameDataManager.gameData.IsValid());
 		Assert.Equal(0, GameDataManager.gameData.gameStats.GetEnemyDefeatedCount("FireBoss"));
 	}
+
+	[Fact]
+	public void GameData_ResetKeepsStartingUnlocks_UseCountsIncludeOverdrive_UnknownIdsStayLocked()
+	{
+		GameData data = new GameData();
+		int starting = System.Linq.Enumerable.Count(System.Linq.Enumerable.Union(Globals.startingSkillIDList, Globals.startingOverdriveIDList));
+		Assert.Equal(starting, data.GetUnlockedSkillCount());
+		Assert.Equal(Globals.startingOverdriveIDList.Count, data.GetUnlockedSkillCount(true));
+
+		Assert.False(data.CheckSkillDataEntry("NoSuchSkill"));
+		Assert.False(data.CheckItemDataEntry("NoSuchRelic"));
+		Assert.Equal(starting, data.GetUnlockedSkillCount());
+
+		data.UpdateSkillDataEntry("ShootFireball", ElementType.Fire, 2, true);
+		data.UpdateSkillDataEntry("ShootFireball", ElementType.Fire, 1);
+		data.UpdateSkillDataEntry("ShootFireball", ElementType.Fire, 0, true); // no use: ignored
+		Assert.Equal(3, data.skillDataDictionary["ShootFireball"].useCount);
+		Assert.Equal(2, data.skillDataDictionary["ShootFireball"].overdriveCount);
+		Assert.Equal(3, data.elementUsage[ElementType.Fire]);
+
+		data.UpdateSkillDataEntry("UseFrostFan", ElementType.Water, 1);
+		data.skillDataDictionary["UseFrostFan"].signatureUnlocked = true;
+		data.ResetData();
+		Assert.Equal(0, data.skillDataDictionary["ShootFireball"].useCount);
+		Assert.Empty(data.elementUsage);
+		Assert.Equal(starting, data.GetUnlockedSkillCount());
+		Assert.Equal(Globals.startingOverdriveIDList.Count, data.GetUnlockedSkillCount(true));
+	}
+
+	[Fact]
+	public void GameVars_MissingKeysReadAsDefaults_RunHistoryHandedOutAsCopy_LoadoutsPerPlayer()
+	{
+		GameVars vars = new GameVars();
+		Assert.Equal(string.Empty, vars.GetStrValue(GameVarsKey.TitleBG));
+		Assert.False(vars.GetBoolValue(GameVarsKey.BgmTrack));
+
+		vars.SetRunEntry(new RunHistoryEntry { gameMode = GameMode.Endless, loopCount = 2 });
+		RunHistoryEntry[] runs = vars.GetRunEntries();
+		runs[(int)GameMode.Endless] = null;
+		Assert.Equal(2, vars.GetRunEntries()[(int)GameMode.Endless].loopCount);
+		vars.ClearRunEntries();
+		Assert.Null(vars.GetRunEntries()[(int)GameMode.Endless]);
+
+		LoadoutEntry loadout = new LoadoutEntry();
+		vars.SetLoadoutEntry(loadout, 5, 1);
+		Assert.Same(loadout, vars.GetLoadouts(1)[5]);
+		Assert.Null(vars.GetLoadouts(0)[5]);
+		Assert.Equal(6, vars.GetLoadouts(0).Length);
+	}
 }

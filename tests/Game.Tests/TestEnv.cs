@@ -12,7 +12,9 @@ public class BootLastOrderer : ITestCollectionOrderer
 {
 	public System.Collections.Generic.IEnumerable<Xunit.Abstractions.ITestCollection> OrderTestCollections(System.Collections.Generic.IEnumerable<Xunit.Abstractions.ITestCollection> collections)
 	{
-		return System.Linq.Enumerable.ThenBy(System.Linq.Enumerable.OrderBy(collections, c => c.DisplayName.Contains("Boot")), c => c.DisplayName);
+		// Title tests first among them, so a broken boot shows under job 1's class.
+		return System.Linq.Enumerable.ThenBy(System.Linq.Enumerable.ThenBy(System.Linq.Enumerable.OrderBy(collections,
+			c => c.DisplayName.Contains("Boot")), c => !c.DisplayName.EndsWith("BootTests")), c => c.DisplayName);
 	}
 }
 
