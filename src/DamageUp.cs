@@ -95,10 +95,37 @@ public abstract class DamageUpWithCount : Item
 }
 
 /// <summary>
+/// Base for the damage relics that follow a wallet's balance: recounted on every deposit and
+/// withdrawal.
+/// </summary>
+public abstract class DamageUpWithWallet : DamageUpWithCount
+{
+	protected DamageUpWithWallet(string givenID) : base(givenID) { }
+
+	protected abstract Wallet CountedWallet { get; }
+
+	protected override void SetEventHandlers(bool givenStatus)
+	{
+		CountedWallet.depositEventHandlers -= OnBalanceChange;
+		CountedWallet.withdrawEventHandlers -= OnBalanceChange;
+		if (givenStatus)
+		{
+			CountedWallet.depositEventHandlers += OnBalanceChange;
+			CountedWallet.withdrawEventHandlers += OnBalanceChange;
+		}
+	}
+
+	private void OnBalanceChange(int givenValue = 0)
+	{
+		Recount();
+	}
+}
+
+/// <summary>
 /// Damage up with the gold held: 0.04% per gold, up to 20% at 500 gold (the numbers of
 /// ArmorUpWithGold).
 /// </summary>
-public class DamageUpWithGold : DamageUpWithCount
+public class DamageUpWithGold : DamageUpWithWallet
 {
 	public static string staticID = "DamageUpWithGold";
 
@@ -107,21 +134,7 @@ public class DamageUpWithGold : DamageUpWithCount
 
 	public DamageUpWithGold() : base(staticID) { }
 
-	protected override void SetEventHandlers(bool givenStatus)
-	{
-		Player.goldWallet.depositEventHandlers -= OnGoldChange;
-		Player.goldWallet.withdrawEventHandlers -= OnGoldChange;
-		if (givenStatus)
-		{
-			Player.goldWallet.depositEventHandlers += OnGoldChange;
-			Player.goldWallet.withdrawEventHandlers += OnGoldChange;
-		}
-	}
-
-	private void OnGoldChange(int givenValue = 0)
-	{
-		Recount();
-	}
+	protected override Wallet CountedWallet { get { return Player.goldWallet; } }
 
 	protected override void CalculateModValue()
 	{
@@ -132,7 +145,7 @@ public class DamageUpWithGold : DamageUpWithCount
 /// <summary>
 /// Damage up with the platinum held (the numbers of ArmorUpWithPlatCount).
 /// </summary>
-public class DamageUpWithPlatCount : DamageUpWithCount
+public class DamageUpWithPlatCount : DamageUpWithWallet
 {
 	public static string staticID = "DamageUpWithPlatCount";
 
@@ -141,21 +154,7 @@ public class DamageUpWithPlatCount : DamageUpWithCount
 
 	public DamageUpWithPlatCount() : base(staticID) { }
 
-	protected override void SetEventHandlers(bool givenStatus)
-	{
-		Player.platWallet.depositEventHandlers -= OnPlatChange;
-		Player.platWallet.withdrawEventHandlers -= OnPlatChange;
-		if (givenStatus)
-		{
-			Player.platWallet.depositEventHandlers += OnPlatChange;
-			Player.platWallet.withdrawEventHandlers += OnPlatChange;
-		}
-	}
-
-	private void OnPlatChange(int givenValue = 0)
-	{
-		Recount();
-	}
+	protected override Wallet CountedWallet { get { return Player.platWallet; } }
 
 	protected override void CalculateModValue()
 	{
@@ -209,15 +208,12 @@ public class DamageUpWithInventoryCount : DamageUpWithCount
 }
 
 /// <summary>
-/// Damage up by 5% for each assigned arcana that shares its element with another assigned arcana.
+/// Base for the damage relics that count over the assigned arcana: recounted whenever a skill slot
+/// is assigned.
 /// </summary>
-public class DamageUpWithSameElement : DamageUpWithCount
+public abstract class DamageUpWithAssignedSkills : DamageUpWithCount
 {
-	public static string staticID = "DamageUpWithSameElement";
-
-	private static float damagePerArcana = 0.05f;
-
-	public DamageUpWithSameElement() : base(staticID) { }
+	protected DamageUpWithAssignedSkills(string givenID) : base(givenID) { }
 
 	protected override void SetEventHandlers(bool givenStatus)
 	{
@@ -232,6 +228,18 @@ public class DamageUpWithSameElement : DamageUpWithCount
 	{
 		Recount();
 	}
+}
+
+/// <summary>
+/// Damage up by 5% for each assigned arcana that shares its element with another assigned arcana.
+/// </summary>
+public class DamageUpWithSameElement : DamageUpWithAssignedSkills
+{
+	public static string staticID = "DamageUpWithSameElement";
+
+	private static float damagePerArcana = 0.05f;
+
+	public DamageUpWithSameElement() : base(staticID) { }
 
 	protected override void CalculateModValue()
 	{
@@ -256,27 +264,13 @@ public class DamageUpWithSameElement : DamageUpWithCount
 /// <summary>
 /// Damage up by 5% for each different element among the assigned arcana.
 /// </summary>
-public class DamageUpWithDiffElement : DamageUpWithCount
+public class DamageUpWithDiffElement : DamageUpWithAssignedSkills
 {
 	public static string staticID = "DamageUpWithDiffElement";
 
 	private static float damagePerElement = 0.05f;
 
 	public DamageUpWithDiffElement() : base(staticID) { }
-
-	protected override void SetEventHandlers(bool givenStatus)
-	{
-		parentPlayer.assignSkillSlotEventHandlers -= OnSkillAssign;
-		if (givenStatus)
-		{
-			parentPlayer.assignSkillSlotEventHandlers += OnSkillAssign;
-		}
-	}
-
-	private void OnSkillAssign(Player.SkillState givenSkill = null, int givenSlot = 0)
-	{
-		Recount();
-	}
 
 	protected override void CalculateModValue()
 	{

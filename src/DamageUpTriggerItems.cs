@@ -2,6 +2,32 @@ using System.Collections;
 using UnityEngine;
 
 /// <summary>
+/// Runs a buff for as long as its window (a stopwatch) runs: on at the start, off when the window
+/// ends. A trigger during the buff only restarts the window.
+/// </summary>
+public static class TimedBuff
+{
+	public static IEnumerator Run(ChaosQuickStopwatch givenWindow, System.Action<bool> setBuffStatus)
+	{
+		if (givenWindow.IsRunning)
+		{
+			givenWindow.IsRunning = true;
+			yield break;
+		}
+
+		givenWindow.IsRunning = true;
+		setBuffStatus(true);
+
+		while (givenWindow.IsRunning)
+		{
+			yield return null;
+		}
+
+		setBuffStatus(false);
+	}
+}
+
+/// <summary>
 /// After the holder is hurt, their damage is 20% higher for 3 seconds (as DefenseUpOnTakeDamage).
 /// </summary>
 public class DamageUpWhenHurt : OnTakeDamageItem
@@ -38,30 +64,14 @@ public class DamageUpWhenHurt : OnTakeDamageItem
 	{
 		if (parentEntity != null && givenAtkInfo != null && givenAtkInfo.damage > 0)
 		{
-			parentEntity.StartCoroutine(StartDamageBuff());
+			parentEntity.StartCoroutine(TimedBuff.Run(durationStopwatch, SetBuffStatus));
 		}
 	}
 
-	private IEnumerator StartDamageBuff()
+	private void SetBuffStatus(bool givenStatus)
 	{
-		// A hit during the buff only restarts the window.
-		if (durationStopwatch.IsRunning)
-		{
-			durationStopwatch.IsRunning = true;
-			yield break;
-		}
-
-		durationStopwatch.IsRunning = true;
-		UpdateItemBar(ItemStatusBar.ItemState.Active);
-		ApplyMod(true);
-
-		while (durationStopwatch.IsRunning)
-		{
-			yield return null;
-		}
-
-		UpdateItemBar(ItemStatusBar.ItemState.Ready);
-		ApplyMod(false);
+		UpdateItemBar(givenStatus ? ItemStatusBar.ItemState.Active : ItemStatusBar.ItemState.Ready);
+		ApplyMod(givenStatus);
 	}
 
 	private void ApplyMod(bool givenStatus)
@@ -99,27 +109,8 @@ public class DamageUpWithDash : OnDashUseItem
 	{
 		if (parentPlayer != null)
 		{
-			parentPlayer.StartCoroutine(StartDamageBuff());
+			parentPlayer.StartCoroutine(TimedBuff.Run(durationStopwatch, ApplyMod));
 		}
-	}
-
-	private IEnumerator StartDamageBuff()
-	{
-		if (durationStopwatch.IsRunning)
-		{
-			durationStopwatch.IsRunning = true;
-			yield break;
-		}
-
-		durationStopwatch.IsRunning = true;
-		ApplyMod(true);
-
-		while (durationStopwatch.IsRunning)
-		{
-			yield return null;
-		}
-
-		ApplyMod(false);
 	}
 
 	private void ApplyMod(bool givenStatus)
@@ -164,7 +155,7 @@ public class DamageUpWithCC : OnCCItem
 /// <summary>
 /// The holder's hits deal 20% more damage to bosses.
 /// </summary>
-public class DamageUpVsBoss : Item
+public class DamageUpVsBoss : OnGlobalTakeDamageItem
 {
 	public static string staticID = "DamageUpVsBoss";
 
@@ -178,17 +169,7 @@ public class DamageUpVsBoss : Item
 
 	protected override string ExtraInfo { get { return PercentToStr(dmgMultiplier, "+"); } }
 
-	public override void Activate() { SetModStatus(true); }
-	public override void Deactivate() { SetModStatus(false); }
-
-	private void SetModStatus(bool givenStatus)
-	{
-		if (!SetParentAsPlayer()) { return; }
-		Health.globalTakeDamageEnterHandlers -= OnGlobalTakeDamage;
-		if (givenStatus) { Health.globalTakeDamageEnterHandlers += OnGlobalTakeDamage; }
-	}
-
-	public void OnGlobalTakeDamage(AttackInfo givenAtkInfo, Entity attackEntity = null, Entity hurtEntity = null)
+	public override void OnGlobalTakeDamage(AttackInfo givenAtkInfo, Entity attackEntity = null, Entity hurtEntity = null)
 	{
 		if (givenAtkInfo.skillCategory != parentSkillCategory || !(hurtEntity is Boss)) { return; }
 		givenAtkInfo.damage += Mathf.CeilToInt(givenAtkInfo.damage * dmgMultiplier);
@@ -198,7 +179,7 @@ public class DamageUpVsBoss : Item
 /// <summary>
 /// Hits of the holder's basic arcana have a 15% chance to deal double damage.
 /// </summary>
-public class DoubleAttackChance : Item
+public class DoubleAttackChance : OnGlobalTakeDamageItem
 {
 	public static string staticID = "DoubleAttackChance";
 
@@ -212,29 +193,13 @@ public class DoubleAttackChance : Item
 
 	protected override string ExtraInfo { get { return PercentToStr(doubleChance); } }
 
-	public override void Activate() { SetModStatus(true); }
-	public override void Deactivate() { SetModStatus(false); }
-
-	private void SetModStatus(bool givenStatus)
-	{
-		if (!SetParentAsPlayer()) { return; }
-		Health.globalTakeDamageEnterHandlers -= OnGlobalTakeDamage;
-		if (givenStatus) { Health.globalTakeDamageEnterHandlers += OnGlobalTakeDamage; }
-	}
-
-	public void OnGlobalTakeDamage(AttackInfo givenAtkInfo, Entity attackEntity = null, Entity hurtEntity = null)
+	public override void OnGlobalTakeDamage(AttackInfo givenAtkInfo, Entity attackEntity = null, Entity hurtEntity = null)
 	{
 		if (parentPlayer == null || givenAtkInfo.skillCategory != parentSkillCategory || givenAtkInfo.isStatusEffect) { return; }
-		foreach (Player.SkillState skill in parentPlayer.skillStates)
+		Player.SkillState skill = GetAttackSkill(givenAtkInfo);
+		if (skill != null && skill.isBasic && Random.value < doubleChance)
 		{
-			if (skill != null && skill.skillID == givenAtkInfo.skillID)
-			{
-				if (skill.isBasic && Random.value < doubleChance)
-				{
-					givenAtkInfo.damage *= 2;
-				}
-				return;
-			}
+			givenAtkInfo.damage *= 2;
 		}
 	}
 }

@@ -195,7 +195,7 @@ public class EmpowerArcanaOnStageLoad : Item
 /// <summary>
 /// Hits of the holder's empowered arcana deal 25% more damage.
 /// </summary>
-public class EmpoweredDamageUp : Item
+public class EmpoweredDamageUp : OnGlobalTakeDamageItem
 {
 	public static string staticID = "EmpoweredDamageUp";
 
@@ -209,36 +209,13 @@ public class EmpoweredDamageUp : Item
 
 	protected override string ExtraInfo { get { return PercentToStr(dmgMultiplier, "+"); } }
 
-	public override void Activate()
-	{
-		SetModStatus(true);
-	}
-
-	public override void Deactivate()
-	{
-		SetModStatus(false);
-	}
-
-	private void SetModStatus(bool givenStatus)
-	{
-		if (!SetParentAsPlayer()) { return; }
-		Health.globalTakeDamageEnterHandlers -= OnGlobalTakeDamage;
-		if (givenStatus) { Health.globalTakeDamageEnterHandlers += OnGlobalTakeDamage; }
-	}
-
-	public void OnGlobalTakeDamage(AttackInfo givenAtkInfo, Entity attackEntity = null, Entity hurtEntity = null)
+	public override void OnGlobalTakeDamage(AttackInfo givenAtkInfo, Entity attackEntity = null, Entity hurtEntity = null)
 	{
 		if (parentPlayer == null || givenAtkInfo.skillCategory != parentSkillCategory || givenAtkInfo.isStatusEffect) { return; }
-		foreach (Player.SkillState skill in parentPlayer.skillStates)
+		Player.SkillState skill = GetAttackSkill(givenAtkInfo);
+		if (skill != null && skill.IsEmpowered)
 		{
-			if (skill != null && skill.skillID == givenAtkInfo.skillID)
-			{
-				if (skill.IsEmpowered)
-				{
-					givenAtkInfo.damage += Mathf.CeilToInt(givenAtkInfo.damage * dmgMultiplier);
-				}
-				return;
-			}
+			givenAtkInfo.damage += Mathf.CeilToInt(givenAtkInfo.damage * dmgMultiplier);
 		}
 	}
 }

@@ -91,6 +91,25 @@ public static class InputController
 		dev.rewiredPlayer.controllers.AddController(controller, true);
 	}
 
+	/// <summary>The device of the Rewired player (the last one listed), made and listed if it has none.</summary>
+	static ChaosInputDevice DeviceOf(Rewired.Player rewiredPlayer)
+	{
+		ChaosInputDevice dev = null;
+		foreach (ChaosInputDevice d in devices)
+		{
+			if (d.rewiredPlayer == rewiredPlayer)
+			{
+				dev = d;
+			}
+		}
+		if (dev == null)
+		{
+			dev = new ChaosInputDevice(rewiredPlayer);
+			devices.Add(dev);
+		}
+		return dev;
+	}
+
 	/// <summary>
 	/// Claims the controller (with the mouse, for the keyboard) for the hero slot playerID.
 	/// Null when the controller is already claimed or the slot has no Rewired player.
@@ -108,19 +127,7 @@ public static class InputController
 			return null;
 		}
 
-		ChaosInputDevice dev = null;
-		foreach (ChaosInputDevice d in devices)
-		{
-			if (d.rewiredPlayer == rewiredPlayer)
-			{
-				dev = d;
-			}
-		}
-		if (dev == null)
-		{
-			dev = new ChaosInputDevice(rewiredPlayer);
-			devices.Add(dev);
-		}
+		ChaosInputDevice dev = DeviceOf(rewiredPlayer);
 		foreach (Controller c in WithPartners(controller))
 		{
 			if (!IsClaimed(c))
@@ -145,19 +152,7 @@ public static class InputController
 			return null;
 		}
 
-		ChaosInputDevice dev = null;
-		foreach (ChaosInputDevice d in devices)
-		{
-			if (d.rewiredPlayer == rewiredPlayer)
-			{
-				dev = d;
-			}
-		}
-		if (dev == null)
-		{
-			dev = new ChaosInputDevice(rewiredPlayer);
-			devices.Add(dev);
-		}
+		ChaosInputDevice dev = DeviceOf(rewiredPlayer);
 		foreach (Controller c in ReInput.controllers.Controllers)
 		{
 			if (c.isConnected && !IsClaimed(c))
@@ -211,13 +206,13 @@ public static class InputController
 		return c ?? ReInput.controllers.Keyboard;
 	}
 
-	/// <summary>The controller that pressed the action this frame on any player, or null.</summary>
-	public static Controller GetAnyDeviceButtonDown(string actionName)
+	/// <summary>The controller of the first player (unowned controllers handed out first) for whom the check holds, or null.</summary>
+	static Controller GetAnyDevice(System.Func<Rewired.Player, bool> check)
 	{
 		AssignUnownedControllers();
 		foreach (Rewired.Player p in ReInput.players.AllPlayers)
 		{
-			if (p.GetButtonDown(actionName))
+			if (check(p))
 			{
 				return SourceController(p);
 			}
@@ -225,18 +220,16 @@ public static class InputController
 		return null;
 	}
 
+	/// <summary>The controller that pressed the action this frame on any player, or null.</summary>
+	public static Controller GetAnyDeviceButtonDown(string actionName)
+	{
+		return GetAnyDevice(p => p.GetButtonDown(actionName));
+	}
+
 	/// <summary>The controller that released the action this frame on any player, or null.</summary>
 	public static Controller GetAnyDeviceButtonUp(string actionName)
 	{
-		AssignUnownedControllers();
-		foreach (Rewired.Player p in ReInput.players.AllPlayers)
-		{
-			if (p.GetButtonUp(actionName))
-			{
-				return SourceController(p);
-			}
-		}
-		return null;
+		return GetAnyDevice(p => p.GetButtonUp(actionName));
 	}
 
 	/// <summary>

@@ -10,22 +10,7 @@ public partial class Player : Entity {
         AquaCrest currentAC;
 
         public AquaCrestBasic(FSM parentFSM, Player parentEntity) : base(staticID, parentFSM, parentEntity) {
-            isBasic = true;
-            isProjectileSkill = true;
-
-            setParent = false;
-            destroyAttackObjectOnExit = false;
-
-            maxComboCount = 3;
-            animStartTime = 0.2f;
-            animExecTime = 0.3f;
-
-            baseCancelThreshold = 0.45f;
-            finalCancelThreshold = 0.55f;
-            baseRunThreshold = 0.65f;
-            finalRunThreshold = 0.7f;
-            baseExitThreshold = 1;
-            finalExitThreshold = 1;
+            SetProjectileBasicCombo(this);
 
             alwaysStartForehand = true;
             flipObjectForBackhand = false;

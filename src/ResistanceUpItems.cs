@@ -2,7 +2,7 @@
 /// Lowers the damage that the holder takes from one element by 25% (a multiplicative mod on the
 /// holder's elemModDict entry). Members of ResistanceUpGroupItem.
 /// </summary>
-public abstract class ResistanceUpItem : Item
+public abstract class ResistanceUpItem : GroupMemberItem
 {
     protected ElementType element;
     protected NumVarStatMod resistMod;
@@ -18,19 +18,7 @@ public abstract class ResistanceUpItem : Item
 
     protected override string ExtraInfo { get { return PercentToStr(resistMod, "+"); } }
 
-    public override void Activate()
-    {
-        // The group item, once created, holds this relic and activates it again.
-        if (GroupItemCreated(parentGroupID)) { return; }
-        SetModStatus(true);
-    }
-
-    public override void Deactivate()
-    {
-        SetModStatus(false);
-    }
-
-    private void SetModStatus(bool givenStatus)
+    protected override void SetModStatus(bool givenStatus)
     {
         if (parentEntity != null && parentEntity.health != null && parentEntity.health.elemModDict.ContainsKey(element))
         {

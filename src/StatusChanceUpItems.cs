@@ -1,8 +1,20 @@
 /// <summary>
+/// Adds or removes a relic's mod on one field of the relic's skills (parentSkillCategory) of one
+/// element, leaving out status-effect stat data.
+/// </summary>
+public static class ElementSkillMod
+{
+    public static void Modify(Item givenItem, NumVarStatMod givenMod, string givenFieldStr, ElementType givenElement, bool givenStatus)
+    {
+        StatManager.ModifyAllStatData(givenMod, givenItem.parentSkillCategory, givenFieldStr, givenData => givenData.GetValue<string>(StatData.eleStr) == givenElement.ToString() && givenItem.IgnoreStatusConditional(givenData), givenStatus);
+    }
+}
+
+/// <summary>
 /// Adds 8 points of a status effect's chance (additive, as CritChanceUp) to the holder's skills of
 /// the element that causes it. Members of StatusChanceUpGroupItem.
 /// </summary>
-public abstract class StatusChanceUpItem : Item
+public abstract class StatusChanceUpItem : GroupMemberItem
 {
     protected ElementType element;
     protected string chanceFieldStr;
@@ -20,26 +32,9 @@ public abstract class StatusChanceUpItem : Item
 
     protected override string ExtraInfo { get { return PercentToStr(chanceMod, "+"); } }
 
-    public override void Activate()
+    protected override void SetModStatus(bool givenStatus)
     {
-        // The group item, once created, holds this relic and activates it again.
-        if (GroupItemCreated(parentGroupID)) { return; }
-        SetModStatus(true);
-    }
-
-    public override void Deactivate()
-    {
-        SetModStatus(false);
-    }
-
-    private void SetModStatus(bool givenStatus)
-    {
-        StatManager.ModifyAllStatData(chanceMod, parentSkillCategory, chanceFieldStr, ElementConditional, givenStatus);
-    }
-
-    private bool ElementConditional(StatData givenData)
-    {
-        return givenData.GetValue<string>(StatData.eleStr) == element.ToString() && IgnoreStatusConditional(givenData);
+        ElementSkillMod.Modify(this, chanceMod, chanceFieldStr, element, givenStatus);
     }
 }
 
@@ -125,12 +120,7 @@ public abstract class StatusLevelUpItem : Item
 
     private void SetModStatus(bool givenStatus)
     {
-        StatManager.ModifyAllStatData(levelMod, parentSkillCategory, levelFieldStr, ElementConditional, givenStatus);
-    }
-
-    private bool ElementConditional(StatData givenData)
-    {
-        return givenData.GetValue<string>(StatData.eleStr) == element.ToString() && IgnoreStatusConditional(givenData);
+        ElementSkillMod.Modify(this, levelMod, levelFieldStr, element, givenStatus);
     }
 }
 

@@ -2,7 +2,7 @@
 /// Makes the holder ignore one status effect, through the same Health flags as
 /// PlayerEnemyStatusImmune. Members of ImmuneGroupItem.
 /// </summary>
-public abstract class StatusImmuneItem : Item
+public abstract class StatusImmuneItem : GroupMemberItem
 {
     protected BoolVarStatMod ignoreMod;
 
@@ -19,19 +19,7 @@ public abstract class StatusImmuneItem : Item
     /// </summary>
     protected abstract BoolVarStat GetIgnoreStat(Health givenHealth);
 
-    public override void Activate()
-    {
-        // The group item, once created, holds this relic and activates it again.
-        if (GroupItemCreated(parentGroupID)) { return; }
-        SetModStatus(true);
-    }
-
-    public override void Deactivate()
-    {
-        SetModStatus(false);
-    }
-
-    private void SetModStatus(bool givenStatus)
+    protected override void SetModStatus(bool givenStatus)
     {
         if (parentEntity != null && parentEntity.health != null)
         {

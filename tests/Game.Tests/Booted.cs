@@ -19,7 +19,7 @@ static class Booted
 		{
 			// A fresh title for each test: back through the game's own level loading.
 			old = Object.FindObjectOfType<TitleScreen>();
-			GameController.optionsMenu.gameObject.SetActive(false);
+			if (GameController.optionsMenu != null) GameController.optionsMenu.gameObject.SetActive(false);
 			GameController.LoadLevel("TitleScreen");
 		}
 		Assert.True(EngineHost.RunUntil(() => { TitleScreen t = Object.FindObjectOfType<TitleScreen>(); return t != null && t != old; }, 900), "title screen never shown");

@@ -69,4 +69,34 @@ public class CombatTests
 		h.TakeDamage(Hit(50));
 		Assert.Equal(1, h.CurrentHealthValue);
 	}
+
+	[Fact]
+	public void Attack_TriggerHitsOnlyNamedTargets_ScaledDamageNeverBelowOne_KnockbackAlongHit()
+	{
+		Health enemy = Target(100, 0f);
+		enemy.name = "EnemyHurtBox";
+		enemy.transform.position = new Vector3(1f, 0f, 0f);
+		enemy.gameObject.AddComponent<BoxCollider2D>();
+		Health bystander = Target(100, 0f);
+		bystander.name = "Crate";
+		bystander.transform.position = new Vector3(-1f, 0f, 0f);
+		bystander.gameObject.AddComponent<BoxCollider2D>();
+
+		GameObject slash = new GameObject("Slash");
+		slash.SetActive(false);
+		slash.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+		slash.AddComponent<BoxCollider2D>().size = new Vector2(3f, 1f);
+		slash.GetComponent<BoxCollider2D>().isTrigger = true;
+		Attack attack = slash.AddComponent<Attack>();
+		attack.atkInfo = new AttackInfo { damage = 3, knockbackMultiplier = 2f, shakeCamera = false, showDamageEffect = false, critHitChance = 0f };
+		attack.atkInfo.targetNames.Add("EnemyHurtBox");
+		attack.damageModifier = 0.2f;
+		slash.SetActive(true);
+		EngineHost.RunFrames(3);
+
+		Assert.Equal(99, enemy.CurrentHealthValue); // 3 * 0.2 floors to 0, raised to 1
+		Assert.Equal(100, bystander.CurrentHealthValue);
+		Assert.Equal(2f, enemy.lastAttack.knockbackVector.x, 3);
+		Assert.Equal(0f, enemy.lastAttack.knockbackVector.y, 3);
+	}
 }
