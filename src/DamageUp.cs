@@ -1,17 +1,31 @@
 /// <summary>
 /// Raises the damage of all of the holder's skills by 12% (multiplicative).
 /// </summary>
-public class DamageUp : Item
+public class DamageUp : DamageModItem
 {
 	public static string staticID = "DamageUp";
 
-	private NumVarStatMod damageMod;
+	public DamageUp() : base(staticID, 0.12f) { }
 
-	public DamageUp()
+	protected override void SetModStatus(bool givenStatus)
 	{
-		ID = staticID;
+		ModifyDamage(givenStatus);
+	}
+}
+
+/// <summary>
+/// Base for the offense relics that hold one multiplicative damage mod (priority 10) for all of
+/// the holder's skills.
+/// </summary>
+public abstract class DamageModItem : Item
+{
+	protected NumVarStatMod damageMod;
+
+	protected DamageModItem(string givenID, float givenValue)
+	{
+		ID = givenID;
 		category = Category.Offense;
-		damageMod = new NumVarStatMod(ID, 0.12f, 10, VarStatModType.Multiplicative);
+		damageMod = new NumVarStatMod(givenID, givenValue, 10, VarStatModType.Multiplicative);
 	}
 
 	protected override string ExtraInfo { get { return PercentToStr(damageMod, "+"); } }
@@ -26,7 +40,12 @@ public class DamageUp : Item
 		SetModStatus(false);
 	}
 
-	private void SetModStatus(bool givenStatus)
+	protected abstract void SetModStatus(bool givenStatus);
+
+	/// <summary>
+	/// Puts the mod on (or takes it off) the stat data of the holder's skills, status effects left out.
+	/// </summary>
+	protected void ModifyDamage(bool givenStatus)
 	{
 		StatManager.ModifyAllStatData(damageMod, parentSkillCategory, StatData.damageStr, IgnoreStatusConditional, givenStatus);
 	}
@@ -36,30 +55,11 @@ public class DamageUp : Item
 /// Base for relics whose damage bonus is recounted from some quantity: subclasses set
 /// damageMod.modValue in CalculateModValue and call ApplyMod(true) when the quantity changes.
 /// </summary>
-public abstract class DamageUpWithCount : Item
+public abstract class DamageUpWithCount : DamageModItem
 {
-	protected NumVarStatMod damageMod;
+	protected DamageUpWithCount(string givenID) : base(givenID, 0) { }
 
-	protected DamageUpWithCount(string givenID)
-	{
-		ID = givenID;
-		category = Category.Offense;
-		damageMod = new NumVarStatMod(givenID, 0, 10, VarStatModType.Multiplicative);
-	}
-
-	protected override string ExtraInfo { get { return PercentToStr(damageMod, "+"); } }
-
-	public override void Activate()
-	{
-		SetModStatus(true);
-	}
-
-	public override void Deactivate()
-	{
-		SetModStatus(false);
-	}
-
-	private void SetModStatus(bool givenStatus)
+	protected override void SetModStatus(bool givenStatus)
 	{
 		if (!SetParentAsPlayer()) { return; }
 		SetEventHandlers(givenStatus);
@@ -79,10 +79,10 @@ public abstract class DamageUpWithCount : Item
 	/// </summary>
 	protected void ApplyMod(bool givenStatus)
 	{
-		StatManager.ModifyAllStatData(damageMod, parentSkillCategory, StatData.damageStr, IgnoreStatusConditional, false);
+		ModifyDamage(false);
 		if (givenStatus)
 		{
-			StatManager.ModifyAllStatData(damageMod, parentSkillCategory, StatData.damageStr, IgnoreStatusConditional, true);
+			ModifyDamage(true);
 		}
 	}
 

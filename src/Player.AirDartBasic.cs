@@ -39,13 +39,7 @@ public partial class Player : Entity
 
         void CreateAirDart(Vector2 givenPosition)
         {
-            currentAD = (AirDart)Projectile.CreateProjectile(parent, AirDart.Prefab,
-                givenPosition + inputVector * 0.25f, Globals.GetRotationQuaternion(inputVector));
-
-            currentAD.attackBox.SetAttackInfo(parent.skillCategory, skillID, calcComboCounter == 0 ? 2 : 1);
-            currentAD.attackBox.knockbackOverwriteVector = inputVector;
-            currentAD.moveVector = inputVector;
-            currentAD.UpdateCalculatedDamage();
+            currentAD = FireComboProjectile<AirDart>(this, AirDart.Prefab, givenPosition, inputVector);
         }
     }
 }

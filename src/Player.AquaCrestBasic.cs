@@ -29,13 +29,7 @@ public partial class Player : Entity {
         }
 
         void CreateAquaCrest(Vector2 givenPosition, Vector2 givenVector) {
-            currentAC = (AquaCrest)Projectile.CreateProjectile(parent, AquaCrest.Prefab,
-                givenPosition + givenVector * 0.25f, Globals.GetRotationQuaternion(givenVector));
-
-            currentAC.attackBox.SetAttackInfo(parent.skillCategory, skillID, calcComboCounter == 0 ? 2 : 1);
-            currentAC.attackBox.knockbackOverwriteVector = givenVector;
-            currentAC.moveVector = givenVector;
-            currentAC.UpdateCalculatedDamage();
+            currentAC = FireComboProjectile<AquaCrest>(this, AquaCrest.Prefab, givenPosition, givenVector);
         }
     }
 }

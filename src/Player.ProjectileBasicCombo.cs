@@ -1,3 +1,5 @@
+using UnityEngine;
+
 public partial class Player : Entity {
     /// <summary>
     /// The combo set-up shared by the basics that fire projectiles on each of three hits
@@ -21,5 +23,20 @@ public partial class Player : Entity {
         state.finalRunThreshold = 0.7f;
         state.baseExitThreshold = 1;
         state.finalExitThreshold = 1;
+    }
+
+    /// <summary>
+    /// Fires one of such a combo's projectiles from givenPosition along givenVector: a quarter unit
+    /// ahead, turned along it, knocking back along it, and hitting harder on the final hit.
+    /// </summary>
+    static T FireComboProjectile<T>(MeleeAttackState state, GameObject prefab, Vector2 givenPosition, Vector2 givenVector) where T : Projectile {
+        T projectile = (T)Projectile.CreateProjectile(state.parent, prefab,
+            givenPosition + givenVector * 0.25f, Globals.GetRotationQuaternion(givenVector));
+
+        projectile.attackBox.SetAttackInfo(state.parent.skillCategory, state.skillID, state.calcComboCounter == 0 ? 2 : 1);
+        projectile.attackBox.knockbackOverwriteVector = givenVector;
+        projectile.moveVector = givenVector;
+        projectile.UpdateCalculatedDamage();
+        return projectile;
     }
 }

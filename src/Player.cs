@@ -37,18 +37,18 @@ public partial class Player : Entity
     [HideInInspector] public PlayerData playerData;
     [HideInInspector] public Material spriteMaterial;
 
-    private static readonly string forehandAnimStr;
-    private static readonly string backhandAnimStr;
-    private static readonly string pbaoeAnimStr;
-    private static readonly string kickAnimStr;
-    private static readonly string chargeAnimStr;
-    private static readonly string dashAnimStr;
-    private static readonly string slideAnimStr;
-    private static readonly string parryAnimStr;
-    private static readonly string hurtAnimStr;
-    private static readonly string gslamAnimStr;
-    private static readonly string jumpAnimStr;
-    private static readonly string fallAnimStr;
+    private const string forehandAnimStr = "Forehand";
+    private const string backhandAnimStr = "Backhand";
+    private const string pbaoeAnimStr = "PBAoE";
+    private const string kickAnimStr = "Kick";
+    private const string chargeAnimStr = "Charge";
+    private const string dashAnimStr = "Dash";
+    private const string slideAnimStr = "Slide";
+    private const string parryAnimStr = "Parry";
+    private const string hurtAnimStr = "Hurt";
+    private const string gslamAnimStr = "GroundSlam";
+    private const string jumpAnimStr = "Jump";
+    private const string fallAnimStr = "Fall";
 
     private static Dictionary<string, Dictionary<FacingDirection, string>> animStrDict;
 

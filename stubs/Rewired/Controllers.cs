@@ -79,22 +79,22 @@ namespace Rewired
 
 		State GetState(int elementId, bool create)
 		{
-			State s;
-			if (!elements.TryGetValue(elementId, out s) && create)
-			{
-				s = new State();
-				elements[elementId] = s;
-			}
-			return s;
+			return GetState(elements, elementId, create);
 		}
 
 		State GetActionState(string actionName, bool create)
 		{
+			return GetState(actions, actionName, create);
+		}
+
+		// The key's state; with create a missing one is added, else it is null.
+		static State GetState<TKey>(Dictionary<TKey, State> states, TKey key, bool create)
+		{
 			State s;
-			if (!actions.TryGetValue(actionName, out s) && create)
+			if (!states.TryGetValue(key, out s) && create)
 			{
 				s = new State();
-				actions[actionName] = s;
+				states[key] = s;
 			}
 			return s;
 		}

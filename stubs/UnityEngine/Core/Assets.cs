@@ -190,6 +190,16 @@ namespace UnityEngine
 				GameObject go = (GameObject)Load(assetPath, typeof(GameObject));
 				return go == null ? null : go.GetComponent(type);
 			}
+			// An asset that ships as data (data/<asset path>.json, e.g. an animator controller with its
+			// clips) is its serialized fields, filled as the engine's deserializer would.
+			string serialized = ResolvePath(assetPath + ".json");
+			if (serialized != null && !type.IsAbstract)
+			{
+				Object asset = (Object)Activator.CreateInstance(type, true);
+				asset.name = assetName;
+				JsonUtility.FromJsonOverwrite(File.ReadAllText(serialized), asset);
+				return asset;
+			}
 			return CreatePlaceholder(type, assetName);
 		}
 

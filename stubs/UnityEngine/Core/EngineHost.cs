@@ -25,6 +25,8 @@ namespace UnityEngine
 		public static readonly List<Exception> Exceptions = new List<Exception>();
 		/// <summary>Called once per fixed step after FixedUpdate (the 2D physics stand-in hooks its step here).</summary>
 		public static event Action PhysicsStep;
+		/// <summary>Called once per frame after Update (the animator stand-in fires clip events here).</summary>
+		public static event Action AnimationStep;
 		/// <summary>Called after Reset() so other stand-ins can clear their static state.</summary>
 		public static event Action ResetStaticState;
 		/// <summary>True once Application.Quit() was called.</summary>
@@ -116,6 +118,7 @@ namespace UnityEngine
 				CallAll("Update");
 				RunInvokes();
 				ResumeCoroutines(WaitNextFrame);
+				if (AnimationStep != null) Guard(() => AnimationStep(), "AnimationStep");
 				CallAll("LateUpdate");
 				ResumeCoroutines(WaitEndOfFrame);
 				ProcessDestroys();

@@ -131,6 +131,7 @@ namespace UnityEngine
 					Component comp = go.GetComponent(type);
 					if (comp == null || comp.GetType() != type) comp = EngineHost.AddComponent(go, type);
 					if (comp == null) continue;
+					if (!Cloner.IsEngineType(type)) FillSerializedClasses(comp, 0);
 					JsonElement e;
 					if (c.TryGetProperty("enabled", out e) && comp is Behaviour) ((Behaviour)comp).m_Enabled = e.GetBoolean();
 					if (c.TryGetProperty("fields", out e)) pending.Add(new Pending { target = comp, fields = e, root = viewRoot });
@@ -139,6 +140,27 @@ namespace UnityEngine
 			if (node.TryGetProperty("children", out v))
 				foreach (JsonElement c in v.EnumerateArray()) BuildNode(c, t, viewRoot, pending, "GameObject");
 			return go;
+		}
+
+		// As the engine's deserializer does, a serialized field of a [Serializable] class type (not a
+		// collection) that the script leaves null gets a new instance, and so on inside it (depth-limited).
+		static void FillSerializedClasses(object target, int depth)
+		{
+			if (depth > 7) return;
+			for (Type t = target.GetType(); t != null && t != typeof(object) && !Cloner.IsEngineType(t); t = t.BaseType)
+			{
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					Type ft = f.FieldType;
+					if (!ft.IsClass || ft.IsArray || ft == typeof(string) || typeof(Object).IsAssignableFrom(ft) || Cloner.IsEngineType(ft)) continue;
+					if (ft.IsGenericType || !Cloner.IsSerializedField(f) || f.GetValue(target) != null) continue;
+					ConstructorInfo ctor = ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+					if (ctor == null) continue;
+					object value = ctor.Invoke(null);
+					f.SetValue(target, value);
+					FillSerializedClasses(value, depth + 1);
+				}
+			}
 		}
 
 		static void ApplyAll(List<Pending> pending, List<GameObject> roots)

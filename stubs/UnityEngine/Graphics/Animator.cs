@@ -2,7 +2,9 @@
 // RuntimeAnimatorController): plain, no animation is applied to anything.
 // The animator knows the state it was told to play: its name, when it started and the length of
 // the clip of the same name in its controller (1 second, as for an empty state, when there is
-// none). The normalized time runs with Time.time and the animator's speed.
+// none). The normalized time runs with Time.time and the animator's speed. A controller that ships
+// as data carries its clips' lengths and events; an event is sent to the object once the state's
+// clip time passes it.
 // Placeholder assets: `new AnimationClip()` and `new RuntimeAnimatorController()`.
 using System;
 using System.Collections.Generic;
@@ -21,9 +23,39 @@ namespace UnityEngine
 	{
 		internal readonly List<AnimationClip> m_Clips = new List<AnimationClip>();
 
+		// A controller that ships as data (data/<asset path>.json): { "clips": [ { "name": "FadeOut",
+		// "length": 0.5, "events": [ { "time": 0.5, "functionName": "Disable" } ] } ] }.
+		[Serializable]
+		internal class ClipData
+		{
+			public string name;
+			public float length = 1f;
+			public ClipEvent[] events;
+		}
+
+		[Serializable]
+		internal class ClipEvent
+		{
+			public float time;
+			public string functionName;
+			public string stringParameter;
+		}
+
+		[SerializeField] ClipData[] clips;
+
 		public RuntimeAnimatorController() { }
 
-		public AnimationClip[] animationClips { get { return m_Clips.ToArray(); } }
+		internal ClipData[] ClipsData { get { return clips; } }
+
+		public AnimationClip[] animationClips
+		{
+			get
+			{
+				if (m_Clips.Count == 0 && clips != null)
+					foreach (ClipData c in clips) m_Clips.Add(new AnimationClip { name = c.name, length = c.length });
+				return m_Clips.ToArray();
+			}
+		}
 	}
 
 	public struct AnimatorStateInfo
@@ -54,6 +86,8 @@ namespace UnityEngine
 			public float startNormalized;
 			public float startClock;     // Time.time when the normalized time was last worked out
 			public float length = 1f;
+			public RuntimeAnimatorController.ClipEvent[] events;
+			public float firedUpTo = float.NegativeInfinity; // clip time (s) up to which events have fired
 		}
 
 		// The states belong to this component. The engine's copying (Instantiate) shares plain
@@ -72,7 +106,7 @@ namespace UnityEngine
 			foreach (var kv in m_Layers)
 			{
 				var l = kv.Value;
-				layers[kv.Key] = new LayerState { stateName = l.stateName, shortHash = l.shortHash, fullHash = l.fullHash, startNormalized = l.startNormalized, startClock = l.startClock, length = l.length };
+				layers[kv.Key] = new LayerState { stateName = l.stateName, shortHash = l.shortHash, fullHash = l.fullHash, startNormalized = l.startNormalized, startClock = l.startClock, length = l.length, events = l.events, firedUpTo = l.firedUpTo };
 			}
 			m_Layers = layers;
 			m_Owner = new WeakReference(this);
@@ -126,6 +160,8 @@ namespace UnityEngine
 			st.startClock = Time.time;
 			AnimationClip clip = FindClip(shortName);
 			if (clip != null) st.length = clip.length;
+			st.events = FindEvents(shortName);
+			if (st.events != null) { st.firedUpTo = st.startNormalized * st.length - 1e-4f; Watch(this); }
 			Layers[l] = st;
 		}
 
@@ -144,6 +180,7 @@ namespace UnityEngine
 				st.shortHash = cur.shortHash;
 				st.fullHash = cur.fullHash;
 				st.length = cur.length;
+				st.events = cur.events;
 			}
 			else
 			{
@@ -152,6 +189,7 @@ namespace UnityEngine
 			}
 			st.startNormalized = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime;
 			st.startClock = Time.time;
+			st.firedUpTo = st.startNormalized * st.length - 1e-4f;
 			Layers[l] = st;
 		}
 
@@ -189,9 +227,56 @@ namespace UnityEngine
 		AnimationClip FindClip(string stateName)
 		{
 			if (runtimeAnimatorController == null) return null;
-			foreach (var clip in runtimeAnimatorController.m_Clips)
+			foreach (var clip in runtimeAnimatorController.animationClips)
 				if (clip != null && clip.name == stateName) return clip;
 			return null;
+		}
+
+		RuntimeAnimatorController.ClipEvent[] FindEvents(string stateName)
+		{
+			if (runtimeAnimatorController == null || runtimeAnimatorController.ClipsData == null) return null;
+			foreach (var c in runtimeAnimatorController.ClipsData)
+				if (c != null && c.name == stateName && c.events != null && c.events.Length > 0) return c.events;
+			return null;
+		}
+
+		// ---- clip events: once a frame, each event whose time the state's clip has passed since the
+		// last frame is sent to the animator's object, as the engine does (a looping clip is not assumed).
+		static readonly List<WeakReference> s_Watched = new List<WeakReference>();
+
+		static Animator()
+		{
+			EngineHost.AnimationStep += FireEvents;
+		}
+
+		static void Watch(Animator a)
+		{
+			foreach (WeakReference w in s_Watched) if (ReferenceEquals(w.Target, a)) return;
+			s_Watched.Add(new WeakReference(a));
+		}
+
+		static void FireEvents()
+		{
+			foreach (WeakReference w in s_Watched.ToArray())
+			{
+				Animator a = w.Target as Animator;
+				if (a == null) { s_Watched.Remove(w); continue; }
+				if (!a.isActiveAndEnabled) continue;
+				foreach (LayerState st in new List<LayerState>(a.Layers.Values))
+				{
+					if (st.events == null) continue;
+					float now = a.NormalizedTime(st) * st.length;
+					foreach (var e in st.events)
+					{
+						if (e.time > st.firedUpTo && e.time <= now)
+						{
+							if (e.stringParameter != null) a.gameObject.SendMessage(e.functionName, e.stringParameter);
+							else a.gameObject.SendMessage(e.functionName);
+						}
+					}
+					st.firedUpTo = Math.Max(st.firedUpTo, now);
+				}
+			}
 		}
 	}
 }

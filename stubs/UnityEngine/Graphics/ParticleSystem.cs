@@ -298,6 +298,14 @@ namespace UnityEngine
 				constantMin = min;
 				constantMax = max;
 			}
+			// The curve with its max set to value and its min scaled along (a module's *Multiplier).
+			internal MinMaxCurve WithMultiplier(float value)
+			{
+				MinMaxCurve c = this;
+				c.constantMin = c.constantMax == 0f ? value : c.constantMin * value / c.constantMax;
+				c.constantMax = value;
+				return c;
+			}
 
 			// In the one-constant form min and max hold the same value.
 			public float constant { get { return constantMax; } set { constantMin = value; constantMax = value; } }
@@ -402,10 +410,7 @@ namespace UnityEngine
 				get { return S.startLifetime.constantMax; }
 				set
 				{
-					MinMaxCurve c = S.startLifetime;
-					c.constantMin = c.constantMax == 0f ? value : c.constantMin * value / c.constantMax;
-					c.constantMax = value;
-					S.startLifetime = c;
+					S.startLifetime = S.startLifetime.WithMultiplier(value);
 				}
 			}
 			public MinMaxCurve startSpeed { get { return S.startSpeed; } set { S.startSpeed = value; } }
@@ -430,10 +435,7 @@ namespace UnityEngine
 				get { return S.rateOverTime.constantMax; }
 				set
 				{
-					MinMaxCurve c = S.rateOverTime;
-					c.constantMin = c.constantMax == 0f ? value : c.constantMin * value / c.constantMax;
-					c.constantMax = value;
-					S.rateOverTime = c;
+					S.rateOverTime = S.rateOverTime.WithMultiplier(value);
 				}
 			}
 			// The old name of rateOverTime.
