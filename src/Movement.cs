@@ -131,7 +131,8 @@ public class Movement : MonoBehaviour
         }
 
         SetVelocity(dashVector.normalized * speed);
-        dashTimer -= Time.fixedDeltaTime;
+        // Kept at zero or above: a negative timer means no dash runs, and would restart the dash.
+        dashTimer = Mathf.Max(0f, dashTimer - Time.fixedDeltaTime);
         return false;
     }
 

@@ -58,6 +58,8 @@ static class Booted
 		Press(KeyCode.Return);
 		Assert.True(RunUntilScene("PlayerRoom"), "player room never loaded");
 		Assert.True(EngineHost.RunUntil(() => !LoadingScreen.loading, 900));
+		// The join panel opens on the frames after the loading screen lifts (GameController, then CharacterSelectUI).
+		Assert.True(EngineHost.RunUntil(() => CharacterSelectUI.P1CharacterSelectUI != null && CharacterSelectUI.P1CharacterSelectUI.activated, 60), "join panel never opened");
 		Press(KeyCode.Return, 5);
 		Assert.True(EngineHost.RunUntil(() => GameController.activePlayers.Length == 1, 300), "player never joined");
 		EngineHost.RunFrames(10);

@@ -5,8 +5,31 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class Material : Object
+	public class Material : Object, ISerializationCallbackReceiver
 	{
+		// A material asset that ships as data (data/<asset path>.json, filled as the engine's
+		// deserializer would) names its properties as the engine's material file does:
+		//   { "m_TexEnvs": [ { "name": "_Palette", "width": 8, "height": 8 } ], "m_Floats": [ { "name": "_X", "value": 1 } ] }
+		// Textures are blank sheets of the given size (art is not shipped).
+		[Serializable] class SavedTexture { public string name; public int width; public int height; }
+		[Serializable] class SavedFloat { public string name; public float value; }
+		[SerializeField] List<SavedTexture> m_TexEnvs;
+		[SerializeField] List<SavedFloat> m_Floats;
+
+		void ISerializationCallbackReceiver.OnBeforeSerialize() { }
+		void ISerializationCallbackReceiver.OnAfterDeserialize()
+		{
+			if (m_TexEnvs != null)
+				foreach (SavedTexture t in m_TexEnvs)
+				{
+					Texture2D sheet = new Texture2D(Math.Max(1, t.width), Math.Max(1, t.height));
+					sheet.name = t.name;
+					SetTexture(t.name, sheet);
+				}
+			if (m_Floats != null)
+				foreach (SavedFloat f in m_Floats) SetFloat(f.name, f.value);
+		}
+
 		sealed class Properties
 		{
 			public readonly Dictionary<string, float> floats = new Dictionary<string, float>();

@@ -1,0 +1,129 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// Jobs 5, 6, 8, 9 (dash), 11, 12, 16, 22 with a player joined in the booted game.
+public class BootPlayerTests
+{
+	[Fact]
+	public void Job5_PlayerJoinsInPlayerRoom()
+	{
+		Player p = Booted.JoinedPlayer();
+		Assert.Equal(0, p.playerID);
+		Assert.Same(p, GameController.playerScripts[0]);
+		Assert.True(GameController.p1Joined);
+		Assert.False(p.IsDead);
+	}
+
+	[Fact]
+	public void Job8_InputRunsPlayerThenIdles_LethalHitKills()
+	{
+		Player p = Booted.JoinedPlayer();
+		float x = p.transform.position.x;
+		Rewired.ReInput.controllers.Keyboard.SetKey(KeyCode.D, true);
+		Assert.True(EngineHost.RunUntil(() => p.fsm.currentStateName == "Run", 30));
+		EngineHost.RunFrames(30);
+		Assert.True(p.transform.position.x > x + 0.5f);
+		Rewired.ReInput.controllers.Keyboard.SetKey(KeyCode.D, false);
+		Assert.True(EngineHost.RunUntil(() => p.fsm.currentStateName == "Idle", 60));
+
+		p.health.TakeDamage(Booted.Hit(100000));
+		Assert.True(EngineHost.RunUntil(() => p.IsDead, 60));
+	}
+
+	[Fact]
+	public void Dash_SpaceDashesThenWaitsForItsCooldown()
+	{
+		Player p = Booted.JoinedPlayer();
+		// The shipped skill table holds no tuning values (cooldown 0: a free dash); the test gives
+		// the dash a cooldown of its own through the game's skill data.
+		p.skillsDict[Player.DashState.staticID].skillData.SetValue("cooldown", 0.5f);
+		Booted.Press(KeyCode.Space, 0);
+		Assert.True(EngineHost.RunUntil(() => p.fsm.currentStateName == Player.DashState.staticID, 10), "no dash");
+		Cooldown cd = p.skillsDict[Player.DashState.staticID].cooldownRef;
+		// A dash spends its charge when it ends (dashes do not start their cooldown on enter).
+		Assert.True(EngineHost.RunUntil(() => cd.isChargeSkill ? cd.chargeCount < cd.MaxChargeCount : !cd.Ready, 60), "the dash was not paid for");
+		Assert.True(EngineHost.RunUntil(() => p.fsm.currentStateName == "Idle", 120));
+		Assert.True(EngineHost.RunUntil(() => cd.isChargeSkill ? cd.chargeCount == cd.MaxChargeCount : cd.Ready, 120), "cooldown never ran out");
+	}
+
+	[Fact]
+	public void Job6_JewelerTradesPlatinumForGoldOnce()
+	{
+		Booted.JoinedPlayer();
+		// As placed in the hub: its dialog script (greeting, offer check, offer, farewell) by its own ID.
+		JewelerNpc jeweler = TestEnv.Build<JewelerNpc>("Jeweler", j => { j.myDialogID = "Jeweler"; j.appendSceneNameToDialogID = false; });
+		EngineHost.RunFrames(2);
+		JewelerNpc.goldTraded = false;
+		Player.platWallet = new PlatWallet(10);
+		Player.goldWallet = new GoldWallet(0);
+
+		jeweler.CurrentDialogIndex = 1;
+		jeweler.HandleConditionalInteraction();
+		Assert.Equal(1, jeweler.CurrentDialogIndex); // 10 platinum: no offer
+
+		Player.platWallet.Deposit(20);
+		jeweler.HandleConditionalInteraction();
+		Assert.Equal(2, jeweler.CurrentDialogIndex);
+		jeweler.CurrentDialogIndex = 3;
+		jeweler.HandleConditionalInteraction();
+		Assert.Equal(200, Player.goldWallet.balance);
+		Assert.Equal(10, Player.platWallet.balance);
+
+		jeweler.CurrentDialogIndex = 1;
+		jeweler.HandleConditionalInteraction();
+		Assert.Equal(3, jeweler.CurrentDialogIndex); // traded: straight to the farewell
+	}
+
+	[Fact]
+	public void Job11_EnemySpawnsActsAndDiesIntoStats()
+	{
+		Player p = Booted.JoinedPlayer();
+		Enemy blob = Enemy.Spawn("Blob", p.transform.position + new Vector3(4f, 0f, 0f), null, false);
+		// The blob arrives as a card that flips and then summons it (Arcana.Update).
+		Assert.True(EngineHost.RunUntil(() => blob.gameObject.activeInHierarchy, 300), "card never summoned the blob");
+		EngineHost.RunFrames(20);
+		Assert.False(string.IsNullOrEmpty(blob.fsm.currentStateName));
+		string type = blob.enemyTypeString;
+		int before = GameDataManager.gameData.gameStats.GetEnemyDefeatedCount(type);
+
+		blob.health.TakeDamage(Booted.Hit(100000, p));
+		Assert.True(EngineHost.RunUntil(() => blob == null || blob.fsm.currentStateName.Contains("Dead"), 120));
+		Assert.Equal(before + 1, GameDataManager.gameData.gameStats.GetEnemyDefeatedCount(type));
+	}
+
+	[Fact]
+	public void Job16_MenuButtonPausesAndResumes()
+	{
+		Booted.JoinedPlayer();
+		Booted.Press(KeyCode.Escape, 5);
+		Assert.True(GameUI.pauseMenu.paused);
+		Booted.Press(KeyCode.Escape, 5);
+		Assert.True(EngineHost.RunUntil(() => !GameUI.pauseMenu.paused, 30));
+	}
+
+	[Fact]
+	public void Job22_DebugMenuPausesAndGrantsGodModeAndMoney()
+	{
+		Player p = Booted.JoinedPlayer();
+		DebugMenu menu = DebugMenu.Instance;
+		Assert.NotNull(menu);
+		if (DebugMenu.godModeOn) menu.GodMode();
+
+		menu.Toggle();
+		Assert.True(menu.paused);
+		Assert.False(p.enabled);
+		p.health.CurrentHealthValue = 1;
+		menu.GodMode();
+		Assert.True(p.health.invulnerable);
+		Assert.Equal((int)p.health.healthStat.ModifiedValue, p.health.CurrentHealthValue);
+		Player.goldWallet = new GoldWallet(0);
+		menu.Money();
+		Assert.Equal(9999, Player.goldWallet.balance);
+
+		menu.GodMode();
+		Assert.False(p.health.invulnerable);
+		menu.Toggle();
+		Assert.True(p.enabled);
+	}
+}
