@@ -99,4 +99,66 @@ public class CombatTests
 		Assert.Equal(2f, enemy.lastAttack.knockbackVector.x, 3);
 		Assert.Equal(0f, enemy.lastAttack.knockbackVector.y, 3);
 	}
+
+	[Fact]
+	public void Job13_FireHitBurns_TicksEachIntervalPastArmour_ThenEnds()
+	{
+		// The burn's own stats (4 a tick, every 0.5 s for 1.5 s) and its visual, as the game ships them.
+		using (new TestEnv.OwnData()
+			.Add("Assets/Data/Player/Skills.json", "{\"skillStats\":[{\"ID\":[\"BurnStatus\"],\"elementType\":[\"Fire\"],\"targetNames\":[],\"damage\":[4],\"damageInterval\":[0.5],\"duration\":[1.5],\"isStatusEffect\":[true],\"showDamageEffect\":[false]}]}")
+			.Add("Assets/Prefabs/Effects/BurnEffect.prefab.json", "{\"name\":\"BurnEffect\",\"components\":[{\"type\":\"ParticleSystem\"},{\"type\":\"BurnEffect\"}]}"))
+		{
+			StatManager.LoadPlayerSkills();
+			ChaosStopwatch.InitStopwatch();
+			Random.InitState(7);
+			GameObject go = new GameObject("Burnable");
+			go.SetActive(false);
+			Health h = go.AddComponent<Health>();
+			h.healthStat = new NumVarStat(100);
+			h.armorStat = new SyncedNumVarStat(0.5f);
+			h.evadeStat = new SyncedNumVarStat(0f);
+			h.showDamageNumbers = false;
+			h.ignoreBurn = new BoolVarStat(false);
+			h.ignoreSlow = new BoolVarStat(false);
+			h.ignorePoison = new BoolVarStat(false);
+			h.ignoreShock = new BoolVarStat(false);
+			h.ignoreFreeze = new BoolVarStat(false);
+			Entity e = go.AddComponent<Entity>();
+			// Status effects land only on an entity with a state machine.
+			e.fsm = new FSM();
+			e.fsm.AddState(new State<Entity>("Idle", e.fsm, e));
+			e.fsm.ChangeState("Idle");
+			go.SetActive(true);
+			// The host's clock for stopwatches, as GameController.Update drives it each frame.
+			System.Action<float> run = seconds =>
+			{
+				for (int i = 0; i < Mathf.RoundToInt(seconds / EngineHost.FrameDeltaTime); i++)
+				{
+					ChaosStopwatch.Update(Time.time);
+					EngineHost.RunFrames(1);
+				}
+			};
+			run(0.1f);
+
+			AttackInfo hit = Hit(10);
+			hit.elementType = ElementType.Fire;
+			hit.burnChance = 1f;
+			hit.burnLevel = 1;
+			hit.skillCategory = "Player";
+			h.TakeDamage(hit);
+			Assert.Equal(95, h.CurrentHealthValue); // the hit itself, halved by armour
+			Assert.True(e.dotManager.HasDot(BurnDoTEffect.burnStatusStr));
+
+			run(0.25f);
+			Assert.Equal(91, h.CurrentHealthValue); // first tick at once, armour does not apply
+			run(0.5f);
+			Assert.Equal(87, h.CurrentHealthValue);
+			run(0.5f);
+			Assert.Equal(83, h.CurrentHealthValue);
+			run(2f);
+			Assert.Equal(83, h.CurrentHealthValue); // 1.5 s / 0.5 s = three ticks, then it ends
+			Assert.False(e.dotManager.HasDot(BurnDoTEffect.burnStatusStr));
+			Assert.Null(Object.FindObjectOfType<BurnEffect>());
+		}
+	}
 }

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using UnityEngine;
 using Xunit;
 
 // Job 14: gold and platinum, purchases and prices; the wallet rules they rest on.
@@ -51,5 +53,58 @@ public class LootTests
 			Assert.Equal(1 + 4, LootManager.GetPlatPrice("NoSuchRelic"));
 			Assert.Equal(1 + 5, LootManager.GetPlatPrice("NoSuchSkill", false));
 		}
+	}
+
+	[Fact]
+	public void Job14_DropLootRollsEachAmountWithinItsRow_MaxBelowMinDropsTheMin()
+	{
+		using (new TestEnv.OwnData().Add("Assets/Data/Loot/LootTable.json",
+			"{\"dropTableEntries\":[{\"name\":\"Urn\",\"platMin\":2,\"platMax\":4,\"healthMin\":1,\"healthMax\":0}]}"))
+		{
+			ChaosStopwatch.InitStopwatch();
+			GameDataManager.gameData = new GameData();
+			// The spawner's pools as a scene would give them: one pickup template per kind.
+			Dictionary<ItemSpawner.PoolType, GameObject> templates = new Dictionary<ItemSpawner.PoolType, GameObject>();
+			foreach (ItemSpawner.PoolType type in new[] { ItemSpawner.PoolType.Gold, ItemSpawner.PoolType.Platinum, ItemSpawner.PoolType.HealthPowerup, ItemSpawner.PoolType.SkillDrop, ItemSpawner.PoolType.ItemDrop })
+			{
+				GameObject t = new GameObject(type + "Pickup");
+				t.SetActive(false);
+				t.AddComponent<PickupItem>().players = new List<Player>();
+				templates[type] = t;
+			}
+			ItemSpawner spawner = TestEnv.Build<ItemSpawner>("ItemSpawner", s =>
+			{
+				foreach (KeyValuePair<ItemSpawner.PoolType, GameObject> kv in templates)
+					s.itemPrefabs.Add(new ItemSpawner.ItemPoolEntry { itemPrefab = kv.Value, itemPoolCount = 8, poolType = kv.Key });
+			});
+			GameController.itemSpawner = spawner;
+			EngineHost.RunFrames(1);
+			LootManager.Initialize();
+			Random.InitState(11);
+
+			HashSet<int> platCounts = new HashSet<int>();
+			for (int drop = 0; drop < 30; drop++)
+			{
+				LootManager.DropLoot("Urn", Vector2.zero);
+				int plat = Active(spawner, ItemSpawner.PoolType.Platinum);
+				Assert.InRange(plat, 2, 4);
+				platCounts.Add(plat);
+				Assert.Equal(1, Active(spawner, ItemSpawner.PoolType.HealthPowerup));
+				Assert.Equal(0, Active(spawner, ItemSpawner.PoolType.Gold) + Active(spawner, ItemSpawner.PoolType.SkillDrop) + Active(spawner, ItemSpawner.PoolType.ItemDrop));
+				spawner.Reset();
+			}
+			Assert.Contains(2, platCounts);
+			Assert.Contains(4, platCounts); // the max is inclusive
+
+			LootManager.DropLoot("NoSuchRow", Vector2.zero);
+			Assert.Equal(0, Active(spawner, ItemSpawner.PoolType.Platinum) + Active(spawner, ItemSpawner.PoolType.HealthPowerup));
+		}
+	}
+
+	static int Active(ItemSpawner spawner, ItemSpawner.PoolType type)
+	{
+		int n = 0;
+		foreach (PickupItem p in spawner.itemPoolDict[type].itemArray) if (p.gameObject.activeSelf) n++;
+		return n;
 	}
 }

@@ -338,6 +338,7 @@ namespace UnityEngine
 					if (req != null && go.GetComponent(req) == null) AddComponent(go, req);
 			}
 			Component c = CreateComponent(type, go);
+			if (!Cloner.IsEngineType(type)) ViewLoader.FillSerializedClasses(c, 0);
 			go.m_Components.Add(c);
 			MonoBehaviour mb = c as MonoBehaviour;
 			if (mb != null && go.m_InScene)

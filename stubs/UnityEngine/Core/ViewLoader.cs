@@ -131,7 +131,6 @@ namespace UnityEngine
 					Component comp = go.GetComponent(type);
 					if (comp == null || comp.GetType() != type) comp = EngineHost.AddComponent(go, type);
 					if (comp == null) continue;
-					if (!Cloner.IsEngineType(type)) FillSerializedClasses(comp, 0);
 					JsonElement e;
 					if (c.TryGetProperty("enabled", out e) && comp is Behaviour) ((Behaviour)comp).m_Enabled = e.GetBoolean();
 					if (c.TryGetProperty("fields", out e)) pending.Add(new Pending { target = comp, fields = e, root = viewRoot });
@@ -142,9 +141,10 @@ namespace UnityEngine
 			return go;
 		}
 
-		// As the engine's deserializer does, a serialized field of a [Serializable] class type (not a
-		// collection) that the script leaves null gets a new instance, and so on inside it (depth-limited).
-		static void FillSerializedClasses(object target, int depth)
+		// As the engine's deserializer does for every new component (EngineHost.AddComponent calls this),
+		// a serialized field of a [Serializable] class type (not a collection) that the script leaves
+		// null gets a new instance, and so on inside it (depth-limited).
+		internal static void FillSerializedClasses(object target, int depth)
 		{
 			if (depth > 7) return;
 			for (Type t = target.GetType(); t != null && t != typeof(object) && !Cloner.IsEngineType(t); t = t.BaseType)
