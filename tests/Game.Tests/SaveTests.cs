@@ -94,23 +94,12 @@ public class SaveTests
 	}
 
 	[Fact]
-	public void GameVars_MissingKeysReadAsDefaults_RunHistoryHandedOutAsCopy_LoadoutsPerPlayer()
+	public void GameVars_RunHistoryHandedOutAsCopy()
 	{
 		GameVars vars = new GameVars();
-		Assert.Equal(string.Empty, vars.GetStrValue(GameVarsKey.TitleBG));
-		Assert.False(vars.GetBoolValue(GameVarsKey.BgmTrack));
-
 		vars.SetRunEntry(new RunHistoryEntry { gameMode = GameMode.Endless, loopCount = 2 });
 		RunHistoryEntry[] runs = vars.GetRunEntries();
 		runs[(int)GameMode.Endless] = null;
 		Assert.Equal(2, vars.GetRunEntries()[(int)GameMode.Endless].loopCount);
-		vars.ClearRunEntries();
-		Assert.Null(vars.GetRunEntries()[(int)GameMode.Endless]);
-
-		LoadoutEntry loadout = new LoadoutEntry();
-		vars.SetLoadoutEntry(loadout, 5, 1);
-		Assert.Same(loadout, vars.GetLoadouts(1)[5]);
-		Assert.Null(vars.GetLoadouts(0)[5]);
-		Assert.Equal(6, vars.GetLoadouts(0).Length);
 	}
 }

@@ -1,9 +1,8 @@
 using UnityEngine;
 using Xunit;
 
-// Jobs 7, 12 and 15 on the part that runs without the hand-made tile levels and enemy prefabs:
-// the stage generators on a grid built here, hazard rooms through the engine frames, and the
-// stage order that leads to the bosses.
+// Job 7 on the part that runs without the hand-made tile levels and enemy prefabs: the stage
+// generators on a grid built here.
 public class StageTests
 {
 	public StageTests() { TestEnv.Fresh(); }
@@ -103,21 +102,71 @@ public class StageTests
 		Assert.True(solid.OverlapPoint(Cell(21, 19)));
 		Assert.False(solid.OverlapPoint(Cell(18, 20)));
 	}
+}
+
+class StageTestHost : MonoBehaviour { }
+
+// Jobs 12 and 15 in the booted game: the GameController that boot makes loads the levels and runs the clock.
+public class BootStageTests
+{
+	// The exit of a stage as the exit portal prefab holds it (no fixed destination unless given): it
+	// queues the next level under the loading screen, and the GameController loads it.
+	static string TakeExit(string nextLevelName = "")
+	{
+		NextLevelLoader exit = new GameObject("NextLevelLoader").AddComponent<NextLevelLoader>();
+		exit.nextLevelName = nextLevelName;
+		exit.LoadNextLevel();
+		string next = GameController.queuedLevelName;
+		Assert.True(LoadingScreen.loading);
+		// The exit goes with the scene it stood in.
+		Assert.True(EngineHost.RunUntil(() => exit == null && Application.loadedLevelName == next, 300), next + " never loaded");
+		return next;
+	}
+
+	[Fact]
+	public void Job12_TierQuotaLeadsToItsBossAndEachBossWinToTheNextTierThenTheFinalBoss()
+	{
+		Booted.JoinedPlayer();
+		// A tier scene's stage generator needs the host's room and enemy prefabs, which are not here:
+		// it stops at its first step, logged as the engine logs it, and the scene stays loaded.
+		EngineHost.RethrowExceptions = false;
+		EngineHost.Exceptions.Clear();
+		try
+		{
+			TakeExit("Hub");
+			for (int tier = 0; tier < 3; tier++)
+			{
+				// Each tier opens from its first stage and runs its quota of stages, then its boss.
+				string tierLevel = TakeExit();
+				Assert.Equal(GameController.levelNameList[tier], tierLevel);
+				Assert.Equal(tier, GameController.tierCount);
+				for (int i = 0; i < GameController.stagesPerTier; i++) Assert.Equal(tierLevel, TakeExit());
+				Assert.Equal(GameController.bossLevelNameDict[tierLevel], TakeExit());
+			}
+			// The third boss leads to the final boss, and the final boss to the ending.
+			Assert.Equal("FinalBossLevel", TakeExit());
+			Assert.Equal("Ending", TakeExit());
+			Assert.Equal(4, GameController.tierCount);
+			Assert.All(EngineHost.Exceptions, e => Assert.Contains("LevelGenerator.Generate", e.StackTrace));
+		}
+		finally
+		{
+			EngineHost.RethrowExceptions = true;
+		}
+	}
 
 	[Fact]
 	public void Job15_HazardRoomArmsWhenAPlayerStepsInAndShutsDownForGood()
 	{
+		Booted.Title();
 		// A hazard room as its prefab holds it: a timed hazard with an attack collider, and a step trigger.
-		// The hazards' timers run on ChaosStopwatch, which the GameController's fixed step drives.
-		ChaosStopwatch.InitStopwatch();
-		new GameObject("Clock").AddComponent<StageTestClock>();
 		GameObject roomObj = new GameObject("HazardRoom");
 		roomObj.SetActive(false);
 		HazardRoom room = roomObj.AddComponent<HazardRoom>();
 
 		GameObject spikes = new GameObject("Spikes");
-		spikes.transform.SetParent(roomObj.transform);
-		spikes.transform.position = new Vector3(6f, 0f, 0f);
+		spikes.transform.SetParent(roomObj.transform, false);
+		spikes.transform.localPosition = new Vector3(0f, 8f, 0f);
 		Hazard hazard = spikes.AddComponent<Hazard>();
 		hazard.activationType = Hazard.ActivationType.Timer;
 		hazard.timerType = Hazard.TimerType.Local;
@@ -130,7 +179,7 @@ public class StageTests
 		atkCollider.isTrigger = true;
 
 		GameObject triggerObj = new GameObject("HazardTrigger");
-		triggerObj.transform.SetParent(roomObj.transform);
+		triggerObj.transform.SetParent(roomObj.transform, false);
 		triggerObj.AddComponent<BoxCollider2D>().isTrigger = true;
 		HazardTrigger trigger = triggerObj.AddComponent<HazardTrigger>();
 		roomObj.SetActive(true);
@@ -150,7 +199,7 @@ public class StageTests
 		feet.transform.position = Vector3.zero;
 		Assert.True(EngineHost.RunUntil(() => trigger == null, 10), "the step trigger never fired");
 		Assert.Equal(Hazard.ActivationType.Timer, hazard.activationType);
-		// The timed hazard now cycles: off, windup, then its attack collider strikes.
+		// The timed hazard now cycles on the game's clock: off, windup, then its attack collider strikes.
 		Assert.True(EngineHost.RunUntil(() => atkCollider.enabled, 120), "the hazard never struck");
 		Assert.True(EngineHost.RunUntil(() => !atkCollider.enabled, 120), "the hazard never rested");
 
@@ -162,107 +211,5 @@ public class StageTests
 		Assert.Equal(Hazard.ActivationType.Disabled, hazard.activationType);
 		EngineHost.RunFrames(120);
 		Assert.False(atkCollider.enabled);
-	}
-
-	// Loads an (empty) scene of that name through the engine, as the game's level loading ends.
-	static void InScene(string name)
-	{
-		UnityEngine.SceneManagement.SceneManager.LoadScene(name);
-		EngineHost.RunFrames(2);
-		Assert.Equal(name, Application.loadedLevelName);
-		GameController.queuedLevelName = string.Empty;
-	}
-
-	// The exit of a stage as the exit portal prefab holds it: no fixed destination.
-	static string TakeExit()
-	{
-		NextLevelLoader exit = new GameObject("NextLevelLoader").AddComponent<NextLevelLoader>();
-		exit.nextLevelName = string.Empty;
-		exit.LoadNextLevel();
-		return GameController.queuedLevelName;
-	}
-
-	[Fact]
-	public void Job12_TierQuotaLeadsToItsBossAndEachBossWinToTheNextTierThenTheFinalBoss()
-	{
-		ChaosBundle.LoadBundle();
-		TextManager.SetLanguage(ChaosLang.English);
-		ChaosStopwatch.InitStopwatch();
-		GameController.activePlayers = new Player[0];
-		// The entity lists that the GameController sets up in its Awake before any level loads.
-		typeof(GameController).GetMethod("InitEntityLists", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-			.Invoke(System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(GameController)), null);
-		Level.isBossRushMode = false;
-		GameController.tierCount = 0;
-		GameController.stageCount = 0;
-		string tier0 = GameController.levelNameList[0];
-
-		try
-		{
-			// The loading screen and cursor, as the GameController makes them (kept across scenes).
-			InScene("StageTestStart");
-			GameObject clock = new GameObject("Clock");
-			clock.AddComponent<StageTestClock>();
-			Object.DontDestroyOnLoad(clock);
-			GameController.mouseCursor = Object.Instantiate(ChaosBundle.Get("Assets/Prefabs/UI/ChaosMouseCursor.prefab")).GetComponent<ChaosMouseCursor>();
-			GameController.loadingScreen = Object.Instantiate(ChaosBundle.Get("Assets/Prefabs/UI/LoadingScreen.prefab")).GetComponent<LoadingScreen>();
-			EngineHost.RunFrames(2);
-			Assert.False(LoadingScreen.loading);
-			InScene(tier0);
-
-			// Within the tier's quota the exit leads on to the tier's next stage, under the loading screen.
-			GameController.stageCount = GameController.stagesPerTier;
-			Assert.Equal(tier0, TakeExit());
-			Assert.True(LoadingScreen.loading);
-			// Its own Update needs the game's pause menu, which is not built here: it stays shown but idle.
-			GameController.loadingScreen.gameObject.SetActive(false);
-
-			// Past the quota it leads to that tier's boss level.
-			InScene(tier0);
-			GameController.stageCount = GameController.stagesPerTier + 1;
-			string bossLevel = TakeExit();
-			Assert.Equal(GameController.bossLevelNameDict[tier0], bossLevel);
-			Assert.True(NextLevelLoader.InBossScene(bossLevel));
-			Assert.False(NextLevelLoader.InTierScene(bossLevel));
-
-			// A beaten boss opens the next tier from its first stage.
-			InScene(bossLevel);
-			Assert.Equal(GameController.levelNameList[1], TakeExit());
-			Assert.Equal(1, GameController.tierCount);
-			Assert.Equal(0, GameController.stageCount);
-
-			// The third boss leads to the final boss, and the final boss to the ending.
-			GameController.tierCount = 2;
-			InScene(GameController.bossLevelNameDict[GameController.levelNameList[2]]);
-			Assert.Equal("FinalBossLevel", TakeExit());
-			Assert.True(NextLevelLoader.InBossScene("FinalBossLevel"));
-			InScene("FinalBossLevel");
-			Assert.Equal("Ending", TakeExit());
-			Assert.Equal(4, GameController.tierCount);
-		}
-		finally
-		{
-			// The booted game makes its own: leave no stale references behind.
-			if (GameController.loadingScreen != null) Object.Destroy(GameController.loadingScreen.gameObject);
-			GameController.loadingScreen = null;
-			if (GameController.mouseCursor != null) Object.Destroy(GameController.mouseCursor.gameObject);
-			GameController.mouseCursor = null;
-			LoadingScreen.loading = false;
-			GameController.queuedLevelName = string.Empty;
-			GameController.tierCount = 0;
-			GameController.stageCount = 0;
-		}
-	}
-}
-
-class StageTestHost : MonoBehaviour { }
-
-/// <summary>Does the GameController's part for timed hazards: advances ChaosStopwatch each fixed step.</summary>
-class StageTestClock : MonoBehaviour
-{
-	void FixedUpdate()
-	{
-		ChaosStopwatch.Update(Time.time);
-		Hazard.HandleGlobalTime();
 	}
 }
