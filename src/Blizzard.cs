@@ -80,7 +80,7 @@ public class Blizzard : MonoBehaviour
         if (showCastCircle) {
             // A casting circle passed in before Start is reused instead of spawning a new one.
             if (castingCircle == null) {
-                castingCircle = CastingCirclePool.Spawn(spinCastingCircle ? "Draw" : "DrawInsideOut", transform.position, community: true, perimFillRadius: transform.localScale.x * currentAtkRadius, durationOverride: 0.05f, color: castingCircleColor);
+                castingCircle = CastingCirclePool.Spawn(spinCastingCircle ? "Draw" : "DrawInsideOut", transform.position, overrideColor: true, scaleX: transform.localScale.x * currentAtkRadius, areaResizeSpeed: 0.05f, enemyColor: castingCircleColor);
             }
             castingCircle.SetParent(this.gameObject);
             castingCircle.disableWithParent = true;

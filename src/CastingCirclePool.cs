@@ -165,24 +165,4 @@ public class CastingCirclePool : MonoBehaviour
 
         return circle;
     }
-
-    /// <summary>
-    /// The same with the settings named as Blizzard gives them: community (the circle takes the
-    /// colour), perimFillRadius (the radius), durationOverride (the draw time) and color.
-    /// </summary>
-    public static CastingCircle Spawn(string animName, Vector3 position, bool community, float perimFillRadius, float durationOverride, Color? color)
-    {
-        return Spawn(animName, position, false, null, community, false, 0f, perimFillRadius, 0f, color, durationOverride);
-    }
-
-    /// <summary>
-    /// The same with the settings named as EarthArcher gives them, in the same order:
-    /// behaviorAfterEffectEnd (overrideColor), drawCinematic (overridePosition), effectDuration
-    /// (lifeTime), cinematicDuration (the radius) and overrideTrailColor (the colour).
-    /// </summary>
-    public static CastingCircle Spawn(string animName, Vector3 position, bool followParent, GameObject parentObj,
-        bool behaviorAfterEffectEnd, bool drawCinematic, float effectDuration, float cinematicDuration, Color overrideTrailColor)
-    {
-        return Spawn(animName, position, followParent, parentObj, behaviorAfterEffectEnd, drawCinematic, effectDuration, cinematicDuration, 0f, overrideTrailColor, 0f);
-    }
 }

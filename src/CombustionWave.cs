@@ -144,13 +144,12 @@ public class CombustionWave : Wave
 
         PoolManager.GetPoolItem<FireBurst>().EmitSingle(
             10,
-            activationPosition,
-            localEulerAngles: Vector3.up);
+            activationPosition);
 
         PoolManager.GetPoolItem<ParticleEffect>("SmokeEmitter").Emit(
                 4,
                 activationPosition + Vector2.up,
                 SmokeEmitter.SmokeSmallOverride,
-                delayTime: 0.15f);
+                randomRadius: 0.15f);
     }
 }

@@ -66,7 +66,7 @@ public class DustSuctionEffect : ParticleEffect
         lineEmitter.Stop();
     }
 
-    public override void Play(float? emissionRate = null, Vector3? position = null, ParticleSystemOverride overrides = null, float? playTime = null, Transform followTransform = null, Vector3? localEulerAngles = null, float delayTime = 0, bool loop = true)
+    public override void Play(float? emissionRate = null, Vector3? position = null, ParticleSystemOverride overrides = null, float? playTime = null, Transform followTransform = null, Vector3? localEulerAngles = null, float delayTime = 0, bool loop = true, bool stickToOwner = false)
     {
         if (localEulerAngles != null)
         {
@@ -78,10 +78,10 @@ public class DustSuctionEffect : ParticleEffect
         // Sub-emitters only start when a rate is given; with a null rate they keep their current
         // state.
         SetSubEmitterProperties(emissionRate);
-        base.Play(emissionRate, position, overrides, playTime, followTransform, localEulerAngles, delayTime, loop);
+        base.Play(emissionRate, position, overrides, playTime, followTransform, localEulerAngles, delayTime, loop, stickToOwner);
     }
 
-    public override void Emit(int? particleCount = null, Vector3? position = null, ParticleSystemOverride overrides = null, Vector3? localEulerAngles = null, float delayTime = 0, float? sortYOffset = null, Transform followTransform = null)
+    public override void Emit(int? particleCount = null, Vector3? position = null, ParticleSystemOverride overrides = null, Vector3? localEulerAngles = null, float delayTime = 0, float? sortYOffset = null, Transform followTransform = null, float randomRadius = 0f)
     {
         if (localEulerAngles != null)
         {
@@ -90,6 +90,6 @@ public class DustSuctionEffect : ParticleEffect
         }
         // The same count is emitted on each sub-emitter as on the main emitter.
         SetSubEmitterProperties(null, particleCount);
-        base.Emit(particleCount, position, overrides, localEulerAngles, delayTime, sortYOffset, followTransform);
+        base.Emit(particleCount, position, overrides, localEulerAngles, delayTime, sortYOffset, followTransform, randomRadius);
     }
 }

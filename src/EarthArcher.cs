@@ -98,7 +98,7 @@ public class EarthArcher : Archer {
             for (var i = 1; i <= vineCount; i++) {
                 // One warning circle per vine, at 1.25, 2.5 ... 8.75 units along the aim for 7
                 // vines, shown for the windup time.
-                CastingCirclePool.Spawn("Spin", (currentPosition + (targetVector * vineSpacing * i)), true, parent.gameObject, behaviorAfterEffectEnd: true, drawCinematic: false, effectDuration: windupTime, cinematicDuration: 0.75F, overrideTrailColor: CastingCircle.enemyColor);
+                CastingCirclePool.Spawn("Spin", (currentPosition + (targetVector * vineSpacing * i)), true, parent.gameObject, overrideColor: true, overridePosition: false, lifeTime: windupTime, scaleX: 0.75F, enemyColor: CastingCircle.enemyColor);
             }
         }
 

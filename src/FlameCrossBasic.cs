@@ -139,9 +139,9 @@ public partial class Player
         public override void PlayAnimation(int attackCount)
         {
             if (IsDoubleShot)
-                parent.anim.PlayDirectional(parent.PBAoEAnimStr, startTime: animStartTime);
+                parent.anim.PlayDirectional(parent.PBAoEAnimStr, normalizedTime: animStartTime);
             else
-                parent.anim.PlayDirectional(parent.NextHandAnimStr, startTime: animStartTime);
+                parent.anim.PlayDirectional(parent.NextHandAnimStr, normalizedTime: animStartTime);
         }
 
         /// <summary>

@@ -132,8 +132,8 @@ public partial class Player
             currentEffect.followTransform = parent.transform;
             currentEffect.Play();
 
-            // A single particle with a 1s life marks the moment of charge.
-            FlameBurst.CreateBurst(parent.attackOriginTrans.position, skillLevel: 1, givenScale: 1f);
+            // A flame burst at the attack origin marks the moment of charge.
+            FlameBurst.CreateBurst(parent.attackOriginTrans.position);
         }
 
         #endregion Action methods

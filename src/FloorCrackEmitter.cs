@@ -16,13 +16,13 @@ public class FloorCrackEmitter : ParticleEffect
     this.subEmitterInitialSettings = this.subEmitter.GetSnapshot();
   }
 
-  public override void Emit(int? particleCount = null, Vector3? position = null, ParticleSystemOverride overrides = null, Vector3? localEulerAngles = null, float delayTime = 0.0f, float? sortYOffset = null, Transform followTransform = null)
+  public override void Emit(int? particleCount = null, Vector3? position = null, ParticleSystemOverride overrides = null, Vector3? localEulerAngles = null, float delayTime = 0.0f, float? sortYOffset = null, Transform followTransform = null, float randomRadius = 0f)
   {
     // Restores the sub emitter's Awake settings first, so overrides from an earlier call do not
     // carry over.
     this.subEmitter.LoadSnapshot(this.subEmitterInitialSettings);
     if (overrides != null)
       this.subEmitter.ApplyOverrides(overrides);
-    base.Emit(particleCount, position, overrides, localEulerAngles, delayTime, sortYOffset, followTransform);
+    base.Emit(particleCount, position, overrides, localEulerAngles, delayTime, sortYOffset, followTransform, randomRadius);
   }
 }

@@ -206,7 +206,7 @@ public partial class Player
                             break;
                         case 2:
                             // Set animations and attack settings for Basic Strike.
-                            parent.anim.PlayDirectional(OnEnterAnimStr, startTime: animStartTime);
+                            parent.anim.PlayDirectional(OnEnterAnimStr, normalizedTime: animStartTime);
                             CreateFreezingLunge();
                             SetInitVars(velocityMagnitude * 0.5f);
                             // The strike stage multiplies the knockback from CreateFreezingLunge

@@ -29,6 +29,6 @@ public class Grass1x1Decoration : Decoration
         placementTests.Add(AdjTileTest.FloorSurround);
 
         // Hallways are skipped for this auto tiler, so flowers are only tiled inside rooms.
-        autoTilers.Add(new AutoTiler(includeHallways: false, tileLayerName: "Floor", flipY: false, flipXChance: 0.5f));
+        autoTilers.Add(new AutoTiler(includeHallways: false, tileLayerName: "Floor"));
     }
 }

@@ -10,8 +10,7 @@ public class LeftSideWallVineDecoration : Decoration
     {
         // A spawn chance of 1 places the vine at every site that passes the tests.
         spawnChance = 1;
-        // allowNegativeIDs is true for this template, and for the right-side version.
-        TileSetIDGridDecoTemplate overlayTemplate = new TileSetIDGridDecoTemplate("OverlayDoodad", tileSetName: "EarthTileSet", markHasDoodad: true);
+        TileSetIDGridDecoTemplate overlayTemplate = new TileSetIDGridDecoTemplate("OverlayDoodad", tileSetName: "EarthTileSet");
 
         gridDecoGroups.Add("Vine_0", overlayTemplate.Factory(new int[,] { { 865 , 866 }, { 771 , 772 }, { 929, 930 } }));
         gridDecoGroups.Add("Vine_1", overlayTemplate.Factory(new int[,] { { 865 , 866 }, { 803 , 804 }, { 835 , 836 }, { 929, 930 } }));

@@ -5,8 +5,8 @@ using UnityEngine;
 /// where it sits inside its parent.
 /// </summary>
 public class LocalSyncParticleEffect: ParticleEffect {
-    public override void Emit(int? particleCount = null, Vector3? position = null, ParticleSystemOverride overrides = null, Vector3? localEulerAngles = null, float delayTime = 0, float? sortYOffset = null, Transform followTransform = null) {
-        base.Emit(particleCount, position, overrides, localEulerAngles, delayTime, sortYOffset, followTransform);
+    public override void Emit(int? particleCount = null, Vector3? position = null, ParticleSystemOverride overrides = null, Vector3? localEulerAngles = null, float delayTime = 0, float? sortYOffset = null, Transform followTransform = null, float randomRadius = 0f) {
+        base.Emit(particleCount, position, overrides, localEulerAngles, delayTime, sortYOffset, followTransform, randomRadius);
 
         if(position == null) {
             InitPosition();
@@ -14,8 +14,8 @@ public class LocalSyncParticleEffect: ParticleEffect {
     }
 
 
-    public override void Play(float? emissionRate = null, Vector3? position = null, ParticleSystemOverride overrides = null, float? playTime = null, Transform followTransform = null, Vector3? localEulerAngles = null, float delayTime = 0, bool loop = true) {
-        base.Play(emissionRate, position, overrides, playTime, followTransform, localEulerAngles, delayTime, loop);
+    public override void Play(float? emissionRate = null, Vector3? position = null, ParticleSystemOverride overrides = null, float? playTime = null, Transform followTransform = null, Vector3? localEulerAngles = null, float delayTime = 0, bool loop = true, bool stickToOwner = false) {
+        base.Play(emissionRate, position, overrides, playTime, followTransform, localEulerAngles, delayTime, loop, stickToOwner);
 
         if(position == null) {
             InitPosition();

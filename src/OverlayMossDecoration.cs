@@ -10,8 +10,7 @@ public class OverlayMossDecoration : Decoration
 	{
         spawnChance = .4f;
 
-        // mustBeEvenInterval is false, so these groups are not held to an even interval.
-        TileSetIDGridDecoTemplate overlayTemplate = new TileSetIDGridDecoTemplate("OverlayDoodad", tileSetName: "EarthTileSet", markHasDoodad: false);
+        TileSetIDGridDecoTemplate overlayTemplate = new TileSetIDGridDecoTemplate("OverlayDoodad", tileSetName: "EarthTileSet");
 
         // Each row of a group may have a different width, but a C# rectangular array pads every
         // row to the same column count with zeros.

@@ -10,7 +10,7 @@ public class OverlayVineDecoration : Decoration
         // Has a 0.5 spawn chance, against 0.4 for moss.
         spawnChance = .5f;
 
-        TileSetIDGridDecoTemplate overlayTemplate = new TileSetIDGridDecoTemplate("OverlayDoodad", tileSetName: "EarthTileSet", markHasDoodad: false);
+        TileSetIDGridDecoTemplate overlayTemplate = new TileSetIDGridDecoTemplate("OverlayDoodad", tileSetName: "EarthTileSet");
 
         gridDecoGroups.Add("Vine_0", overlayTemplate.Factory(new int[,] { { 641, 673,674, 643}, { 0, 705, 706, 0 }, { 0, 737, 0, 0 } }));
         gridDecoGroups.Add("Vine_1", overlayTemplate.Factory(new int[,] { { 641, 675, 678, 643 }, { 0, 707, 0, 0 }, { 0, 739, 0, 0 } }));

@@ -63,6 +63,6 @@ public class RightOverlayVineEdgeDecoration : OverlayVineEdgeDecorationBase
         placementTests.Add(new AdjTileTest((Tile t) => !t.layers["OverlayDoodad"].hasDoodad || (!t.layers["OverlayDoodad"].flipX && t.layers["OverlayDoodad"].tileSetID == 642), MapOrdinalDirections.West));
 
         // Only this subclass adds an auto tiler for the edge pieces.
-        autoTilers.Add(new AutoTiler(includeHallways: false, tileLayerName: "OverlayDoodad", flipY: false, flipXChance: 1));
+        autoTilers.Add(new AutoTiler(includeHallways: false, tileLayerName: "OverlayDoodad"));
     }
 }

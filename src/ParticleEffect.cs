@@ -50,8 +50,13 @@ public class ParticleEffect : MonoBehaviour
         }
     }
 
-    public virtual void Emit(int? particleCount = null, Vector3? position = null, ParticleSystemOverride overrides = null, Vector3? localEulerAngles = null, float delayTime = 0f, float? sortYOffset = null, Transform followTransform = null)
+    public virtual void Emit(int? particleCount = null, Vector3? position = null, ParticleSystemOverride overrides = null, Vector3? localEulerAngles = null, float delayTime = 0f, float? sortYOffset = null, Transform followTransform = null, float randomRadius = 0f)
     {
+        // randomRadius: the burst comes out at a random point within that distance of the position.
+        if (position != null && randomRadius > 0f)
+        {
+            position = position.Value + (Vector3)(Random.insideUnitCircle * randomRadius);
+        }
         gameObject.SetActive(true);
         if (delayTime > 0f)
         {
@@ -63,16 +68,21 @@ public class ParticleEffect : MonoBehaviour
         effectEmitter.Emit(particleCount ?? defaultParticleCount);
     }
 
-    public virtual void Play(float? emissionRate = null, Vector3? position = null, ParticleSystemOverride overrides = null, float? playTime = null, Transform followTransform = null, Vector3? localEulerAngles = null, float delayTime = 0f, bool loop = true)
+    public virtual void Play(float? emissionRate = null, Vector3? position = null, ParticleSystemOverride overrides = null, float? playTime = null, Transform followTransform = null, Vector3? localEulerAngles = null, float delayTime = 0f, bool loop = true, bool stickToOwner = false)
     {
         gameObject.SetActive(true);
         if (delayTime > 0f)
         {
-            StartCoroutine(PlayDelayed(emissionRate, position, overrides, playTime, followTransform, localEulerAngles, delayTime, loop));
+            StartCoroutine(PlayDelayed(emissionRate, position, overrides, playTime, followTransform, localEulerAngles, delayTime, loop, stickToOwner));
             return;
         }
 
         Prepare(position, overrides, localEulerAngles, null, followTransform);
+        // stickToOwner: the particles stay with the emitter that gives them off (local space).
+        if (stickToOwner)
+        {
+            effectEmitter.simulationSpace = ParticleSystemSimulationSpace.Local;
+        }
         if (emissionRate != null)
         {
             effectEmitter.emissionRate = emissionRate.Value;
@@ -190,12 +200,12 @@ public class ParticleEffect : MonoBehaviour
         Emit(particleCount, position, overrides, localEulerAngles, 0f, sortYOffset, followTransform);
     }
 
-    private IEnumerator PlayDelayed(float? emissionRate, Vector3? position, ParticleSystemOverride overrides, float? playTime, Transform followTransform, Vector3? localEulerAngles, float delayTime, bool loop)
+    private IEnumerator PlayDelayed(float? emissionRate, Vector3? position, ParticleSystemOverride overrides, float? playTime, Transform followTransform, Vector3? localEulerAngles, float delayTime, bool loop, bool stickToOwner)
     {
         delayRunning = true;
         yield return new WaitForSeconds(delayTime);
         delayRunning = false;
-        Play(emissionRate, position, overrides, playTime, followTransform, localEulerAngles, 0f, loop);
+        Play(emissionRate, position, overrides, playTime, followTransform, localEulerAngles, 0f, loop, stickToOwner);
     }
 
     private IEnumerator StopAfter(float playTime)

@@ -467,7 +467,7 @@ public partial class Player : Entity
             // the player dashes along the input and the fist starts moving.
             if (delayStopwatch.IsRunning) // Set to hold
             {
-                parent.anim.PlayDirectional(OnHoldAnimStr, animTime: animHoldTime);
+                parent.anim.PlayDirectional(OnHoldAnimStr, normalizedTime: animHoldTime);
             }
             else // Set to dash towards input vector
             {
@@ -476,7 +476,7 @@ public partial class Player : Entity
                 parent.movement.MoveToMoveVector(10, false);
                 if (curLightningFist != null)
                     curLightningFist.StartMovement();
-                parent.anim.PlayDirectional(OnHoldAnimStr, animTime: animStartTime);
+                parent.anim.PlayDirectional(OnHoldAnimStr, normalizedTime: animStartTime);
             }
         }
 
@@ -501,7 +501,7 @@ public partial class Player : Entity
         {
             // So the LF swings back on the initial movement if the skill is cancelled
             if (parent.anim.AnimPlayed(cancelThreshold))
-                parent.anim.PlayDirectional(parent.ForehandAnimStr, animTime: 0.35f);
+                parent.anim.PlayDirectional(parent.ForehandAnimStr, normalizedTime: 0.35f);
 
             // The base conclude is delayed until the exit stopwatch has stopped.
             if (!exitStopwatch.IsRunning)
@@ -819,7 +819,7 @@ public partial class Player : Entity
         private void InitJump()
         {
             CameraController.ShakeCamera(0.25f);
-            parent.anim.PlayDirectional(parent.JumpAnimStr, animTime: animStartTime);
+            parent.anim.PlayDirectional(parent.JumpAnimStr, normalizedTime: animStartTime);
             SoundManager.PlayAudioWithDistance("ThrowBoulder", parent.transform.position);
 
             parentThrow.useCalculatedValues = false;
@@ -872,7 +872,7 @@ public partial class Player : Entity
         /// </summary>
         private void FinalHitEnemy()
         {
-            parent.anim.PlayDirectional(parent.GSlamAnimStr, animTime: animExecTime);
+            parent.anim.PlayDirectional(parent.GSlamAnimStr, normalizedTime: animExecTime);
 
             // Reposition enemy hit down to around player position.
             if (targetGrabbed && targetEntity != null)

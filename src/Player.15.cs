@@ -462,7 +462,7 @@ public partial class Player : Entity {
             PoolManager.GetPoolItem<SectionedTrailEmitter>("LightningSectionedTrail").
             Emit(atkPosition,mainLS.targetLocation);
             lightFXArr[0] = PoolManager.GetPoolItem<ParticleEffect>("LightningStart");
-            lightFXArr[0].Play(8,atkPosition - inputVector * 0.1f,localEulerAngles:Globals.GetRotationVector(inputVector));
+            lightFXArr[0].Play(8,atkPosition - inputVector * 0.1f,localEulerAngles:Globals.GetRotationVector(inputVector),stickToOwner:true);
             CreateLightningStrike(0,atkPosition - inputVector * 0.25f,inputVector);
             if (isUltimate) {
                 SoundManager.PlayAudioWithDistance("ThunderClap",atkPosition);
@@ -479,9 +479,9 @@ public partial class Player : Entity {
                 LightningStreamType.Default,true,(inputVector - prependVec * 0.3f).normalized);
 
                 lightFXArr[1] = PoolManager.GetPoolItem<ParticleEffect>("LightningStart");
-                lightFXArr[1].Play(8, atkPosition + prependVec*0.5f - inputVector*0.5f, localEulerAngles:Globals.GetRotationVector(inputVector));
+                lightFXArr[1].Play(8, atkPosition + prependVec*0.5f - inputVector*0.5f, localEulerAngles:Globals.GetRotationVector(inputVector), stickToOwner:true);
                 lightFXArr[2] = PoolManager.GetPoolItem<ParticleEffect>("LightningStart");
-                lightFXArr[2].Play(8, atkPosition - prependVec*0.5f - inputVector*0.5f, localEulerAngles:Globals.GetRotationVector(inputVector));
+                lightFXArr[2].Play(8, atkPosition - prependVec*0.5f - inputVector*0.5f, localEulerAngles:Globals.GetRotationVector(inputVector), stickToOwner:true);
 
                 CreateLightningStrike(1,atkPosition + prependVec - inputVector*0.5f,(inputVector - prependVec*0.04f).normalized);
                 CreateLightningStrike(2,atkPosition - prependVec - inputVector*0.5f,(inputVector + prependVec*0.04f).normalized);

@@ -674,7 +674,7 @@ public partial class Player : Entity {
 		public override void OnEnter() {
 			BaseOnEnter();
 			inputVector = parent.GetInputVector();
-			parent.anim.PlayDirectional(OnEnterAnimStr, startAt: animStartTime);
+			parent.anim.PlayDirectional(OnEnterAnimStr, normalizedTime: animStartTime);
 			holdStarted = false;
 			holdReleased = false;
 			skillExecuted = false;
@@ -693,7 +693,7 @@ public partial class Player : Entity {
 		}
 		public virtual void HandleHoldButton() {
 			inputVector = GetInputVector();
-			if (updateHoldAnim) parent.anim.PlayDirectional(OnHoldAnimStr, startAt: animHoldTime);
+			if (updateHoldAnim) parent.anim.PlayDirectional(OnHoldAnimStr, normalizedTime: animHoldTime);
 			// A hold ends on the first frame the slot's button is not held. With skillSlot -1, the
 			// button name is Skill-1.
 			holdReleased = !parent.inputDevice.GetButton($"Skill{skillSlot}");

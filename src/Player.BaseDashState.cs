@@ -37,15 +37,6 @@ public partial class Player
         }
 
         /// <summary>
-        /// Same as SkillState.InitChargeSkillSettings, under the parameter names the dash skills
-        /// pass: chargeCount charges, cooldown seconds between charges.
-        /// </summary>
-        public new void InitChargeSkillSettings(int chargeCount, float cooldown, StatData skillData, SkillState skillState)
-        {
-            base.InitChargeSkillSettings(chargeCount, cooldown, skillData, skillState);
-        }
-
-        /// <summary>
         /// A dash may be taken without a charge; only disabled movement blocks it, and a
         /// self-transitioning dash waits for its button to be released.
         /// </summary>

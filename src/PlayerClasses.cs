@@ -118,7 +118,7 @@ public partial class Player : Entity
       if (!delayCompleted && delayStopwatch.IsRunning)
       {
         //if first projectile, do normal anim, else cancel to dash
-        if (comboCounter == 0) parent.anim.PlayDirectional(OnEnterAnimStr, animExecTime: animExecTime);
+        if (comboCounter == 0) parent.anim.PlayDirectional(OnEnterAnimStr, normalizedTime: animExecTime);
         else CancelToDash();
         return;
       }
@@ -136,12 +136,12 @@ public partial class Player : Entity
         comboCounter++;
         if (comboCounter == 1)
         {
-          parent.anim.PlayDirectional(parent.LastHandAnimStr, animExecTime: 0.3f);
+          parent.anim.PlayDirectional(parent.LastHandAnimStr, normalizedTime: 0.3f);
           delayStopwatch.SetDelay(IsEmpowered ? 0.1f : 0.15f, false, false);
         }
         else
         {
-          parent.anim.PlayDirectional(parent.NextHandAnimStr, animExecTime: 0.3f);
+          parent.anim.PlayDirectional(parent.NextHandAnimStr, normalizedTime: 0.3f);
           CreateCombo();
           ThrowCombo(comboCounter == comboCountMax);
         }
@@ -156,7 +156,7 @@ public partial class Player : Entity
       }
       //Full sequence completed.
       delayCompleted = true;
-      parent.anim.PlayDirectional(parent.LastHandAnimStr, animExecTime: 0.3f);
+      parent.anim.PlayDirectional(parent.LastHandAnimStr, normalizedTime: 0.3f);
 
       base.ExecuteSkill();
     }
@@ -344,7 +344,7 @@ public partial class Player : Entity
         if (ChaosStopwatch.Check(delayStopwatchID))
         {
           delayCompleted = true;
-          parent.anim.PlayDirectional(parent.GSlamAnimStr, animExecTime: this.animExecTime);
+          parent.anim.PlayDirectional(parent.GSlamAnimStr, normalizedTime: this.animExecTime);
           // Visuals hidden on entry come back only after the landing delay, together with the slam
           // animation.
           ToggleVisuals(true);
@@ -568,7 +568,7 @@ public partial class Player : Entity
       if (!ultFired)
       {
         ultFired = true;
-        parent.anim.PlayDirectional(parent.ForehandAnimStr, animExecTime: this.animExecTime);
+        parent.anim.PlayDirectional(parent.ForehandAnimStr, normalizedTime: this.animExecTime);
         FireMainProj(true);
         CreateHoldProjectile();
         ultStopwatchID = ChaosStopwatch.Begin(0.25f);
@@ -579,7 +579,7 @@ public partial class Player : Entity
       // Main end, base charge lifecycle with release
       base.ExecuteSkill();
       FireMainProj();
-      parent.anim.PlayDirectional(parent.BackhandAnimStr, animExecTime: this.animExecTime);
+      parent.anim.PlayDirectional(parent.BackhandAnimStr, normalizedTime: this.animExecTime);
     }
 
     public override Projectile CreateHoldProjectile()

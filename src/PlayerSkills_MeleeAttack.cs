@@ -111,7 +111,7 @@ public partial class Player
       // alwaysStartForehand makes odd hits forehand and alwaysStartBackhand makes even hits
       // forehand. Without either flag the hand choice is left as the player already had it.
       parent.playForehandAnim = alwaysStartForehand ? attackCount % 2 == 1 : (alwaysStartBackhand ? attackCount % 2 == 0 : parent.playForehandAnim);
-      parent.anim.PlayDirectional(parent.NextHandAnimStr, animationStartTime: animStartTime);
+      parent.anim.PlayDirectional(parent.NextHandAnimStr, normalizedTime: animStartTime);
 
       // The attack object is mirrored on X for backhand swings, so the slash follows the arm.
       if (!parent.forehandAnimPlayed && flipObjectForBackhand)

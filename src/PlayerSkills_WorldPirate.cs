@@ -202,7 +202,7 @@ public partial class Player
       }
 
       inputVector = GetInputVector(true, (ChaosInputDevice.lockControllerAim) ? true : false, true);
-      parent.anim.PlayDirectional(OnHoldAnimStr, animationStartTime: animHoldTime);
+      parent.anim.PlayDirectional(OnHoldAnimStr, normalizedTime: animHoldTime);
       
       if (!isCharged)
       {
@@ -271,7 +271,7 @@ public partial class Player
     {
       dashExecuted = true;
       parent.hud.castBar.EndCast();
-      parent.anim.PlayDirectional(OnHoldAnimStr, animationStartTime: animExecTime);
+      parent.anim.PlayDirectional(OnHoldAnimStr, normalizedTime: animExecTime);
     }
   }
   #endregion

@@ -182,7 +182,7 @@ public partial class Player : Entity
             base.OnEnter();
 
             currentPosition = parent.transform.position;
-            parent.anim.PlayDirectional(OnEnterAnimStr, animStartTime:animStartTime);
+            parent.anim.PlayDirectional(OnEnterAnimStr, normalizedTime:animStartTime);
             parent.ToggleEnemyFloorCollisions(false);
 
             fallAnimPlayed = false;
@@ -271,11 +271,11 @@ public partial class Player : Entity
                     fallAnimPlayed = true;
                     if (isUltimate)
                     {
-                        parent.anim.PlayDirectional(parent.GSlamAnimStr, animStartTime: 0);
+                        parent.anim.PlayDirectional(parent.GSlamAnimStr, normalizedTime: 0);
                     }
                     else
                     {
-                        parent.anim.PlayDirectional(parent.FallAnimStr, animStartTime: animStartTime);
+                        parent.anim.PlayDirectional(parent.FallAnimStr, normalizedTime: animStartTime);
                     }
                 }
             }
@@ -288,7 +288,7 @@ public partial class Player : Entity
                     if (slamFirstFrame)
                     {
                         slamFirstFrame = false;
-                        parent.anim.PlayDirectional(parent.GSlamAnimStr, animStartTime: animExecTime);
+                        parent.anim.PlayDirectional(parent.GSlamAnimStr, normalizedTime: animExecTime);
                     }
                     else
                     {
@@ -525,16 +525,16 @@ public partial class Player : Entity
             switch (comboCounter)
             {
                 case 1:
-                    parent.anim.PlayDirectional(parent.BackhandAnimStr, animStartTime: animStartTime);
+                    parent.anim.PlayDirectional(parent.BackhandAnimStr, normalizedTime: animStartTime);
                     break;
                 case 2:
-                    parent.anim.PlayDirectional(parent.ForehandAnimStr, animStartTime: animStartTime);
+                    parent.anim.PlayDirectional(parent.ForehandAnimStr, normalizedTime: animStartTime);
                     break;
                 case 3:
-                    parent.anim.PlayDirectional(parent.KickAnimStr, animStartTime: animStartTime);
+                    parent.anim.PlayDirectional(parent.KickAnimStr, normalizedTime: animStartTime);
                     break;
                 default:
-                    parent.anim.PlayDirectional(parent.ForehandAnimStr, animStartTime: animStartTime);
+                    parent.anim.PlayDirectional(parent.ForehandAnimStr, normalizedTime: animStartTime);
                     break;
             }
         }
@@ -841,7 +841,7 @@ public partial class Player : Entity
             {
                 if (!summonComplete)
                 {
-                    parent.anim.PlayDirectional(animString, animStartTime:animStartTime);
+                    parent.anim.PlayDirectional(animString, normalizedTime:animStartTime);
 
                     // The kick delay starts only after the summon time has run out. It moves the
                     // player along the aim at speed 16 once it ends.
@@ -864,13 +864,13 @@ public partial class Player : Entity
                         if (!kickStopwatch.IsRunning)
                         {
                             kickDelayComplete = true;
-                            parent.anim.PlayDirectional(animString, animStartTime: animHoldTime);
+                            parent.anim.PlayDirectional(animString, normalizedTime: animHoldTime);
                             parent.movement.moveVector = inputVector;
                             parent.movement.MoveToMoveVector(16f);
                         }
                         else
                         {
-                            parent.anim.PlayDirectional(animString, animStartTime: animStartTime);
+                            parent.anim.PlayDirectional(animString, normalizedTime: animStartTime);
                         }
                     }
                     else

@@ -21,9 +21,9 @@ public partial class Player : Entity {
       : base(staticID, fsm, parentPlayer) {
       isProjectileSkill = true;
       
-      InitChargeSkillSettings(chargeCount: 1, 
-        cooldown: 0f, 
-        skillData: skillData, 
+      InitChargeSkillSettings(maxCharges: 1, 
+        delayBetweenCharges: 0f, 
+        statData: skillData, 
         skillState: this);
     }
     

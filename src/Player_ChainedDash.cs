@@ -22,9 +22,9 @@ public partial class Player : Entity {
     public ChainedDash(FSM fsm, Player parentPlayer) 
       : base(staticID, fsm, parentPlayer) {
       
-      InitChargeSkillSettings(chargeCount: 3, 
-        cooldown: 0f, 
-        skillData: skillData, 
+      InitChargeSkillSettings(maxCharges: 3, 
+        delayBetweenCharges: 0f, 
+        statData: skillData, 
         skillState: this);
     }
     

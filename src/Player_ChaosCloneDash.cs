@@ -16,9 +16,9 @@ public partial class Player : Entity {
       showEffects  = false;
       playSFX      = false;
       
-      InitChargeSkillSettings(chargeCount: 1, 
-        cooldown: 0f, 
-        skillData: skillData, 
+      InitChargeSkillSettings(maxCharges: 1, 
+        delayBetweenCharges: 0f, 
+        statData: skillData, 
         skillState: this);
     }
     

@@ -9,9 +9,9 @@ public partial class Player : Entity {
       : base(staticID, fsm, player) {
       isMeleeSkill = true;
       
-      InitChargeSkillSettings(chargeCount: 1, 
-        cooldown: 0f, 
-        skillData: skillData, 
+      InitChargeSkillSettings(maxCharges: 1, 
+        delayBetweenCharges: 0f, 
+        statData: skillData, 
         skillState: this);
     }
     

@@ -11,9 +11,9 @@ public partial class Player : Entity {
     public EarthDashState(FSM fsm, Player parentPlayer) 
       : base(staticID, fsm, parentPlayer) {
       
-      InitChargeSkillSettings(chargeCount: 1, 
-        cooldown: 0f, 
-        skillData: skillData, 
+      InitChargeSkillSettings(maxCharges: 1, 
+        delayBetweenCharges: 0f, 
+        statData: skillData, 
         skillState: this);
     }
     

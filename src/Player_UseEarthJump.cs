@@ -54,7 +54,7 @@ public partial class Player : Entity {
 			attackQueued = false;
 			attackFirstFrame = true;
 			fallAnimPlayed = false;			
-			parent.anim.PlayDirectional(parent.JumpAnimStr, animSpeed: animStartTime);
+			parent.anim.PlayDirectional(parent.JumpAnimStr, normalizedTime: animStartTime);
 
 			// Follow-up jumps only replay the animation; the launch effects and currentPosition
 			// belong to the first jump only.
@@ -67,11 +67,11 @@ public partial class Player : Entity {
 			PoolManager.GetPoolItem<ParticleEffect>("EarthJumpPlatformEmitter")
 				.Emit(1, currentPosition + Vector2.up * 0.5f);
 			PoolManager.GetPoolItem<RockMedDebrisEmitter>()
-				.EmitSingle(3, currentPosition + Vector2.up * 0.7f, delayTime: odPauseValue);
+				.EmitSingle(3, currentPosition + Vector2.up * 0.7f);
 			PoolManager.GetPoolItem<RockMedDebrisEmitter>()
 				.EmitSingle(2, currentPosition, RockDebrisEmitter.FloorExplosionOverride);
 			PoolManager.GetPoolItem<RockDebrisEmitter>()
-				.EmitSingle(2, currentPosition, delayTime: odPauseValue);
+				.EmitSingle(2, currentPosition);
 			PoolManager.GetPoolItem<RockDebrisEmitter>()
 				.EmitSingle(2, currentPosition, rockEmitterOverride);
 			PoolManager.GetPoolItem<FloorCrackEmitter>()
@@ -94,7 +94,7 @@ public partial class Player : Entity {
 			if(!hasLanded) {
 				if(!fallAnimPlayed && parentThrow.isFalling) {
 					fallAnimPlayed = true;
-					parent.anim.PlayDirectional(parent.FallAnimStr, animSpeed: animStartTime);
+					parent.anim.PlayDirectional(parent.FallAnimStr, normalizedTime: animStartTime);
 				}
 
 				return;
@@ -105,7 +105,7 @@ public partial class Player : Entity {
 			if(attackQueued) {
 				if(attackFirstFrame) {
 					attackFirstFrame = false;
-					parent.anim.PlayDirectional(parent.GSlamAnimStr, animSpeed: animExecTime);
+					parent.anim.PlayDirectional(parent.GSlamAnimStr, normalizedTime: animExecTime);
 					return;
 				}
 

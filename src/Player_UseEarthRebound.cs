@@ -49,7 +49,7 @@ public partial class Player : Entity {
 			BaseOnEnter();
 
 			inputVector = parent.GetInputVector(true, true, true);
-			parent.anim.PlayDirectional(OnEnterAnimStr, animSpeed: animStartTime);
+			parent.anim.PlayDirectional(OnEnterAnimStr, normalizedTime: animStartTime);
             	
 			holdStarted = false;
 			holdReleased = false;
@@ -109,7 +109,7 @@ public partial class Player : Entity {
 				// The strike before the last plays the kick animation; earlier ones alternate
 				// hands.
 				parent.anim.PlayDirectional(comboCounter < maxComboCount - 1 ? 
-					parent.NextHandAnimStr : parent.KickAnimStr, animSpeed: 0.25f);
+					parent.NextHandAnimStr : parent.KickAnimStr, normalizedTime: 0.25f);
 				return;
 			}
 
@@ -129,7 +129,7 @@ public partial class Player : Entity {
 				return;
 			
 			base.OnLanding();
-            parent.anim.PlayDirectional(parent.GSlamAnimStr, animSpeed: 0.3f);
+            parent.anim.PlayDirectional(parent.GSlamAnimStr, normalizedTime: 0.3f);
 			PoolManager.GetPoolItem<ParticleEffect>("FloorCrater").Emit(1, parent.transform.position);
 			SoundManager.PlayWithDistAndSPR("GroundSlam", parent.transform.position);
 			parent.movement.moveVector = -inputVector;

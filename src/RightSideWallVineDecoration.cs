@@ -11,7 +11,7 @@ public class RightSideWallVineDecoration : Decoration
         spawnChance = 1;
         // Sets the direction to SouthWest, which the left-side version does not set.
         direction = MapOrdinalDirections.SouthWest;
-        TileSetIDGridDecoTemplate overlayTemplate = new TileSetIDGridDecoTemplate("OverlayDoodad", tileSetName: "EarthTileSet", markHasDoodad: true);
+        TileSetIDGridDecoTemplate overlayTemplate = new TileSetIDGridDecoTemplate("OverlayDoodad", tileSetName: "EarthTileSet");
 
         gridDecoGroups.Add("Vine_0", overlayTemplate.Factory(new int[,] { { 866 , 865 }, { 772 , 771 }, { 930, 929 } }));
         gridDecoGroups.Add("Vine_1", overlayTemplate.Factory(new int[,] { { 866 , 865 }, { 804, 803  }, { 836 , 835 }, { 930, 929 } }));
@@ -22,7 +22,7 @@ public class RightSideWallVineDecoration : Decoration
         // Column 0 must be the right-wall overlay, instead of the left-wall overlay.
         placementTests.Add(new OverlayTypeTest(OverlayTypeTest.RightWall) { conditionalCol = 0 });
         placementTests.Add(new CompositeTileGridTest(TerrainTypeTest.WallOrFloor) { conditionalCol = 1 });
-        // Unlike the left-side version, this one adds an overlay auto tiler with padding 1.
-        autoTilers.Add(new AutoTiler(includeHallways:false, tileLayerName: "OverlayDoodad", flipY: false, flipXChance: 1));
+        // Unlike the left-side version, this one adds an overlay auto tiler.
+        autoTilers.Add(new AutoTiler(includeHallways:false, tileLayerName: "OverlayDoodad"));
     }
 }

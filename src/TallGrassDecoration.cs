@@ -30,7 +30,7 @@ public class TallGrassDecoration : Decoration
         // Keeps pits out of the surrounding two-tile area.
         placementTests.Add(AdjTileTest.NoPitSurround2);
 
-        autoTilers.Add(new AutoTiler(includeHallways: true, tileLayerName: "FloorDoodad", flipY: false));
+        autoTilers.Add(new AutoTiler(includeHallways: true, tileLayerName: "FloorDoodad"));
     }
 
     private static GameObject _prefab;

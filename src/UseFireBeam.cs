@@ -73,7 +73,7 @@ public partial class Player {
                base.ExecuteSkill();
                beamStopped = true;
             } else if(parent.anim.AnimPlayed(0.45f)) {
-               parent.anim.PlayDirectional(parent.PBAoEAnimStr, animPlaySpeed: 0.3f);
+               parent.anim.PlayDirectional(parent.PBAoEAnimStr, normalizedTime: 0.3f);
             }
          } else {
             if(isUltimate) {
@@ -91,14 +91,14 @@ public partial class Player {
                         // On the last interval the beams are made thicker and two mirrored
                         // cubic-eased sweeps are fired at skill level four.
                         if(ChaosStopwatch.GetRemainingIntervals(ultStopwatchID) == 0) {
-                           parent.anim.PlayDirectional(parent.PBAoEAnimStr, animPlaySpeed: 0.25f);
+                           parent.anim.PlayDirectional(parent.PBAoEAnimStr, normalizedTime: 0.25f);
                            beamThickness = 1.5f;
                            beamArcTime = 1f;
                            SetSkillLevel(skillLvFour);
                            parent.StartCoroutine(FireBeamArc(inputVector, perpendVec, true));
                            parent.StartCoroutine(FireBeamArc(inputVector, -perpendVec, true));
                         } else {
-                           parent.anim.PlayDirectional(parent.NextHandAnimStr, animPlaySpeed: 0.25f);
+                           parent.anim.PlayDirectional(parent.NextHandAnimStr, normalizedTime: 0.25f);
                            CreateBeamArc(parent.forehandAnimPlayed);
                         }
 

@@ -57,7 +57,7 @@ public partial class Player {
             PlayAudio();
             currentFB.transform.position = parent.attackOriginTrans.position;
             inputVector = GetInputVector(true, true, false);
-            parent.anim.PlayDirectional(parent.PBAoEAnimStr, animPlaySpeed: animHoldTime);
+            parent.anim.PlayDirectional(parent.PBAoEAnimStr, normalizedTime: animHoldTime);
             // When there is no input, the last aim is kept and not set to zero.
             if(inputVector == Vector2.zero) {return;}
             currentFB.attack.knockbackOverwriteVector = inputVector;

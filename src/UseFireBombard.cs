@@ -97,7 +97,7 @@ public partial class Player {
                break;
          }
 
-         if(playAnim) {parent.anim.PlayDirectional(animStr, animPlaySpeed: 0.6f);}
+         if(playAnim) {parent.anim.PlayDirectional(animStr, normalizedTime: 0.6f);}
          else {playAnim = parent.anim.AnimPlayed(0.6f);}
 
          // A dash cancel is only allowed after the first throw and before the run ends.

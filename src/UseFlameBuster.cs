@@ -114,7 +114,7 @@ public partial class Player
                     parent.movement.MoveToMoveVector(0f);
                     SetAnimVars(false);
 
-                    parent.anim.PlayDirectional(parent.KickAnimStr, animStartTime: animStartTime);
+                    parent.anim.PlayDirectional(parent.KickAnimStr, normalizedTime: animStartTime);
                     CameraController.ShakeCamera(.25f);
                     StartCooldownTimer();
                 }

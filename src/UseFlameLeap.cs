@@ -38,7 +38,7 @@ public partial class Player
             base.OnEnter();
             fallAnimPlayed = false;
             attackQueued = false;
-            parent.anim.PlayDirectional(parent.JumpAnimStr, animStartTime: animStartTime);
+            parent.anim.PlayDirectional(parent.JumpAnimStr, normalizedTime: animStartTime);
 
             currentPosition = parent.transform.position;
             FireExplosion.SpawnExplosion(currentPosition.ToVector3(), newScale: 1f, particleSizeMod: 1f, firstEmitCount: 30);
@@ -65,7 +65,7 @@ public partial class Player
                 if (!fallAnimPlayed && parentThrow.isFalling)
                 {
                     fallAnimPlayed = true;
-                    parent.anim.PlayDirectional(parent.FallAnimStr, animStartTime: animStartTime);
+                    parent.anim.PlayDirectional(parent.FallAnimStr, normalizedTime: animStartTime);
                 }
 
                 return;
@@ -76,7 +76,7 @@ public partial class Player
             if (attackQueued)
             {
                 attackQueued = false;
-                parent.anim.PlayDirectional(parent.GSlamAnimStr, animStartTime: animExecTime);
+                parent.anim.PlayDirectional(parent.GSlamAnimStr, normalizedTime: animExecTime);
                 currentPosition = parent.transform.position;
 
                 CreateFlameLeap(currentPosition);

@@ -91,7 +91,7 @@ public partial class Player
             parent.movement.dashTimer = dashDurMod.modValue;
 
             parent.ToggleEnemyFloorCollisions(false);
-            parent.anim.PlayDirectional(OnEnterAnimStr, animStartTime: animStartTime);
+            parent.anim.PlayDirectional(OnEnterAnimStr, normalizedTime: animStartTime);
         }
 
         public override void Update()
@@ -187,11 +187,11 @@ public partial class Player
 
             if (hitCounter % 2 == 0)
             {
-                parent.anim.PlayDirectional(parent.KickAnimStr, animStartTime: .25f);
+                parent.anim.PlayDirectional(parent.KickAnimStr, normalizedTime: .25f);
             }
             else
             {
-                parent.anim.PlayDirectional(parent.ForehandAnimStr, animStartTime: .25f);
+                parent.anim.PlayDirectional(parent.ForehandAnimStr, normalizedTime: .25f);
             }
         }
 
@@ -266,7 +266,7 @@ public partial class Player
             }
 
             base.OnLanding();
-            parent.anim.PlayDirectional(parent.GSlamAnimStr, animStartTime: .4f);
+            parent.anim.PlayDirectional(parent.GSlamAnimStr, normalizedTime: .4f);
             parent.movement.moveVector = -inputVector;
             parent.movement.MoveToMoveVector(6f);
         }

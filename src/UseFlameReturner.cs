@@ -81,11 +81,11 @@ public partial class Player
             {
                 if (isUltimate)
                 {
-                    parent.anim.PlayDirectional(parent.PBAoEAnimStr, animStartTime: .4f);
+                    parent.anim.PlayDirectional(parent.PBAoEAnimStr, normalizedTime: .4f);
                 }
                 else
                 {
-                    parent.anim.PlayDirectional(parent.ForehandAnimStr, animStartTime: .3f);
+                    parent.anim.PlayDirectional(parent.ForehandAnimStr, normalizedTime: .3f);
                 }
             }
 

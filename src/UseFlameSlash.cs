@@ -96,11 +96,11 @@ public partial class Player
                         }
 
                         ultCounter++;
-                        parent.anim.PlayDirectional(parent.NextHandAnimStr, animStartTime: animExecTime);
+                        parent.anim.PlayDirectional(parent.NextHandAnimStr, normalizedTime: animExecTime);
                         break;
                     case StopwatchState.Done:
                         base.ExecuteSkill();
-                        parent.anim.PlayDirectional(parent.PBAoEAnimStr, animStartTime: animExecTime);
+                        parent.anim.PlayDirectional(parent.PBAoEAnimStr, normalizedTime: animExecTime);
                         break;
                 }
             }

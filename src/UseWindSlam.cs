@@ -75,7 +75,7 @@ public partial class Player : Entity
 					if(firstFrame)
 					{
 						firstFrame = false;
-						parent.anim.PlayDirectional(parent.GSlamAnimStr, animExecTime:animExecTime);
+						parent.anim.PlayDirectional(parent.GSlamAnimStr, normalizedTime:animExecTime);
 					}
 					else
 					{
@@ -105,7 +105,7 @@ public partial class Player : Entity
 					{
 						if(parent.anim.AnimPlayed(cancelThreshold))
 						{
-							parent.anim.PlayDirectional(parent.GSlamAnimStr, animExecTime:cancelThreshold);
+							parent.anim.PlayDirectional(parent.GSlamAnimStr, normalizedTime:cancelThreshold);
 						}
 					}
 

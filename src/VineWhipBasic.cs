@@ -112,7 +112,7 @@ public partial class Player : Entity
 			{
 				hitCounter++;
 				attackExecuted = false;
-				parent.anim.PlayDirectional(parent.LastHandAnimStr, animExecTime:0.3f);
+				parent.anim.PlayDirectional(parent.LastHandAnimStr, normalizedTime:0.3f);
 				return false;
 			}
 

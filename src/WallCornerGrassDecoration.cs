@@ -47,8 +47,8 @@ public class LeftWallCornerGrassDecoration : WallCornerGrassDecorationBase
         placementTests.Add(new AdjTileTest((Tile t) => t.terrain == Tile.TerrainType.Wall || t.overlay != Tile.OverlayType.None, MapOrdinalDirections.East | MapOrdinalDirections.SouthEast) { conditionalRow = -1 });
 
         // Only the left version adds these auto tilers for the WallDoodad and Floor layers.
-        autoTilers.Add(new AutoTiler(includeHallways: false, tileLayerName: "WallDoodad", flipY: false, flipXChance: 1));
-        autoTilers.Add(new AutoTiler(includeHallways: false, tileLayerName: "Floor", flipY: false, flipXChance: 1));
+        autoTilers.Add(new AutoTiler(includeHallways: false, tileLayerName: "WallDoodad"));
+        autoTilers.Add(new AutoTiler(includeHallways: false, tileLayerName: "Floor"));
     }
 }
 

@@ -63,7 +63,7 @@ public partial class Player : Entity
 		public override void PlayAnimation(int attackCount)
 		{
 			parent.anim.PlayDirectional(comboCounter == maxComboCount ?
-				parent.PBAoEAnimStr : parent.NextHandAnimStr, animExecTime:animStartTime) ;
+				parent.PBAoEAnimStr : parent.NextHandAnimStr, normalizedTime:animStartTime) ;
 		}
 		
 		public override void ExecuteAttack()

@@ -114,7 +114,7 @@ public class WaterMinion : BasicMinion
                 PoolManager.GetPoolItem<WaterHitEffect>().EmitSingle(1, atkPosition + atkVector * 0.15f, null, Globals.GetRotationVector(atkVector));
                 PoolManager.GetPoolItem<WaterDropEmitter>().Emit(10, parent.transform.position, WaterDropEmitter.LargeWaterExplosionOverride);
                 CameraController.ShakeCamera(0.3f);
-                SoundManager.PlayAudioWithDistance("AquaBeamStart", parent.transform.position, null, 24f, -1f, UnityEngine.Random.Range(1.15f, 1.25f));
+                SoundManager.PlayAudioWithDistance("AquaBeamStart", parent.transform.position, null, ChaosManager.data.audioMaxDistance, -1f, UnityEngine.Random.Range(1.15f, 1.25f));
             }
             else
             {

@@ -10,12 +10,9 @@ using Chaos.VectorExtensions;
 /// </summary>
 public static class GlobalExtension
 {
-    public static void PlayDirectional(this Animator anim, string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity,
-        float animStartTime = float.NaN, float animExecTime = float.NaN, float animTime = float.NaN, float startTime = float.NaN,
-        float startAt = float.NaN, float animationStartTime = float.NaN, float animSpeed = float.NaN, float animPlaySpeed = float.NaN)
+    public static void PlayDirectional(this Animator anim, string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
     {
-        AnimationExtension.PlayDirectional(anim, stateName, layer, normalizedTime, animStartTime, animExecTime, animTime, startTime,
-            startAt, animationStartTime, animSpeed, animPlaySpeed);
+        AnimationExtension.PlayDirectional(anim, stateName, layer, normalizedTime);
     }
 
     public static bool AnimPlayed(this Animator anim, float primaryTrigger = 1f)

@@ -25,12 +25,6 @@ namespace ClipperLib
 			Y = (long)y;
 		}
 
-		public IntPoint(IntPoint pt)
-		{
-			X = pt.X;
-			Y = pt.Y;
-		}
-
 		public static bool operator ==(IntPoint a, IntPoint b) { return a.X == b.X && a.Y == b.Y; }
 		public static bool operator !=(IntPoint a, IntPoint b) { return !(a == b); }
 		public override bool Equals(object obj) { return obj is IntPoint p && p == this; }
@@ -45,34 +39,24 @@ namespace ClipperLib
 	/// <summary>A node of a clipping result: an outer contour or a hole, with the contours nested in it.</summary>
 	public class PolyNode
 	{
-		internal PolyNode parent;
 		internal List<IntPoint> contour = new List<IntPoint>();
 		internal List<PolyNode> childs = new List<PolyNode>();
 		internal bool isHole;
 
 		public List<IntPoint> Contour { get { return contour; } }
 		public List<PolyNode> Childs { get { return childs; } }
-		public PolyNode Parent { get { return parent; } }
-		public int ChildCount { get { return childs.Count; } }
 		public bool IsHole { get { return isHole; } }
 	}
 
 	/// <summary>The root of a clipping result; its Childs are the outermost contours.</summary>
 	public class PolyTree : PolyNode
 	{
-		public void Clear()
-		{
-			childs.Clear();
-			contour.Clear();
-		}
-
 		internal void Fill(PolyPath64 source, PolyNode into)
 		{
 			for (int i = 0; i < source.Count; i++)
 			{
 				PolyPath64 child = source[i];
 				PolyNode node = new PolyNode();
-				node.parent = into;
 				node.isHole = child.IsHole;
 				if (child.Polygon != null)
 					foreach (Point64 p in child.Polygon)
@@ -150,12 +134,6 @@ namespace ClipperLib
 			return added;
 		}
 
-		public void Clear()
-		{
-			subjects.Clear();
-			clips.Clear();
-		}
-
 		Clipper64 Build()
 		{
 			// ClipperLib drops collinear points unless told otherwise; Clipper2 keeps them by default.
@@ -171,32 +149,12 @@ namespace ClipperLib
 		/// <summary>Clipper2 takes a single fill rule; the subject's rule is used for both sets.</summary>
 		public bool Execute(ClipType clipType, PolyTree polytree, PolyFillType subjFillType, PolyFillType clipFillType)
 		{
-			polytree.Clear();
+			polytree.childs.Clear();
 			PolyTree64 tree = new PolyTree64();
 			bool ok = Build().Execute(ToClipType(clipType), ToFillRule(subjFillType), tree);
 			if (ok)
 				polytree.Fill(tree, polytree);
 			return ok;
-		}
-
-		public bool Execute(ClipType clipType, PolyTree polytree)
-		{
-			return Execute(clipType, polytree, PolyFillType.pftEvenOdd, PolyFillType.pftEvenOdd);
-		}
-
-		public bool Execute(ClipType clipType, List<List<IntPoint>> solution, PolyFillType subjFillType, PolyFillType clipFillType)
-		{
-			solution.Clear();
-			Paths64 result = new Paths64();
-			bool ok = Build().Execute(ToClipType(clipType), ToFillRule(subjFillType), result);
-			if (ok)
-				solution.AddRange(ToIntPaths(result));
-			return ok;
-		}
-
-		public bool Execute(ClipType clipType, List<List<IntPoint>> solution)
-		{
-			return Execute(clipType, solution, PolyFillType.pftEvenOdd, PolyFillType.pftEvenOdd);
 		}
 
 		/// <summary>Removes self-intersections and merges overlaps: the union of the polygons under the fill rule.</summary>

@@ -6,23 +6,12 @@ namespace Chaos.AnimatorExtensions
     {
         /// <summary>
         /// Plays a state whose name already carries the facing direction ("Run" + facingDirection).
-        /// The start time is a normalized time; the callers pass it under several names
-        /// (normalizedTime, animStartTime, animExecTime, animTime, startTime, startAt,
-        /// animationStartTime, animSpeed, animPlaySpeed), which all mean the same start time. When
-        /// none is given the state keeps its current time if it is already playing, as Play does.
+        /// normalizedTime is the start time; when none is given the state keeps its current time if
+        /// it is already playing, as Play does.
         /// </summary>
-        public static void PlayDirectional(this Animator anim, string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity,
-            float animStartTime = float.NaN, float animExecTime = float.NaN, float animTime = float.NaN, float startTime = float.NaN,
-            float startAt = float.NaN, float animationStartTime = float.NaN, float animSpeed = float.NaN, float animPlaySpeed = float.NaN)
+        public static void PlayDirectional(this Animator anim, string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
         {
             if (anim == null) { return; }
-
-            // The first start time given under any of the names wins.
-            float[] aliases = { animStartTime, animExecTime, animTime, startTime, startAt, animationStartTime, animSpeed, animPlaySpeed };
-            foreach (float alias in aliases)
-            {
-                if (!float.IsNaN(alias)) { normalizedTime = alias; break; }
-            }
 
             anim.Play(stateName, layer, normalizedTime);
         }
