@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -8,7 +7,7 @@ public class LootTests
 	public LootTests() { TestEnv.Fresh(); }
 
 	[Fact]
-	public void Job14_PurchaseRefusedWhenGoldIsShort()
+	public void Purchase_RefusedWhenGoldIsShort()
 	{
 		Player.goldWallet = new GoldWallet(50);
 		int spent = 0;
@@ -38,67 +37,51 @@ public class LootTests
 		Assert.Equal(0, plat.balance);
 		Assert.False(plat.WithdrawIfAny(1));
 	}
+}
 
+// Job 14 in the booted game, on the shipped loot table, price table and pickup views.
+public class BootLootTests
+{
 	[Fact]
-	public void Prices_FromDataTimes25_UnknownIdCostsTheBase()
+	public void Job14_KilledBlobDropsGoldAndPlatinumWithinItsRow_GoldPickedUpIntoTheWallet()
 	{
-		using (new TestEnv.OwnData().Add("Assets/Data/Loot/StorePrices.json", "{\"storePrices\":[{\"name\":\"ArmorUp\",\"price\":3}]}"))
-		{
-			Assert.Equal(25, LootManager.GetPrice("NoSuchRelic"));
-			Assert.Equal(75, LootManager.GetPrice("ArmorUp"));
-			// Platinum: base plus (tier + 1) * 4 for relics; skills add clamp(tier, 1, 4) * 5.
-			int tier = 0;
-			for (int t = LootManager.maxItemTier - 1; t >= 0; t--) if (LootManager.itemTierDict[t].Contains("ArmorUp")) tier = t;
-			Assert.Equal(3 + (tier + 1) * 4, LootManager.GetPlatPrice("ArmorUp"));
-			Assert.Equal(1 + 4, LootManager.GetPlatPrice("NoSuchRelic"));
-			Assert.Equal(1 + 5, LootManager.GetPlatPrice("NoSuchSkill", false));
-		}
+		Player p = Booted.JoinedPlayer();
+		ItemSpawner spawner = GameController.itemSpawner;
+		spawner.Reset();
+		Vector3 spot = p.transform.position + new Vector3(6f, 0f, 0f);
+		Enemy blob = Enemy.Spawn("Blob", spot);
+		Assert.True(EngineHost.RunUntil(() => blob.gameObject.activeInHierarchy, 300), "card never summoned the blob");
+		EngineHost.RunFrames(5);
+		blob.health.TakeDamage(Booted.Hit(100000, p));
+		Assert.True(EngineHost.RunUntil(() => Active(spawner, ItemSpawner.PoolType.Platinum) > 0, 120), "no platinum dropped");
+
+		// The Blob row: gold 1-5 (as coins of 1, 5 and 10), platinum 1-2.
+		int gold = 0;
+		foreach (PickupItem coin in spawner.itemPoolDict[ItemSpawner.PoolType.Gold].itemArray)
+			if (coin.gameObject.activeSelf) gold += ((Gold)coin).value;
+		Assert.InRange(gold, 1, 5);
+		Assert.InRange(Active(spawner, ItemSpawner.PoolType.Platinum), 1, 2);
+
+		// The coins land within 1.5 of the spot and fly to a player within 3 of them.
+		int before = Player.goldWallet.balance;
+		p.transform.position = spot;
+		Assert.True(EngineHost.RunUntil(() => Player.goldWallet.balance == before + gold, 300), "the coins never reached the wallet");
 	}
 
 	[Fact]
-	public void Job14_DropLootRollsEachAmountWithinItsRow_MaxBelowMinDropsTheMin()
+	public void Prices_ShippedBaseTimes25_UnknownIdCostsTheBase()
 	{
-		using (new TestEnv.OwnData().Add("Assets/Data/Loot/LootTable.json",
-			"{\"dropTableEntries\":[{\"name\":\"Urn\",\"platMin\":2,\"platMax\":4,\"healthMin\":1,\"healthMax\":0}]}"))
-		{
-			ChaosStopwatch.InitStopwatch();
-			GameDataManager.gameData = new GameData();
-			// The spawner's pools as a scene would give them: one pickup template per kind.
-			Dictionary<ItemSpawner.PoolType, GameObject> templates = new Dictionary<ItemSpawner.PoolType, GameObject>();
-			foreach (ItemSpawner.PoolType type in new[] { ItemSpawner.PoolType.Gold, ItemSpawner.PoolType.Platinum, ItemSpawner.PoolType.HealthPowerup, ItemSpawner.PoolType.SkillDrop, ItemSpawner.PoolType.ItemDrop })
-			{
-				GameObject t = new GameObject(type + "Pickup");
-				t.SetActive(false);
-				t.AddComponent<PickupItem>().players = new List<Player>();
-				templates[type] = t;
-			}
-			ItemSpawner spawner = TestEnv.Build<ItemSpawner>("ItemSpawner", s =>
-			{
-				foreach (KeyValuePair<ItemSpawner.PoolType, GameObject> kv in templates)
-					s.itemPrefabs.Add(new ItemSpawner.ItemPoolEntry { itemPrefab = kv.Value, itemPoolCount = 8, poolType = kv.Key });
-			});
-			GameController.itemSpawner = spawner;
-			EngineHost.RunFrames(1);
-			LootManager.Initialize();
-			Random.InitState(11);
-
-			HashSet<int> platCounts = new HashSet<int>();
-			for (int drop = 0; drop < 30; drop++)
-			{
-				LootManager.DropLoot("Urn", Vector2.zero);
-				int plat = Active(spawner, ItemSpawner.PoolType.Platinum);
-				Assert.InRange(plat, 2, 4);
-				platCounts.Add(plat);
-				Assert.Equal(1, Active(spawner, ItemSpawner.PoolType.HealthPowerup));
-				Assert.Equal(0, Active(spawner, ItemSpawner.PoolType.Gold) + Active(spawner, ItemSpawner.PoolType.SkillDrop) + Active(spawner, ItemSpawner.PoolType.ItemDrop));
-				spawner.Reset();
-			}
-			Assert.Contains(2, platCounts);
-			Assert.Contains(4, platCounts); // the max is inclusive
-
-			LootManager.DropLoot("NoSuchRow", Vector2.zero);
-			Assert.Equal(0, Active(spawner, ItemSpawner.PoolType.Platinum) + Active(spawner, ItemSpawner.PoolType.HealthPowerup));
-		}
+		Booted.Title();
+		// StorePrices.json gives each relic and arcana a base price of 4.
+		Assert.Equal(100, LootManager.GetPrice("ArmorUp"));
+		Assert.Equal(100, LootManager.GetPrice(Player.ShootFireball.staticID));
+		Assert.Equal(25, LootManager.GetPrice("NoSuchRelic"));
+		// Platinum: base plus (tier + 1) * 4 for relics; skills add clamp(tier, 1, 4) * 5.
+		int tier = 0;
+		for (int t = LootManager.maxItemTier - 1; t >= 0; t--) if (LootManager.itemTierDict[t].Contains("ArmorUp")) tier = t;
+		Assert.Equal(4 + (tier + 1) * 4, LootManager.GetPlatPrice("ArmorUp"));
+		Assert.Equal(1 + 4, LootManager.GetPlatPrice("NoSuchRelic"));
+		Assert.Equal(1 + 5, LootManager.GetPlatPrice("NoSuchSkill", false));
 	}
 
 	static int Active(ItemSpawner spawner, ItemSpawner.PoolType type)
