@@ -5,8 +5,9 @@
 //   ReInput.controllers.Mouse.SetAxis(0, 0.5f);                     // Mouse Horizontal
 //   Joystick pad = ReInput.controllers.ConnectJoystick("Pad");      // plug a pad in
 //   pad.SetButton(0, true); pad.SetAxis(1, -1f);                    // its elements
-//   pad.SetActionButton("Confirm", true);                           // or an action straight away
-//   pad.SetActionAxis("MoveHorizontal", -1f);                       // (for pads, which have no default maps)
+//   pad.SetActionButton("Confirm", true);                           // or an action straight away,
+//   pad.SetActionAxis("MoveHorizontal", -1f);                       // whatever the maps
+// A key set on the keyboard is seen by UnityEngine.Input too, as a real key is.
 // A change made between frames is a "down"/"up" edge during the next frame: the frame ends at
 // InputManager.LateUpdate (or ReInput.EndFrame() where no InputManager runs).
 using System.Collections.Generic;
@@ -243,10 +244,11 @@ namespace Rewired
 	{
 		public Keyboard() : base(ControllerType.Keyboard, 0, "Keyboard") { }
 
-		/// <summary>Presses or releases a key (start / tests).</summary>
+		/// <summary>Presses or releases a key (start / tests); the engine's Input sees the same key.</summary>
 		public void SetKey(KeyCode key, bool pressed)
 		{
 			SetElementValue((int)key, pressed ? 1f : 0f);
+			Input.SetKey(key, pressed);
 		}
 
 		public bool GetKey(KeyCode key)

@@ -8,7 +8,8 @@ namespace Rewired
 {
 	public class InputManager : MonoBehaviour
 	{
-		/// <summary>The actions, players and default maps; the game's defaults when left empty.</summary>
+		/// <summary>The actions, players and default maps: the game's defaults, with the default maps
+		/// that the view adds (the pads').</summary>
 		public Data.UserData userData;
 
 		static InputManager active;
@@ -20,8 +21,10 @@ namespace Rewired
 				return;
 			active = this;
 			DontDestroyOnLoad(gameObject);
-			if (userData == null)
-				userData = Data.UserData.CreateDefault();
+			Data.UserData data = Data.UserData.CreateDefault();
+			if (userData != null)
+				data.defaultBindings.AddRange(userData.defaultBindings);
+			userData = data;
 			ReInput.Initialize(userData);
 		}
 
@@ -48,7 +51,7 @@ namespace Rewired.Data
 	/// The defaults are the game's own: the keys of InputSettings.Reset (W/S, A/D, Mouse0, Space,
 	/// Mouse1, Q, E, R, F, Tab, M), the arrow keys that InputMapHelper keeps on the movement axes,
 	/// and Return / Escape, which ConfigMenu keeps out of rebinding, for Confirm and Cancel/Menu.
-	/// Pads have no default bindings (their actions are set straight on the controller).
+	/// The pads' default bindings come from the RewiredInput view (InputManager.userData).
 	/// </summary>
 	public class UserData
 	{
@@ -68,8 +71,9 @@ namespace Rewired.Data
 			public Pole pole;
 			/// <summary>Keyboard bindings: the key.</summary>
 			public KeyCode key;
-			/// <summary>Mouse bindings: the element identifier id.</summary>
+			/// <summary>Mouse and pad bindings: the element identifier id and its kind.</summary>
 			public int elementIdentifierId;
+			public ControllerElementType elementType;
 		}
 
 		public List<InputAction> actions = new List<InputAction>();
@@ -90,7 +94,7 @@ namespace Rewired.Data
 
 		public void AddMouseButton(string actionName, int elementIdentifierId)
 		{
-			defaultBindings.Add(new Binding { controllerType = ControllerType.Mouse, actionName = actionName, elementIdentifierId = elementIdentifierId, pole = Pole.Positive });
+			defaultBindings.Add(new Binding { controllerType = ControllerType.Mouse, actionName = actionName, elementIdentifierId = elementIdentifierId, elementType = ControllerElementType.Button, pole = Pole.Positive });
 		}
 
 		public static UserData CreateDefault()
@@ -98,6 +102,8 @@ namespace Rewired.Data
 			UserData d = new UserData();
 			d.AddAction("MoveHorizontal", InputActionType.Axis);
 			d.AddAction("MoveVertical", InputActionType.Axis);
+			d.AddAction("AimHorizontal", InputActionType.Axis);
+			d.AddAction("AimVertical", InputActionType.Axis);
 			foreach (string button in new[] { "Confirm", "Cancel", "Menu", "Interact", "Skill0", "Skill1", "Skill2",
 				"Skill3", "Skill4", "Skill5", "EquipMenu", "Map", "Debug" })
 				d.AddAction(button, InputActionType.Button);
@@ -144,7 +150,7 @@ namespace Rewired.Data
 				if (b.controllerType == ControllerType.Keyboard)
 					map.CreateElementMap(action.id, b.pole, b.key, ModifierKeyFlags.None);
 				else
-					map.CreateElementMap(action.id, b.pole, b.elementIdentifierId, ControllerElementType.Button, AxisRange.Full, false);
+					map.CreateElementMap(action.id, b.pole, b.elementIdentifierId, b.elementType, AxisRange.Full, false);
 			}
 		}
 	}

@@ -69,7 +69,7 @@ public class LootTests
 			{
 				GameObject t = new GameObject(type + "Pickup");
 				t.SetActive(false);
-				t.AddComponent<PickupItem>().players = new List<Player>();
+				t.AddComponent<PickupItem>();
 				templates[type] = t;
 			}
 			ItemSpawner spawner = TestEnv.Build<ItemSpawner>("ItemSpawner", s =>

@@ -1,7 +1,10 @@
 // Stand-in for the Unity engine's object copying (Object.Instantiate): copies a GameObject with its
 // children and components. Project scripts get their serialized fields copied (public or
 // [SerializeField], not [NonSerialized], of a type the engine serializes; [Serializable] classes,
-// arrays and lists are copied by value); engine components copy their whole state. References to
+// arrays and lists are copied by value; a null string, array, list or [Serializable] class comes out
+// empty); the other fields of a copied [Serializable] object keep the values its constructor gives,
+// and ISerializationCallbackReceiver is called on the original (before) and the copy (after), as
+// the engine's serialization does. Engine components copy their whole state. References to
 // objects inside the copied hierarchy are remapped to the copies, as the engine does. The copy then
 // enters the scene and its active behaviours get Awake/OnEnable at once.
 using System;
@@ -177,7 +180,8 @@ namespace UnityEngine
 			foreach (FieldInfo f in CopiedFields(src.GetType()))
 			{
 				bool engine = IsEngineType(f.DeclaringType);
-				f.SetValue(dst, CopyValue(f.GetValue(src), engine, map));
+				object value = CopyValue(f.GetValue(src), engine, map);
+				f.SetValue(dst, value == null && !engine ? SerializedDefault(f.FieldType, 0) : value);
 			}
 		}
 
@@ -217,20 +221,48 @@ namespace UnityEngine
 			}
 			if (t.Namespace != null && t.Namespace.StartsWith("System")) return v;
 			if (!engine && !IsEngineType(t) && !t.IsSerializable) return v;
-			object o = RuntimeHelpers.GetUninitializedObject(t);
-			map[v] = o;
 			bool all = engine || IsEngineType(t);
+			ISerializationCallbackReceiver receiver = all ? null : v as ISerializationCallbackReceiver;
+			if (receiver != null) receiver.OnBeforeSerialize();
+			object o = all ? RuntimeHelpers.GetUninitializedObject(t) : NewSerialized(t);
+			map[v] = o;
 			for (Type bt = t; bt != null && bt != typeof(object); bt = bt.BaseType)
 			{
 				foreach (FieldInfo f in bt.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					if (f.IsLiteral) continue;
-					bool copyIt = all || IsEngineType(bt) || IsSerializedField(f);
-					object value = f.GetValue(v);
-					f.SetValue(o, copyIt ? CopyValue(value, all || IsEngineType(bt), map) : value);
+					bool engineField = all || IsEngineType(bt);
+					if (!engineField && !IsSerializedField(f)) continue;
+					object value = CopyValue(f.GetValue(v), engineField, map);
+					f.SetValue(o, value == null && !engineField ? SerializedDefault(f.FieldType, 0) : value);
 				}
 			}
+			if (receiver != null) ((ISerializationCallbackReceiver)o).OnAfterDeserialize();
 			return o;
+		}
+
+		// A [Serializable] object as the engine's deserializer makes it: by its parameterless constructor
+		// where it has one, else blank.
+		internal static object NewSerialized(Type t)
+		{
+			ConstructorInfo ctor = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+			return ctor != null ? ctor.Invoke(null) : RuntimeHelpers.GetUninitializedObject(t);
+		}
+
+		/// <summary>What the engine puts in a serialized field of a project script that holds null: an
+		/// empty string, array or list, or a new [Serializable] object (by its parameterless constructor,
+		/// filled in the same way); null for object references and what the engine does not serialize.</summary>
+		internal static object SerializedDefault(Type ft, int depth)
+		{
+			if (ft == typeof(string)) return string.Empty;
+			if (!IsSerializableType(ft, true) || typeof(Object).IsAssignableFrom(ft) || IsEngineType(ft)) return null;
+			if (ft.IsArray) return Array.CreateInstance(ft.GetElementType(), 0);
+			if (ft.IsGenericType) return ft.GetGenericTypeDefinition() == typeof(List<>) ? Activator.CreateInstance(ft) : null;
+			ConstructorInfo ctor = ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+			if (ft.IsValueType || ctor == null || depth > 7) return null;
+			object value = ctor.Invoke(null);
+			ViewLoader.FillSerializedClasses(value, depth + 1);
+			return value;
 		}
 
 		static Delegate RemapDelegate(Delegate d, Dictionary<object, object> map)

@@ -142,8 +142,8 @@ namespace UnityEngine
 		}
 
 		// As the engine's deserializer does for every new component (EngineHost.AddComponent calls this),
-		// a serialized field of a [Serializable] class type (not a collection) that the script leaves
-		// null gets a new instance, and so on inside it (depth-limited).
+		// a serialized field that the script leaves null gets an empty string, array or list, or a new
+		// instance of its [Serializable] class, and so on inside it (depth-limited).
 		internal static void FillSerializedClasses(object target, int depth)
 		{
 			if (depth > 7) return;
@@ -151,14 +151,9 @@ namespace UnityEngine
 			{
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					Type ft = f.FieldType;
-					if (!ft.IsClass || ft.IsArray || ft == typeof(string) || typeof(Object).IsAssignableFrom(ft) || Cloner.IsEngineType(ft)) continue;
-					if (ft.IsGenericType || !Cloner.IsSerializedField(f) || f.GetValue(target) != null) continue;
-					ConstructorInfo ctor = ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
-					if (ctor == null) continue;
-					object value = ctor.Invoke(null);
-					f.SetValue(target, value);
-					FillSerializedClasses(value, depth + 1);
+					if (f.FieldType.IsValueType || !Cloner.IsSerializedField(f) || f.GetValue(target) != null) continue;
+					object value = Cloner.SerializedDefault(f.FieldType, depth);
+					if (value != null) f.SetValue(target, value);
 				}
 			}
 		}
@@ -235,11 +230,13 @@ namespace UnityEngine
 			return true;
 		}
 
-		/// <summary>A type by name (global namespace or full name) across the loaded assemblies.</summary>
+		/// <summary>A type by name (global namespace or full name) across the program's assemblies: the
+		/// engine knows every script of the game, so the assemblies the program references are loaded.</summary>
 		public static Type FindType(string name)
 		{
 			Type t;
 			if (s_TypeCache.TryGetValue(name, out t)) return t;
+			LoadReferencedAssemblies();
 			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
 			{
 				t = a.GetType(name, false);
@@ -255,6 +252,27 @@ namespace UnityEngine
 			}
 			if (t != null) s_TypeCache[name] = t;
 			return t;
+		}
+
+		static bool s_ReferencesLoaded;
+
+		// Loads, once, every assembly that the loaded ones reference (the framework's aside).
+		static void LoadReferencedAssemblies()
+		{
+			if (s_ReferencesLoaded) return;
+			s_ReferencesLoaded = true;
+			HashSet<string> seen = new HashSet<string>();
+			Queue<Assembly> todo = new Queue<Assembly>(AppDomain.CurrentDomain.GetAssemblies());
+			while (todo.Count > 0)
+			{
+				foreach (AssemblyName an in todo.Dequeue().GetReferencedAssemblies())
+				{
+					if (an.Name.StartsWith("System") || an.Name.StartsWith("Microsoft") || an.Name == "netstandard" || an.Name == "mscorlib" || !seen.Add(an.Name)) continue;
+					try { todo.Enqueue(Assembly.Load(an)); }
+					catch (IOException) { }
+					catch (BadImageFormatException) { }
+				}
+			}
 		}
 	}
 }

@@ -3,8 +3,9 @@
 // The animator knows the state it was told to play: its name, when it started and the length of
 // the clip of the same name in its controller (1 second, as for an empty state, when there is
 // none). The normalized time runs with Time.time and the animator's speed. A controller that ships
-// as data carries its clips' lengths and events; an event is sent to the object once the state's
-// clip time passes it.
+// as data carries its default state and its clips' lengths and events; an animator in the scene
+// with no state yet enters the default state by itself, and an event is sent to the object once
+// the state's clip time passes it.
 // Placeholder assets: `new AnimationClip()` and `new RuntimeAnimatorController()`.
 using System;
 using System.Collections.Generic;
@@ -23,8 +24,8 @@ namespace UnityEngine
 	{
 		internal readonly List<AnimationClip> m_Clips = new List<AnimationClip>();
 
-		// A controller that ships as data (data/<asset path>.json): { "clips": [ { "name": "FadeOut",
-		// "length": 0.5, "events": [ { "time": 0.5, "functionName": "Disable" } ] } ] }.
+		// A controller that ships as data (data/<asset path>.json): { "defaultState": "Shown" (optional),
+		// "clips": [ { "name": "FadeOut", "length": 0.5, "events": [ { "time": 0.5, "functionName": "Disable" } ] } ] }.
 		[Serializable]
 		internal class ClipData
 		{
@@ -42,10 +43,12 @@ namespace UnityEngine
 		}
 
 		[SerializeField] ClipData[] clips;
+		[SerializeField] string defaultState;
 
 		public RuntimeAnimatorController() { }
 
 		internal ClipData[] ClipsData { get { return clips; } }
+		internal string DefaultState { get { return string.IsNullOrEmpty(defaultState) ? null : defaultState; } }
 
 		public AnimationClip[] animationClips
 		{
@@ -96,6 +99,21 @@ namespace UnityEngine
 		Dictionary<int, LayerState> m_Layers = new Dictionary<int, LayerState>();
 		WeakReference m_Owner;
 		float m_Speed = 1f;
+		bool m_Watched;
+
+		public Animator()
+		{
+			Watch(this);
+		}
+
+		// An animator in the scene whose controller has a default state and that plays nothing yet
+		// enters that state, as the engine's animator does once it runs.
+		void EnterDefaultState()
+		{
+			RuntimeAnimatorController c = runtimeAnimatorController;
+			if (c == null || c.DefaultState == null || ReferenceEquals(m_GameObject, null) || !m_GameObject.m_InScene || !isActiveAndEnabled) return;
+			if (!Layers.ContainsKey(0)) Play(c.DefaultState, 0);
+		}
 
 		Dictionary<int, LayerState> Layers { get { Own(); return m_Layers; } }
 
@@ -196,6 +214,7 @@ namespace UnityEngine
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
 			var info = new AnimatorStateInfo();
+			EnterDefaultState();
 			LayerState st;
 			if (!Layers.TryGetValue(layerIndex, out st)) return info;
 			info.m_Name = st.shortHash;
@@ -251,7 +270,8 @@ namespace UnityEngine
 
 		static void Watch(Animator a)
 		{
-			foreach (WeakReference w in s_Watched) if (ReferenceEquals(w.Target, a)) return;
+			if (a.m_Watched) return;
+			a.m_Watched = true;
 			s_Watched.Add(new WeakReference(a));
 		}
 
@@ -260,8 +280,9 @@ namespace UnityEngine
 			foreach (WeakReference w in s_Watched.ToArray())
 			{
 				Animator a = w.Target as Animator;
-				if (a == null) { s_Watched.Remove(w); continue; }
-				if (!a.isActiveAndEnabled) continue;
+				if (a == null || a.m_Destroyed) { s_Watched.Remove(w); continue; }
+				if (!a.isActiveAndEnabled || !a.m_GameObject.m_InScene) continue;
+				a.EnterDefaultState();
 				foreach (LayerState st in new List<LayerState>(a.Layers.Values))
 				{
 					if (st.events == null) continue;
