@@ -9,7 +9,8 @@ static class Booted
 	public static TitleScreen Title()
 	{
 		TitleScreen old = null;
-		if (GameController.Instance == null)
+		bool boot = GameController.Instance == null;
+		if (boot)
 		{
 			TestEnv.Fresh();
 			System.Environment.SetEnvironmentVariable("GAME_DATA_DIR", null);
@@ -24,6 +25,8 @@ static class Booted
 		}
 		Assert.True(EngineHost.RunUntil(() => { TitleScreen t = Object.FindObjectOfType<TitleScreen>(); return t != null && t != old; }, 900), "title screen never shown");
 		EngineHost.RunFrames(5);
+		// Earlier tests ran the rebinding helper on a Rewired set-up that boot has replaced.
+		if (boot) InputMapHelper.InitAllMaps();
 		SoundManager.muteAudio = false;
 		return Object.FindObjectOfType<TitleScreen>();
 	}

@@ -49,3 +49,60 @@ public class InputTests : System.IDisposable
 		Assert.Equal("None", InputMapHelper.GetActionElementName("Debug"));
 	}
 }
+
+// Jobs 3 and 19 from the booted title: a key given through the keyboard reaches the engine's Input as
+// well (the config menu's any-key capture), and a pad drives the menus through its default maps.
+public class BootInputTests
+{
+	[Fact]
+	public void Job3_ConfigMenuTakesKeyPressedOnKeyboard()
+	{
+		Booted.Title();
+		Booted.OpenMenuAt(3);
+		Booted.Press(KeyCode.Return);
+		for (int i = 0; i < 14; i++) Booted.Press(KeyCode.S, 1); // Options -> Button Config
+		Booted.Press(KeyCode.Return, 3);
+		for (int i = 0; i < 7; i++) Booted.Press(KeyCode.S, 1); // -> Skill3
+		Booted.Press(KeyCode.Return, 3);
+		GameObject prompt = GameController.optionsMenu.transform.Find("ConfigMenu/PressAnyKey").gameObject;
+		Assert.True(prompt.activeSelf);
+		try
+		{
+			Booted.Press(KeyCode.G, 3);
+			Assert.False(prompt.activeSelf);
+			Assert.Equal(KeyCode.G, InputMapHelper.GetActionKeyCode("Skill3", false));
+		}
+		finally
+		{
+			InputMapHelper.CreateElementMapForAll("Skill3", KeyCode.Q, Pole.Positive);
+			Booted.Press(KeyCode.Escape, 3);
+		}
+	}
+
+	[Fact]
+	public void Job19_PadDrivesTitleMenu()
+	{
+		TitleScreen title = Booted.Title();
+		Joystick pad = ReInput.controllers.ConnectJoystick("Pad");
+		try
+		{
+			EngineHost.RunFrames(2);
+			pad.SetButton(0, true); // Button 1: Confirm
+			EngineHost.RunFrames(1);
+			pad.SetButton(0, false);
+			EngineHost.RunFrames(2);
+			Assert.Equal(TitleScreen.TitleScreenState.Menu, title.currentState);
+
+			pad.SetAxis(1, -1f); // left stick down: MoveVertical
+			EngineHost.RunFrames(1);
+			pad.SetAxis(1, 0f);
+			EngineHost.RunFrames(2);
+			Assert.Equal(1, title.currentMenuIndex);
+		}
+		finally
+		{
+			ReInput.controllers.DisconnectJoystick(pad);
+			EngineHost.RunFrames(2);
+		}
+	}
+}
