@@ -49,6 +49,9 @@ public class CooldownUI : MonoBehaviour {
 		player = newPlayer;
 		RefreshEntries();
 		gameObject.SetActive(true);
+		if (stockSkill != null) {
+			stockSkill.Claim(newPlayer);
+		}
 		// Starts the ping stopwatch so the first ping cannot come before the delay.
 		cdPingStopwatchID = ChaosStopwatch.Begin(cooldownPingDelay);
 		player.assignSkillSlotEventHandlers += AssignSkillEvent;
@@ -61,6 +64,9 @@ public class CooldownUI : MonoBehaviour {
 			player.assignSkillSlotEventHandlers -= AssignSkillEvent;
 		}
 		player = null;
+		if (stockSkill != null) {
+			stockSkill.Release();
+		}
 		if (gameObject != null) {
 			gameObject.SetActive(false);
 		}

@@ -185,8 +185,10 @@ public class SpellBookUI : MonoBehaviour
 		SetObjectReferences();
 	}
 
-	private void Start()
+	private IEnumerator Start()
 	{
+		// The pages' own Start (which sets their references) runs before the book hides them.
+		yield return null;
 		Deactivate();
 	}
 
