@@ -70,6 +70,8 @@ public class SkillStats {
 	public float[] overdriveProgressMultiplier;
 	public bool[] overdriveSingleIncrease;
 	
+	public int[] goldCost;
+	
 	public void Initialize(){
 		
 		//these null checks are for the maximum skill level variable. if a skill lacks an array it can pull from one with more values
@@ -137,6 +139,7 @@ public class SkillStats {
 		InitField(ref overdriveDamageMultiplier,1);
 		InitField(ref overdriveProgressMultiplier,1);
 		InitField(ref overdriveSingleIncrease,false);
+		InitField(ref goldCost,0);
 		
 		
 	}

@@ -341,5 +341,6 @@ public class StatData
 		statDict.Add( odDmgStr, new List<float>(givenSS.overdriveDamageMultiplier) );
 		statDict.Add( odProgStr, new List<float>(givenSS.overdriveProgressMultiplier) );
         statDict.Add(odSingleStr, new List<bool>(givenSS.overdriveSingleIncrease));
+		statDict.Add( "goldCost", new List<int>(givenSS.goldCost) );
 	}
 }
