@@ -104,61 +104,150 @@ public class CombatTests
 	public void Job13_FireHitBurns_TicksEachIntervalPastArmour_ThenEnds()
 	{
 		// The burn's own stats (4 a tick, every 0.5 s for 1.5 s) and its visual, as the game ships them.
-		using (new TestEnv.OwnData()
-			.Add("Assets/Data/Player/Skills.json", "{\"skillStats\":[{\"ID\":[\"BurnStatus\"],\"elementType\":[\"Fire\"],\"targetNames\":[],\"damage\":[4],\"damageInterval\":[0.5],\"duration\":[1.5],\"isStatusEffect\":[true],\"showDamageEffect\":[false]}]}")
-			.Add("Assets/Prefabs/Effects/BurnEffect.prefab.json", "{\"name\":\"BurnEffect\",\"components\":[{\"type\":\"ParticleSystem\"},{\"type\":\"BurnEffect\"}]}"))
+		ChaosBundle.LoadBundle();
+		StatManager.LoadPlayerSkills();
+		ChaosStopwatch.InitStopwatch();
+		Random.InitState(7);
+		GameObject go = new GameObject("Burnable");
+		go.SetActive(false);
+		Health h = go.AddComponent<Health>();
+		h.healthStat = new NumVarStat(100);
+		h.armorStat = new SyncedNumVarStat(0.5f);
+		h.evadeStat = new SyncedNumVarStat(0f);
+		h.showDamageNumbers = false;
+		h.ignoreBurn = new BoolVarStat(false);
+		h.ignoreSlow = new BoolVarStat(false);
+		h.ignorePoison = new BoolVarStat(false);
+		h.ignoreShock = new BoolVarStat(false);
+		h.ignoreFreeze = new BoolVarStat(false);
+		Entity e = go.AddComponent<Entity>();
+		// Status effects land only on an entity with a state machine.
+		e.fsm = new FSM();
+		e.fsm.AddState(new State<Entity>("Idle", e.fsm, e));
+		e.fsm.ChangeState("Idle");
+		go.SetActive(true);
+		// The host's clock for stopwatches, as GameController.Update drives it each frame.
+		System.Action<float> run = seconds =>
 		{
-			StatManager.LoadPlayerSkills();
-			ChaosStopwatch.InitStopwatch();
-			Random.InitState(7);
-			GameObject go = new GameObject("Burnable");
-			go.SetActive(false);
-			Health h = go.AddComponent<Health>();
-			h.healthStat = new NumVarStat(100);
-			h.armorStat = new SyncedNumVarStat(0.5f);
-			h.evadeStat = new SyncedNumVarStat(0f);
-			h.showDamageNumbers = false;
-			h.ignoreBurn = new BoolVarStat(false);
-			h.ignoreSlow = new BoolVarStat(false);
-			h.ignorePoison = new BoolVarStat(false);
-			h.ignoreShock = new BoolVarStat(false);
-			h.ignoreFreeze = new BoolVarStat(false);
-			Entity e = go.AddComponent<Entity>();
-			// Status effects land only on an entity with a state machine.
-			e.fsm = new FSM();
-			e.fsm.AddState(new State<Entity>("Idle", e.fsm, e));
-			e.fsm.ChangeState("Idle");
-			go.SetActive(true);
-			// The host's clock for stopwatches, as GameController.Update drives it each frame.
-			System.Action<float> run = seconds =>
+			for (int i = 0; i < Mathf.RoundToInt(seconds / EngineHost.FrameDeltaTime); i++)
 			{
-				for (int i = 0; i < Mathf.RoundToInt(seconds / EngineHost.FrameDeltaTime); i++)
-				{
-					ChaosStopwatch.Update(Time.time);
-					EngineHost.RunFrames(1);
-				}
-			};
-			run(0.1f);
+				ChaosStopwatch.Update(Time.time);
+				EngineHost.RunFrames(1);
+			}
+		};
+		run(0.1f);
 
-			AttackInfo hit = Hit(10);
-			hit.elementType = ElementType.Fire;
-			hit.burnChance = 1f;
-			hit.burnLevel = 1;
-			hit.skillCategory = "Player";
-			h.TakeDamage(hit);
-			Assert.Equal(95, h.CurrentHealthValue); // the hit itself, halved by armour
-			Assert.True(e.dotManager.HasDot(BurnDoTEffect.burnStatusStr));
+		AttackInfo hit = Hit(10);
+		hit.elementType = ElementType.Fire;
+		hit.burnChance = 1f;
+		hit.burnLevel = 1;
+		hit.skillCategory = "Player";
+		h.TakeDamage(hit);
+		Assert.Equal(95, h.CurrentHealthValue); // the hit itself, halved by armour
+		Assert.True(e.dotManager.HasDot(BurnDoTEffect.burnStatusStr));
 
-			run(0.25f);
-			Assert.Equal(91, h.CurrentHealthValue); // first tick at once, armour does not apply
-			run(0.5f);
-			Assert.Equal(87, h.CurrentHealthValue);
-			run(0.5f);
-			Assert.Equal(83, h.CurrentHealthValue);
-			run(2f);
-			Assert.Equal(83, h.CurrentHealthValue); // 1.5 s / 0.5 s = three ticks, then it ends
-			Assert.False(e.dotManager.HasDot(BurnDoTEffect.burnStatusStr));
-			Assert.Null(Object.FindObjectOfType<BurnEffect>());
+		run(0.25f);
+		Assert.Equal(91, h.CurrentHealthValue); // first tick at once, armour does not apply
+		run(0.5f);
+		Assert.Equal(87, h.CurrentHealthValue);
+		run(0.5f);
+		Assert.Equal(83, h.CurrentHealthValue);
+		run(2f);
+		Assert.Equal(83, h.CurrentHealthValue); // 1.5 s / 0.5 s = three ticks, then it ends
+		Assert.False(e.dotManager.HasDot(BurnDoTEffect.burnStatusStr));
+		Assert.Null(Object.FindObjectOfType<BurnEffect>());
+	}
+}
+
+// Jobs 8, 9, 10, 11 with the starting content as shipped: a player joined in the booted game.
+public class BootCombatTests
+{
+	static void Aim(Vector3 world)
+	{
+		Vector3 vp = Camera.main.WorldToViewportPoint(world);
+		Input.SetMousePosition(new Vector3(vp.x * Screen.width, vp.y * Screen.height, 0f));
+	}
+
+	static void Click(int button)
+	{
+		Rewired.ReInput.controllers.Mouse.SetButton(button, true);
+		EngineHost.RunFrames(1);
+		Rewired.ReInput.controllers.Mouse.SetButton(button, false);
+	}
+
+	[Fact]
+	public void Job9_StartingArcanaCastWithTheirKeys()
+	{
+		Player p = Booted.JoinedPlayer();
+		Aim(p.transform.position + Vector3.right);
+		Click(0);
+		Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<MeleeAttackObject>() != null, 60), "no wind slash");
+		Assert.True(EngineHost.RunUntil(() => p.fsm.currentStateName == "Idle", 120));
+		Click(1);
+		Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<FireArc>() != null, 60), "no fire arc");
+		Assert.True(EngineHost.RunUntil(() => p.fsm.currentStateName == "Idle", 120));
+		Booted.Press(KeyCode.Q, 0);
+		Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<Fireball>() != null, 60), "no fireball");
+		Assert.True(EngineHost.RunUntil(() => p.fsm.currentStateName == "Idle", 120));
+		// The other two starting arcana, as the loadout puts them on E and R.
+		p.AssignSkillSlot(4, Player.UseFrostFan.staticID);
+		p.AssignSkillSlot(5, Player.SummonIceWaveState.staticID);
+		Booted.Press(KeyCode.E, 0);
+		Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<FrostFanProjectile>() != null, 60), "no frost fan");
+		Assert.True(EngineHost.RunUntil(() => p.fsm.currentStateName == "Idle", 120));
+		Booted.Press(KeyCode.R, 0);
+		Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<IceWaveBase>() != null, 60), "no ice wave");
+		Assert.True(EngineHost.RunUntil(() => p.fsm.currentStateName == "Idle", 120));
+	}
+
+	[Fact]
+	public void Job11_BlobAtDifficultyOneDiesIntoMiniBlobs()
+	{
+		Player p = Booted.JoinedPlayer();
+		GameController.tierCount = 1; // the second tier of a run
+		try
+		{
+			Enemy blob = Enemy.Spawn("Blob", p.transform.position + new Vector3(4f, 0f, 0f), null, false);
+			Assert.True(EngineHost.RunUntil(() => blob.gameObject.activeInHierarchy, 300), "card never summoned the blob");
+			EngineHost.RunFrames(5);
+			blob.health.TakeDamage(Booted.Hit(100000, p));
+			EngineHost.RunFrames(5);
+			Blob[] minis = System.Array.FindAll(Object.FindObjectsOfType<Blob>(), b => b.isMini);
+			Assert.Equal(2, minis.Length);
+			Assert.All(minis, m => Assert.False(m.divide));
 		}
+		finally { GameController.tierCount = 0; }
+	}
+
+	[Fact]
+	public void Job10_StartingFamiliarFollowsItsPlayer()
+	{
+		Player p = Booted.JoinedPlayer();
+		p.GiveDesignatedItem(WaterChargeFamiliarItem.staticID);
+		ChargeFamiliar familiar = Object.FindObjectOfType<ChargeFamiliar>();
+		Assert.NotNull(familiar);
+		Assert.Equal(ElementType.Water, familiar.element);
+		Assert.Equal(10, familiar.attack.atkInfo.damage); // its row, WaterChargeFamiliar
+		EngineHost.RunFrames(60);
+		Assert.Equal("Follow", familiar.fsm.currentStateName);
+		Assert.True(Vector2.Distance(familiar.transform.position, p.transform.position) < 5f);
+	}
+
+	[Fact]
+	public void Job8_PitFallEndsBackOnTheFloor()
+	{
+		Player p = Booted.JoinedPlayer();
+		// A pit below the player, as a stage's pit generator leaves one.
+		GameObject pit = new GameObject("Pit");
+		pit.layer = LayerMask.NameToLayer("Pit");
+		pit.transform.position = p.transform.position + new Vector3(0f, -3f, 0f);
+		pit.AddComponent<BoxCollider2D>().size = new Vector2(2f, 2f);
+		Rewired.ReInput.controllers.Keyboard.SetKey(KeyCode.S, true);
+		Assert.True(EngineHost.RunUntil(() => p.fsm.currentStateName == "Fall", 300), "never fell");
+		Rewired.ReInput.controllers.Keyboard.SetKey(KeyCode.S, false);
+		Assert.True(EngineHost.RunUntil(() => p.fsm.currentStateName == "TeleToLoc", 300), "never brought back");
+		Assert.True(EngineHost.RunUntil(() => p.fsm.currentStateName == "Idle", 300));
+		Assert.False(p.fall.CheckOnPit());
+		Object.Destroy(pit);
 	}
 }
