@@ -220,7 +220,7 @@ public class BootCombatTests
 	}
 
 	[Fact]
-	public void Job10_StartingFamiliarFollowsItsPlayer()
+	public void Job10_StartingRelicsTakeEffect()
 	{
 		Player p = Booted.JoinedPlayer();
 		p.GiveDesignatedItem(WaterChargeFamiliarItem.staticID);
@@ -231,6 +231,9 @@ public class BootCombatTests
 		EngineHost.RunFrames(60);
 		Assert.Equal("Follow", familiar.fsm.currentStateName);
 		Assert.True(Vector2.Distance(familiar.transform.position, p.transform.position) < 5f);
+
+		p.GiveDesignatedItem(BuffWithFriendship.staticID);
+		Assert.Equal(11, p.skillsDict[Player.WindSlashBasic.staticID].skillData.GetValue<int>(StatData.damageStr)); // 10 in its row, +5% alone, rounded up
 	}
 
 	[Fact]
