@@ -179,9 +179,17 @@ public class BootCombatTests
 	public void Job9_StartingArcanaCastWithTheirKeys()
 	{
 		Player p = Booted.JoinedPlayer();
+		Enemy blob = Enemy.Spawn("Blob", p.transform.position + Vector3.right, null, false);
+		Assert.True(EngineHost.RunUntil(() => blob.gameObject.activeInHierarchy, 300), "card never summoned the blob");
+		EngineHost.RunFrames(5);
+		int before = blob.health.CurrentHealthValue;
 		Aim(p.transform.position + Vector3.right);
 		Click(0);
 		Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<MeleeAttackObject>() != null, 60), "no wind slash");
+		// WindSlashBasic's row deals 10 (more on a critical hit); the Blob has no armour.
+		Assert.True(EngineHost.RunUntil(() => blob.health.CurrentHealthValue < before, 60), "the wind slash never hit the blob");
+		Assert.True(before - blob.health.CurrentHealthValue >= 10);
+		Object.Destroy(blob.gameObject);
 		Assert.True(EngineHost.RunUntil(() => p.fsm.currentStateName == "Idle", 120));
 		Click(1);
 		Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<FireArc>() != null, 60), "no fire arc");
