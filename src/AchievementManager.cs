@@ -49,6 +49,9 @@ public class AchievementManager
         while (!SteamManager.Initialized && !Steamworks.SteamUserStats.RequestCurrentStats())
             yield return null;
 
+        // Set before the startup sweep, so the sweep sets what the save already earns.
+        initSuccess = true;
+
         // To check for achievements we have not unlocked yet
         var keyList = reqDict.Keys.ToList();
         // Walks a copied key list backwards because UnlockAchievement removes entries from reqDict
@@ -57,10 +60,6 @@ public class AchievementManager
         {
             UnlockAchievement(keyList[i]);
         }
-
-        // Set only after the startup sweep, so UnlockAchievement calls made earlier are ignored
-        // rather than queued.
-        initSuccess = true;
     }
 
     private static void InitDictionaries()

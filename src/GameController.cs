@@ -638,6 +638,12 @@ public class GameController : MonoBehaviour {
             else if (Application.loadedLevelName == "TitleScreen") {
                 loadingScreen.FadeOut();
             }
+            // A data reset queued from the options clears the save here, then goes on to the title.
+            else if (Application.loadedLevelName == "InitialLoad" && resetGameDataQueued) {
+                GameDataManager.ResetAllData();
+                resetGameDataQueued = false;
+                LoadLevel("TitleScreen");
+            }
             else {
                 // Waiting for secondary dependiencies to load
                 // before turning loading screen off
@@ -669,6 +675,8 @@ public class GameController : MonoBehaviour {
     }
 
     private void Update() {
+        InitDebugOptions();
+
         // Re-enabled the character select when going back to the hub
         if (activePlayers.Length == 0 && !LoadingScreen.loading && characterSelectUI != null) {
             characterSelectUI.Activate();;
@@ -1446,7 +1454,7 @@ public class GameController : MonoBehaviour {
     }
 
     void InitializeScene() {
-        GameDataManager.LoadInitial(false);
+        GameDataManager.LoadInitial(true);
 
         LoadCoreDependencies();
 

@@ -1241,7 +1241,7 @@ public class LayoutGenerator
 
 	private static Room GetRoomFromLevelDict(string roomName)
 	{
-		if (!Level.LoadedRoomDict.ContainsKey(roomName) || Level.LoadedRoomDict[roomName] != null)
+		if (!Level.LoadedRoomDict.ContainsKey(roomName) || Level.LoadedRoomDict[roomName] == null)
 		{
 			Level.LoadedRoomDict[roomName] = Room.Load(roomName);
 		}

@@ -65,6 +65,8 @@ public partial class Player
 
             finishedDashing = false;
             parent.movement.EndMovement();
+            // With mouse dash off, a keyboard dash goes the way the movement keys point.
+            if (parent.inputDevice != null && parent.inputDevice.IsMouseAim && !ChaosInputDevice.allowMouseDash) inputVector = GetInputVector(true, false);
             parent.movement.dashVector = inputVector;
             parent.movement.dashTimer = dashDuration > 0 ? dashDuration : parent.movement.dashDurationStat.CurrentValue;
             dashDurationMod.modValue = parent.movement.dashTimer;
@@ -78,6 +80,7 @@ public partial class Player
             {
                 SoundManager.PlayAudioWithDistance("Dash", parent.transform.position);
             }
+            AnnounceSkillExecuteEvent();
         }
 
         public override void Update()

@@ -2,7 +2,8 @@ using Steamworks;
 using UnityEngine;
 using Xunit;
 
-// Job 17: achievements set on Steam only once their requirement holds, and only once.
+// Job 17: achievements set on Steam only once their requirement holds, and only once; the start-up
+// sweep sets those the save already earns.
 public class AchievementTests
 {
 	public AchievementTests() { TestEnv.Fresh(); }
@@ -15,11 +16,15 @@ public class AchievementTests
 		SteamManager.SetInitialized(true);
 		try
 		{
+			ChaosBundle.LoadBundle();
 			GameController.activePlayers = new Player[0];
 			GameDataManager.gameData = new GameData();
+			GameDataManager.gameData.platinumWallet.balance = 999;
 			MonoBehaviour host = new GameObject("Host").AddComponent<AchievementTestHost>();
+			// The first init of the process (this class runs first): its sweep sets what the save already earns.
 			AchievementManager.Initialize(host, true);
 			EngineHost.RunFrames(2);
+			Assert.True(Has("COLLECT_GEMS_999"));
 
 			AchievementManager.UnlockAchievement(Achievement.DefeatFireBoss);
 			Assert.False(Has("DEFEAT_FIREBOSS"));
