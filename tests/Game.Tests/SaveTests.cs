@@ -114,3 +114,33 @@ public class SaveTests
 		Assert.Equal(6, vars.GetLoadouts(0).Length);
 	}
 }
+
+// Jobs 2 and 4 in the booted game (run with the boot tests): the boot keeps the save's backup, and
+// Options -> Reset Data clears the progress and goes on to the title screen.
+public class BootSaveTests
+{
+	[Fact]
+	public void Job4_BootWritesBackup_Job2_ResetDataFromOptionsClearsProgress()
+	{
+		TitleScreen title = Booted.Title();
+		// The boot's load is the main one: it checks the save against its backup and writes it.
+		Assert.True(File.Exists(TestEnv.SaveFolder + "GameDataChaos.gd"), "no backup written at boot");
+
+		GameDataManager.gameData.gameStats.EnemyDefeated("IceBoss");
+		Booted.OpenMenuAt(3);
+		Booted.Press(UnityEngine.KeyCode.Return);
+		for (int i = 0; i < 3; i++) Booted.Press(UnityEngine.KeyCode.W, 3); // up past Back and Defaults to Reset Data
+		Booted.Press(UnityEngine.KeyCode.Return, 3);
+		for (int i = 0; i < 3; i++) // three prompts in a row, each answered yes
+		{
+			Booted.Press(UnityEngine.KeyCode.S, 3);
+			Booted.Press(UnityEngine.KeyCode.Return, 3);
+		}
+		Assert.True(Booted.RunUntilScene("InitialLoad"), "InitialLoad never loaded");
+		Assert.True(UnityEngine.EngineHost.RunUntil(() => { TitleScreen t = UnityEngine.Object.FindObjectOfType<TitleScreen>(); return t != null && t != title; }, 900), "title never shown again");
+		Assert.False(GameController.resetGameDataQueued);
+		Assert.Equal(0, GameDataManager.gameData.gameStats.GetEnemyDefeatedCount("IceBoss"));
+		GameDataManager.Load();
+		Assert.Equal(0, GameDataManager.gameData.gameStats.GetEnemyDefeatedCount("IceBoss"));
+	}
+}
