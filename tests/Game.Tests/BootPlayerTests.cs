@@ -48,6 +48,34 @@ public class BootPlayerTests
 	}
 
 	[Fact]
+	public void Dash_RelicsHearIt_KeyboardDashFollowsTheKeysUnlessMouseDashIsOn()
+	{
+		Player p = Booted.JoinedPlayer();
+		Assert.True(p.inventory.AddItem(KeepSigOnDash.staticID));
+		Input.SetMousePosition(new Vector3(0f, Screen.height, 0f)); // pointer at the top left
+		Rewired.ReInput.controllers.Keyboard.SetKey(KeyCode.D, true);
+		try
+		{
+			for (int i = 0; i < 2; i++)
+			{
+				ChaosInputDevice.allowMouseDash = i == 1;
+				float od = p.OverdriveProgress;
+				Booted.Press(KeyCode.Space, 0);
+				Assert.True(EngineHost.RunUntil(() => p.fsm.currentStateName == Player.DashState.staticID, 10), "no dash");
+				Assert.True(p.OverdriveProgress > od, "the relic never heard the dash");
+				Vector2 dir = p.movement.dashVector;
+				Assert.True(i == 0 ? dir.x > 0.9f : dir.x < 0f && dir.y > 0f, "dash went " + dir);
+				Assert.True(EngineHost.RunUntil(() => p.fsm.currentStateName == "Run", 120));
+			}
+		}
+		finally
+		{
+			ChaosInputDevice.allowMouseDash = false;
+			Rewired.ReInput.controllers.Keyboard.SetKey(KeyCode.D, false);
+		}
+	}
+
+	[Fact]
 	public void Job6_JewelerTradesPlatinumForGoldOnce()
 	{
 		Booted.JoinedPlayer();
