@@ -1,3 +1,4 @@
+using UnityEngine;
 using Xunit;
 
 // Rules under job 7: placing tiles on the stage grid.
@@ -23,4 +24,40 @@ public class GridTests
 		Assert.True(padded.IsValidTile(2, 4));
 		Assert.False(padded.IsValidTile(1, 2));
 	}
+
+	[Fact]
+	public void Job7_LayoutLoadsEachRoomIntoItsCacheOnce()
+	{
+		TestEnv.Fresh();
+		// Host-like room data: the stub list and a one-tile room for each room a boss rush floor places.
+		string[] names = { "Exit", "ge_EW_stHoriHall", "ge_NS_stVertHall", "ItemStore", "SkillStore", "CursedStore", "NurseRoom" };
+		string[] types = { "Exit", "Hallway", "Hallway", "ItemStore", "SkillStore", "Misc", "Misc" };
+		TestEnv.OwnData data = new TestEnv.OwnData();
+		string stubs = "";
+		for (int i = 0; i < names.Length; i++)
+		{
+			stubs += (i > 0 ? "," : "") + "{\"name\":\"" + names[i] + "\",\"type\":\"" + types[i] + "\"}";
+			data.Add("Assets/Data/Rooms/Prefabs/" + names[i] + ".prefab.json", "{\"name\":\"" + names[i] + "\",\"components\":[{\"type\":\"Room\",\"fields\":{\"tileGrid\":"
+				+ "{\"_rowCount\":1,\"_colCount\":1,\"tiles\":[{\"terrain\":\"Floor\"}],\"tilePos\":[[0,0]]}}}],\"children\":[{\"name\":\"Enemies\"},{\"name\":\"Interactables\"}]}");
+		}
+		data.Add("Assets/Data/Rooms/JSON/RoomStubs.json", "{\"stubs\":[" + stubs + "]}");
+		using (data)
+		{
+			Level.isBossRushMode = true;
+			try
+			{
+				// As LevelGenerator starts it: a level container and the stage grid.
+				Level.levelContainer = new GameObject("LevelContainer").transform;
+				Level.tileGrid = new TileGrid(100, 100);
+				LayoutGenerator.StartGenerator(new GameObject("Host").AddComponent<GridTestHost>(), Level.tileGrid);
+				Assert.True(EngineHost.RunUntil(() => !LayoutGenerator.isGenerating, 300), "layout never finished");
+			}
+			finally { Level.isBossRushMode = false; }
+			// Each hallway is asked for on two sides, yet every room is loaded into the cache once (rooms placed
+			// in the level are copies under its container).
+			Assert.Equal(names.Length, System.Linq.Enumerable.Count(Object.FindObjectsOfType<Room>(), r => r.transform.parent == null));
+		}
+	}
 }
+
+class GridTestHost : MonoBehaviour { }
