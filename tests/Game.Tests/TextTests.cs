@@ -2,44 +2,56 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Job 21: texts in the chosen language, with the missing-key rules.
+// Job 21 (and the options' language row, job 2): texts in the chosen language, from the booted game and the shipped data.
+// It switches the booted game's language, so it runs with the booted tests.
+[Collection("TextTests (booted)")]
 public class TextTests
 {
-	public TextTests() { TestEnv.Fresh(); }
-
-	static string Ui(string id, string text) { return "{\"uiTexts\":[{\"uiTextID\":\"" + id + "\",\"displayText\":\"" + text + "\"}]}"; }
+	static void ChooseNextLanguage(int steps)
+	{
+		TitleScreen old = Booted.Title();
+		Booted.OpenMenuAt(3);
+		Booted.Press(KeyCode.Return);
+		for (int i = 0; i < 13; i++) Booted.Press(KeyCode.S, 1); // down to the language row
+		for (int i = 0; i < System.Math.Abs(steps); i++) Booted.Press(steps > 0 ? KeyCode.D : KeyCode.A, 1);
+		Booted.Press(KeyCode.Return, 3);
+		Booted.Press(KeyCode.S, 3); // the confirm window: down to Confirm
+		Booted.Press(KeyCode.Return, 3);
+		Assert.True(EngineHost.RunUntil(() => { TitleScreen t = Object.FindObjectOfType<TitleScreen>(); return t != null && t != old; }, 900), "title never reloaded");
+		EngineHost.RunFrames(5);
+	}
 
 	[Fact]
-	public void Job21_LanguageSwitchRelabelsRegisteredTexts_MissingKeysMarked()
+	public void Job21_ChoosingSpanishRelabelsTitleNamesAndDialogs_MissingKeysMarked()
 	{
-		using (TestEnv.OwnData data = new TestEnv.OwnData())
+		Booted.Title();
+		Assert.Equal(ChaosLang.English, TextManager.currentLanguage);
+		int size = Object.FindObjectOfType<TitleScreen>().transform.Find("TitleMenu/Options").GetComponent<Text>().fontSize;
+		try
 		{
-			foreach (string lang in new[] { "eng", "deu" })
-			{
-				bool de = lang == "deu";
-				data.Add("Assets/Data/UI/UITexts_" + lang + ".json", Ui("titleScreen-options", de ? "Optionen" : "Options"))
-					.Add("Assets/Data/UI/SkillsInfo_" + lang + ".json", "{\"skillInfos\":[{\"skillID\":\"Fireball\",\"displayName\":\"" + (de ? "Feuerball" : "Fireball") + "\",\"description\":\"d\",\"empowered\":\"\"}]}")
-					.Add("Assets/Data/UI/ItemsInfo_" + lang + ".json", "{\"itemInfos\":[{\"itemID\":\"ArmorUp\",\"displayName\":\"Armour\",\"description\":\"+armour\"}]}")
-					.Add("Assets/Data/UI/OutfitsInfo_" + lang + ".json", Ui("Hope", "Hope"));
-			}
-			TextManager.SetLanguage(ChaosLang.English);
-			Text label = new GameObject("Label").AddComponent<Text>();
-			label.fontSize = 20;
-			TextManager.AddUIRef("titleScreen-options", label);
-			Assert.Equal("Options", label.text);
-
-			TextManager.SetLanguage(ChaosLang.German);
-			Assert.Equal("Optionen", label.text);
-			Assert.Equal((int)(20 * 0.7f), label.fontSize);
-			Assert.Equal("Feuerball", TextManager.GetSkillName("Fireball"));
+			ChooseNextLanguage(1);
+			Assert.Equal(ChaosLang.Spanish, TextManager.currentLanguage);
+			Assert.Equal(ChaosLang.Spanish, GameDataManager.gameSettings.chaosLang);
+			Text options = Object.FindObjectOfType<TitleScreen>().transform.Find("TitleMenu/Options").GetComponent<Text>();
+			Assert.Equal("Opciones", options.text);
+			Assert.Equal((int)(size * 0.7f), options.fontSize);
+			Assert.Equal("Bola de fuego", TextManager.GetSkillName("ShootFireball"));
+			Assert.Equal("Daño Arriba", TextManager.GetItemName("DamageUp"));
+			Assert.True(GameUI.dialogManager.DisplayDialog("Jeweler-Hub", 0, string.Empty, string.Empty, string.Empty, true));
+			Assert.Equal("Hola.", GameUI.dialogManager.transform.Find("DialogBox/MessageText").GetComponent<Text>().text);
+			GameUI.dialogManager.Deactivate(true);
 
 			// Missing keys: marked in lookups, blank on a registered label.
 			Assert.Equal("nope: ID Not Found", TextManager.GetUIText("nope"));
 			Assert.Equal("nope: ID Not Found", TextManager.GetItemName("nope"));
-			TextManager.AddUIRef("nope", label);
-			Assert.Equal(string.Empty, label.text);
-			Assert.Equal("+armour", TextManager.GetItemDescription("ArmorUp"));
-			TextManager.SetLanguage(ChaosLang.English);
+			TextManager.AddUIRef("nope", options);
+			Assert.Equal(string.Empty, options.text);
 		}
+		finally
+		{
+			ChooseNextLanguage(-1);
+		}
+		Assert.Equal(ChaosLang.English, TextManager.currentLanguage);
+		Assert.Equal("Options", Object.FindObjectOfType<TitleScreen>().transform.Find("TitleMenu/Options").GetComponent<Text>().text);
 	}
 }
