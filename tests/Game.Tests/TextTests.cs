@@ -4,7 +4,7 @@ using Xunit;
 
 // Job 21 (and the options' language row, job 2): texts in the chosen language, from the booted game and the shipped data.
 // It switches the booted game's language, so it runs with the booted tests.
-[Collection("TextTests (booted)")]
+[Collection("TextTests (Boot)")]
 public class TextTests
 {
 	static void ChooseNextLanguage(int steps)
@@ -36,7 +36,7 @@ public class TextTests
 			Assert.Equal("Opciones", options.text);
 			Assert.Equal((int)(size * 0.7f), options.fontSize);
 			Assert.Equal("Bola de fuego", TextManager.GetSkillName("ShootFireball"));
-			Assert.Equal("Daño Arriba", TextManager.GetItemName("DamageUp"));
+			Assert.Equal("Daño +", TextManager.GetItemName("DamageUp"));
 			Assert.True(GameUI.dialogManager.DisplayDialog("Jeweler-Hub", 0, string.Empty, string.Empty, string.Empty, true));
 			Assert.Equal("Hola.", GameUI.dialogManager.transform.Find("DialogBox/MessageText").GetComponent<Text>().text);
 			GameUI.dialogManager.Deactivate(true);
