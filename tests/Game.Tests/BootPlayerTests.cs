@@ -138,7 +138,7 @@ public class BootPlayerTests
 		Assert.NotNull(menu);
 		if (DebugMenu.godModeOn) menu.GodMode();
 
-		menu.Toggle();
+		Booted.Press(KeyCode.Backspace); // read each frame by the GameController
 		Assert.True(menu.paused);
 		Assert.False(p.enabled);
 		p.health.CurrentHealthValue = 1;
@@ -151,7 +151,7 @@ public class BootPlayerTests
 
 		menu.GodMode();
 		Assert.False(p.health.invulnerable);
-		menu.Toggle();
+		Booted.Press(KeyCode.Backspace);
 		Assert.True(p.enabled);
 	}
 }
