@@ -158,10 +158,11 @@ public class BootStageTests
 	[Fact]
 	public void Job15_HazardRoomArmsWhenAPlayerStepsInAndShutsDownForGood()
 	{
-		Booted.Title();
-		// A hazard room as its prefab holds it: a timed hazard with an attack collider, and a step trigger.
+		Player p = Booted.JoinedPlayer();
+		// A hazard room as its prefab holds it, ahead of the player: a timed hazard with an attack collider, and a step trigger.
 		GameObject roomObj = new GameObject("HazardRoom");
 		roomObj.SetActive(false);
+		roomObj.transform.position = p.transform.position + new Vector3(4f, 0f, 0f);
 		HazardRoom room = roomObj.AddComponent<HazardRoom>();
 
 		GameObject spikes = new GameObject("Spikes");
@@ -184,20 +185,15 @@ public class BootStageTests
 		HazardTrigger trigger = triggerObj.AddComponent<HazardTrigger>();
 		roomObj.SetActive(true);
 
-		// The collider of a player's feet, as the game names and tags it.
-		GameObject feet = new GameObject("AllyFloorContact");
-		feet.tag = "Player";
-		feet.transform.position = new Vector3(-20f, 0f, 0f);
-		feet.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
-		feet.AddComponent<BoxCollider2D>();
-
 		// Until a player walks in, the room keeps its hazards off.
 		EngineHost.RunFrames(90);
 		Assert.Equal(Hazard.ActivationType.Disabled, hazard.activationType);
 		Assert.False(atkCollider.enabled);
 
-		feet.transform.position = Vector3.zero;
-		Assert.True(EngineHost.RunUntil(() => trigger == null, 10), "the step trigger never fired");
+		Rewired.ReInput.controllers.Keyboard.SetKey(KeyCode.D, true);
+		bool stepped = EngineHost.RunUntil(() => trigger == null, 120);
+		Rewired.ReInput.controllers.Keyboard.SetKey(KeyCode.D, false);
+		Assert.True(stepped, "the step trigger never fired");
 		Assert.Equal(Hazard.ActivationType.Timer, hazard.activationType);
 		// The timed hazard now cycles on the game's clock: off, windup, then its attack collider strikes.
 		Assert.True(EngineHost.RunUntil(() => atkCollider.enabled, 120), "the hazard never struck");
