@@ -43,7 +43,7 @@ public class LootTests
 public class BootLootTests
 {
 	[Fact]
-	public void Job14_KilledBlobDropsGoldAndPlatinumWithinItsRow_GoldPickedUpIntoTheWallet()
+	public void Job14_KilledBlobAndOpenedChestDropWithinTheirRows_GoldPickedUpIntoTheWallet()
 	{
 		Player p = Booted.JoinedPlayer();
 		ItemSpawner spawner = GameController.itemSpawner;
@@ -56,9 +56,7 @@ public class BootLootTests
 		Assert.True(EngineHost.RunUntil(() => Active(spawner, ItemSpawner.PoolType.Platinum) > 0, 120), "no platinum dropped");
 
 		// The Blob row: gold 1-5 (as coins of 1, 5 and 10), platinum 1-2.
-		int gold = 0;
-		foreach (PickupItem coin in spawner.itemPoolDict[ItemSpawner.PoolType.Gold].itemArray)
-			if (coin.gameObject.activeSelf) gold += ((Gold)coin).value;
+		int gold = GoldOut(spawner);
 		Assert.InRange(gold, 1, 5);
 		Assert.InRange(Active(spawner, ItemSpawner.PoolType.Platinum), 1, 2);
 
@@ -66,6 +64,17 @@ public class BootLootTests
 		int before = Player.goldWallet.balance;
 		p.transform.position = spot;
 		Assert.True(EngineHost.RunUntil(() => Player.goldWallet.balance == before + gold, 300), "the coins never reached the wallet");
+
+		// A plain chest, spawned from its prefab as the game spawns one, opens to a hit: the TreasureChest row gives gold 10-20, platinum 2-4.
+		spawner.Reset();
+		TreasureChest chest = Globals.ChaosInst<TreasureChest>(TreasureChest.Prefab, null, spot + new Vector3(10f, 0f, 0f));
+		chest.lootTableName = "TreasureChest";
+		chest.preventElemental = chest.preventMimic = true;
+		EngineHost.RunFrames(5);
+		chest.health.TakeDamage(Booted.Hit(1, p));
+		Assert.True(EngineHost.RunUntil(() => Active(spawner, ItemSpawner.PoolType.Platinum) > 0, 120), "the chest never opened");
+		Assert.InRange(GoldOut(spawner), 10, 20);
+		Assert.InRange(Active(spawner, ItemSpawner.PoolType.Platinum), 2, 4);
 	}
 
 	[Fact]
@@ -82,6 +91,14 @@ public class BootLootTests
 		Assert.Equal(4 + (tier + 1) * 4, LootManager.GetPlatPrice("ArmorUp"));
 		Assert.Equal(1 + 4, LootManager.GetPlatPrice("NoSuchRelic"));
 		Assert.Equal(1 + 5, LootManager.GetPlatPrice("NoSuchSkill", false));
+	}
+
+	static int GoldOut(ItemSpawner spawner)
+	{
+		int gold = 0;
+		foreach (PickupItem coin in spawner.itemPoolDict[ItemSpawner.PoolType.Gold].itemArray)
+			if (coin.gameObject.activeSelf) gold += ((Gold)coin).value;
+		return gold;
 	}
 
 	static int Active(ItemSpawner spawner, ItemSpawner.PoolType type)
