@@ -94,5 +94,12 @@ public class BootTests
 		Booted.Press(KeyCode.Return);
 		Assert.True(Booted.RunUntilScene("TitleScreen"));
 		Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<TitleScreen>() != null, 900));
+
+		// Left alone, the credits roll to their end and go back to the title by themselves.
+		Booted.Title();
+		Booted.OpenMenuAt(4);
+		Booted.Press(KeyCode.Return);
+		Assert.True(Booted.RunUntilScene("Credits"));
+		Assert.True(EngineHost.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "TitleScreen", 60 * 12), "the credits never ended by themselves");
 	}
 }
