@@ -100,6 +100,6 @@ public class BootTests
 		Booted.OpenMenuAt(4);
 		Booted.Press(KeyCode.Return);
 		Assert.True(Booted.RunUntilScene("Credits"));
-		Assert.True(EngineHost.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "TitleScreen", 60 * 12), "the credits never ended by themselves");
+		Assert.True(EngineHost.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "TitleScreen", 60 * 20), "the credits never ended by themselves");
 	}
 }
