@@ -101,7 +101,7 @@ public class CombatTests
 	}
 
 	[Fact]
-	public void Job13_FireHitBurns_TicksEachIntervalPastArmour_ThenEnds()
+	public void FireHitBurns_TicksEachIntervalPastArmour_ThenEnds()
 	{
 		// The burn's own stats (4 a tick, every 0.5 s for 1.5 s) and its visual, as the game ships them.
 		ChaosBundle.LoadBundle();
@@ -209,7 +209,7 @@ public class BootCombatTests
 	}
 
 	[Fact]
-	public void Job11_BlobAtDifficultyOneDiesIntoMiniBlobs()
+	public void Blob_AtDifficultyOneDiesIntoMiniBlobs()
 	{
 		Player p = Booted.JoinedPlayer();
 		GameController.tierCount = 1; // the second tier of a run
@@ -245,7 +245,7 @@ public class BootCombatTests
 	}
 
 	[Fact]
-	public void Job8_PitFallEndsBackOnTheFloor()
+	public void PitFall_EndsBackOnTheFloor()
 	{
 		Player p = Booted.JoinedPlayer();
 		// A pit below the player, as a stage's pit generator leaves one.

@@ -12,7 +12,7 @@ public class CooldownTests
 	}
 
 	[Fact]
-	public void Job9_CooldownBlocksUntilItsTimeHasPassed()
+	public void Cooldown_BlocksUntilItsTimeHasPassed()
 	{
 		CooldownManager cds = new CooldownManager();
 		cds.Add("Fireball", 2f);

@@ -26,7 +26,7 @@ public class GridTests
 	}
 
 	[Fact]
-	public void Job7_LayoutLoadsEachRoomIntoItsCacheOnce()
+	public void Layout_LoadsEachRoomIntoItsCacheOnce()
 	{
 		TestEnv.Fresh();
 		// Host-like room data: the stub list and a one-tile room for each room a boss rush floor places.

@@ -20,7 +20,7 @@ public class InputTests : System.IDisposable
 	}
 
 	[Fact]
-	public void Job3_RebindTakesKeyFromConflictingAction()
+	public void Rebind_TakesKeyFromConflictingAction()
 	{
 		Assert.Equal(KeyCode.E, InputMapHelper.GetActionKeyCode("Skill4", false));
 
@@ -80,7 +80,7 @@ public class BootInputTests
 	}
 
 	[Fact]
-	public void Job19_PadDrivesTitleMenu()
+	public void Pad_DrivesTitleMenu()
 	{
 		TitleScreen title = Booted.Title();
 		Joystick pad = ReInput.controllers.ConnectJoystick("Pad");

@@ -109,7 +109,7 @@ public class SaveTests
 public class BootSaveTests
 {
 	[Fact]
-	public void Job4_BootWritesBackup_Job2_ResetDataFromOptionsClearsProgress()
+	public void Boot_WritesBackup_ResetDataFromOptionsClearsProgress()
 	{
 		TitleScreen title = Booted.Title();
 		// The boot's load is the main one: it checks the save against its backup and writes it.

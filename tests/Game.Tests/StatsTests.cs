@@ -24,7 +24,7 @@ public class StatsTests
 	}
 
 	[Fact]
-	public void Job10_RelicInInventoryCutsDamageUntilRemoved()
+	public void Relic_InInventoryCutsDamageUntilRemoved()
 	{
 		Health health = NewHealth(1000);
 		Inventory inventory = health.GetComponent<Entity>().inventory;
