@@ -6,13 +6,42 @@ using Xunit;
 public class BootPlayerTests
 {
 	[Fact]
-	public void Job5_PlayerJoinsInPlayerRoom()
+	public void Job5_PlayerJoinsInPlayerRoom_SpellBookSwapsASpell()
 	{
 		Player p = Booted.JoinedPlayer();
 		Assert.Equal(0, p.playerID);
 		Assert.Same(p, GameController.playerScripts[0]);
 		Assert.True(GameController.p1Joined);
 		Assert.False(p.IsDead);
+
+		// The room's spell book, spawned as the game spawns it: talk (F), read its dialog to the end
+		// (Return) and the book opens; on this first open, swap a spell.
+		SpellBookNpc npc = Globals.ChaosInst<SpellBookNpc>(SpellBookNpc.Prefab, null, p.transform.position);
+		EngineHost.RunFrames(5);
+		Booted.Press(KeyCode.F, 5);
+		Assert.True(npc.isSpeaking, "the spell book never spoke");
+		for (int i = 0; i < 20 && !PlayerRoomUI.CurrentUI.IsUsingSpellBook(p); i++) Booted.Press(KeyCode.Return, 10);
+		Assert.True(PlayerRoomUI.CurrentUI.IsUsingSpellBook(p), "the spell book never opened");
+		SpellBookUI book = Object.FindObjectOfType<SpellBookUI>();
+		string[] Keys(params KeyCode[] keys) // pressed as a player does, once each page has turned
+		{
+			foreach (KeyCode key in keys)
+			{
+				Assert.True(EngineHost.RunUntil(() => !book.InTransition, 300), "the book's page never settled");
+				Booted.Press(key, 20);
+			}
+			Assert.True(EngineHost.RunUntil(() => !book.InTransition, 300));
+			return System.Array.ConvertAll(p.assignedSkills, s => s?.skillID);
+		}
+		string[] before = Keys();
+		// Third card (the optional spell) into its info page, down to the next element, its second spell, equip.
+		Assert.NotEqual(before, Keys(KeyCode.D, KeyCode.D, KeyCode.Return, KeyCode.S, KeyCode.D, KeyCode.Return));
+		// The same card, up to the element before, its first spell: the loadout the next tests start with.
+		Assert.Equal(before, Keys(KeyCode.Return, KeyCode.W, KeyCode.Return));
+		Booted.Press(KeyCode.Escape, 5);
+		Assert.False(PlayerRoomUI.CurrentUI.IsUsingSpellBook(p));
+		Object.Destroy(npc.gameObject);
+		EngineHost.RunFrames(2);
 	}
 
 	[Fact]
