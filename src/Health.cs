@@ -467,7 +467,7 @@ public class Health : ComponentBase
             minDmgRequired = currentAtkInfo.damage > 0;
 
             // Only run critical check if crit has not been precalculated and attack isn't status/invulnerable
-            if (!critPreCalculated && !invulnerable && UnityEngine.Random.value < currentAtkInfo.critHitChance)
+            if (!critPreCalculated && !invulnerable && !currentAtkInfo.isStatusEffect && UnityEngine.Random.value < currentAtkInfo.critHitChance)
             {
                 // Handle crit evade (pvp)
                 if (evadeCrit)

@@ -175,13 +175,35 @@ public class BootCombatTests
 		Rewired.ReInput.controllers.Mouse.SetButton(button, false);
 	}
 
+	static Enemy SpawnBlob(Player p, float distance)
+	{
+		Enemy blob = Enemy.Spawn("Blob", p.transform.position + Vector3.right * distance, null, false);
+		Assert.True(EngineHost.RunUntil(() => blob.gameObject.activeInHierarchy, 300), "card never summoned the blob");
+		EngineHost.RunFrames(5);
+		return blob;
+	}
+
+	/// <summary>A Blob 4 units in front, out of reach of a projectile at speed 1 (about 1 unit a cast):
+	/// the cast must hit it for at least its row's 10 (more on a critical hit; the Blob has no armour).
+	/// Seeded: fire arcs weave up to about a unit aside, by a random range, and may pass a Blob by.</summary>
+	static void CastHitsBlobFourAway(Player p, System.Action cast, string what)
+	{
+		Random.InitState(7);
+		Enemy blob = SpawnBlob(p, 4f);
+		int before = blob.health.CurrentHealthValue;
+		Aim(blob.transform.position);
+		cast();
+		Assert.True(EngineHost.RunUntil(() => blob.health.CurrentHealthValue < before, 120), what + " never hit the blob");
+		Assert.True(before - blob.health.CurrentHealthValue >= 10);
+		Object.Destroy(blob.gameObject);
+		Assert.True(EngineHost.RunUntil(() => p.fsm.currentStateName == "Idle", 120));
+	}
+
 	[Fact]
 	public void Job9_StartingArcanaCastWithTheirKeys()
 	{
 		Player p = Booted.JoinedPlayer();
-		Enemy blob = Enemy.Spawn("Blob", p.transform.position + Vector3.right, null, false);
-		Assert.True(EngineHost.RunUntil(() => blob.gameObject.activeInHierarchy, 300), "card never summoned the blob");
-		EngineHost.RunFrames(5);
+		Enemy blob = SpawnBlob(p, 1f);
 		int before = blob.health.CurrentHealthValue;
 		Aim(p.transform.position + Vector3.right);
 		Click(0);
@@ -191,21 +213,56 @@ public class BootCombatTests
 		Assert.True(before - blob.health.CurrentHealthValue >= 10);
 		Object.Destroy(blob.gameObject);
 		Assert.True(EngineHost.RunUntil(() => p.fsm.currentStateName == "Idle", 120));
-		Click(1);
-		Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<FireArc>() != null, 60), "no fire arc");
-		Assert.True(EngineHost.RunUntil(() => p.fsm.currentStateName == "Idle", 120));
-		Booted.Press(KeyCode.Q, 0);
-		Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<Fireball>() != null, 60), "no fireball");
-		Assert.True(EngineHost.RunUntil(() => p.fsm.currentStateName == "Idle", 120));
+		CastHitsBlobFourAway(p, () => Click(1), "the fire arc");
+		CastHitsBlobFourAway(p, () => Booted.Press(KeyCode.Q, 0), "the fireball");
 		// The other two starting arcana, as the loadout puts them on E and R.
 		p.AssignSkillSlot(4, Player.UseFrostFan.staticID);
 		p.AssignSkillSlot(5, Player.SummonIceWaveState.staticID);
-		Booted.Press(KeyCode.E, 0);
-		Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<FrostFanProjectile>() != null, 60), "no frost fan");
-		Assert.True(EngineHost.RunUntil(() => p.fsm.currentStateName == "Idle", 120));
+		CastHitsBlobFourAway(p, () => Booted.Press(KeyCode.E, 0), "the frost fan");
 		Booted.Press(KeyCode.R, 0);
 		Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<IceWaveBase>() != null, 60), "no ice wave");
 		Assert.True(EngineHost.RunUntil(() => p.fsm.currentStateName == "Idle", 120));
+	}
+
+	[Fact]
+	public void Hits_KnockBackBothWays_StatusTicksNeverCrit()
+	{
+		Player p = Booted.JoinedPlayer();
+		// Every player row crits, the burn's row too, as crit relics raise them.
+		NumVarStatMod critMod = new NumVarStatMod("TestCrit", 1f, 10, VarStatModType.Additive);
+		StatManager.ModifyAllStatData(critMod, p.skillCategory, StatData.critChStr);
+		try
+		{
+			Enemy blob = SpawnBlob(p, 2f);
+			System.Collections.Generic.List<AttackInfo> hits = new System.Collections.Generic.List<AttackInfo>();
+			Vector3 hitAt = Vector3.zero;
+			blob.health.takeDamageEventHandlers += (atk, from) =>
+			{
+				if (hits.Count == 0) hitAt = blob.transform.position;
+				hits.Add(new AttackInfo(atk));
+			};
+			Aim(blob.transform.position);
+			Booted.Press(KeyCode.Q, 0);
+			Assert.True(EngineHost.RunUntil(() => hits.Exists(h => h.isStatusEffect), 120), "the fireball never burned the blob");
+			AttackInfo direct = hits.Find(h => !h.isStatusEffect);
+			Assert.True(direct.isCritical);
+			Assert.True(direct.knockbackVector.x > 0f); // away from the player, who stands to the left
+			Assert.True(EngineHost.RunUntil(() => blob.transform.position.x > hitAt.x + 0.5f, 30), "the blob was not pushed");
+			EngineHost.RunUntil(() => !blob.dotManager.HasDot(BurnDoTEffect.burnStatusStr), 240);
+			Assert.All(hits.FindAll(h => h.isStatusEffect), h => { Assert.False(h.isCritical); Assert.Equal(4, h.damage); });
+
+			// Back beside the player, the Blob attacks, and its hit pushes the player away from it.
+			blob.transform.position = p.transform.position + new Vector3(1.5f, 0f, 0f);
+			int playerHealth = p.health.CurrentHealthValue;
+			float playerX = p.transform.position.x;
+			Assert.True(EngineHost.RunUntil(() => p.health.CurrentHealthValue < playerHealth, 900), "the blob never hit the player");
+			Assert.True(p.health.lastAttack.knockbackVector.x < 0f);
+			// Pushed left, and the push dies down (the player's idle leaves its velocity alone).
+			Assert.True(EngineHost.RunUntil(() => p.rigidbody2D.velocity.magnitude < 0.01f, 180), "the player never came to rest");
+			Assert.True(p.transform.position.x < playerX - 0.5f, "the player was not pushed");
+			Object.Destroy(blob.gameObject);
+		}
+		finally { StatManager.ModifyAllStatData(critMod, p.skillCategory, StatData.critChStr, null, false); }
 	}
 
 	[Fact]
