@@ -272,9 +272,7 @@ public class BootCombatTests
 		GameController.tierCount = 1; // the second tier of a run
 		try
 		{
-			Enemy blob = Enemy.Spawn("Blob", p.transform.position + new Vector3(4f, 0f, 0f), null, false);
-			Assert.True(EngineHost.RunUntil(() => blob.gameObject.activeInHierarchy, 300), "card never summoned the blob");
-			EngineHost.RunFrames(5);
+			Enemy blob = SpawnBlob(p, 4f);
 			blob.health.TakeDamage(Booted.Hit(100000, p));
 			EngineHost.RunFrames(5);
 			Blob[] minis = System.Array.FindAll(Object.FindObjectsOfType<Blob>(), b => b.isMini);
