@@ -252,11 +252,17 @@ public class BootCombatTests
 			Assert.All(hits.FindAll(h => h.isStatusEffect), h => { Assert.False(h.isCritical); Assert.Equal(4, h.damage); });
 
 			// Back beside the player, the Blob attacks, and its hit pushes the player away from it.
+			Assert.True(EngineHost.RunUntil(() => blob.fsm.currentStateName != "Attack", 300));
 			blob.transform.position = p.transform.position + new Vector3(1.5f, 0f, 0f);
 			int playerHealth = p.health.CurrentHealthValue;
 			float playerX = p.transform.position.x;
+			Assert.True(EngineHost.RunUntil(() => blob.fsm.currentStateName == "Attack", 300), "the blob never attacked");
+			Vector3 jumpFrom = blob.transform.position;
 			Assert.True(EngineHost.RunUntil(() => p.health.CurrentHealthValue < playerHealth, 900), "the blob never hit the player");
 			Assert.True(p.health.lastAttack.knockbackVector.x < 0f);
+			// It bounces back after its hit and ends the attack about where it began, not across the room.
+			Assert.True(EngineHost.RunUntil(() => blob.fsm.currentStateName != "Attack", 300));
+			Assert.True(Vector3.Distance(blob.transform.position, jumpFrom) < 3f, "the blob's jump carried it " + Vector3.Distance(blob.transform.position, jumpFrom));
 			// Pushed left, and the push dies down (the player's idle leaves its velocity alone).
 			Assert.True(EngineHost.RunUntil(() => p.rigidbody2D.velocity.magnitude < 0.01f, 180), "the player never came to rest");
 			Assert.True(p.transform.position.x < playerX - 0.5f, "the player was not pushed");
