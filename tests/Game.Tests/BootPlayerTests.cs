@@ -136,10 +136,9 @@ public class BootPlayerTests
 	public void Job11_EnemySpawnsActsAndDiesIntoStats()
 	{
 		Player p = Booted.JoinedPlayer();
-		Enemy blob = Enemy.Spawn("Blob", p.transform.position + new Vector3(4f, 0f, 0f), null, false);
 		// The blob arrives as a card that flips and then summons it (Arcana.Update).
-		Assert.True(EngineHost.RunUntil(() => blob.gameObject.activeInHierarchy, 300), "card never summoned the blob");
-		EngineHost.RunFrames(20);
+		Enemy blob = Booted.SpawnBlob(p, 4f);
+		EngineHost.RunFrames(15);
 		Assert.False(string.IsNullOrEmpty(blob.fsm.currentStateName));
 		string type = blob.enemyTypeString;
 		int before = GameDataManager.gameData.gameStats.GetEnemyDefeatedCount(type);

@@ -23,7 +23,7 @@ static class Booted
 			if (GameController.optionsMenu != null) GameController.optionsMenu.gameObject.SetActive(false);
 			GameController.LoadLevel("TitleScreen");
 		}
-		Assert.True(EngineHost.RunUntil(() => { TitleScreen t = Object.FindObjectOfType<TitleScreen>(); return t != null && t != old; }, 900), "title screen never shown");
+		Assert.True(RunUntilNewTitle(old), "title screen never shown");
 		EngineHost.RunFrames(5);
 		// Earlier tests ran the rebinding helper on a Rewired set-up that boot has replaced.
 		if (boot) InputMapHelper.InitAllMaps();
@@ -52,6 +52,12 @@ static class Booted
 		return EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == name, frames);
 	}
 
+	/// <summary>Runs until a title screen other than the given one (null: any) is shown.</summary>
+	public static bool RunUntilNewTitle(TitleScreen old)
+	{
+		return EngineHost.RunUntil(() => { TitleScreen t = Object.FindObjectOfType<TitleScreen>(); return t != null && t != old; }, 900);
+	}
+
 	/// <summary>Title -> single player -> player room, where player 1 joins with Confirm.</summary>
 	public static Player JoinedPlayer()
 	{
@@ -67,6 +73,15 @@ static class Booted
 		Assert.True(EngineHost.RunUntil(() => GameController.activePlayers.Length == 1, 300), "player never joined");
 		EngineHost.RunFrames(10);
 		return GameController.activePlayers[0];
+	}
+
+	/// <summary>A Blob spawned the given distance to the player's right, once its card has summoned it.</summary>
+	public static Enemy SpawnBlob(Player p, float distance, bool dropLoot = false)
+	{
+		Enemy blob = Enemy.Spawn("Blob", p.transform.position + Vector3.right * distance, null, dropLoot);
+		Assert.True(EngineHost.RunUntil(() => blob.gameObject.activeInHierarchy, 300), "card never summoned the blob");
+		EngineHost.RunFrames(5);
+		return blob;
 	}
 
 	public static AttackInfo Hit(int damage, Entity from = null)

@@ -175,21 +175,13 @@ public class BootCombatTests
 		Rewired.ReInput.controllers.Mouse.SetButton(button, false);
 	}
 
-	static Enemy SpawnBlob(Player p, float distance)
-	{
-		Enemy blob = Enemy.Spawn("Blob", p.transform.position + Vector3.right * distance, null, false);
-		Assert.True(EngineHost.RunUntil(() => blob.gameObject.activeInHierarchy, 300), "card never summoned the blob");
-		EngineHost.RunFrames(5);
-		return blob;
-	}
-
 	/// <summary>A Blob 4 units in front, out of reach of a projectile at speed 1 (about 1 unit a cast):
 	/// the cast must hit it for at least its row's 10 (more on a critical hit; the Blob has no armour).
 	/// Seeded: fire arcs weave up to about a unit aside, by a random range, and may pass a Blob by.</summary>
 	static void CastHitsBlobFourAway(Player p, System.Action cast, string what)
 	{
 		Random.InitState(7);
-		Enemy blob = SpawnBlob(p, 4f);
+		Enemy blob = Booted.SpawnBlob(p, 4f);
 		int before = blob.health.CurrentHealthValue;
 		Aim(blob.transform.position);
 		cast();
@@ -203,7 +195,7 @@ public class BootCombatTests
 	public void Job9_StartingArcanaCastWithTheirKeys()
 	{
 		Player p = Booted.JoinedPlayer();
-		Enemy blob = SpawnBlob(p, 1f);
+		Enemy blob = Booted.SpawnBlob(p, 1f);
 		int before = blob.health.CurrentHealthValue;
 		Aim(p.transform.position + Vector3.right);
 		Click(0);
@@ -233,7 +225,7 @@ public class BootCombatTests
 		StatManager.ModifyAllStatData(critMod, p.skillCategory, StatData.critChStr);
 		try
 		{
-			Enemy blob = SpawnBlob(p, 2f);
+			Enemy blob = Booted.SpawnBlob(p, 2f);
 			System.Collections.Generic.List<AttackInfo> hits = new System.Collections.Generic.List<AttackInfo>();
 			Vector3 hitAt = Vector3.zero;
 			blob.health.takeDamageEventHandlers += (atk, from) =>
@@ -278,7 +270,7 @@ public class BootCombatTests
 		GameController.tierCount = 1; // the second tier of a run
 		try
 		{
-			Enemy blob = SpawnBlob(p, 4f);
+			Enemy blob = Booted.SpawnBlob(p, 4f);
 			blob.health.TakeDamage(Booted.Hit(100000, p));
 			EngineHost.RunFrames(5);
 			Blob[] minis = System.Array.FindAll(Object.FindObjectsOfType<Blob>(), b => b.isMini);

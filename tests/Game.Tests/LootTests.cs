@@ -49,9 +49,7 @@ public class BootLootTests
 		ItemSpawner spawner = GameController.itemSpawner;
 		spawner.Reset();
 		Vector3 spot = p.transform.position + new Vector3(6f, 0f, 0f);
-		Enemy blob = Enemy.Spawn("Blob", spot);
-		Assert.True(EngineHost.RunUntil(() => blob.gameObject.activeInHierarchy, 300), "card never summoned the blob");
-		EngineHost.RunFrames(5);
+		Enemy blob = Booted.SpawnBlob(p, 6f, true);
 		blob.health.TakeDamage(Booted.Hit(100000, p));
 		Assert.True(EngineHost.RunUntil(() => Active(spawner, ItemSpawner.PoolType.Platinum) > 0, 120), "no platinum dropped");
 

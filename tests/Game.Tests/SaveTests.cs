@@ -126,7 +126,7 @@ public class BootSaveTests
 			Booted.Press(UnityEngine.KeyCode.Return, 3);
 		}
 		Assert.True(Booted.RunUntilScene("InitialLoad"), "InitialLoad never loaded");
-		Assert.True(UnityEngine.EngineHost.RunUntil(() => { TitleScreen t = UnityEngine.Object.FindObjectOfType<TitleScreen>(); return t != null && t != title; }, 900), "title never shown again");
+		Assert.True(Booted.RunUntilNewTitle(title), "title never shown again");
 		Assert.False(GameController.resetGameDataQueued);
 		Assert.Equal(0, GameDataManager.gameData.gameStats.GetEnemyDefeatedCount("IceBoss"));
 		GameDataManager.Load();

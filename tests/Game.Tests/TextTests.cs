@@ -17,7 +17,7 @@ public class TextTests
 		Booted.Press(KeyCode.Return, 3);
 		Booted.Press(KeyCode.S, 3); // the confirm window: down to Confirm
 		Booted.Press(KeyCode.Return, 3);
-		Assert.True(EngineHost.RunUntil(() => { TitleScreen t = Object.FindObjectOfType<TitleScreen>(); return t != null && t != old; }, 900), "title never reloaded");
+		Assert.True(Booted.RunUntilNewTitle(old), "title never reloaded");
 		EngineHost.RunFrames(5);
 	}
 
