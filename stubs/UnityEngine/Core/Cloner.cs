@@ -245,8 +245,13 @@ namespace UnityEngine
 		// where it has one, else blank.
 		internal static object NewSerialized(Type t)
 		{
-			ConstructorInfo ctor = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+			ConstructorInfo ctor = ParameterlessConstructor(t);
 			return ctor != null ? ctor.Invoke(null) : RuntimeHelpers.GetUninitializedObject(t);
+		}
+
+		static ConstructorInfo ParameterlessConstructor(Type t)
+		{
+			return t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
 		}
 
 		/// <summary>What the engine puts in a serialized field of a project script that holds null: an
@@ -258,7 +263,7 @@ namespace UnityEngine
 			if (!IsSerializableType(ft, true) || typeof(Object).IsAssignableFrom(ft) || IsEngineType(ft)) return null;
 			if (ft.IsArray) return Array.CreateInstance(ft.GetElementType(), 0);
 			if (ft.IsGenericType) return ft.GetGenericTypeDefinition() == typeof(List<>) ? Activator.CreateInstance(ft) : null;
-			ConstructorInfo ctor = ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+			ConstructorInfo ctor = ParameterlessConstructor(ft);
 			if (ft.IsValueType || ctor == null || depth > 7) return null;
 			object value = ctor.Invoke(null);
 			ViewLoader.FillSerializedClasses(value, depth + 1);
