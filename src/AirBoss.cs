@@ -1596,7 +1596,7 @@ public class AirBoss : Boss {
                 throwStopwatch.SetDelay(spawnDelay + Mathf.Lerp(calcFlyTime * 1.5f, calcFlyTime, distLerpValue), false, true);
                 
                 // Animation
-                parent.FaceTarget(parent.closestTargetInfo.position);
+                if(parent.closestTargetInfo != null) { parent.FaceTarget(parent.closestTargetInfo.position); }
                 // The start offset follows spawnDelay. It is 0.4 - 0.5 = -0.1 at the lowest
                 // difficulty and 0.4 - 0.375 = 0.025 at the highest.
                 parent.anim.PlayDirectional("Backhand" + parent.facingDirection, -1, 0.4f - spawnDelay);
