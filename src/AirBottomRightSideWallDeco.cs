@@ -7,7 +7,7 @@ public class AirBottomRightSideWallDeco : AirBottomSideWallDeco {
 
 	public AirBottomRightSideWallDeco() : base() {
 		placementTests.Add(OverlayTypeTest.BottomRightCornerRow0);
-		placementTests.Add(new AdjTileTest(t => {return (t.overlay == Tile.OverlayType.Complete);},MapOrdinalDirections.East) {
+		placementTests.Add(new AdjTileTest(t => {return (t.overlay == Tile.OverlayType.Complete);},MapOrdinalDirections.West) {
 			conditionalRow = 0,
 			comparisonType = IntComparisonType.GreaterThan
 		});
