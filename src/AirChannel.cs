@@ -61,9 +61,9 @@ public class AirChannel : MonoBehaviour
         // pass through the wall.
         if (this.lerpValue <= this.rangePercentage)
         {
-            // Since 1 - t*t, the box starts fast and slows near the end: at t 0.5 it is already
-            // three quarters of the way along.
-            this.attackBoxCol.transform.localPosition = Vector2.Lerp(localEndVector, localStartVector, 1f - this.lerpValue * this.lerpValue);
+            // Eased as 1 - (1-t)*(1-t), the box starts fast and slows near the end: at t 0.5 it is already
+            // three quarters of the way along, and it is held at the clear share.
+            this.attackBoxCol.transform.localPosition = Vector2.Lerp(localStartVector, localEndVector, Mathf.Min(1f - (1f - this.lerpValue) * (1f - this.lerpValue), this.rangePercentage));
         }
         if (this.lerpValue >= 1f)
         {
