@@ -63,9 +63,10 @@ public class AnimFrameData
         foreach (var sectionPair in sections)
         {
             AnimSection section = sectionPair.Value;
-            // Rejects a new section whose start or end falls inside an existing one; endpoints are
+            // Rejects a new section whose start or end falls inside an existing one, or that encloses
+            // one; endpoints are
             // inclusive, so sharing a boundary frame throws.
-            if ((newSection.startFrame >= section.startFrame && newSection.startFrame <= section.endFrame) || (newSection.endFrame >= section.startFrame && newSection.endFrame <= section.endFrame))
+            if ((newSection.startFrame >= section.startFrame && newSection.startFrame <= section.endFrame) || (newSection.endFrame >= section.startFrame && newSection.endFrame <= section.endFrame) || (newSection.startFrame <= section.startFrame && newSection.endFrame >= section.endFrame))
             {
                 throw new Exception("Overlapping anim timings! " + section.name + " (" + section.startFrame + ", " + section.endFrame + ") " + newSection.name + " (" + newSection.startFrame + ", " + newSection.endFrame + ") ");
             }
