@@ -112,9 +112,9 @@ public class AoEStatusEffects : Item
                 newAtkInfo.poisonChance = 1f;
                 newAtkInfo.poisonLevel = givenAtkInfo.poisonLevel;
                 currentPB = Globals.ChaosInst<PoisonBomb>(PoisonBomb.Prefab, null, (Vector3)originPosition);
-                // The poison bomb takes the incoming attack info rather than newAtkInfo, so poison
-                // chance and level set on newAtkInfo are not used in this branch.
-                currentPB.attackBox.SetAttackInfo(givenAtkInfo);
+                // The poison bomb takes newAtkInfo, so the poison chance and level set above are
+                // used in this branch.
+                currentPB.attackBox.SetAttackInfo(newAtkInfo);
                 currentPB.targetPosition = originPosition;
                 // Zero flight time, zero offset and zero delay make the bomb burst at once on the
                 // hit enemy.
