@@ -69,7 +69,7 @@ public class AquaVortexBomb : ThrownItem
 
         // The vortex uses the bomb's parent, so it belongs to the same hierarchy as the bomb.
         currentAV = Globals.ChaosInst<AquaVortex>(AquaVortex.Prefab, transform.parent, transform.position);
-        currentAV.attack.SetAttackInfo(skillCategory, skillID, 1, false);
+        currentAV.attack.SetAttackInfo(skillCategory, skillID, skillLevel, false);
         currentAV.hitCount = 3;
         currentAV.hitInterval = 0.1f;
     }
