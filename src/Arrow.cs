@@ -77,7 +77,7 @@ public class Arrow : Projectile
             lightPos.z = lightTrans.position.z - elapsedTime * 5f;
             lightTrans.position = lightPos;
             // Once the light has sunk past z = -1 the arrow starts slowing down, faster each step.
-            if (lightTrans.position.z > -1f)
+            if (lightTrans.position.z < -1f)
             {
                 startSpeedDecrement = true;
             }
