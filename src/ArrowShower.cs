@@ -50,10 +50,10 @@ public class ArrowShower : MonoBehaviour
 
     private void Start()
     {
-        // Without the cast circle the fall stopwatch is never started, so the fall depends on its
-        // default ID.
+        // Without the cast circle only the fall stopwatch is started.
         if (!useCastCircle)
         {
+            fallStopwatchID = ChaosStopwatch.Begin(fallTime);
             return;
         }
 
