@@ -99,8 +99,7 @@ public class Attack : ComponentBase {
 	[HideInInspector]
 	public float damageModifier = 1.0f;
 	/// <summary>
-	/// Keeps the damage modifier from being applied more than once per component, even across
-	/// several hits.
+	/// Keeps the damage modifier from being applied more than once to the same hit.
 	/// </summary>
 	private bool damageModifierApplied = false;
 
@@ -178,6 +177,7 @@ public class Attack : ComponentBase {
         
         // Works on a copy so per-hit changes such as crit damage never alter the stored atkInfo.
         onHitAtkInfo = new AttackInfo(atkInfo);
+        damageModifierApplied = false;
         onHitAtkInfo.time = Time.time;
 
         //initialize the atkInfo variables when we know we can deal damage
