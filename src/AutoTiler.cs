@@ -46,6 +46,7 @@ public class AutoTiler
         bool includeHallways = true)
     {
         this.tileSetIDs = tileSetIDs;
+        this.tileSetIDWeights = tileSetIDWeights;
 
         if (tileSetIDs == null)
         {
