@@ -42,7 +42,7 @@ public class BarricadedDoor : WoodDestructible {
 		/// once even across many hits.
 		/// </summary>
 		public override void OnExit() {
-			base.OnEnter();
+			base.OnExit();
 			if (!barricade1Broken && parent.health.HealthPercentage <= 0.75f) {
 				PoolManager.GetPoolItem<WoodBreakEffect>("WoodBreakEffect").EmitSingle(10,parent.transform.position,null);
 				SoundManager.PlayAudioWithDistance(parent.destroyedAudioID,parent.transform.position,null,24f,-1,Random.Range(0.8f,1.2f));
