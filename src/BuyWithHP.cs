@@ -66,6 +66,9 @@ public class BuyWithHP : Item
 	public void OnBuyEvent( Player givenPlayer, StoreItem givenItem )
 	{
 		if( givenPlayer == parentPlayer && givenItem == boughtItem )
+		{
 			givenItem.costStat.RemoveMod( costMod );
+			boughtItem = null;
+		}
 	}
 }
