@@ -69,6 +69,9 @@ public class BuyWithPlat : Item
 	public void OnBuyEvent( Player givenPlayer, StoreItem givenItem )
 	{
 		if( givenPlayer == parentPlayer && givenItem == boughtItem )
+		{
 			givenItem.costStat.RemoveMod( costMod );
+			boughtItem = null;
+		}
 	}
 }
