@@ -61,6 +61,7 @@ public class CameraController : MonoBehaviour
     bool overrideCameraInProgress;
 
     static int currentOverrideAndMoveCount;
+    static int latestOverrideAndMoveRequest;
 
     public Blur blur;
     public static int shakeCounter;
@@ -331,11 +332,18 @@ public class CameraController : MonoBehaviour
         if (!setLocks && VertMoveOnly && HoriMoveOnly) yield break;
 
         currentOverrideAndMoveCount++;
+        int requestID = ++latestOverrideAndMoveRequest;
 
         // A newer request clears the progress flag, which ends the running move's loop and lets
-        // this one wait until the count drops back to 1.
+        // this one wait until the count drops back to 1. A waiting request that a newer one
+        // replaces gives up.
         while (currentOverrideAndMoveCount > 1)
         {
+            if (requestID != latestOverrideAndMoveRequest)
+            {
+                currentOverrideAndMoveCount--;
+                yield break;
+            }
             overrideCameraInProgress = false;
             yield return null;
         }
