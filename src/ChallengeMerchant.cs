@@ -238,7 +238,7 @@ public class ChallengeMerchant : MonoBehaviour
 			activePlayers = GameController.activePlayers;
 			foreach (Player activePlayer in activePlayers)
 			{
-				if (!activePlayer.fsm.currentStateName.Contains("Dead"))
+				if (activePlayer != null && !activePlayer.fsm.currentStateName.Contains("Dead"))
 				{
 					// Six slots per player, keyed as slot + playerID * 6, so player 1 slot 2 uses
 					// key 8. Slash and Dash are never removed.
@@ -264,6 +264,10 @@ public class ChallengeMerchant : MonoBehaviour
 			for (int j = 0; j < (int)activePlayers.Length; j++)
 			{
 				player = activePlayers[j];
+				if (player == null)
+				{
+					continue;
+				}
 				for (int k = 0; k < 6; k++)
 				{
 					int num1 = k + player.playerID * 6;
