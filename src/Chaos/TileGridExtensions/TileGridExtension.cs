@@ -98,7 +98,7 @@ namespace Chaos.TileGridExtensions
 
         /// <summary>
         /// Finds the bounding box of Floor and Pit tiles and moves that box to the top-left of a
-        /// new grid. When trimNullOnly is true, no tile passes the check in the scan below.
+        /// new grid. When trimNullOnly is true, the box covers every non-null tile instead.
         /// </summary>
         public static TileGrid Trim(this TileGrid tileGrid,bool trimNullOnly=false)
         {
@@ -112,9 +112,9 @@ namespace Chaos.TileGridExtensions
             {
                 for(int j = 0; j < tileGrid.ColCount; j++)
                 {
-                    if(tileGrid[i,j] != null && !trimNullOnly)
+                    if(tileGrid[i,j] != null)
                     {
-                        if(tileGrid[i,j].terrain == Tile.TerrainType.Floor || tileGrid[i, j].terrain == Tile.TerrainType.Pit)
+                        if(trimNullOnly || tileGrid[i,j].terrain == Tile.TerrainType.Floor || tileGrid[i, j].terrain == Tile.TerrainType.Pit)
                         {
                             if(j < minCol)
                             {
@@ -142,9 +142,9 @@ namespace Chaos.TileGridExtensions
             if(maxCol == -1) { minCol = tileGrid.ColCount; }
             if(maxRow == -1) { minRow = tileGrid.RowCount; }
 
-            // The new grid runs from index 0 up to the box's far edge, while the copy fills it
-            // from 0,0. For example, a box over rows 2 to 4 fills rows 0 to 2 of a 5-row grid.
-            TileGrid trimmedTileGrid = new TileGrid(maxRow + 1, maxCol + 1);
+            // The new grid is the size of the box, and the copy fills it from 0,0. For example,
+            // a box over rows 2 to 4 fills rows 0 to 2 of a 3-row grid.
+            TileGrid trimmedTileGrid = new TileGrid(System.Math.Max(0, maxRow - minRow + 1), System.Math.Max(0, maxCol - minCol + 1));
 
             var k = 0;
             for(int i = minRow; i <= maxRow; i++)
@@ -202,7 +202,7 @@ namespace Chaos.TileGridExtensions
         /// <summary>
         /// Breadth-first fill. The same position can be queued more than once. The check below
         /// makes sure each position is added to the group only once. A tile with no matching
-        /// neighbour is never added, so an isolated seed yields an empty group.
+        /// neighbour is added with no direction flags, so an isolated seed yields a one-tile group.
         /// </summary>
         public static void FindConnectedTiles(TileGrid tileMap, Queue<UnityEngine.Vector2> tileQueue, List<Vec2WithDir> newGroup, List<UnityEngine.Vector2> newGroupVecs, System.Func<Tile, bool> groupTest)
         {
@@ -218,7 +218,7 @@ namespace Chaos.TileGridExtensions
 
                 var validDirs = TileSet.CheckAdjacentTiles(currCol, currRow, tileMap, groupTest);
 
-                if (validDirs == MapOrdinalDirections.None) { continue; }
+                if (validDirs == MapOrdinalDirections.None) { newGroup.Add(new Vec2WithDir(currCol, currRow, validDirs)); newGroupVecs.Add(currTileVec); continue; }
 
                 // The stored direction flags are the neighbours that passed groupTest.
                 var vectorDir = new Vec2WithDir(currCol, currRow, validDirs);
@@ -400,7 +400,7 @@ namespace Chaos.TileGridExtensions
                 // One world unit per tile. y is negated because rows grow downward. For example,
                 // an obstacle at (3.4, -2.7) with the origin at zero lands on col 3, row 2.
                 int col = UnityEngine.Mathf.FloorToInt(obstacle.transform.position.x - gameLayout.x);
-                int row = UnityEngine.Mathf.FloorToInt(-obstacle.transform.position.y - gameLayout.y);
+                int row = UnityEngine.Mathf.FloorToInt(-(obstacle.transform.position.y - gameLayout.y));
 
                 // Obstacles outside the grid or over empty cells are skipped silently.
                 if(col < 0 || col >= colCount || row < 0 || row >= rowCount || tileGrid[row,col] == null) { continue; }

@@ -233,8 +233,7 @@ namespace Chaos.TileMapExtensions
                     tileQueue.Enqueue(new Vector2(row, col));
                     FindConnectedTiles(tileGrid, tileQueue, newGroup, newGroupVecs, groupTest);
                     // Only tiles that were actually added to a group are marked as checked. A seed
-                    // tile that passed groupTest but has no matching neighbour is never added, so
-                    // it forms an empty group.
+                    // tile that passed groupTest but has no matching neighbour forms a one-tile group.
                     checkedTiles.AddRange(newGroup.Select(g => g.position).ToList());
 
                     returnList.Add(newGroup.ToArray());
@@ -246,9 +245,8 @@ namespace Chaos.TileMapExtensions
         }
 
         /// <summary>
-        /// Breadth-first fill over all eight neighbours. A tile joins the group only if
-        /// CheckAdjacentTiles reports at least one matching neighbour, so a lone matching tile is
-        /// dropped. Each tile in the group carries the directions of its matching neighbours.
+        /// Breadth-first fill over all eight neighbours. A lone matching tile forms a one-tile
+        /// group. Each tile in the group carries the directions of its matching neighbours.
         /// </summary>
         public static void FindConnectedTiles(Tile[,] tileMap, Queue<Vector2> tileQueue, List<Vec2WithDir> newGroup, List<Vector2> newGroupVecs, Func<Tile, bool> groupTest)
         {
@@ -267,10 +265,6 @@ namespace Chaos.TileMapExtensions
                 int row = (int)nextTile.x;
                 int col = (int)nextTile.y;
                 var tileAdjacency = TileSet.CheckAdjacentTiles(row, col, tileMap: tileMap, comparisonFunc: groupTest, cardinalOnly: false);
-                if (tileAdjacency == MapOrdinalDirections.None)
-                {
-                    continue;
-                }
                 var tileWithDir = new Vec2WithDir(row, col, tileAdjacency);
                 newGroup.Add(tileWithDir);
                 newGroupVecs.Add(nextTile);
