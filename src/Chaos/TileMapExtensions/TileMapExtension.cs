@@ -145,11 +145,11 @@ namespace Chaos.TileMapExtensions
             {
                 for (int x = 0; x < cols; ++x)
                 {
-                    // Only Floor and Pit tiles set the bounds. With trimNullOnly set to true, no
-                    // tile ever sets them.
-                    if (tileGrid[y, x] != null && !trimNullOnly)
+                    // Only Floor and Pit tiles set the bounds. With trimNullOnly set to true, any
+                    // non-null tile sets them.
+                    if (tileGrid[y, x] != null)
                     {
-                        if (tileGrid[y, x].terrain == Tile.TerrainType.Floor
+                        if (trimNullOnly || tileGrid[y, x].terrain == Tile.TerrainType.Floor
                             || tileGrid[y, x].terrain == Tile.TerrainType.Pit)
                         {
                             if (x < minX) minX = x;
@@ -176,10 +176,9 @@ namespace Chaos.TileMapExtensions
             {
                 minY = tileGrid.GetLength(0);
             }
-            // The result is sized from the highest row and column, not from the span between the
-            // lowest and highest, so it has maxY+1 rows and maxX+1 columns. The copy fills it
-            // starting at [0,0].
-            var trimmed = new Tile[maxY + 1, maxX + 1];
+            // The result is sized from the span between the lowest and highest row and column.
+            // The copy fills it starting at [0,0].
+            var trimmed = new Tile[Math.Max(0, maxY - minY + 1), Math.Max(0, maxX - minX + 1)];
 
             int trimRow = 0;
             for (int g_row = minY; g_row <= maxY; g_row++)
@@ -518,9 +517,9 @@ namespace Chaos.TileMapExtensions
             foreach (var obstacle in tagged)
             {
                 var x = Mathf.FloorToInt(obstacle.transform.position.x - parentOffset.x);
-                // The parent's y is subtracted after the negation, not negated itself. For
+                // The y offset from the parent is negated as a whole. For
                 // example, an obstacle at y=-3.5 with parent y=0 lands on row 3.
-                var y = Mathf.FloorToInt(-obstacle.transform.position.y - parentOffset.y);
+                var y = Mathf.FloorToInt(-obstacle.transform.position.y + parentOffset.y);
 
                 if (x < 0 || x >= columnCount || y < 0 || y >= rowCount)
                 {
