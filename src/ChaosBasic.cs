@@ -67,8 +67,8 @@ public class ChaosBasic : Projectile
 
             if (shrinkCompleted)
             {
-                // A bolt that may fire on does so only when its shrunken circle overlaps an upper
-                // wall; otherwise it resets.
+                // A bolt that may fire on does so only when its shrunken circle is clear of upper
+                // walls; otherwise it resets.
                 if (resetOnShrink || !Globals.CheckCircle(transform.position, shrinkAtkRadius, ChaosCollisions.layerUpperWall))
                 {
                     ResetProjectile();
