@@ -32,6 +32,8 @@ public class ChaosLunge : Projectile
     {
         base.Start();
 
+        moveCompleted = false;
+        shrinkCompleted = false;
         moveStopwatch.IsRunning = true;
         currentPosition = transform.position;
 
