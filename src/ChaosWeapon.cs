@@ -258,6 +258,12 @@ public class ChaosWeapon : Projectile
                 newBurst = IceBurst.CreateBurst(
                     skillVec, skillCat, skillID, 1);
                 SoundManager.PlayWithDistAndSPR("IceExplode", skillVec);
+                if (iceEffect != null)
+                {
+                    iceEffect.followTransform = null;
+                    iceEffect.reqFollowTrans = false;
+                    iceEffect.Stop();
+                }
                 break;
             //chaos
             default:
