@@ -40,7 +40,7 @@ public class Coffin : Enemy {
 		airborneStat.Modify(isJumpingMod,isJumping);
 	}
 	public void Land(){
-		// Returns early, with no shake or crater, unless a pit layer collider is found within 0.25
+		// Returns early, with no shake or crater, if a pit layer collider is found within 0.25
 		// of the landing spot.
 		if(!Globals.CheckCircle(transform.position,0.25f, ChaosCollisions.layerPit)) return;
 		CameraController.ShakeCamera();
