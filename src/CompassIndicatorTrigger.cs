@@ -91,8 +91,8 @@ public class CompassIndicatorTrigger : MonoBehaviour
     {
         iconOverride = newIcon;
         iconRenderer.sprite = newIcon == null ? minimapIcons[minimapIconDict[indicatorType]].minimapSprite : newIcon;
-        // This only picks the sprite and keeps the icon hidden until Activate.
-        iconRenderer.enabled = false;
+        // This only picks the sprite; the icon stays hidden until Activate, or shown if already revealed.
+        iconRenderer.enabled = revealed;
     }
 
     public void Activate(bool revealedByStageMapVal = false)
