@@ -303,8 +303,8 @@ public class Contestant : Enemy {
                 parent.requestPathStopwatchID = -1;
 
                 //avoid dangerous projectiles
-                Physics2D.OverlapCircleNonAlloc(parent.transform.position, parent.alertRadius * 0.5f, projectileCheck);
-                for (int i = 0; i < projectileCheck.Length; i++) {
+                int projectileCount = Physics2D.OverlapCircleNonAlloc(parent.transform.position, parent.alertRadius * 0.5f, projectileCheck);
+                for (int i = 0; i < projectileCount; i++) {
                     // Only colliders whose parent carries a Projectile are considered; the buffer
                     // holds at most 10 results.
                     if (projectileCheck[i] != null && projectileCheck[i].transform.parent != null) {
@@ -776,7 +776,6 @@ public class Contestant : Enemy {
 
         public override void OnEnter() {
             base.OnEnter();
-            parent.TrackFollowTransform();
         }
 
         public override void Update() { 
