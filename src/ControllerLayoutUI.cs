@@ -94,8 +94,8 @@ public class ControllerLayoutUI : MonoBehaviour {
     }
 
     /// <summary>
-    /// Enabling shows the selected pad and hides the others; disabling inverts each call, so the
-    /// unselected pads become active while the overlay image is hidden.
+    /// Enabling shows the selected pad and hides the others; disabling hides every pad along
+    /// with the overlay image.
     /// </summary>
     public void Toggle(bool enable = true) {
         //Toggles this UI element between active and inactive
@@ -103,18 +103,18 @@ public class ControllerLayoutUI : MonoBehaviour {
         switch (controllerPlatform) {
             case ControllerPlatform.PS4:
                 ps4Trans.gameObject.SetActive(enable);
-                xboxTrans.gameObject.SetActive(!enable);
-                switchTrans.gameObject.SetActive(!enable);
+                xboxTrans.gameObject.SetActive(false);
+                switchTrans.gameObject.SetActive(false);
                 break;
             case ControllerPlatform.Xbox:
-                ps4Trans.gameObject.SetActive(!enable);
+                ps4Trans.gameObject.SetActive(false);
                 xboxTrans.gameObject.SetActive(enable);
-                switchTrans.gameObject.SetActive(!enable);
+                switchTrans.gameObject.SetActive(false);
                 break;
             // Any platform other than PS4 and Xbox shows the Switch layout.
             default:
-                ps4Trans.gameObject.SetActive(!enable);
-                xboxTrans.gameObject.SetActive(!enable);
+                ps4Trans.gameObject.SetActive(false);
+                xboxTrans.gameObject.SetActive(false);
                 switchTrans.gameObject.SetActive(enable);
                 break;
         }
