@@ -55,6 +55,8 @@ public class DamageOnStageLoad : Item {
 			OnLevelLoaded();
 		}
 		else {
+			buffActivated = false;
+			dmgStopwatch.IsRunning = false;
 			SetModStatus(false, false);
 			RemoveFromItemBar();
 		}
@@ -103,6 +105,11 @@ public class DamageOnStageLoad : Item {
 		
 		while (dmgStopwatch.IsRunning) {
 			yield return null;
+		}
+		
+		// A removed relic has already taken both mods off, and its owner links are cleared.
+		if (parentPlayer == null) {
+			yield break;
 		}
 		
 		// The penalty is applied only if the floor still allows the buff; a boss or hub load in
