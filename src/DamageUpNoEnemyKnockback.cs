@@ -46,21 +46,21 @@ public class DamageUpNoEnemyKnockback : Item {
 
 		if (givenStatus) {
 			Enemy.enemySpawnEventHandlers += OnEnemySpawn;
-			
-			// Enemies already alive receive the mod here; later ones get it through OnEnemySpawn.
-			foreach (GameObject enemyObject in GameController.enemies) {
-				if (enemyObject == null) {
-					continue;
-				}
-				
-				curEnemy = enemyObject.GetComponent<Enemy>();
-				
-				if (curEnemy == null || curEnemy.health == null) {
-					continue;
-				}
-				
-				curEnemy.health.ignoreKnockbackVarStat.AddMod(kbMod);
+		}
+		
+		// Enemies already alive receive or lose the mod here; later ones get it through OnEnemySpawn.
+		foreach (GameObject enemyObject in GameController.enemies) {
+			if (enemyObject == null) {
+				continue;
 			}
+			
+			curEnemy = enemyObject.GetComponent<Enemy>();
+			
+			if (curEnemy == null || curEnemy.health == null) {
+				continue;
+			}
+			
+			curEnemy.health.ignoreKnockbackVarStat.Modify(kbMod, givenStatus);
 		}
 	}
 	
