@@ -22,7 +22,8 @@ public static class DebugDotCreator
 	{
 		SpriteRenderer sr = GameObject.Instantiate<GameObject> (debugDot, new Vector2(worldPosition.x, worldPosition.y), Quaternion.identity).GetComponent<SpriteRenderer>();
 		// All dots share one container, created lazily on first use.
-		sr.gameObject.transform.SetParent(debugDotContainer ?? (debugDotContainer = new GameObject("DebugDotContainer").transform));
+		if (debugDotContainer == null) debugDotContainer = new GameObject("DebugDotContainer").transform;
+		sr.gameObject.transform.SetParent(debugDotContainer);
 		sr.color = color;
 		return sr.gameObject;
 	}
