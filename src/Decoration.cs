@@ -452,10 +452,10 @@ public class Decoration
         // starts as (5, -2) before the room or parent offset is added.
         Vector2 curPos = new Vector2(col, -row);
 
-        // The room's world origin is used only when both room and parent are given; with only a
-        // parent, the parent's position is used instead. Reaching this point means at least one of
-        // the two is non-null.
-        if (room != null && parentTrans != null) 
+        // The room's world origin is used whenever a room is given; with only a parent, the
+        // parent's position is used instead. Reaching this point means at least one of the two is
+        // non-null.
+        if (room != null) 
             curPos += room.GetWorldOrigin(tileGrid);
         else
             curPos += new Vector2(parentTrans.transform.position.x, parentTrans.transform.position.y);
