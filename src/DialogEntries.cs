@@ -21,11 +21,13 @@ public class DialogEntry
   public DialogEntry(int startingIndex = 0)
   {
     // The starting index is used only when it is in range; otherwise the cursor becomes -1, which
-    // GetMessage treats as finished. It reads messages, so messages must already be set when this
-    // runs.
+    // GetMessage treats as finished. When messages is not set yet, the starting index is kept
+    // unchecked.
     currentIndex = 0;
 
-    if (!IsValidIndex(startingIndex, true))
+    if (messages == null)
+      currentIndex = startingIndex;
+    else if (!IsValidIndex(startingIndex, true))
       currentIndex = -1;
   }
 
