@@ -69,18 +69,20 @@ public class DialogMessage
     }
 
     /// <summary>
-    /// Clears the cached speaker so the next access looks it up again; speakerID itself is not
-    /// stored, so the lookup still uses the current leftSpeakerID or rightSpeakerID.
+    /// Stores speakerID as the left or right speaker ID and clears the cached speaker so the next
+    /// access looks it up again.
     /// </summary>
     public void OverwriteSpeaker(string speakerID, bool left = true)
     {
         if(left)
         {
+            this.leftSpeakerID = speakerID;
             this._leftSpeaker = null;
             this.leftSpeakerInitialized = false;
         }
         else
         {
+            this.rightSpeakerID = speakerID;
             this._rightSpeaker = null;
             this.rightSpeakerInitialized = false;
         }
