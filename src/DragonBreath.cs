@@ -232,6 +232,7 @@ public class DragonBreath : MonoBehaviour
         // range with outward knockback.
         reverseKBMod = false;
         attack.ChangeAttackInfoLevel(2);
+        attack.entityCollisionEventHandlers += OnTargetHit;
         attackCol.enabled = true;
     }
 
