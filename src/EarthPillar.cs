@@ -130,8 +130,8 @@ public class EarthPillar : MonoBehaviour
                 var preset = Instantiate(EarthExplosion.Prefab, transform.position, Quaternion.identity).GetComponent<EarthExplosion>();
                 preset.attackBox.SetAttackInfo(attackBox.atkInfo.skillCategory, "EarthExplosion", 1);
                 preset.warmUpTime = 1f;
-                // Parented so it is torn down together with the pillar.
-                preset.transform.SetParent(transform);
+                // Placed beside the pillar so it outlives the pillar's crumble.
+                preset.transform.SetParent(transform.parent);
             }
 
             if (ChaosStopwatch.Check(destroyStopwatchID))
