@@ -111,7 +111,7 @@ public class ElementBoostManager : MonoBehaviour
 
 		isEmpowered = true;
 		empowerStopwatchID = ChaosStopwatch.Begin(empowerDuration);
-		while (ChaosStopwatch.Check(empowerStopwatchID) && queuedElement != ElementType.Neutral)
+		while (!ChaosStopwatch.Check(empowerStopwatchID) && queuedElement != ElementType.Neutral)
 		{
 			yield return null;
 		}
