@@ -55,8 +55,13 @@ public class ElementalStatusEffect : MonoBehaviour
 
     void Start ()
     {
-        // An element missing from the colour table throws KeyNotFoundException here.
-        particleSys.startColor = elementColorDictionary[element];
+        // An element missing from the colour table falls back to the Neutral colour.
+        Color elementColor;
+        if (!elementColorDictionary.TryGetValue(element, out elementColor))
+        {
+            elementColor = elementColorDictionary[ElementType.Neutral];
+        }
+        particleSys.startColor = elementColor;
         particleSys.Emit(burstCount);
         particleSys.Play();
 
