@@ -2114,7 +2114,10 @@ public class Enemy : Entity
         {
             base.OnEnter();
             if (!parent.CanMove)
+            {
                 ExitTransition();
+                return;
+            }
 
             parent.movement.EndMovement();
             parent.movement.dashVector = targetVector;
