@@ -71,7 +71,8 @@ public class EnhanceDash : Item
 
     void OnSkillLose(Player.SkillState givenSkill)
     {
-        SetEmpStatus(givenSkill, false);
+        if (givenSkill == prevDash)
+            SetEmpStatus(givenSkill, false);
     }
 
     void OnSkillAssign(Player.SkillState givenSkill, int givenSlot)
