@@ -11,6 +11,7 @@ public class ExplosiveBarrel : Destructible {
 
     private float explodeDelay = 0.25f;
     private float explodeScale = 2.25f;
+    private bool exploding = false;
 
     public override void Awake() {
         base.Awake();
@@ -26,6 +27,9 @@ public class ExplosiveBarrel : Destructible {
 
     public override void Break() {
 
+        if(exploding) { return; }
+        exploding = true;
+
         if(health != null) {
             ApplyKnockback(health.lastAttack);
             // Clearing lastAttack means base.Break finds no player attack, so only ally contact
@@ -33,8 +37,8 @@ public class ExplosiveBarrel : Destructible {
             health.lastAttack = null; //So loot isn't dropped from explosion.
         }
 
-        // The base Break runs only after the delay, so destroyed stays false and a second contact
-        // in that window can start another explosion.
+        // The base Break runs only after the delay, so destroyed stays false; the exploding flag
+        // keeps a second contact in that window from starting another explosion.
         StartCoroutine(DelayedExplosion());
     }
 
@@ -42,6 +46,7 @@ public class ExplosiveBarrel : Destructible {
         yield return new WaitForSeconds(explodeDelay);
         // A barrel that entered Fall during the delay never explodes or calls base.Break.
         if(fsm.currentStateName == "Fall") {
+            exploding = false;
             yield break;
         }
 
