@@ -1349,7 +1349,7 @@ public class FinalBoss : Boss
         {
             parent.hurtBoxTransform.gameObject.SetActive(givenStatus);
 
-            parent.airborneStat.Modify(airborneStatMod, givenStatus);
+            parent.airborneStat.Modify(airborneStatMod, !givenStatus);
 
             parent.spriteRenderer.enabled = givenStatus;
             parent.shadowSprite.enabled = givenStatus;
