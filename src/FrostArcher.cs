@@ -117,6 +117,7 @@ public class FrostArcher : Archer
             currentIS = projectileList[projectileList.Count - 1] as IceShard;
             if (currentIS == null)
             {
+                projectileList.RemoveAt(projectileList.Count - 1);
                 return;
             }
 
