@@ -23,8 +23,8 @@ public class FrostNovaWithOverdrive : Item {
         if (frostNova == null) { 
             frostNova = Globals.ChaosInst<FrostNova>(FrostNova.Prefab);
         }
-        // Runs even when parentPlayer is null and no handler was subscribed.
-        frostNova.transform.SetParent(parentPlayer.playerObjTrans);
+        // Skipped when parentPlayer is null, as no handler was subscribed.
+        if (parentPlayer != null) { frostNova.transform.SetParent(parentPlayer.playerObjTrans); }
     }
 
     public override void Deactivate() {
