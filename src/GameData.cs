@@ -597,6 +597,7 @@ public class GameData
     {
         foreach (Player player in GameController.activePlayers)
         {
+            if (player == null) continue;
             foreach (Player.SkillState skillState in player.skillsDict.Values)
             {
                 if (skillState == null)
@@ -628,6 +629,7 @@ public class GameData
     {
         foreach (Player player in GameController.activePlayers)
         {
+            if (player == null) continue;
             foreach (KeyValuePair<string, StoredSkillData> pair in skillDataDictionary)
             {
                 if (player.skillsDict.ContainsKey(pair.Key) && player.skillsDict[pair.Key] != null)
