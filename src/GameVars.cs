@@ -106,12 +106,18 @@ public class GameVars
 
     public void SetRunEntry(RunHistoryEntry runHistoryEntry)
     {
+        if (runEntries == null)
+            runEntries = new RunHistoryEntry[3];
+
         // The mode's integer value is the slot index, so only modes 0 to 2 fit the three slots.
         runEntries[(int)runHistoryEntry.gameMode] = runHistoryEntry;
     }
 
     public void ClearRunEntries()
     {
+        if (runEntries == null)
+            runEntries = new RunHistoryEntry[3];
+
         for (int i = 0; i < runEntries.Length; i++)
         {
             runEntries[i] = null;
@@ -123,6 +129,8 @@ public class GameVars
     /// </summary>
     public void SetLoadoutEntry(LoadoutEntry newLoadout, int loadoutIndex = 0, int playerID = 0)
     {
+        GetLoadouts(playerID);
+
         if (playerID == 0)
             p1Loadouts[loadoutIndex] = newLoadout;
         else
