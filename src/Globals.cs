@@ -19,7 +19,7 @@ public static class Globals
     /// </summary>
     public static readonly Color chaosRed = new Color(0.86f, 0.06f, 0.06f);
     public static readonly Color shadowColor = new Color(0, 0, 0, 0.31372f);
-    public static readonly Color32 shadowColor32 = new Color(0, 0, 0, 80f);
+    public static readonly Color32 shadowColor32 = new Color32(0, 0, 0, 80);
     public static readonly Color uiSelectedColor = new Color(1f, 1f, 1f, 0.9f);
     public static readonly Color uiNotSelectedColor = new Color(0.7215f, 0.7529f, 0.7647f, 0.6f);
     public static readonly Color evadeColor = new Color(0.8f, 0.6f, 1f);
@@ -244,7 +244,7 @@ public static class Globals
     /// </summary>
     public static Vector3 VectorFromAngle(float a)
     {
-        return new Vector3(0,0, Mathf.Cos(Mathf.Deg2Rad * a));
+        return new Vector3(0,0, a);
     }
     /// <summary>
     /// Returns a smooth float value based on given argument.
