@@ -225,7 +225,7 @@ public class Headgear : MonoBehaviour
         {
             spriteSet = 0;
         }
-        if (spriteSet < 0 || !spriteVarAvailable[spriteSet])
+        if (spriteSet < 0 || spriteSet >= spriteVarAvailable.Length || !spriteVarAvailable[spriteSet])
         {
             return false;
         }
