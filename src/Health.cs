@@ -285,12 +285,13 @@ public class Health : ComponentBase
         }
         set
         {
+            float previousShield = shieldStat.CurrentValue;
             // Don't allow negative shields
             shieldStat.CurrentValue = Mathf.Max(0, value);
 
-            // Any positive assignment, including a reduction that leaves some shield, plays the
-            // full-shield sound and raises the gain event with the new total.
-            if (value > 0)
+            // Only an assignment that raises the shield plays the full-shield sound and raises
+            // the gain event with the new total.
+            if (value > 0 && value > previousShield)
             {
                 SoundManager.PlayAudio("FullShield");
 
