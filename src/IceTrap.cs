@@ -78,7 +78,7 @@ public class IceTrap : MonoBehaviour
 
     void OnTriggerEnter2D(Collider2D other)
     {
-        if (explodeCompleted)
+        if (explodeCompleted || !armCompleted)
         {
             return;
         }
