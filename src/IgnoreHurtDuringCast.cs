@@ -41,6 +41,10 @@ public class IgnoreHurtDuringCast : Item
             parentPlayer.skillEnterEventHandlers += OnSkillEnterEvent;
             parentPlayer.skillExitEventHandlers += OnSkillExitEvent;
         }
+        else
+        {
+            parentPlayer.health.ToggleIgnoreHurt(hurtMod, false);
+        }
     }
 
     void OnSkillEnterEvent(Player.SkillState givenSkill)
