@@ -96,10 +96,6 @@ public class IncreaseWaveSize : HeadgearItem
                 parentPlayer.StartCoroutine(IncreaseCrit(givenSkill));
             }
         }
-        if (parentPlayer != null && givenSkill != null && givenSkill.isSignature && givenSkill.isUltimate)
-        {
-            parentPlayer.StartCoroutine(IncreaseCrit(givenSkill));
-        }
     }
 
     IEnumerator IncreaseCrit(Player.SkillState givenSkill)
