@@ -92,6 +92,10 @@ public class Inventory
         string result = string.Empty;
         foreach (Player player in GameController.activePlayers)
         {
+            if (player == null)
+            {
+                continue;
+            }
             result = player.inventory.GetNpcTokenItemID();
             if (result != string.Empty)
             {
