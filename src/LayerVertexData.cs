@@ -15,10 +15,12 @@ public class LayerVertexData {
         vertices = null;
         tileSetNames = new HashSet<string>();
         subMeshIndices = new Dictionary<string, List<int>>();
+        subMeshTriangles = new Dictionary<string, List<int>>();
     }
     public void Clear() {
         vertices = null;
         tileSetNames.Clear();
         subMeshIndices.Clear();
+        subMeshTriangles.Clear();
     }
 }
