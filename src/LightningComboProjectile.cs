@@ -32,6 +32,7 @@ public class LightningComboProjectile : Projectile
 	public override void Start ()
 	{
 		base.Start ();
+		maxHitCount = 5;
 		if (isEmpowered)
 		{
 			// Empowered shots gain two extra shadows, so 7 instead of 5.
@@ -116,6 +117,6 @@ public class LightningComboProjectile : Projectile
 		// Shadows sit on a circle of radius 3 around the hurt box; their dash starts staggered by
 		// 0.1 s per index, so with 5 shadows the last waits 0.4 s plus the shadow's own 0.05 s.
 		currentShadow = Globals.ChaosInst<LightningShadow> (LightningShadow.Prefab, null, targetEntity.hurtBoxTransform.position + (Vector3)Globals.GetCirclePositionVector (maxHitCount, curHitCount) * 3f, null);
-		currentShadow.Initialize (false, attackBox.atkInfo.skillCategory, attackBox.atkInfo.skillID, targetEntity.hurtBoxTransform, (Vector2)(targetEntity.hurtBoxTransform.position - (Vector3)Globals.GetCirclePositionVector (maxHitCount, curHitCount)).normalized, 0.1f * curHitCount, false, true);
+		currentShadow.Initialize (false, attackBox.atkInfo.skillCategory, attackBox.atkInfo.skillID, targetEntity.hurtBoxTransform, (Vector2)(-(Vector3)Globals.GetCirclePositionVector (maxHitCount, curHitCount)).normalized, 0.1f * curHitCount, false, true);
     }
 }
