@@ -159,8 +159,11 @@ public class LightningFist : MonoBehaviour
 		attack.collider.enabled = false;
 		spriteRenderer.enabled = false;
 		followTrans = null;
-		// lightPartSys is dereferenced here without the null check used in Activate.
-		lightPartSys.Stop ();
+		// lightPartSys is checked for null here, as in Activate.
+		if (lightPartSys != null)
+		{
+			lightPartSys.Stop ();
+		}
 		ParticleEffect particleEffect = PoolManager.GetPoolItem<ParticleEffect> ("LightningHitEffect");
 		particleEffect.Emit (particleCount: 10, position: transform.position, overrides: ParticleEffectOverrides.RadiusOne, followTransform: null);
 		Vector3 position = transform.position;
