@@ -345,6 +345,7 @@ public class LightningGirl: MonoBehaviour {
             // The takeoff animation holds its first frame until the timer runs out, then jumps to
             // its middle and fires the launch effects once.
             jumpTimer.SetDelay(jumpTime, false, false);
+            jumpInitiated = false;
             parent.anim.Play("Takeoff");
 
             // The aura is detached and placed 1.5 units above the current position, so it stays
