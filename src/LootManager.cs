@@ -1492,7 +1492,7 @@ public static class LootManager
             else
             {
                 // Try to find a locked skill first
-                if (Random.value > lockedSkillDropRate)
+                if (lockedSkillDropRate > Random.value)
                 {
                     dropID = GetSkillID(true, tryForSig);
                 }
