@@ -41,7 +41,7 @@ public class LoseArcanaRelicOnHurtChance : Item
 			return;
 		}
 
-		// Subscribes on every active player, yet losses always fall on the item's owner.
+		// Unsubscribes from every active player, then subscribes only the item's owner, on whom losses fall.
 		foreach (Player player in GameController.activePlayers)
 		{
 			if (player == null)
@@ -51,7 +51,7 @@ public class LoseArcanaRelicOnHurtChance : Item
 
 			player.health.takeDamageActualHandlers -= OnTakeDamage;
 
-			if (givenStatus)
+			if (givenStatus && (player == parentPlayer))
 			{
 				player.health.takeDamageActualHandlers += OnTakeDamage;
 			}
