@@ -80,6 +80,7 @@ public class MeteorStrike : MonoBehaviour
 	public void Explode ()
 	{
 		atkStopwatch.IsRunning = true;
+		atkCompleted = false;
 		attackCol.enabled = true;
 		sprite.sortingLayerName = "Actor";
 		PoolManager.GetPoolItem<FireExplosionEffect>().EmitSingle(100, transform.position);
