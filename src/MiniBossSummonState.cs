@@ -84,6 +84,7 @@ public class MiniBossLaserSummonState : MiniBossSummonState {
         spawnRange = 20f;
 
         healthMod = new NumVarStatMod("1HPOverride", 1f, 10, VarStatModType.Override, true);
+        healthAdded = 1;
         castingAnimName = newAnimStr;
         // The first cast is at 30s, including in the final room.
         StartCooldown(30f);
