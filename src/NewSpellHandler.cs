@@ -108,6 +108,20 @@ public class NewSpellHandler {
         // player's skill element, while the record keeps the element argument; Remove decrements
         // the record's element.
         var skillState = player.skillsDict[skillID];
+        if (this.newSpells.TryGetValue(skillID, out var oldRecord)) {
+            this.elementUnlockCount[skillState.element]--;
+            if (oldRecord.skillType == SpellBookUI.SkillEquipType.Basic || oldRecord.skillType == SpellBookUI.SkillEquipType.Dash) {
+                this.skillTypeUnlockCount[oldRecord.skillType]--;
+            }
+            else {
+                if (oldRecord.baseUnlocked) {
+                    this.skillTypeUnlockCount[SpellBookUI.SkillEquipType.Optional]--;
+                }
+                if (oldRecord.sigUnlocked) {
+                    this.skillTypeUnlockCount[SpellBookUI.SkillEquipType.Signature]--;
+                }
+            }
+        }
         this.elementUnlockCount[skillState.element]++;
         var spellType = SpellBookUI.SkillEquipType.Optional;
         if (skillState.isBasic) {
@@ -132,8 +146,7 @@ public class NewSpellHandler {
             }
         }
 
-        // Re-adding an existing ID overwrites the record without undoing its earlier increments,
-        // so the counters rise again.
+        // Re-adding an existing ID overwrites the record; its earlier increments were undone above.
         this.newSpells[skillID] = new NewSpellRecord(skillID, element, baseUnlocked, sigUnlocked, spellType);
     }
 
