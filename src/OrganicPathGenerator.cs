@@ -132,7 +132,7 @@ public class OrganicPathGenerator
                         // passed the null and terrain checks above, so the other three cells are
                         // read without those guards.
                         Tile curExpanderTile = tileGrid[r + seedR, c + seedC];
-                        if (curExpanderTile.obstacle || curExpanderTile.pitOverrideType != Tile.FloorType.None)
+                        if (curExpanderTile.obstacle || curExpanderTile.pitOverrideType != Tile.FloorType.None || curExpanderTile.path != Tile.FloorType.None)
                         {
                             cantStart = true;
                             break;
