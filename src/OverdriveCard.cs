@@ -40,6 +40,12 @@ public class OverdriveCard : MonoBehaviour
         durationStarted = false;
         fadeAnimPlayed = false;
     }
+    void OnEnable()
+    {
+        durationStarted = false;
+        fadeAnimPlayed = false;
+        durationStopwatchID = -1;
+    }
     void Update()
     {
         // Waits for the current animation to finish before the hold timer and the fade are driven.
