@@ -12,9 +12,9 @@ public class OverdriveDoubler : Item
 		category = Item.Category.Offense;
 
 		doublerMod = new BoolVarStatMod(ID, true, 10);
-		// A multiplicative mod of 0.5 on decay, plus -0.25 on build, for example a multiplier of 1
+		// A multiplicative mod of -0.5 on decay, plus -0.25 on build, for example a multiplier of 1
 		// becomes 0.75.
-		odDecayMod = new NumVarStatMod(ID, 0.5f, 10, VarStatModType.Multiplicative);
+		odDecayMod = new NumVarStatMod(ID, -0.5f, 10, VarStatModType.Multiplicative);
 		odBuildMod = new NumVarStatMod(ID, -0.25f, 10, VarStatModType.Multiplicative);
 	}
 	#endregion
