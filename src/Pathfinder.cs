@@ -657,9 +657,9 @@ public class Pathfinder : MonoBehaviour
 				currentPath.Add(closestNode.coordinate);
 				closestNode = closestNode.previousNode;
 			}
-			currentPath.Add(start);
-			// The returned list is the shared static list, and the next GetPath call clears it.
-			return new PathObject(currentPath, pathDist);
+			currentPath.Insert(0, start);
+			// The returned list is a copy of the shared static list, which the next GetPath call clears.
+			return new PathObject(new List<Vector2>(currentPath), pathDist);
 		}
 		
 		return null;
