@@ -176,9 +176,9 @@ public class PhantomRogue : Entity {
 		movement.EndMovement();
 		atkCircle.entityCollisionEventHandlers -= OnTargetHit;
 		movement.dashSpeedStat.SetInitialBaseValue(27F);
-		// Bounce direction is the dash direction jittered by a random unit-circle offset, e.g.
-		// (1,0)*2 + (0.5,0.5) → about (0.98,0.20).
-		StartDash(((initDashVec * 2F) + Random.insideUnitCircle).normalized, true);
+		// Bounce direction is opposite the dash direction, jittered by a random unit-circle offset, e.g.
+		// (1,0)*-2 + (0.5,0.5) → about (-0.95,0.32).
+		StartDash(((initDashVec * -2F) + Random.insideUnitCircle).normalized, true);
 	}
 
 	private void QueueDestroy() {
