@@ -48,7 +48,7 @@ public class PickupItem : MonoBehaviour {
 																			  // Phase one: the launch arc toward targetVector runs
 																			  // while the moving stopwatch is still running.
 																			  if (!finishedMoving && movement != null && !ChaosStopwatch.Check(movingStopwatchID)) {
-																				// Ending up outside a pit ends the arc early and
+																				// Ending up over a pit ends the arc early and
 																				// disables the floor collider.
 																				if (stopMovementOnFall && !Globals.CheckCircle(transform.position, fallRadius, ChaosCollisions.layerPit)) {
 																				  finishedMoving			= true;
