@@ -553,7 +553,10 @@ public partial class Player : Entity
             parent.hud.castBar.EndCast();
             if (currentSN != null)
             {
-                currentSN.Detonate();
+                if (!isUltimate)
+                {
+                    currentSN.Detonate();
+                }
                 currentSN = null;
             }
             if (isUltimate)
@@ -604,8 +607,7 @@ public partial class Player : Entity
         private ShockNova CreateShockNova(Vector2 givenPosition, bool useCastCircle = true)
         {
             // currentSN always points to the most recently created nova; in the ultimate that is
-            // the last one in ultNovaArray, so it is detonated both by its own reference and
-            // through the array.
+            // the last one in ultNovaArray, so it is detonated only through the array.
             currentSN = ChaosInst<ShockNova>(ShockNova.Prefab, givenPosition);
             currentSN.attack.SetAttackInfo(parent.skillCategory, skillID, 1, isUltimate);
          currentSN.isEmpowered = IsEmpowered;
