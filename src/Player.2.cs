@@ -490,7 +490,7 @@ public partial class Player : Entity
         if (!Globals.IsMuseum)
         {
             for (int i = 0; i < assignedSkills.Length; i++)
-            { AssignSkillSlot(i, playerData.skills[i], playerData.signatureSkillIndex == i, true); }
+            { AssignSkillSlot(i, playerData.skills[i] ?? string.Empty, playerData.signatureSkillIndex == i, true); }
         }
 
         if (lowerHUD != null) { if (lowerHUD.cooldownUI != null) { lowerHUD.cooldownUI.RefreshEntries(); } }
