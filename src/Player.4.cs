@@ -139,9 +139,9 @@ public partial class Player : Entity {
 				}
 			}
 
-			// For diagonals closestDirDist is the weighted value, not the step count, so the
-			// offset here is b*1.414 and not b. closestDirDist2 holds the raw steps but is not
-			// used below.
+			// For diagonals closestDirDist is the weighted value, not the step count, so it is
+			// replaced by the raw steps in closestDirDist2 and the offset here is b.
+			closestDirDist = closestDirDist2;
 			float moveTowardsRow = 0, moveTowardsCol = 0;
 			switch (closestDir) {
 				case 0:
@@ -280,11 +280,13 @@ public partial class Player : Entity {
 			AssignSkillSlot(sigSlotNo, randSigSkillID, true, true);
 
 			randOptSkillID = randSkillsDict[SpellBookUI.SkillEquipType.Optional].GetRandomValue();
-			// This loops until the picks differ, so it never ends if the only optional skill is
-			// also the signature pick.
-			while (randOptSkillID == randSigSkillID) {
+			// This loops until the picks differ. If the only optional skill is also the signature
+			// pick, the optional slot is left empty.
+			while (randOptSkillID == randSigSkillID &&
+			       randSkillsDict[SpellBookUI.SkillEquipType.Optional].Any(id => id != randSigSkillID)) {
 				randOptSkillID = randSkillsDict[SpellBookUI.SkillEquipType.Optional].GetRandomValue();
 			}
+			if (randOptSkillID == randSigSkillID) randOptSkillID = String.Empty;
 
 			AssignSkillSlot(optSlotNo, randOptSkillID);
 			lowerHUD.cooldownUI.RefreshEntries();
