@@ -33,6 +33,7 @@ public partial class Player : Entity
 			SoundManager.PlayWithDistAndSPR("ChaosWarble", spawnPosition, 1.1f);
 			SoundManager.PlayWithDistAndSPR("QuickSwing", spawnPosition);
 			CameraController.ShakeCamera(0.2f);
+			System.Array.Clear(swordArr, 0, swordArr.Length);
 			for (int a = -spawnCount; a <= spawnCount; a++)
 			{
 				swordArr[a + spawnCount] = CreateChaosSword(spawnPosition, Globals.GetRotatedCircleVector(32, a, inputVector));
