@@ -122,7 +122,8 @@ public partial class Player
         {
             if (!finishedDashing)
             {
-                currentAttack.rigidbody2D.MovePosition(parent.attackOriginTrans.position);
+                if (currentAttack != null)
+                    currentAttack.rigidbody2D.MovePosition(parent.attackOriginTrans.position);
                 
                 if (!parent.movement.DashToTarget())
                     return;
