@@ -91,9 +91,9 @@ public partial class Player : Entity {
             get { return parent.ChargeAnimStr; }
         }
         public virtual Vector2 HoldPosition {
-            // Subtracts the facing vector times holdRange, e.g. facing right with range 1 places
-            // the projectile one unit to the left of the attack origin.
-            get { return (Vector2)parent.attackOriginTrans.position - Entity.GetFacingDirectionVector (parent.facingDirection) * holdRange; }
+            // Adds the facing vector times holdRange, e.g. facing right with range 1 places
+            // the projectile one unit to the right of the attack origin.
+            get { return (Vector2)parent.attackOriginTrans.position + Entity.GetFacingDirectionVector (parent.facingDirection) * holdRange; }
         }
 
         public override void OnEnter() {
@@ -173,8 +173,8 @@ public partial class Player : Entity {
         public ProjectileChargeAttackState(string newName, FSM newFSM, Player newPlayer) : base(newName, newFSM, newPlayer) { }
 
         public override void OnEnter() {
-            base.OnEnter();
             calcChargeTime = (lowerChargeTimeOnEmpower && IsEmpowered) ? chargeTime * 0.5f : chargeTime;
+            base.OnEnter();
             // No steps exist when maxCharge is not above minCharge, so no cast bar and no charge
             // stopwatch ticks are needed.
             fullyCharged = (maxCharge - minCharge) <= 0;
