@@ -88,7 +88,7 @@ public partial class Player : Entity
 
             // Speed eases from slideSpeed toward half of it. With slideSpeed 5 that runs from 5
             // down to 2.5.
-            slideMoveSpeedMod.modValue = UnityEngine.Mathf.Lerp(slideSpeed * 0.5f, slideSpeed, slideStopwatch.TimePercentage);
+            slideMoveSpeedMod.modValue = UnityEngine.Mathf.Lerp(slideSpeed, slideSpeed * 0.5f, slideStopwatch.TimePercentage);
             // The same mod instance is re-added every frame after modValue changes.
             parent.movement.moveSpeedStat.AddMod(slideMoveSpeedMod);
             parent.movement.MoveToMoveVector();
