@@ -8,10 +8,10 @@ public class PreventEnemySkills : Item
     protected BoolVarStatMod preventSkillMod = new BoolVarStatMod("PreventSkillItem", true,
         10);
     /// <summary>
-    /// Shared by all subclasses, so while any prevent item is in effect another will not add its
+    /// Kept per item, so while this item is in effect it will not add its
     /// mod again.
     /// </summary>
-    static BoolVarStat inEffect = new BoolVarStat(false);
+    BoolVarStat inEffect = new BoolVarStat(false);
 
     public PreventEnemySkills()
 	{
@@ -53,7 +53,7 @@ public class PreventEnemySkills : Item
 
         if (givenStatus)
         {
-            // Skipped when the shared flag is already on, for example when re-run on a level load.
+            // Skipped when this item's flag is already on, for example when re-run on a level load.
             if (!inEffect.CurrentValue)
             {
                 inEffect.AddMod(preventSkillMod);
