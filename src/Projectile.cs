@@ -97,6 +97,7 @@ public class Projectile : MonoBehaviour
     protected int calcDamageDiff;
     protected StatData projectileStatData;
     protected int startAttackBoxDamageOverride = -1;
+    private bool started = false;
     public float projectileCollisionModifier = 1f;
 
     public delegate void ProjectileShootEvent(Projectile projectile);
@@ -180,6 +181,7 @@ public class Projectile : MonoBehaviour
         // Keeps the prefab's damage override so clash and boomerang resets can restore it later.
         startAttackBoxDamageOverride = attackBox.damageOverride;
         UpdateCalculatedDamage(true);
+        started = true;
 
         // Degrees per second around Z, e.g. 1.5 rotations per second gives 540.
         rotationVector = new Vector3(0f, 0f, rotationsPerSecond * 360f);
@@ -207,6 +209,11 @@ public class Projectile : MonoBehaviour
     private void OnEnable()
     {
         targetGroup = GameController.enemies;
+        shootAnnounced = false;
+        collidedProjectiles.Clear();
+        TargetsHitList.Clear();
+        if (started)
+            UpdateCalculatedDamage(true);
         InitTimers();
     }
 
@@ -454,8 +461,10 @@ public class Projectile : MonoBehaviour
             // reset.
             if (boomerang)
                 ChaosStopwatch.Stop(flyStopwatchID);
-            else
+            else {
+                HandleCollision(other);
                 ResetProjectile();
+            }
         }
 
         if (globalProjectileWallCollisionEvents != null) {
@@ -465,7 +474,8 @@ public class Projectile : MonoBehaviour
             wallCollisionEvents.Invoke(this);
         }
 
-        HandleCollision(other);
+        if (!goThroughWalls && boomerang)
+            HandleCollision(other);
     }
 
     public virtual void HandleCollision(Collider2D other)
