@@ -313,11 +313,13 @@ public class ProjectileHazard : MonoBehaviour {
 		chargeUpStopwatchID = ChaosStopwatch.Begin(attackChargeUpTime);
 		
 		// Show the target line while charging up
-        while (showTargetLineOnChargeUp && !ChaosStopwatch.Check(chargeUpStopwatchID)) {
+        while (!ChaosStopwatch.Check(chargeUpStopwatchID)) {
             if (targetTrans == null) {
                 yield break;
             }
-			targetLine.enabled = true;			
+			if (showTargetLineOnChargeUp) {
+				targetLine.enabled = true;
+			}
 			yield return null;
 		}
 
