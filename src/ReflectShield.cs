@@ -124,13 +124,19 @@ public class ReflectShield : MonoBehaviour
         }
         else if (!spawnAnimPlayed)
         {
-            // The collider is enabled only once the current animation finishes, so the shield
+            // The collider is enabled only once the spawn animation finishes, so the shield
             // reflects nothing while forming.
             if (anim.AnimPlayed())
             {
-                spawnAnimPlayed = true;
-                reflectCol.enabled = true;
-                anim.Play("Spawn", -1, 0f);
+                if (anim.GetCurrentAnimatorStateInfo(0).IsName("Spawn"))
+                {
+                    spawnAnimPlayed = true;
+                    reflectCol.enabled = true;
+                }
+                else
+                {
+                    anim.Play("Spawn", -1, 0f);
+                }
             }
         }
         else if (parentEntity == null || parentEntity.fsm.currentStateName.Contains("Dead") || (useDuration && !durationStopwatch.IsRunning) || (useReflectCount && availableReflectCount <= 0))
