@@ -52,12 +52,16 @@ public class RelicWell : MonoBehaviour {
 		if ( itemsInRange.Count == 0 )
 			return;
 
-		// Items destroyed elsewhere are dropped first so the loop never indexes a missing item.
+		// Items destroyed elsewhere are skipped in the loop and removed after it.
 		itemsInRange.RemoveNullValues();
 
 		// Go through each item in the range of the well and check their stopwatches
 		for ( int i=0; i<itemsInRange.Count; i++ ) {
 			RelicInRange nextRelicInRange = itemsInRange[i];
+			if ( nextRelicInRange.item == null ) {
+				itemsToRemove.Add( nextRelicInRange );
+				continue;
+			}
 			// Add some time to see if the item is still in the area, otherwise don't start the attraction
 			if ( relicRangeDuration[nextRelicInRange] < attractDelay ) {
 				relicRangeDuration[nextRelicInRange] += Time.deltaTime;
