@@ -31,6 +31,7 @@ public class ResurrectArcanaLoss : ResurrectItem
     public override void HandleReset()
     {
         RemoveSkillsAndReset(false);
+        base.HandleReset();
     }
 
     private bool RemoveSkillsAndReset(bool dryRun = false)
