@@ -237,6 +237,10 @@ public class RockDebrisEmitter : ParticleEffect
         {
             overrides = new ParticleSystemOverride();
         }
+        else if (ParticleEffectOverrides.IsStaticOverride(overrides))
+        {
+            overrides = new ParticleSystemOverride(overrides);
+        }
 
         SetRockDebrisType(debrisType, overrides);
 
@@ -248,6 +252,10 @@ public class RockDebrisEmitter : ParticleEffect
         if (overrides == null)
         {
             overrides = new ParticleSystemOverride();
+        }
+        else if (ParticleEffectOverrides.IsStaticOverride(overrides))
+        {
+            overrides = new ParticleSystemOverride(overrides);
         }
 
         SetRockDebrisType(debrisType, overrides);
@@ -271,7 +279,8 @@ public class RockDebrisEmitter : ParticleEffect
     /// </summary>
     public void SetRockDebrisType(RockDebrisType debrisType, ParticleSystemOverride overrides)
     {
-        // The copy is local; the caller's reference still points at the unmodified static preset.
+        // PlaySingle and EmitSingle already pass a copy of a static preset; this copy only keeps a
+        // direct call from writing into the preset.
         if (ParticleEffectOverrides.IsStaticOverride(overrides))
             overrides = new ParticleSystemOverride(overrides);
         overrides.startColor = (Color32)Color.white;

@@ -141,12 +141,14 @@ public class RockMedDebrisEmitter : ParticleEffect {
 	public void PlaySingle(RockDebrisType debrisType, float? emissionRate = null, Vector3? position = null, ParticleSystemOverride overrides = null, float? playTime = null, Transform followTransform = null, Vector3? localEulerAngles = null, float delayTime = 0f, bool loop = true){
 		// A fresh override is made here because SetRockDebrisType writes startColor into it.
 		if (overrides == null) overrides = new ParticleSystemOverride();
+		else if (ParticleEffectOverrides.IsStaticOverride(overrides)) overrides = new ParticleSystemOverride(overrides);
 		SetRockDebrisType(debrisType, overrides);
 		base.Play(emissionRate, position, overrides, playTime, followTransform, localEulerAngles);
 	}
 
 	public void EmitSingle(RockDebrisType debrisType, int? particleCount = null, Vector3? position = null, ParticleSystemOverride overrides = null, Vector3? localEulerAngles = null, float delayTime = 0f, float? sortYOffset = null){
 		if (overrides == null) overrides = new ParticleSystemOverride();
+		else if (ParticleEffectOverrides.IsStaticOverride(overrides)) overrides = new ParticleSystemOverride(overrides);
 		SetRockDebrisType(debrisType, overrides);
 		base.Emit (particleCount, position, overrides, localEulerAngles, delayTime, sortYOffset);
 	}
@@ -162,8 +164,8 @@ public class RockMedDebrisEmitter : ParticleEffect {
 	}
 
 	public void SetRockDebrisType(RockDebrisType debrisType, ParticleSystemOverride overrides){
-		// This copy is local only, so with a static override the caller's object stays unchanged
-		// and the white or grey color set below never reaches the Play or Emit that follows.
+		// PlaySingle and EmitSingle already pass a copy of a static override, so the color set below
+		// reaches their Play or Emit; this copy only keeps a direct call from writing into the preset.
 		if(ParticleEffectOverrides.IsStaticOverride(overrides)) overrides = new ParticleSystemOverride(overrides);
 		// White is the default so a color left over from a Dark call does not carry into Light or
 		// Default.
