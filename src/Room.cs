@@ -566,15 +566,15 @@ public class Room : MonoBehaviour, ISerializationCallbackReceiver
 
     public Vector2 GetWorldOrigin(TileGrid tileGrid)
     {
-        // Padding is inferred from the column difference: 4 is room padding (2+2), 24 is level
-        // padding (8+8 plus 8). Other non-zero values are logged and treated as zero.
+        // Padding is inferred from the column difference: 4 is room padding (2+2), 16 is level
+        // padding (8+8). Other non-zero values are logged and treated as zero.
         float widthPadding = tileGrid.ColCount - Width;
         Vector2 originPadding = Vector2.zero;
         if (widthPadding == 4)
         {
             originPadding = new Vector2(2, -4);
         }
-        else if (widthPadding == 24)
+        else if (widthPadding == 16)
         {
             originPadding = new Vector2(levelPadding.y, -levelPadding.x);
         }
