@@ -39,14 +39,16 @@ public class ExitRoomLocatorItem : RoomLocatorItem
 
     public override void SetEventHandlers(bool givenStatus)
     {
-        // The base may skip its own subscription when a group exists. The inventory subscription
-        // below still happens.
+        // The base skips its own load subscription when it creates the group, which is removed
+        // below, so this item subscribes itself as well.
         base.SetEventHandlers(givenStatus);
 
         // parentEntity must be set here, since it is used without a null check.
         parentEntity.inventory.inventoryChangeEventHandler -= OnInventoryChange;
+        GameController.loadingScreen.loadCompleteEventHandlers -= OnLoadComplete;
         if (givenStatus == true)
         {
+            GameController.loadingScreen.loadCompleteEventHandlers += OnLoadComplete;
             parentEntity.inventory.inventoryChangeEventHandler += OnInventoryChange;
             // Keys held inside a group are taken before loose ones. The group itself is dropped
             // and removed.
