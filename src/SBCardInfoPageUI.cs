@@ -277,15 +277,15 @@ public class SBCardInfoPageUI : SBPlayerUI
 
 		// Basic is checked before Dash and Signature, so a skill with several of these flags shows
 		// the first one that matches.
-		if (currentSkill.isBasic)
+		if (currentSkill != null && currentSkill.isBasic)
 		{
 			tmpType = SpellBookUI.SkillEquipType.Basic;
 		}
-		else if (currentSkill.isDash)
+		else if (currentSkill != null && currentSkill.isDash)
 		{
 			tmpType = SpellBookUI.SkillEquipType.Dash;
 		}
-		else if (currentSkill.isSignature)
+		else if (currentSkill != null && currentSkill.isSignature)
 		{
 			tmpType = SpellBookUI.SkillEquipType.Signature;
 		}
