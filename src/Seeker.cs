@@ -327,6 +327,8 @@ public class Seeker : Entity
         /// </summary>
         public override void OnExit()
         {
+            if (usedTargetsList == null)
+                return;
             if (targetInfo != null && targetInfo.gameObject != null)
                 usedTargetsList.Remove(targetInfo.gameObject);
             usedTargetsList.RemoveNullValues();
