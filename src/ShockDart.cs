@@ -36,6 +36,7 @@ public class ShockDart : Projectile
 		}
 		PoolManager.GetPoolItem<ParticleEffect>("LightningHitEffect").Emit(5, base.transform.position, null, null, 0f, null);
 		SoundManager.PlayWithDistAndSPR("LightningBurst", (Vector2)base.transform.position, 1.25f);
+		this.targetHit = false;
 		base.ResetProjectile();
 	}
 
@@ -82,6 +83,10 @@ public class ShockDart : Projectile
 					if (this.targetList != null && this.targetList.Count > 0)
 					{
 						this.nextTargetInfo = Entity.GetTargetInfoFromObject(this.targetList[UnityEngine.Random.Range(0, this.targetList.Count)]);
+					}
+					else
+					{
+						this.nextTargetInfo = null;
 					}
 					this.OnRicochet();
 					ChaosStopwatch.Refresh(this.flyStopwatchID, this.flyTime);
