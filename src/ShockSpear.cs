@@ -40,6 +40,8 @@ public class ShockSpear : Projectile
 		PoolManager.GetPoolItem<ParticleEffect>("LightningHitEffect").Emit(20, transform.position, null, null, 0f, null);
 		SoundManager.PlayAudioWithDistance("IonSpike", (Vector2)transform.position);
 		this.attackBox.entityCollisionEventHandlers -= this.HandleEntityCollision;
+		targetHit = false;
+		ricochetCalled = false;
 		base.ResetProjectile();
 	}
 
