@@ -58,6 +58,7 @@ public class ShockTouchObject : MeleeAttackObject
                 
                 // Burst level is 2 when empowered, otherwise 1.
                 attack.SetAttackInfo(attack.atkInfo.skillCategory, burstSkillID, isEmpowered ? 2 : 1);
+                circCol.enabled = false;
                 boxCol.enabled = true;
 
                 PoolManager.GetPoolItem<ParticleEffect>("LightningHitEffect").Emit(10, attackPos);
