@@ -69,12 +69,12 @@ public class SigEleDamageUp : Item {
 	}
 
 	/// <summary>
-	/// Refreshes the cached signature skill when a different skill is picked up, dropped or
+	/// Refreshes the cached signature skill when any skill is picked up, dropped or
 	/// removed.
 	/// </summary>
 	private void OnSkillChange(Player.SkillState givenSkill)
 	{
 		if(!SetParentAsPlayer()) { return; }
-		if(givenSkill != sigSkill) { sigSkill = parentPlayer.GetSignatureSkill(); }
+		sigSkill = parentPlayer.GetSignatureSkill();
 	}
 }
