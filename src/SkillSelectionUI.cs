@@ -304,11 +304,10 @@ public class SkillSelectionUI : MonoBehaviour
 
 		if (skillsList.Count > skillsPerRow * 2)
 		{
-			// These divisions are integer divisions before the floor and ceil calls, so the result
-			// follows the integer row counts.
+			// The row index uses integer division before the floor call, and the last row maps to
+			// the bottom of the scroll range.
 			float scroll = Mathf.Floor(index / skillsPerRow);
-			scroll /= Mathf.Ceil(skillsList.Count / skillsPerRow);
-			scroll *= Mathf.CeilToInt(skillsList.Count / skillsPerRow) * skillsPerRow;
+			scroll /= Mathf.Ceil(skillsList.Count / (float)skillsPerRow) - 1;
 			scroll = 1f - scroll;
 
 			skillsScrollRect.verticalNormalizedPosition = scroll;
