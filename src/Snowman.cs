@@ -144,7 +144,7 @@ public class Snowman : Entity
 		}
 		else
 		{
-			animSpeedMultiplier = Globals.LerpWithRange(1f, 0.5f, lifeTimePercentage, 2f, 0.66f);
+			animSpeedMultiplier = Globals.LerpWithRange(0f, 0.5f, lifeTimePercentage, 2f, 0.66f);
 		}
 		// Movement is inverse to the multiplier: at 0.66 speed is about 1.14x default, at 2 it is
 		// 0.375x.
