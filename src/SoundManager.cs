@@ -1314,7 +1314,10 @@ public partial class SoundManager : MonoBehaviour
     private void OnDestroy()
     {
         SceneManager.sceneLoaded -= this.AutoPlayBGM;
-        SceneManager.sceneLoaded -= ResetAllAudioSources;
+        if (instance == this)
+        {
+            SceneManager.sceneLoaded -= ResetAllAudioSources;
+        }
     }
 
     #region UI Audio Overrides
