@@ -976,7 +976,7 @@ public class SpellBookUI : MonoBehaviour
 					= IconManager.GetSkillIcon(skillUnlocked ? skillState.skillID
 					: IconManager.unavailableSkillName);
 
-				if (overdriveMode)
+				if (!overdriveMode)
 				{
 					sbRef.spellPage.newCardMarkerArray[i].enabled
 						= Player.NewSpellManager.HasRecord(skillState.skillID)
@@ -1492,6 +1492,12 @@ public class SpellBookUI : MonoBehaviour
 						targetIndex = givenIndex + givenColCount - 1;
 						currentOverdriveIndex = targetIndex;
 						currentSpellPageIndex = 0;
+						SetCursorPosition(sbRef.spellPage.cardArray[currentOverdriveIndex].transform);
+						currentSkill = currentOverdriveIndex < eleOverdriveDict[currentElement].Count
+							? eleOverdriveDict[currentElement][currentOverdriveIndex] : null;
+						// Returning ignoreNavIndexVal keeps the spell-mode caller from overwriting
+						// the selection made here.
+						targetIndex = ignoreNavIndexVal;
 					}
 				}
 			}
