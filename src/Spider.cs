@@ -100,9 +100,8 @@ public class Spider : Enemy
         this.movement.EndMovement();
         this.spiderLight.intensity = 3f;
         
-        // A falling spider is still sent to Pause here; the wait below then exits because the
-        // state name no longer has "Fall".
-        if (!this.fsm.currentStateName.Contains("Dead"))
+        // A dead or falling spider is not sent to Pause, so the wait below exits at once.
+        if (!this.fsm.currentStateName.Contains("Dead") && !this.fsm.currentStateName.Contains("Fall"))
             this.fsm.ChangeState("Pause");
 
         this.pauseStopwatchID = ChaosStopwatch.Begin(this.explosionPauseTime, false, 0, 0, 0);
