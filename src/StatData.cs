@@ -67,9 +67,9 @@ public class StatData
 
 	public bool HasOverrideMod(string fieldName)
 	{
-		if( numVarStatDict.ContainsKey( fieldName ) )
+		if( numVarStatDict.ContainsKey( fieldName ) && numVarStatDict[ fieldName ].HasOverrideMod )
 		{
-			return numVarStatDict[ fieldName ].HasOverrideMod;
+			return true;
 		}
 
 		if( boolVarStatDict.ContainsKey( fieldName ) )
