@@ -444,7 +444,7 @@ public class StoreItem : MonoBehaviour
 
         if (infoBoxObj != null)
             infoBoxObj.SetActive(status);
-        else
+        else if (itemText != null)
             itemText.enabled = status;
     }
 
