@@ -48,7 +48,7 @@ public class SuperCoffin : MiniBoss {
         }
         fsm.AddState(new MiniBossReadyState("Ready", fsm, this) { animName = "Ready" });
         fsm.AddState(new MiniBossHurtState("Hurt", fsm, this));
-        fsm.AddState(new MiniBossDeadState("Dead", fsm, this));
+        fsm.AddState(new SuperCoffinDeadState("Dead", fsm, this));
         fsm.ChangeState(fsm.defaultStateName);
     }
 
