@@ -299,6 +299,7 @@ public class SuperLancer : MiniBoss {
 		bool attackCompleted;
 		ChaosQuickStopwatch initialAttackTimer;
 		bool initialAttackStarted;
+		bool initialThrustPlayed;
 		public SuperLancer parent;
 
 		public SuperLancerHundredLanceState(string newName, FSM newFSM, SuperLancer newEnt, int newReq, int newPriority, float newMin,
@@ -328,6 +329,7 @@ public class SuperLancer : MiniBoss {
 			stabComplete = false;
 			attackCompleted = false;
 			initialAttackStarted = false;
+			initialThrustPlayed = false;
 			hurtStateAllowed = false;
 			// A small step back of 0.15 units before the burst; the forward step of 4 units comes
 			// when the first stab lands.
@@ -339,7 +341,8 @@ public class SuperLancer : MiniBoss {
 			if(!stabComplete) {
 				// The first stab starts a one-shot timer of windupTime, so the thrust animation
 				// and step forward line up with the first stab's delayed hit.
-				if(initialAttackStarted && !initialAttackTimer.IsRunning) {
+				if(initialAttackStarted && !initialThrustPlayed && !initialAttackTimer.IsRunning) {
+					initialThrustPlayed = true;
 					parent.anim.PlayDirectional("Attack" + parent.facingDirection, -1, 1f);
 					CameraController.ShakeCamera(0.3f, false);
 					parent.movement.MoveToTarget((Vector2)parent.transform.position + (targetVector * 4));
