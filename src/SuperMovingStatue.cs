@@ -113,6 +113,7 @@ public class SuperMovingStatue : MovingStatue
 		public override void OnExit()
 		{
 			base.OnExit();
+			parent.groundSlamAttackBox.collider.enabled = false;
 
 			// Reset Circle
 			if (castingCircle != null)
