@@ -495,8 +495,9 @@ public class SurvivalRoom : MonoBehaviour
                 SoundManager.PlayAudio("Rumble");
             }
 
-            // The list is created only when a hazard room is triggered. A room without one reaches
-            // this loop with a null list.
+            // The list is created only when a hazard room is triggered. A room without one has a
+            // null list here, so the loop is skipped.
+            if (hazardRoomList != null)
             foreach(HazardRoom hRoom in hazardRoomList)
             {
                 if (hRoom != null)
