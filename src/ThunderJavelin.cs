@@ -187,7 +187,7 @@ public class ThunderJavelin : ThrownItem
 		
 		SoundManager.PlayWithDistAndSPR("IonSpike", currentPosition);
 		
-		// Only continues to the lingering field when the landing circle overlaps the pit layer;
+		// Only continues to the lingering field when the landing circle does not overlap the pit layer;
 		// otherwise it is destroyed on the next fixed update.
 		if (!Globals.CheckCircle(currentPosition, 0.25f, ChaosCollisions.layerPit))
 		{
