@@ -121,9 +121,8 @@ public class TileGrid : Grid<Tile>, ISerializationCallbackReceiver {
             adjacentTiles = 0;
             // Looks up to wallHeight + 1 rows above a floor or pit tile; any floor or pit there
             // means the tile is not at the top edge.
-            for(int checkrow = 1; checkrow < WallGenerator.wallHeight + 2; checkrow++) {
-              // For rows between wallHeight and wallHeight + 1, the deepest lookup reaches row -1
-              // and goes outside the grid.
+            for(int checkrow = 1; checkrow < WallGenerator.wallHeight + 2 && row - checkrow >= 0; checkrow++) {
+              // For rows between wallHeight and wallHeight + 1, the lookup stops at row 0.
               checkTile = this[row - checkrow, col];
               if (checkTile != null) {
                 if (checkTile.terrain == Tile.TerrainType.Floor || checkTile.terrain == Tile.TerrainType.Pit) {
@@ -143,7 +142,7 @@ public class TileGrid : Grid<Tile>, ISerializationCallbackReceiver {
 
             }
             else if (adjacentTiles > 0) {
-              for(int padding = 1; padding < WallGenerator.wallHeight + 2; padding++) {
+              for(int padding = 1; padding < WallGenerator.wallHeight + 2 && row - padding >= 0; padding++) {
                   if (this[row-padding, col] == null) { this[row-padding, col] = new Tile(Tile.TerrainType.Floor); }
                   else { this[row-padding, col].terrain = Tile.TerrainType.Floor; }
                   
