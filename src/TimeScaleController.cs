@@ -110,7 +110,7 @@ public class TimeScaleController : MonoBehaviour
         delayInProgress = false;
         CurrentTimeScale = originalTimeScale;
     }
-    public static void StopTimeScaleDelay(){ realTimeDelay = 0; CurrentTimeScale = originalTimeScale; delayInProgress = false; }
+    public static void StopTimeScaleDelay(){ if (instance != null) { instance.StopAllCoroutines(); } realTimeDelay = 0; CurrentTimeScale = originalTimeScale; delayInProgress = false; }
 
     //PUBLIC VERSIONS
     public static void SetTimeScaleDelayOverRealTime(float realTime, float timeScale = .01f, bool useEaseOut = true, bool ignoreAllPrevDelays = false)
