@@ -154,6 +154,7 @@ public partial class Player
                         parent.anim.PlayDirectional(
                             parent.PBAoEAnimStr, -1, 0.2f);
                         parent.movement.MoveToMoveVector(24f);
+                        atkStopwatchID = ChaosStopwatch.Begin(atkInterval);
                         return;
                     }
                     else
