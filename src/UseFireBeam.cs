@@ -105,15 +105,15 @@ public partial class Player {
                         break;
                      case StopwatchState.Done:
                         beamFired = true;
-                        // The hold lasts beamArcTime scaled by odPauseValue, so ending the state
-                        // cannot cut the sweeps off early.
-                        delayStopwatchID = ChaosStopwatch.Begin(beamArcTime * odPauseValue);
+                        // The hold lasts beamArcTime scaled by odPauseValue, but never less than
+                        // beamArcTime, so ending the state cannot cut the sweeps off early.
+                        delayStopwatchID = ChaosStopwatch.Begin(Mathf.Max(beamArcTime, beamArcTime * odPauseValue));
                         break;
                   }
                }
             } else {
                beamFired = true;
-               delayStopwatchID = ChaosStopwatch.Begin(beamArcTime * odPauseValue);
+               delayStopwatchID = ChaosStopwatch.Begin(Mathf.Max(beamArcTime, beamArcTime * odPauseValue));
                CreateBeamArc(true);
                CreateBeamArc(false);
             }
