@@ -63,6 +63,7 @@ public partial class Player
             spinAnimPlayed = false;
             jumpStarted = false;
             movementStopped = false;
+            jumpRange = 2.5f;
 
             hitCounter = 0;
             maxHitCount = 3;
