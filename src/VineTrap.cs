@@ -63,7 +63,7 @@ public class VineTrap : MonoBehaviour{
 		}
 	
 	void EntityEventHandler(Entity otherEntity){
-		if(otherEntity != null){
+		if(otherEntity != null && markedForDestroy == false){
 			// Only the first entity it hits is handled, because the attack is then disabled.
 			attack.enabled = false;
 			// Entities with no health, or with ignoreGrab set, end the vine instead of being
