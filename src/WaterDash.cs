@@ -24,6 +24,8 @@ public partial class Player : Entity
 
 		NumVarStatMod shieldMod;
 
+		bool shieldApplied;
+
 		public WaterDash(FSM fsm, Player parentPlayer) : base(staticID, fsm, parentPlayer)
 		{
 			InitChargeSkillSettings(1, 0, skillData, this);
@@ -50,6 +52,7 @@ public partial class Player : Entity
 				ApplyStopElement();
 
 				SetShieldStatus(true);
+				shieldApplied = true;
 
 				hitEntList.Clear();
 
@@ -97,7 +100,11 @@ public partial class Player : Entity
 		{
 			base.OnExit();
 
-			SetShieldStatus(false);
+			if(shieldApplied)
+			{
+				shieldApplied = false;
+				SetShieldStatus(false);
+			}
 
 			if(currentWB != null)
 			{
