@@ -63,7 +63,7 @@ public class WaterStreakEffect : MonoBehaviour
         transform.localPosition += Vector3.up*moveSpeed * Time.deltaTime;
         // Uses <= so overshooting still hides it; at 32 units per second and 60 fps one step is
         // about 0.53, far past 0.15.
-        if((targetTrans.localPosition.y-transform.localPosition.y) <= .15f) {
+        if(targetTrans != null && (targetTrans.localPosition.y-transform.localPosition.y) <= .15f) {
             Disable();
             return;
         }
