@@ -129,7 +129,10 @@ public class WindArcherChargedArrow : Projectile {
         isLarge = false;
         hitCount = 5;
         hitDelay = 0.125f;       
-        atkObj = null;
+        atkObj = attackBox.gameObject;
+        SetAttackCol(true);
+        attackBox.entityCollisionEventHandlers -= OnTargetHit;
+        attackBox.entityCollisionEventHandlers += OnTargetHit;
         hitCDStopwatchID = -1;
         pointTowardMoveVector = false;
         isPointedAtMoveVector = false;
@@ -141,8 +144,8 @@ public class WindArcherChargedArrow : Projectile {
         spawnDelay = 0f;
         spawnDelayDone = false;
 
-        // Start runs again so a reused arrow applies the spawn delay and light state set after
-        // this reset.
+        // Start runs again so a reused arrow restarts its timers and light state; spawnDelay is
+        // set only by Create, on a new arrow, before its first Start.
         Start();
 
         gameObject.SetActive(true);
