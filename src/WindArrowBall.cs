@@ -123,6 +123,7 @@ public class WindArrowBall : Projectile {
             // bursts once per ball rather than reacting to each other again.
             colProj.attackBox.atkInfo.skillCategory = string.Empty; //To make the arrow not double detonate
             queueDetonate = true;
+            if(colProj is WindArrowBall) ((WindArrowBall)colProj).queueDetonate = true;
             ResetProjectile();
             colProj.ResetProjectile();
         } else {
