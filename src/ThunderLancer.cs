@@ -211,6 +211,8 @@ public class ThunderLancer : Lancer
 		{
 			base.OnExit();
 			parent.ToggleFloorContact(true);
+			parent.movement.dashSpeedStat.RemoveMod(dashSpeedMod);
+			parent.movement.dashDurationStat.RemoveMod(dashDurationMod);
 			CleanupPiercingShock();
         }
 

@@ -186,6 +186,8 @@ public class WindLancer : Lancer
 		{
 			base.OnExit();
 			parent.ToggleFloorContact(true);
+			parent.movement.dashSpeedStat.RemoveMod(dashSpeedMod);
+			parent.movement.dashDurationStat.RemoveMod(dashDurationMod);
 			// A lance that was never released is cancelled, so an interrupted dash leaves no
 			// floating lance behind.
 			if (!lanceReleased && currentWL != null)
