@@ -32,7 +32,7 @@ public class WaterHitEffect : ParticleEffect
 		float? playTime = null, Transform followTransform = null, Vector3? localEulerAngles = null, float delayTime = 0, bool loop = true)
 	{
 		SetRotation(overrides, localEulerAngles);
-		base.Play(emissionRate, position, pSysOverride, playTime, followTransform, null, delayTime, true);
+		base.Play(emissionRate, position, pSysOverride, playTime, followTransform, null, delayTime, loop);
 	}
 	/// <summary>
 	/// A given override replaces the stored one for this and later calls, so rotation changes write

@@ -36,7 +36,8 @@ public class WoodBreakEffect : ParticleEffect
 	new public void PlaySingle(float? emissionRate = null, Vector3? position = null, ParticleSystemOverride overrides = null,
 		float? playTime = null, Transform followTransform = null, Vector3? localEulerAngles = null, float delayTime = 0, bool loop = true)
 	{
-		PlaySingle(emissionRate, position, overrides, playTime, followTransform, localEulerAngles, delayTime, WoodColor.Default);
+		overrides = ApplyWoodColor(overrides, WoodColor.Default);
+		base.Play(emissionRate, position, overrides, playTime, followTransform, localEulerAngles, delayTime, loop);
 	}
 	public void PlaySingle(float? emissionRate = null, Vector3? position = null, ParticleSystemOverride overrides = null,
 		float? playTime = null, Transform followTransform = null, Vector3? localEulerAngles = null, float delayTime = 0, WoodColor woodColor = WoodColor.Default)
