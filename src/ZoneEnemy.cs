@@ -28,8 +28,7 @@ public class ZoneEnemy : Enemy {
 	}
 	
 	/// <summary>
-	/// Every state but Attack is registered here, so a change to "Attack" depends on FSM handling a
-	/// state name that was never added.
+	/// Every state but Attack is registered here; each subclass adds its own Attack state.
 	/// </summary>
 	public override void InitFSM(){
 		fsm = new FSM();
