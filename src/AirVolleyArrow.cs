@@ -80,7 +80,7 @@ public class AirVolleyArrow : MonoBehaviour
             // insideUnitCircle is normalized, so every try lies on the ring, not inside it. With
             // targetOffsetRange 0 every try is the target itself.
             checkPosition = targetPosition + UnityEngine.Random.insideUnitCircle.normalized * targetOffsetRange;
-            if (Globals.CheckCircle(checkPosition, 0.125f, ChaosCollisions.layerPit))
+            if (Globals.IsCircleClear(checkPosition, 0.125f, ChaosCollisions.layerPit))
             {
                 targetPosition = checkPosition;
                 return true;

@@ -69,7 +69,7 @@ public class ChaosBasic : Projectile
             {
                 // A bolt that may fire on does so only when its shrunken circle is clear of upper
                 // walls; otherwise it resets.
-                if (resetOnShrink || !Globals.CheckCircle(transform.position, shrinkAtkRadius, ChaosCollisions.layerUpperWall))
+                if (resetOnShrink || !Globals.IsCircleClear(transform.position, shrinkAtkRadius, ChaosCollisions.layerUpperWall))
                 {
                     ResetProjectile();
                 }

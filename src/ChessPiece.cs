@@ -164,7 +164,7 @@ public class ChessPiece : Entity
       SoundManager.PlayAudioWithDistance("StandardJump", parent.transform.position, overridePitch: SoundManager.StandardPitchRange);
       // This is measured at takeoff against the target point with a 0.125 radius on the pit layer.
       // Its result decides what happens on landing.
-      landingIsSafe = Globals.CheckCircle(parent.landingPosition, 0.125f, ChaosCollisions.layerPit);
+      landingIsSafe = Globals.IsCircleClear(parent.landingPosition, 0.125f, ChaosCollisions.layerPit);
 
       parent.facingDirection = parent.endRight ? FacingDirection.Right : FacingDirection.Left;
       landed = false;

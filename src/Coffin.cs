@@ -42,7 +42,7 @@ public class Coffin : Enemy {
 	public void Land(){
 		// Returns early, with no shake or crater, if a pit layer collider is found within 0.25
 		// of the landing spot.
-		if(!Globals.CheckCircle(transform.position,0.25f, ChaosCollisions.layerPit)) return;
+		if(!Globals.IsCircleClear(transform.position,0.25f, ChaosCollisions.layerPit)) return;
 		CameraController.ShakeCamera();
 		PoolManager.GetPoolItem<DustEmitter>().EmitCircle(40,0.5f,emitPosition:transform.position);
 		PoolManager.GetPoolItem<ParticleEffect>("FloorCrater").Emit(1,transform.position);

@@ -39,7 +39,7 @@ public class CombustionWave : Wave
         // If the next step would overlap a wall or obstacle within a 0.25 radius, the wave stops
         // moving and jumps straight to its last step, so it ends in the big blast at the current
         // position.
-        if (!Globals.CheckCircle(
+        if (!Globals.IsCircleClear(
             lastWavePosition + moveVector * calculatedSpacing,
             0.25f,
             stopLayerMask))

@@ -103,7 +103,7 @@ public class DragonStomp : Wave
 		nextWavePosition = lastWavePosition + (moveVector * calculatedSpacing);
 		// A free circle of radius 0.125 at the next step is required; when nothing is found there,
 		// movement stops before the base spawns the segment.
-		if (!moveStopped && !Globals.CheckCircle(nextWavePosition, 0.125f, stopLayerMask)) { StopMovement(); }
+		if (!moveStopped && !Globals.IsCircleClear(nextWavePosition, 0.125f, stopLayerMask)) { StopMovement(); }
 		base.ActivateWave();
 
 		// Zero after StopMovement or enough slowing, so the head hides and bursts instead of

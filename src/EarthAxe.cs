@@ -109,7 +109,7 @@ public class EarthAxe : ThrownItem {
         currentPosition = transform.position;
 
         //Check Empty Space
-        hitPit = !Globals.CheckCircle(currentPosition, 0.25f, ChaosCollisions.layerPit);
+        hitPit = !Globals.IsCircleClear(currentPosition, 0.25f, ChaosCollisions.layerPit);
 
         //Disable floor contact on initial throw
         enableFloorContactOnLanding = !isFirstDrop;

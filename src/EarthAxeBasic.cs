@@ -65,7 +65,7 @@ public class EarthAxeBasic : MeleeAttackObject
 			{
 				throwStopwatch.IsRunning = true;
 
-				if(!Globals.CheckCircle(transform.position, 1f, ChaosCollisions.layerUpperWall))
+				if(!Globals.IsCircleClear(transform.position, 1f, ChaosCollisions.layerUpperWall))
 				{
 					ChaosStopwatch.Stop(lifeStopwatchID);
 				}

@@ -839,7 +839,7 @@ public class EarthBoss : Boss {
         private void ThrowBomb(Vector2 givenPosition) {
             // A bomb is thrown only if a 0.25-radius check against the pit layer returns true for
             // the spot.
-            if (!Globals.CheckCircle((Vector3)givenPosition, 0.25f, ChaosCollisions.layerPit)) {
+            if (!Globals.IsCircleClear((Vector3)givenPosition, 0.25f, ChaosCollisions.layerPit)) {
                 return;
             }
             currentPB = this.ChaosInst<PoisonBomb>(PoisonBomb.Prefab, (Vector2)parent.attackOriginTrans.position, null, null);

@@ -94,7 +94,7 @@ public class EarthClap : MonoBehaviour
 		Vector2 impactPos = impactTrans.position;
 
 		// Floor cracks are drawn only when something occupies the impact point.
-		if (Globals.CheckCircle(impactPos, 0.25f, ChaosCollisions.layerAll))
+		if (Globals.IsCircleClear(impactPos, 0.25f, ChaosCollisions.layerAll))
 		{
 			PoolManager.GetPoolItem<FloorCrackEmitter>().Emit(1, impactPos, null);
 		}

@@ -1670,9 +1670,9 @@ public class Enemy : Entity
 
             dashVector = GetDashVector(parent.closestTargetInfo.position);
             destinationPosition = GetDestinationVector(parent.transform.position, parent.closestTargetInfo.position);
-            // The destination counts as safe only when it is non-zero and CheckCircle returns true
+            // The destination counts as safe only when it is non-zero and IsCircleClear returns true
             // for it on the pit layer.
-            destinationIsSafe = destinationPosition != Vector2.zero && Globals.CheckCircle(destinationPosition, 0.25f, ChaosCollisions.layerPit);
+            destinationIsSafe = destinationPosition != Vector2.zero && Globals.IsCircleClear(destinationPosition, 0.25f, ChaosCollisions.layerPit);
             if (!destinationIsSafe)
             {
                 StartCooldown(1f);
@@ -2562,8 +2562,8 @@ public class Enemy : Entity
 				for (int tries = 0; tries < 3; tries++)
 				{
 					teleportLocation = GetTeleportLocation(targetPosition);
-					if (Globals.CheckCircle(teleportLocation, 0.25f, ChaosCollisions.layerAll) && 
-						Globals.CheckLine(currentPosition, teleportLocation, ChaosCollisions.layerAllWall))
+					if (Globals.IsCircleClear(teleportLocation, 0.25f, ChaosCollisions.layerAll) && 
+						Globals.IsLineClear(currentPosition, teleportLocation, ChaosCollisions.layerAllWall))
 						return true;
 				}
             }

@@ -838,14 +838,14 @@ public class Entity : MonoBehaviour
 
         // The origin is listed first when it passes, so randomize=false returns the origin
         // whenever it qualifies. Each check uses a 0.25 radius.
-        if (!excludeOrigin && Globals.CheckCircle(origin, 0.25F, ChaosCollisions.layerAll))
+        if (!excludeOrigin && Globals.IsCircleClear(origin, 0.25F, ChaosCollisions.layerAll))
         {
             availableLocList.Add(origin);
         }
 
         foreach (Vector2 loc in Globals.Vector2DirectionalArray)
         {
-            if (Globals.CheckCircle(origin + loc, 0.25F, ChaosCollisions.layerAll))
+            if (Globals.IsCircleClear(origin + loc, 0.25F, ChaosCollisions.layerAll))
             {
                 availableLocList.Add(loc + origin);
             }

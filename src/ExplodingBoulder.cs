@@ -230,7 +230,7 @@ public class ExplodingBoulder : Projectile
     private void CreateCaltrop(Vector2 givenPosition)
     {
         // A position is skipped when the circle check against walls and obstacles fails.
-        if (!Globals.CheckCircle(givenPosition, 0.125f, ChaosCollisions.layerAllWallAndObst))
+        if (!Globals.IsCircleClear(givenPosition, 0.125f, ChaosCollisions.layerAllWallAndObst))
             return;
 
         currentTC = Globals.ChaosInst<ThrownCaltrop>(ThrownCaltrop.Prefab, null, currentPosition);

@@ -98,7 +98,7 @@ public class FireWall : Wave {
 
 		// Burn marks only where the segment overlaps the pit layer, lasting 1.5 seconds past the
 		// wave.
-		if(Globals.CheckCircle(effectVec, 0.5f, ChaosCollisions.layerPit)) {
+		if(Globals.IsCircleClear(effectVec, 0.5f, ChaosCollisions.layerPit)) {
 			PoolManager.GetPoolItem<ParticleEffect>("BurnMarkMedEmitter").Emit(1, effectVec, new() { startLifetime = destroyDelay + 1.5f });
 		}
 	}

@@ -80,7 +80,7 @@ public class FrostLancer : Lancer
             }
 
             // Must be on valid ground
-            if (!Globals.CheckCircle(jumpLocation, 0.25f, ChaosCollisions.layerPit))
+            if (!Globals.IsCircleClear(jumpLocation, 0.25f, ChaosCollisions.layerPit))
             {
                 jumpLocation = parent.transform.position;
             }

@@ -108,7 +108,7 @@ public class GhoulLarge : Enemy
                 currentPosition = parent.transform.position;
 
                 // Lunge if maxDistance not hit
-                if (Globals.CheckLine(
+                if (Globals.IsLineClear(
                     currentPosition,
                     currentPosition + targetVector * maxActivationRadius,
                     ChaosCollisions.layerAllWall))

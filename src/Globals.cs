@@ -327,9 +327,9 @@ public static class Globals
         // First finds where a straight cast toward the full range stops, or its end point if
         // nothing blocks.
         Vector2 calcVec = GetLinecastVector(givenStart, givenStart + (givenDir * givenRange), givenLayer);
-        // CheckCircle is true when the area is open; this branch runs when the stop point overlaps
+        // IsCircleClear is true when the area is open; this branch runs when the stop point overlaps
         // the layer within 0.25.
-        if (!CheckCircle(calcVec, 0.25f, givenLayer))
+        if (!IsCircleClear(calcVec, 0.25f, givenLayer))
         {
             // Casts again to that point and backs off 0.3 along the direction so the result sits
             // off the obstacle.
@@ -351,7 +351,7 @@ public static class Globals
         Vector2 calcVec = GetLinecastVector(givenStart, givenStart + (givenDir * givenRange), givenLayer);
         // Unlike GetSafeLinecastVector there is no back-off: a blocked end point falls straight
         // back to the start.
-        if (!CheckCircle(calcVec, 0.3f, givenLayer))
+        if (!IsCircleClear(calcVec, 0.3f, givenLayer))
         {
             return givenStart;
         }
@@ -388,8 +388,8 @@ public static class Globals
     /// <summary>
     /// Returns true if there isn't an object with the given layers between the two
     /// </summary>
-    /// <returns><c>true</c>, if line was checked, <c>false</c> otherwise.</returns>
-    public static bool CheckLine(Vector2 startPos, Vector2 endPos, LayerMask layerMask)
+    /// <returns><c>true</c>, if nothing lies on the line, <c>false</c> otherwise.</returns>
+    public static bool IsLineClear(Vector2 startPos, Vector2 endPos, LayerMask layerMask)
     {
         return Physics2D.LinecastNonAlloc(startPos, endPos, castResults, layerMask) == 0;
     }
@@ -397,7 +397,7 @@ public static class Globals
     /// <summary>
     /// Returns true if the area at a given location is open.
     /// </summary>
-    public static bool CheckCircle(Vector3 location, float radius, LayerMask layerMask)
+    public static bool IsCircleClear(Vector3 location, float radius, LayerMask layerMask)
     {
         // The buffer holds one collider, which is enough since only whether anything overlaps is
         // tested.

@@ -149,7 +149,7 @@ public class IceWaveBase : Wave
 
             // If the point one step further on overlaps the stop mask, the return starts there and
             // gets one extra wave.
-            if (Globals.CheckCircle(returnCheck, 0.125f, stopLayerMask))
+            if (Globals.IsCircleClear(returnCheck, 0.125f, stopLayerMask))
                 lastWavePosition = returnCheck;
         }
 

@@ -50,7 +50,7 @@ public class PickupItem : MonoBehaviour {
 																			  if (!finishedMoving && movement != null && !ChaosStopwatch.Check(movingStopwatchID)) {
 																				// Ending up over a pit ends the arc early and
 																				// disables the floor collider.
-																				if (stopMovementOnFall && !Globals.CheckCircle(transform.position, fallRadius, ChaosCollisions.layerPit)) {
+																				if (stopMovementOnFall && !Globals.IsCircleClear(transform.position, fallRadius, ChaosCollisions.layerPit)) {
 																				  finishedMoving			= true;
 																				  movement.EndMovement();
 																				  itemFloorCollider.enabled = false;

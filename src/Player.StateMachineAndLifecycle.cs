@@ -925,7 +925,7 @@ public partial class Player : Entity
       {
          // If the circle check at the target fails, the player is sent to the last checkpoint
          // instead.
-         if (!Globals.CheckCircle(givenLocation, 0.25f, ChaosCollisions.layerAll))
+         if (!Globals.IsCircleClear(givenLocation, 0.25f, ChaosCollisions.layerAll))
          {
             givenLocation = lastCheckpoint;
          }

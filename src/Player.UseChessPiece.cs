@@ -62,9 +62,9 @@ public partial class Player : Entity
         }
 
         private void CreateChessPiece(ChessPieceVars givenVars, float givenDelay) {
-            // When CheckCircle returns false at the spawn point, that piece is skipped and the
+            // When IsCircleClear returns false at the spawn point, that piece is skipped and the
             // others still spawn.
-            if(Globals.CheckCircle(givenVars.spawnVector, 0.125f, ChaosCollisions.layerAll) == false) { return; }
+            if(Globals.IsCircleClear(givenVars.spawnVector, 0.125f, ChaosCollisions.layerAll) == false) { return; }
 
             currentCP = this.ChaosInst<ChessPiece>(ChessPiece.Prefab, givenVars.spawnVector);
             currentCP.landingPosition = givenVars.endVector;

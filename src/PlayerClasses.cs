@@ -324,7 +324,7 @@ public partial class Player : Entity
           ultVec = Globals.GetRotatedCircleVector(4, i, inputVector) * 1.75f;
           ultPos = dropPos + ultVec * 2f;
           // A clone only forces its drop when its start point is clear of walls.
-          ultDrop = !Globals.CheckCircle(ultPos, 0.25f, ChaosCollisions.layerAllWall);
+          ultDrop = !Globals.IsCircleClear(ultPos, 0.25f, ChaosCollisions.layerAllWall);
           CreateDropClone(ultPos, dropPos + ultVec, -ultVec, ultDrop, true);
         }
       }
@@ -468,7 +468,7 @@ public partial class Player : Entity
     {
       // Orbs are only spawned where this circle check passes against the upper wall layer;
       // otherwise the call is skipped.
-      if (!Globals.CheckCircle(givenPos, 0.125f, ChaosCollisions.layerUpperWall)) return;
+      if (!Globals.IsCircleClear(givenPos, 0.125f, ChaosCollisions.layerUpperWall)) return;
       currentCB = ChaosInst<ChaosBeamOrb>(ChaosBeamOrb.Prefab, givenPos);
       currentCB.hideTargetLine = true;
       currentCB.targetTime = 0.3125f;

@@ -309,7 +309,7 @@ public partial class Player
             // A shot is created only where this circle check passes. A rejected position is
             // skipped without replacement, so a wall near obstacles can have fewer than seven
             // shots.
-            if(!Globals.CheckCircle(givenPosition, 0.25f, ChaosCollisions.layerUpperWall)) { return; }
+            if(!Globals.IsCircleClear(givenPosition, 0.25f, ChaosCollisions.layerUpperWall)) { return; }
 
             currentVS = (VacuumShot)CreateProjectile(VacuumShot.Prefab, givenPosition + inputVector, Globals.GetRotationQuaternion(inputVector));
             currentVS.isEmpowered = IsEmpowered;

@@ -422,7 +422,7 @@ public partial class Player : Entity
             for (int a = 0; a < 6; a++)
             {
                 spawnPos -= (inputVector * a * 0.25f);
-                if (Globals.CheckCircle(spawnPos, 0.25f, ChaosCollisions.layerAll))
+                if (Globals.IsCircleClear(spawnPos, 0.25f, ChaosCollisions.layerAll))
                 {
                     posCheckPassed = true;
                     break;

@@ -34,7 +34,7 @@ public partial class Player : Entity {
       
       // If the target spot is blocked or has no path, stop 0.3 units short of the first wall along
       // the line; targets under 1 unit away (squared length under 1) cancel the move.
-      if (!Globals.CheckCircle(endPosition, 0.25f, ChaosCollisions.layerAllWallAndObst) ||
+      if (!Globals.IsCircleClear(endPosition, 0.25f, ChaosCollisions.layerAllWallAndObst) ||
           Pathfinder.GetPath(Pathfinder.connectedNodeMap, startPosition, endPosition, 
             ChaosCollisions.layerAllWallAndObst) == null) {
         endPosition = 

@@ -94,7 +94,7 @@ public partial class Player : Entity
                 }
 
                 //Find respawn location
-                if (otherPlayerPos != Vector2.zero && Globals.CheckCircle(otherPlayerPos, 0.25f, ChaosCollisions.layerPit) && Vector2.Distance(parent.transform.position, otherPlayerPos) >= 10f)
+                if (otherPlayerPos != Vector2.zero && Globals.IsCircleClear(otherPlayerPos, 0.25f, ChaosCollisions.layerPit) && Vector2.Distance(parent.transform.position, otherPlayerPos) >= 10f)
                 {
                     respawnLoc = otherPlayerPos;
                 }

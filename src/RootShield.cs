@@ -91,7 +91,7 @@ public class RootShield : OnTakeDamageItem {
 	{
 		// Skips any point whose 0.25 radius circle touches no collider on layerAll, so a trap
 		// never appears there.
-		if(!Globals.CheckCircle(givenPosition, 0.25f, ChaosCollisions.layerAll)) { return; } // don't spawn above on a wall
+		if(!Globals.IsCircleClear(givenPosition, 0.25f, ChaosCollisions.layerAll)) { return; } // don't spawn above on a wall
 		currentVT = Globals.ChaosInst<VineTrap>(VineTrap.Prefab, null, givenPosition);
 		currentVT.attack.SetAttackInfo(parentSkillCategory, ID);
 		currentVT.useLifeTime = true;

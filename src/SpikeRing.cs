@@ -101,8 +101,8 @@ public class SpikeRing : Wave
 		for (int i = offsetSpawn ? 1 : 0; i < num; i += 2)
 		{
 			position = (Vector3)Globals.GetCirclePositionVector(num, i) * currentRadius + base.transform.position;
-			// Effects only appear where CheckCircle passes at that point.
-			if (Globals.CheckCircle(position, 0.25f, ChaosCollisions.layerAll))
+			// Effects only appear where IsCircleClear passes at that point.
+			if (Globals.IsCircleClear(position, 0.25f, ChaosCollisions.layerAll))
 			{
 				PoolManager.GetPoolItem<ParticleEffect>("EarthWaveEffect").Emit(1, position, useFloorCrack ? null : pSysOverride);
 				if (useFloorCrack)

@@ -391,9 +391,9 @@ public class SuperArcher : MiniBoss{
 
           calcVector = (calcPosition - currentPosition).normalized;
           calcPosition = currentPosition + (calcVector * dashRange);
-          // The code takes a true CheckLine result as a clear dashRange (7) path and dashes that
+          // The code takes a true IsLineClear result as a clear dashRange (7) path and dashes that
           // way; otherwise it tries the other side.
-          if (Globals.CheckLine(currentPosition, calcPosition, ChaosCollisions.layerAllWallAndObst)) {
+          if (Globals.IsLineClear(currentPosition, calcPosition, ChaosCollisions.layerAllWallAndObst)) {
             return calcVector;
           }
 
@@ -404,7 +404,7 @@ public class SuperArcher : MiniBoss{
           calcPosition = givenTargetLoc - (perpendVec * calcVector.magnitude);
           calcVector = (calcPosition - currentPosition).normalized;
           calcPosition = currentPosition + (calcVector * dashRange);
-          if (Globals.CheckLine(currentPosition, calcPosition, ChaosCollisions.layerAllWallAndObst)) {
+          if (Globals.IsLineClear(currentPosition, calcPosition, ChaosCollisions.layerAllWallAndObst)) {
             return calcVector;
           }
         }
@@ -413,7 +413,7 @@ public class SuperArcher : MiniBoss{
         // Points away from the target. When the 0.25 circle check 3 units back returns true, this
         // direction is used; otherwise the archer dashes toward the target.
         calcVector = (currentPosition - givenTargetLoc).normalized;
-        if (Globals.CheckCircle(currentPosition + (calcVector * 3f), 0.25f, ChaosCollisions.layerAllWallAndObst)) {
+        if (Globals.IsCircleClear(currentPosition + (calcVector * 3f), 0.25f, ChaosCollisions.layerAllWallAndObst)) {
           return calcVector;
         }
         return -calcVector;

@@ -186,7 +186,7 @@ public class SuperKnight : MiniBoss {
 			for(int i = 0; i < warningValue; i++) {
 				warningPosition += targetVector;
 
-				if(Globals.CheckCircle(warningPosition, 0.125f, ChaosCollisions.layerAllWallAndObst))
+				if(Globals.IsCircleClear(warningPosition, 0.125f, ChaosCollisions.layerAllWallAndObst))
 					EmitDustBurst(warningPosition, targetVector, 10, 20);
 			}
 

@@ -115,7 +115,7 @@ public class ThunderAnchor : ThrownItem
         currentPosition = transform.position;
 
         // Landing in a pit destroys the anchor through the base class and skips the bursts.
-        destroyAfterLanding = !Globals.CheckCircle(currentPosition, 0.25f, ChaosCollisions.layerPit);
+        destroyAfterLanding = !Globals.IsCircleClear(currentPosition, 0.25f, ChaosCollisions.layerPit);
 
         LightningBurst.CreateBurst(currentPosition, string.Empty, string.Empty, 1, 1f);
         Globals.ChaosInst<LightningStrike>(LightningStrike.Prefab, null, currentPosition);

@@ -189,7 +189,7 @@ public class ThunderJavelin : ThrownItem
 		
 		// Only continues to the lingering field when the landing circle does not overlap the pit layer;
 		// otherwise it is destroyed on the next fixed update.
-		if (!Globals.CheckCircle(currentPosition, 0.25f, ChaosCollisions.layerPit))
+		if (!Globals.IsCircleClear(currentPosition, 0.25f, ChaosCollisions.layerPit))
 		{
 			lifeStopwatch.IsRunning = false;
 			destroyTime = 0f;

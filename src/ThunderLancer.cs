@@ -303,7 +303,7 @@ public class ThunderLancer : Lancer
             }
 			else { jumpLocation = currentPosition; }
 			// If that landing spot overlaps a pit, the jump stays at the current position.
-			if (!Globals.CheckCircle(jumpLocation, 0.25f, ChaosCollisions.layerPit))
+			if (!Globals.IsCircleClear(jumpLocation, 0.25f, ChaosCollisions.layerPit))
             {
 				jumpLocation = currentPosition;
             }

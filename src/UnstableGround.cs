@@ -93,10 +93,10 @@ public class UnstableGround : MonoBehaviour{
 			priVec = riftArray[i];
     		secVec = riftArray[(i + 1) % 6];
     		
-    		// A point counts as usable when CheckCircle returns true there; a segment with one
+    		// A point counts as usable when IsCircleClear returns true there; a segment with one
     		// usable end is cut short where the linecast stops it.
-    		priCheck = Globals.CheckCircle(priVec, .25f, ChaosCollisions.layerAll);
-            secCheck = Globals.CheckCircle(secVec, .25f, ChaosCollisions.layerAll);
+    		priCheck = Globals.IsCircleClear(priVec, .25f, ChaosCollisions.layerAll);
+            secCheck = Globals.IsCircleClear(secVec, .25f, ChaosCollisions.layerAll);
             
             if(priCheck == true){
                 if(secCheck == true){

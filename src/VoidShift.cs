@@ -151,7 +151,7 @@ public class VoidShift : ThrownItem
             return;
         }
 
-        if (Globals.CheckCircle(transform.position, 0.125f, ChaosCollisions.layerPit))
+        if (Globals.IsCircleClear(transform.position, 0.125f, ChaosCollisions.layerPit))
         {
             anim.Play("MarkerIdle", -1, 0f);
         }

@@ -409,7 +409,7 @@ public class Wave : MonoBehaviour
 		lastWavePosition = activationPosition;
 
 		// check for stop layer hit
-		layerMaskHit = !Globals.CheckCircle( activationPosition, layerMaskRadius, stopLayerMask );
+		layerMaskHit = !Globals.IsCircleClear( activationPosition, layerMaskRadius, stopLayerMask );
 		hitStopLayerMask = false;
 
 		if ( layerMaskHit )
