@@ -143,16 +143,16 @@ public class FlameReturner : Projectile
 	{
 		// Angle from up, in radians, signed by x; the two bounds are perpendicular to the
 		// direction and opposite each other, and positiveArc picks which side is right.
-		this.roteAngle = Vector3.Angle(Vector3.up, givenVector) * 0.017453292f * ((givenVector.x > 0f) ? -1f : 1f);
+		this.roteAngle = Vector3.Angle(Vector3.up, givenVector) * Mathf.Deg2Rad * ((givenVector.x > 0f) ? -1f : 1f);
 		if (this.positiveArc)
 		{
 			this.rightBound = new Vector2(Mathf.Cos(this.roteAngle), Mathf.Sin(this.roteAngle)).normalized;
-			this.roteAngle += 3.1415927f;
+			this.roteAngle += Mathf.PI;
 			this.leftBound = new Vector2(Mathf.Cos(this.roteAngle), Mathf.Sin(this.roteAngle)).normalized;
 			return;
 		}
 		this.leftBound = new Vector2(Mathf.Cos(this.roteAngle), Mathf.Sin(this.roteAngle)).normalized;
-		this.roteAngle += 3.1415927f;
+		this.roteAngle += Mathf.PI;
 		this.rightBound = new Vector2(Mathf.Cos(this.roteAngle), Mathf.Sin(this.roteAngle)).normalized;
 	}
 

@@ -524,7 +524,7 @@ public class LoadoutUI : MonoBehaviour
         tempSkill.SetEmpowered(false, EmpowerStatMods.DefaultEmpowerMod);
 
         // Six skill slots are cleared, which is independent of MaxLoadouts.
-        for (int i = 0; i < 6; i++)
+        for (int i = 0; i < Player.maxSkillCount; i++)
         {
             //Assume we are gonna change all skills anyway
             curPlayer.AssignSkillSlot(i, string.Empty);

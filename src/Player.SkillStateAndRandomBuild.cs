@@ -389,7 +389,7 @@ public partial class Player : Entity {
 	public bool HasSkillType(SkillApplyCondition givenCondition) {
 		// Slots 0 to 5 are the fixed skill slots. assignedSkills must hold at least 6 entries, and
 		// the condition is given null for an empty slot.
-		for (int a = 0; a < 6; a++) {
+		for (int a = 0; a < maxSkillCount; a++) {
 			if (givenCondition(assignedSkills[a])) return true;
 		}
 
@@ -403,7 +403,7 @@ public partial class Player : Entity {
 	}
 
 	public bool HandleSkills(bool allowButtonHeld = false, string ignoreStr = "") {
-		for (int a = 0; a < 6; a++) {
+		for (int a = 0; a < maxSkillCount; a++) {
 			// Slots are checked in index order, and the first one that fires wins, so lower slots
 			// take priority when several buttons are pressed at once.
 			if (assignedSkills[a] == null || assignedSkills[a].name == ignoreStr)

@@ -195,7 +195,7 @@ public partial class Player : Entity
     {
         if (assignedSkills != null)
         {
-            for (int i = 0; i < 6; i++)
+            for (int i = 0; i < maxSkillCount; i++)
             {
                 if (assignedSkills[i] == null)
                 { return i; }
@@ -254,7 +254,7 @@ public partial class Player : Entity
     {
         if (assignedSkills != null)
         {
-            for (int i = 0; i < 6; i++)
+            for (int i = 0; i < maxSkillCount; i++)
             {
                 if (assignedSkills[i] == null)
                 { continue; }
@@ -270,7 +270,7 @@ public partial class Player : Entity
     {
         if (assignedSkills != null)
         {
-            for (int i = 0; i < 6; i++)
+            for (int i = 0; i < maxSkillCount; i++)
             {
                 if (assignedSkills[i] == null)
                 { continue; }
@@ -286,7 +286,7 @@ public partial class Player : Entity
     {
         if (assignedSkills != null)
         {
-            for (int i = 0; i < 6; i++)
+            for (int i = 0; i < maxSkillCount; i++)
             {
                 if (assignedSkills[i] == null)
                 { continue; }
@@ -302,7 +302,7 @@ public partial class Player : Entity
     {
         if (assignedSkills != null)
         {
-            for (int i = 0; i < 6; i++)
+            for (int i = 0; i < maxSkillCount; i++)
             {
                 if (assignedSkills[i] == null)
                 { continue; }
@@ -319,7 +319,7 @@ public partial class Player : Entity
     {
         SkillState temp;
         List<SkillState> uniqueSkillRefs = new List<SkillState>();
-        for (int i = 0; i < 6; i++)
+        for (int i = 0; i < maxSkillCount; i++)
         {
             temp = assignedSkills[i];
             if (temp == null)
@@ -345,7 +345,7 @@ public partial class Player : Entity
     {
         if (assignedSkills != null)
         {
-            for (int i = 0; i < 6; i++)
+            for (int i = 0; i < maxSkillCount; i++)
             {
                 if (assignedSkills[i] != null && assignedSkills[i].skillID == ID) { return assignedSkills[i]; }
             }
@@ -359,7 +359,7 @@ public partial class Player : Entity
     {
         if (assignedSkills != null)
         {
-            for (int i = 0; i < 6; i++)
+            for (int i = 0; i < maxSkillCount; i++)
             {
                 if (assignedSkills[i] == null)
                 { continue; }
@@ -471,7 +471,7 @@ public partial class Player : Entity
         }
 
         // Assign Skills
-        assignedSkills = new SkillState[6];
+        assignedSkills = new SkillState[maxSkillCount];
         for (int i = 0; i < assignedSkills.Length; i++)
         {
             string s = playerData.skills[i];

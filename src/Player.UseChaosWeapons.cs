@@ -22,7 +22,7 @@ public partial class Player : Entity
             parent.movement.moveVector = GetFacingDirectionVector(parent.facingDirection);
 
             // Fills all seven slots; cwArray must have room for at least seven entries.
-            for(int i = 0; i < 7; i++) {
+            for(int i = 0; i < MaxCount; i++) {
                 cwArray[i] = CreateChaosWeapon(posVec, i);
             }
 
@@ -49,7 +49,7 @@ public partial class Player : Entity
                 curDirVec = GetFacingDirectionVector(parent.facingDirection);
             }
 
-            for(int i = 0; i < 7; i++) {
+            for(int i = 0; i < MaxCount; i++) {
                 if(cwArray[i] != null) {
                     cwArray[i].UpdateOffset(curDirVec);
                 }
@@ -81,7 +81,7 @@ public partial class Player : Entity
         }
 
         private void ReleaseAllWeapons(Vector2 givenPos, Vector2 givenVec) {
-            for(int i = 0; i < 7; i++) {
+            for(int i = 0; i < MaxCount; i++) {
                 if(cwArray[i] != null) {
                     // A weapon whose release is already queued keeps its slot.
                     if(!cwArray[i].releaseQueued) {
