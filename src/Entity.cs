@@ -829,7 +829,7 @@ public class Entity : MonoBehaviour
         List<Vector2> availableLocList = GetAvailableNearbyLocations(origin, excludeOrigin);
         // Vector2.zero is returned when nothing is available, which cannot be told apart from a
         // real location at the world origin. The int Range excludes its upper bound.
-        return availableLocList.Count == 0 ? Vector2.zero : randomize ? availableLocList[(int)UnityEngine.Random.Range(0, availableLocList.Count)] : availableLocList[0];
+        return availableLocList.Count == 0 ? Vector2.zero : randomize ? availableLocList[UnityEngine.Random.Range(0, availableLocList.Count)] : availableLocList[0];
     }
 
     public static List<Vector2> GetAvailableNearbyLocations(Vector2 origin, bool excludeOrigin = false)

@@ -46,6 +46,6 @@ public class FirstHitDamageUp : Item {
         if (hurtEntity.health.HealthPercentage < 1.0f)         { return; }
 
         // ceiling allows each hit to do at least 1 extra damage
-        givenAtkInfo.damage += (int)Mathf.CeilToInt(givenAtkInfo.damage * dmgMultiplier);
+        givenAtkInfo.damage += Mathf.CeilToInt(givenAtkInfo.damage * dmgMultiplier);
     }
 }

@@ -1104,7 +1104,7 @@ public class Health : ComponentBase
         // damage or multiplier was zero, so the setter is never touched.
         if (tempODIncAmount == 0f) return;
 
-        (givenInfo.entity as Player).OverdriveProgress += (float)tempODIncAmount;
+        (givenInfo.entity as Player).OverdriveProgress += tempODIncAmount;
     }
 
     public bool HandleChaosStatusEffect(AttackInfo givenInfo, Entity atkEnt = null)

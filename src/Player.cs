@@ -804,7 +804,7 @@ public partial class Player : Entity
             this.regenStarted = true;
             // The stopwatch waits regenDelay (8 s), then ticks every 0.05 s for the missing-health
             // count. For example, 30 missing health gives 30 ticks, 1 HP each, which is 1.5 s.
-            this.regenStopwatchID = ChaosStopwatch.Begin((float)this.regenDelay, true, this.regenInterval, (int) (this.health.healthStat.ModifiedValue - this.health.healthStat.CurrentValue));
+            this.regenStopwatchID = ChaosStopwatch.Begin(this.regenDelay, true, this.regenInterval, (int) (this.health.healthStat.ModifiedValue - this.health.healthStat.CurrentValue));
             this.regenAudioInterval = 0;
         }
         switch (ChaosStopwatch.CheckInterval(this.regenStopwatchID, true))

@@ -130,7 +130,7 @@ public partial class Player : Entity
 			{
 				return;
 			}
-			spinLerpVal = (float)spinStopwatch.TimePercentage;
+			spinLerpVal = spinStopwatch.TimePercentage;
 			currentRoteVec = Vector3.Lerp(startRoteVec, endRoteVec, spinLerpVal);
 			currentEH.transform.localEulerAngles = currentRoteVec;
 			currentEH.transform.position = parent.attackOriginTrans.position;
