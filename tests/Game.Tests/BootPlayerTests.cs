@@ -61,6 +61,19 @@ public class BootPlayerTests
 	}
 
 	[Fact]
+	public void Camera_QueuedMovesEndAtTheLastTargetThenFollowThePlayer()
+	{
+		Player p = Booted.JoinedPlayer();
+		CameraController cam = CameraController.Instance;
+		Vector2 last = (Vector2)p.transform.position + new Vector2(-6f, 4f);
+		cam.OverrideAndMoveCameraToLocation(null, p.transform.position + Vector3.right * 6f, 0.3f);
+		cam.OverrideAndMoveCameraToLocation(null, p.transform.position + Vector3.up * 6f, 0.3f);
+		cam.OverrideAndMoveCameraToLocation(null, last, 0.3f);
+		Assert.True(EngineHost.RunUntil(() => Vector2.Distance(cam.transform.position, last) < 0.01f, 90), "camera stopped at " + cam.transform.position);
+		Assert.True(EngineHost.RunUntil(() => Vector2.Distance(cam.transform.position, p.transform.position) < 0.01f, 90), "camera no longer follows the player");
+	}
+
+	[Fact]
 	public void Dash_SpaceDashesThenWaitsForItsCooldown()
 	{
 		Player p = Booted.JoinedPlayer();
