@@ -26,6 +26,23 @@ public class GridTests
 	}
 
 	[Fact]
+	public void TileGrid_FinalizeTerrainWallsAboveFloor_WhenFloorStartsAtWallHeight()
+	{
+		// Floor on the first row finalising reaches, with only room for the wall above it.
+		int top = WallGenerator.wallHeight;
+		TileGrid grid = new TileGrid(top + 1, 3);
+		for (int c = 0; c < 3; c++)
+			grid[top, c] = new Tile(Tile.TerrainType.Floor);
+		grid.FinalizeTerrain();
+		for (int c = 0; c < 3; c++)
+		{
+			for (int r = 0; r < top; r++)
+				Assert.Equal(Tile.TerrainType.Wall, grid[r, c].terrain);
+			Assert.Equal(Tile.TerrainType.Floor, grid[top, c].terrain);
+		}
+	}
+
+	[Fact]
 	public void Layout_LoadsEachRoomIntoItsCacheOnce()
 	{
 		TestEnv.Fresh();
