@@ -101,6 +101,31 @@ public class CombatTests
 	}
 
 	[Fact]
+	public void Attack_SwungAgain_ScalesEveryHitByItsModifier()
+	{
+		Health enemy = Target(100, 0f);
+		enemy.name = "EnemyHurtBox";
+		enemy.gameObject.AddComponent<BoxCollider2D>();
+		GameObject slash = new GameObject("Slash");
+		slash.SetActive(false);
+		slash.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+		slash.AddComponent<BoxCollider2D>().isTrigger = true;
+		Attack attack = slash.AddComponent<Attack>();
+		attack.atkInfo = new AttackInfo { damage = 10, shakeCamera = false, showDamageEffect = false, critHitChance = 0f };
+		attack.atkInfo.targetNames.Add("EnemyHurtBox");
+		attack.damageModifier = 0.5f;
+		slash.SetActive(true);
+		EngineHost.RunFrames(3);
+		Assert.Equal(95, enemy.CurrentHealthValue);
+
+		attack.collider.enabled = false;
+		EngineHost.RunFrames(3);
+		attack.EnableForOneFrame();
+		EngineHost.RunFrames(3);
+		Assert.Equal(90, enemy.CurrentHealthValue); // the second hit is halved like the first
+	}
+
+	[Fact]
 	public void FireHitBurns_TicksEachIntervalPastArmour_ThenEnds()
 	{
 		// The burn's own stats (4 a tick, every 0.5 s for 1.5 s) and its visual, as the game ships them.
