@@ -244,12 +244,12 @@ public class ChallengeMerchant : MonoBehaviour
 					// key 8. Slash and Dash are never removed.
 					for (int i = 0; i < 6; i++)
 					{
-						int num = i + activePlayer.playerID * 6;
+						int slotKey = i + activePlayer.playerID * 6;
 						if (activePlayer.assignedSkills[i] != null && !(activePlayer.assignedSkills[i].name == "Slash") && !(activePlayer.assignedSkills[i].name == "Dash"))
 						{
 							// Add throws on a key that is already in the dictionary, so removing
 							// skills twice without restoring them fails.
-							this.removedSkills.Add(num, activePlayer.assignedSkills[i]);
+							this.removedSkills.Add(slotKey, activePlayer.assignedSkills[i]);
 							// Skill slots are 1-based here, hence i + 1.
 							activePlayer.AssignSkillSlot(i + 1, string.Empty, false, false);
 						}
@@ -270,10 +270,10 @@ public class ChallengeMerchant : MonoBehaviour
 				}
 				for (int k = 0; k < 6; k++)
 				{
-					int num1 = k + player.playerID * 6;
-					if (this.removedSkills.ContainsKey(num1))
+					int slotKey = k + player.playerID * 6;
+					if (this.removedSkills.ContainsKey(slotKey))
 					{
-						player.AssignSkillSlot(k + 1, this.removedSkills[num1].skillID, false, false);
+						player.AssignSkillSlot(k + 1, this.removedSkills[slotKey].skillID, false, false);
 					}
 				}
 				player.lowerHUD.cooldownUI.RefreshEntries();
@@ -322,14 +322,14 @@ public class ChallengeMerchant : MonoBehaviour
 	{
 		// A room that is not triggered is skipped; the first triggered room that is not yet
 		// cleared sets the result to InProgress.
-		bool flag = false;
+		bool anyRoomTriggered = false;
 		SurvivalRoom[] survivalRoomArray = this.survivalRooms;
 		for (int i = 0; i < (int)survivalRoomArray.Length; i++)
 		{
 			SurvivalRoom survivalRoom = survivalRoomArray[i];
 			if (survivalRoom.triggered)
 			{
-				flag = true;
+				anyRoomTriggered = true;
 				if (this.challengeType == ChallengeMerchant.ChallengeType.NoDamage)
 				{
 					for (int j = 0; j < (int)GameController.activePlayers.Length; j++)
@@ -353,7 +353,7 @@ public class ChallengeMerchant : MonoBehaviour
 				}
 			}
 		}
-		if (!flag)
+		if (!anyRoomTriggered)
 		{
 			return ChallengeMerchant.ChallengeStatus.NotStarted;
 		}

@@ -80,14 +80,14 @@ public class ChaosBeam : Beam
 			beamThickness = Mathf.Lerp(baseWidth, expandedWidth, expandStopwatch.TimePercentage);
 			expandInProgress = expandStopwatch.IsRunning;
 		}
-		float num = Vector2.Distance(base.transform.position, beamTipTrans.position);
+		float beamLength = Vector2.Distance(base.transform.position, beamTipTrans.position);
 		Vector3 position = (base.transform.position + beamTipTrans.position) * 0.5f;
 		position = (base.transform.position + beamTipTrans.position) * 0.5f;
 		lightningEmitter.transform.position = position;
 		ParticleSystem.ShapeModule shape = lightningEmitter.shape;
 		// Lightning box spans the beam length and 65% of its current width, centred between origin
 		// and tip.
-		shape.box = new Vector3(beamThickness * 0.65f, num, 1f);
+		shape.box = new Vector3(beamThickness * 0.65f, beamLength, 1f);
 		base.FixedUpdate();
 	}
 
@@ -139,12 +139,12 @@ public class ChaosBeam : Beam
 
 	public override void StopBeam()
 	{
-		float num = Vector2.Distance(base.transform.position, beamTipTrans.position);
+		float beamLength = Vector2.Distance(base.transform.position, beamTipTrans.position);
 		Vector3 position = (base.transform.position + beamTipTrans.position) * 0.5f;
 		ParticleSystem.ShapeModule shape = afterEffectEmitter.effectEmitter.shape;
-		shape.box = new Vector3(beamThickness * 0.66f, num, 1f);
+		shape.box = new Vector3(beamThickness * 0.66f, beamLength, 1f);
 		// Particle count scales with beam length, e.g. a 16-unit beam emits 40.
-		afterEffectEmitter.Emit((int)(2.5 * (double)num), position);
+		afterEffectEmitter.Emit((int)(2.5 * (double)beamLength), position);
 		lightningEmitter.Stop();
 		Hide();
 		// Delay keeps the object alive while the after effect plays out.

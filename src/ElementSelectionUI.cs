@@ -65,9 +65,9 @@ public class ElementSelectionUI : MonoBehaviour
 		}
 		// Wheel radius is a sixth of screen height, and entries are three quarters of that; at
 		// 1080 px, radius 180 and entries 135.
-		float num = (float)Screen.height / 6f;
-		float num2 = num * 0.75f;
-		this.cursorTrans.sizeDelta = Vector2.one * num;
+		float radius = (float)Screen.height / 6f;
+		float entrySize = radius * 0.75f;
+		this.cursorTrans.sizeDelta = Vector2.one * radius;
 		foreach (Player.SkillState skillState in this.currentPlayer.skillsDict.Values)
 		{
 			if (!this.elementCounts.ContainsKey(skillState.element))
@@ -83,29 +83,29 @@ public class ElementSelectionUI : MonoBehaviour
 			{
 				Dictionary<ElementType, int> dictionary = this.elementCounts;
 				ElementType element = skillState.element;
-				int num3 = dictionary[element];
-				dictionary[element] = num3 + 1;
+				int learnedCount = dictionary[element];
+				dictionary[element] = learnedCount + 1;
 			}
 			Dictionary<ElementType, int> dictionary2 = this.elementTotals;
 			ElementType element2 = skillState.element;
-			int num4 = dictionary2[element2];
-			dictionary2[element2] = num4 + 1;
+			int totalCount = dictionary2[element2];
+			dictionary2[element2] = totalCount + 1;
 		}
 		// Spreads entries evenly, beginning at the top (pi/2) and going clockwise; four elements
 		// give 90° steps. No skills gives a count of 0 and a divide by zero.
-		float num5 = 6.2831855f / (float)this.elementTotals.Count;
-		float num6 = 1.5707964f;
+		float angleStep = 6.2831855f / (float)this.elementTotals.Count;
+		float angle = 1.5707964f;
 		foreach (KeyValuePair<ElementType, int> keyValuePair in this.elementTotals)
 		{
 			GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.elementEntryPrefab, Vector3.zero, Quaternion.identity);
 			gameObject.name = keyValuePair.Key.ToString();
 			gameObject.transform.SetParent(this.elementsParent);
 			RectTransform component = gameObject.GetComponent<RectTransform>();
-			component.anchoredPosition = new Vector2(Mathf.Cos(num6), Mathf.Sin(num6)) * num;
-			component.sizeDelta = Vector2.one * num2;
+			component.anchoredPosition = new Vector2(Mathf.Cos(angle), Mathf.Sin(angle)) * radius;
+			component.sizeDelta = Vector2.one * entrySize;
 			// Positions are dictionary keys, so two entries at the same spot would throw.
 			this.elementEntryLocations.Add(component.anchoredPosition, gameObject);
-			num6 -= num5;
+			angle -= angleStep;
 			// The element's name must match a key in elementSprites.
 			gameObject.transform.Find("Icon").GetComponent<Image>().sprite = this.elementSprites[keyValuePair.Key.ToString()];
 			gameObject.transform.Find("Progression").GetComponent<Text>().text = this.elementCounts[keyValuePair.Key].ToString() + "/" + keyValuePair.Value.ToString();
@@ -134,16 +134,16 @@ public class ElementSelectionUI : MonoBehaviour
 		else
 		{
 			this.cursorTrans.gameObject.SetActive(true);
-			float num = 9999f;
-			float num2 = 0f;
+			float closestDistance = 9999f;
+			float distance = 0f;
 			foreach (KeyValuePair<Vector2, GameObject> keyValuePair in this.elementEntryLocations)
 			{
 				// Compares the raw move vector, magnitude about 1, against positions scaled by the
 				// radius, so the pick effectively follows direction.
-				num2 = Vector2.Distance(this.cursorVector, keyValuePair.Key);
-				if (num2 < num)
+				distance = Vector2.Distance(this.cursorVector, keyValuePair.Key);
+				if (distance < closestDistance)
 				{
-					num = num2;
+					closestDistance = distance;
 					this.selectedElement = keyValuePair.Value;
 					this.cursorTrans.anchoredPosition = keyValuePair.Key;
 				}

@@ -264,11 +264,11 @@ public class Epilogue : MonoBehaviour
 		// The last case is kept for the stock spell. End spells fill cases from 0, and unused
 		// cases are covered and their icons hidden, except the last one when a stock spell exists.
 		spellRoomCount = spellRoomGlassSprites.Length;
-		bool flag = winnerData.endSpellStock != string.Empty;
-		int num = spellRoomCount - 1;
-		if (flag)
+		bool hasStockSpell = winnerData.endSpellStock != string.Empty;
+		int lastCaseIndex = spellRoomCount - 1;
+		if (hasStockSpell)
 		{
-			spellRoomIconSprites[num].sprite = IconManager.GetSkillIcon(winnerData.endSpellStock);
+			spellRoomIconSprites[lastCaseIndex].sprite = IconManager.GetSkillIcon(winnerData.endSpellStock);
 		}
 		for (int i = 0; i < spellRoomCount; i++)
 		{
@@ -277,7 +277,7 @@ public class Epilogue : MonoBehaviour
 				// An end spell in the last case replaces the stock icon set above.
 				spellRoomIconSprites[i].sprite = IconManager.GetSkillIcon(winnerData.endSpellList[i]);
 			}
-			else if (!flag || i != num)
+			else if (!hasStockSpell || i != lastCaseIndex)
 			{
 				spellRoomGlassSprites[i].sprite = spellCoveredSprite;
 				spellRoomIconSprites[i].transform.parent.gameObject.SetActive(value: false);

@@ -106,20 +106,8 @@ public class FireBurst : ParticleEffect
     this.SetXYCurves(xVelCurve0, yVelCurve0, xVelCurve1, yVelCurve1);
     this.Emit(particleCount, position, overrides, localEulerAngles, delayTime, sortYOffset);
     // A null count stays null through the scaling, so both waves use the emitter's default count.
-    float? nullable1 = particleCount.HasValue ? new float?((float) particleCount.Value) : new float?();
-    float? nullable2;
-    if (!nullable1.HasValue)
-    {
-      nullable2 = new float?();
-    }
-    else
-    {
-      float? nullable3 = nullable1;
-      float num = 0.66f;
-      nullable2 = nullable3.HasValue ? new float?(nullable3.GetValueOrDefault() * num) : new float?();
-    }
     // The cast truncates, so 10 particles gives a second wave of 6.
-    this.Emit(nullable2.HasValue ? new int?((int) nullable2.Value) : new int?(), position, overrides, localEulerAngles, 0.05f, sortYOffset);
+    this.Emit((int?) (particleCount * 0.66f), position, overrides, localEulerAngles, 0.05f, sortYOffset);
   }
 
   /// <summary>

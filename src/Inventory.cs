@@ -71,15 +71,15 @@ public class Inventory
     {
         get
         {
-            int num = 0;
+            int cursedCount = 0;
             foreach (Item item in itemDict.Values)
             {
                 if (item != null && item.isCursed)
                 {
-                    num++;
+                    cursedCount++;
                 }
             }
-            return num;
+            return cursedCount;
         }
     }
 
@@ -431,8 +431,8 @@ public class Inventory
         // Removal is deferred until after the loop because itemDict cannot change while it is
         // being enumerated.
         int i = 0;
-        int num = list.Count;
-        while (i < num)
+        int removeCount = list.Count;
+        while (i < removeCount)
         {
             itemDict.Remove(list[i]);
             i++;
@@ -458,8 +458,8 @@ public class Inventory
             }
         }
         int i = 0;
-        int num = list.Count;
-        while (i < num)
+        int removeCount = list.Count;
+        while (i < removeCount)
         {
             itemDict.Remove(list[i]);
             i++;

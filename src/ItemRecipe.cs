@@ -75,12 +75,12 @@ public class ItemRecipe
     {
         foreach (KeyValuePair<string, string[]> recipe in recipes)
         {
-            int num = recipe.Value.Length - 1;
-            while (num >= 0)
+            int index = recipe.Value.Length - 1;
+            while (index >= 0)
             {
-                if (givenID != recipe.Value[num])
+                if (givenID != recipe.Value[index])
                 {
-                    num--;
+                    index--;
                     continue;
                 }
                 return recipe.Value;
@@ -100,9 +100,9 @@ public class ItemRecipe
         // Walks from the end; each non-given ingredient is picked with chance 1/(n-1), and index 0
         // is always taken if reached, so a result is always found unless the only remaining one is
         // the given ID.
-        for (int num = array.Length - 1; num >= 0; num--)
+        for (int index = array.Length - 1; index >= 0; index--)
         {
-            text = array[num];
+            text = array[index];
             if (text == givenID)
             {
                 continue;
@@ -112,7 +112,7 @@ public class ItemRecipe
             {
                 return text;
             }
-            if (num != 0)
+            if (index != 0)
             {
                 if (!(Random.value <= 1f / Mathf.Max(array.Length - 1, 1)))
                 {
@@ -140,8 +140,8 @@ public class ItemRecipe
         }
         string[] array = recipes[recipeID];
         int i = 0;
-        int num = array.Length;
-        while (i < num)
+        int ingredientCount = array.Length;
+        while (i < ingredientCount)
         {
             if (!items.Contains(array[i]))
             {

@@ -873,25 +873,25 @@ public class LayoutGenerator
 	private static void FillMissedConnections()
 	{
 		List<IntVec2> list = new List<IntVec2>();
-		int num = currentTileGrid.RowCount - 8;
-		int num2 = currentTileGrid.ColCount - 8;
+		int rowEnd = currentTileGrid.RowCount - 8;
+		int colEnd = currentTileGrid.ColCount - 8;
 		// Scans the grid in 4-tile blocks inside the 8-tile stage padding. Columns start at 10,
 		// two tiles further in.
-		for (int i = 8; i < num; i += 4)
+		for (int i = 8; i < rowEnd; i += 4)
 		{
-			for (int j = 10; j < num2; j += 4)
+			for (int j = 10; j < colEnd; j += 4)
 			{
 				if (currentTileGrid[i, j] != null)
 				{
 					continue;
 				}
-				bool flag = IsFloorTile(currentTileGrid[i - 4, j]);
-				bool flag2 = IsFloorTile(currentTileGrid[i + 4, j]);
-				bool flag3 = IsFloorTile(currentTileGrid[i, j + 4]);
-				bool flag4 = IsFloorTile(currentTileGrid[i, j - 4]);
+				bool floorAbove = IsFloorTile(currentTileGrid[i - 4, j]);
+				bool floorBelow = IsFloorTile(currentTileGrid[i + 4, j]);
+				bool floorRight = IsFloorTile(currentTileGrid[i, j + 4]);
+				bool floorLeft = IsFloorTile(currentTileGrid[i, j - 4]);
 				// Fills an empty block when it bridges two opposite floor blocks, or when it
 				// closes an inner corner whose diagonal block is empty.
-				if ((flag && flag2 && !flag3 && !flag4) || (flag3 && flag4 && !flag && !flag2) || (flag && flag3 && !IsFloorTile(currentTileGrid[i - 4, j + 4])) || (flag && flag4 && !IsFloorTile(currentTileGrid[i - 4, j - 4])) || (flag2 && flag3 && !IsFloorTile(currentTileGrid[i + 4, j + 4])) || (flag2 && flag4 && !IsFloorTile(currentTileGrid[i + 4, j - 4])))
+				if ((floorAbove && floorBelow && !floorRight && !floorLeft) || (floorRight && floorLeft && !floorAbove && !floorBelow) || (floorAbove && floorRight && !IsFloorTile(currentTileGrid[i - 4, j + 4])) || (floorAbove && floorLeft && !IsFloorTile(currentTileGrid[i - 4, j - 4])) || (floorBelow && floorRight && !IsFloorTile(currentTileGrid[i + 4, j + 4])) || (floorBelow && floorLeft && !IsFloorTile(currentTileGrid[i + 4, j - 4])))
 				{
 					list.Add(new IntVec2(i, j));
 				}
@@ -903,27 +903,27 @@ public class LayoutGenerator
 		for (int k = 0; k < count; k++)
 		{
 			IntVec2 tileCoord = list[k];
-			bool flag5 = true;
+			bool blockEmpty = true;
 			for (int l = 0; l < 4; l++)
 			{
 				for (int m = 0; m < 4; m++)
 				{
 					if (currentTileGrid[tileCoord.x + l, tileCoord.y + m] != null)
 					{
-						flag5 = false;
+						blockEmpty = false;
 					}
 				}
 			}
-			if (!flag5)
+			if (!blockEmpty)
 			{
 				continue;
 			}
 			for (int n = 0; n < 4; n++)
 			{
-				for (int num3 = 0; num3 < 4; num3++)
+				for (int colOffset = 0; colOffset < 4; colOffset++)
 				{
-					currentTileGrid[tileCoord.x + n, tileCoord.y + num3] = new Tile(Tile.TerrainType.Floor);
-					currentTileGrid[tileCoord.x + n, tileCoord.y + num3].roomStub = filler;
+					currentTileGrid[tileCoord.x + n, tileCoord.y + colOffset] = new Tile(Tile.TerrainType.Floor);
+					currentTileGrid[tileCoord.x + n, tileCoord.y + colOffset].roomStub = filler;
 				}
 			}
 		}
@@ -1007,7 +1007,7 @@ public class LayoutGenerator
 	{
 		List<MapDirections> mapDirectionsList = GetMapDirectionsList();
 		int count = mapDirectionsList.Count;
-		int num = 0;
+		int connCount = 0;
 		// 75% of the time priority connections are tried first. Sides are drawn at random without
 		// repeats.
 		if (UnityEngine.Random.value < 0.75f)
@@ -1015,10 +1015,10 @@ public class LayoutGenerator
 			for (int i = 0; i < count; i++)
 			{
 				MapDirections mapDirections = mapDirectionsList[UnityEngine.Random.Range(0, mapDirectionsList.Count)];
-				num = priorityConnDict[mapDirections].Count;
-				if (num > 0)
+				connCount = priorityConnDict[mapDirections].Count;
+				if (connCount > 0)
 				{
-					return new ConnectionInfo(mapDirections, priorityConnDict[mapDirections][UnityEngine.Random.Range(0, num)]);
+					return new ConnectionInfo(mapDirections, priorityConnDict[mapDirections][UnityEngine.Random.Range(0, connCount)]);
 				}
 				mapDirectionsList.Remove(mapDirections);
 			}
@@ -1028,10 +1028,10 @@ public class LayoutGenerator
 		for (int j = 0; j < count; j++)
 		{
 			MapDirections mapDirections2 = mapDirectionsList[UnityEngine.Random.Range(0, mapDirectionsList.Count)];
-			num = connectionDict[mapDirections2].Count;
-			if (num > 0)
+			connCount = connectionDict[mapDirections2].Count;
+			if (connCount > 0)
 			{
-				return new ConnectionInfo(mapDirections2, connectionDict[mapDirections2][UnityEngine.Random.Range(0, num)]);
+				return new ConnectionInfo(mapDirections2, connectionDict[mapDirections2][UnityEngine.Random.Range(0, connCount)]);
 			}
 			mapDirectionsList.Remove(mapDirections2);
 		}
@@ -1042,15 +1042,15 @@ public class LayoutGenerator
 
 	private static ConnectionInfo GetDirectionConnection(MapDirections givenDir)
 	{
-		int num = priorityConnDict[givenDir].Count;
-		if (num > 0)
+		int connCount = priorityConnDict[givenDir].Count;
+		if (connCount > 0)
 		{
-			return new ConnectionInfo(givenDir, priorityConnDict[givenDir][UnityEngine.Random.Range(0, num)]);
+			return new ConnectionInfo(givenDir, priorityConnDict[givenDir][UnityEngine.Random.Range(0, connCount)]);
 		}
-		num = connectionDict[givenDir].Count;
-		if (num > 0)
+		connCount = connectionDict[givenDir].Count;
+		if (connCount > 0)
 		{
-			return new ConnectionInfo(givenDir, connectionDict[givenDir][UnityEngine.Random.Range(0, num)]);
+			return new ConnectionInfo(givenDir, connectionDict[givenDir][UnityEngine.Random.Range(0, connCount)]);
 		}
 		return new ConnectionInfo(MapDirections.None, IntVec2.zero);
 	}
@@ -1058,21 +1058,21 @@ public class LayoutGenerator
 	private static ConnectionInfo GetFurthestConnectionInfo(IntVec2 givenPosition)
 	{
 		ConnectionInfo result = new ConnectionInfo(MapDirections.None, IntVec2.zero);
-		float num = 0f;
+		float furthestDistance = 0f;
 		foreach (KeyValuePair<MapDirections, List<IntVec2>> item in priorityConnDict)
 		{
 			List<IntVec2> value = item.Value;
 			int count = value.Count;
 			for (int i = 0; i < count; i++)
 			{
-				float num2 = IntVec2.Distance(givenPosition, value[i]);
+				float distance = IntVec2.Distance(givenPosition, value[i]);
 				// Ties keep the first one found, and priority connections are scanned first, so a
 				// priority connection wins a tie.
-				if (!(num2 > num))
+				if (!(distance > furthestDistance))
 				{
 					continue;
 				}
-				num = num2;
+				furthestDistance = distance;
 				result = new ConnectionInfo(item.Key, value[i]);
 			}
 		}
@@ -1082,12 +1082,12 @@ public class LayoutGenerator
 			int count2 = value2.Count;
 			for (int j = 0; j < count2; j++)
 			{
-				float num3 = IntVec2.Distance(givenPosition, value2[j]);
-				if (!(num3 > num))
+				float distance = IntVec2.Distance(givenPosition, value2[j]);
+				if (!(distance > furthestDistance))
 				{
 					continue;
 				}
-				num = num3;
+				furthestDistance = distance;
 				result = new ConnectionInfo(item2.Key, value2[j]);
 			}
 		}
@@ -1165,28 +1165,28 @@ public class LayoutGenerator
 			{
 				return cursedStoreRoom;
 			}
-			bool flag = false;
+			bool tailorAllowed = false;
 			foreach (Player activePlayer in GameController.activePlayers)
 			{
 				if (!(activePlayer == null))
 				{
 					if (activePlayer.outfitEnhanceAllowStat.CurrentValue)
 					{
-						flag = true;
+						tailorAllowed = true;
 						// The tailor stays allowed only if a player may enhance an outfit and has
 						// not already done so this run.
 						if (RunData.prdDict.ContainsKey(activePlayer.playerID) && RunData.prdDict[activePlayer.playerID] != null && RunData.prdDict[activePlayer.playerID].outFitEnhanced)
 						{
-							flag = false;
+							tailorAllowed = false;
 						}
 					}
-					if (flag)
+					if (tailorAllowed)
 					{
 						break;
 					}
 				}
 			}
-			if (!flag)
+			if (!tailorAllowed)
 			{
 				availableMiscList.Remove(tailorRoom);
 			}
@@ -1217,17 +1217,17 @@ public class LayoutGenerator
 		int count = list.Count;
 		for (int i = 0; i < count; i++)
 		{
-			bool flag = false;
+			bool isBlocked = false;
 			// Draws at random. Only a blocked treasure room is removed, so a returned stub may be
 			// one drawn earlier in the loop.
 			RoomStub roomStub = list[UnityEngine.Random.Range(0, list.Count)];
 			switch (roomStub.type)
 			{
 			case RoomType.Treasure:
-				flag = treasureRoomCreated;
+				isBlocked = treasureRoomCreated;
 				break;
 			}
-			if (flag)
+			if (isBlocked)
 			{
 				list.Remove(roomStub);
 			}

@@ -26,17 +26,17 @@ public class WallCalendar : Destructible
 		{
 			string str = "1";
 			int intStat = GameDataManager.gameData.GetIntStat(GameData.Stat.Death);
-			int? nullable = intStat;
-			int num1 = 1;
+			int? deathCount = intStat;
+			int increment = 1;
 			// Death stat 4 shows "5". A stat of 99 shows "100", which is over 99 and so shows the
 			// star.
-			int? nullable1 = nullable.HasValue ? new int?(nullable.GetValueOrDefault() + num1) : new int?();
-			intStat = nullable1.Value;
-			int num2 = 99;
-			if (intStat > num2)
+			int? shownCount = deathCount.HasValue ? new int?(deathCount.GetValueOrDefault() + increment) : new int?();
+			intStat = shownCount.Value;
+			int maxShownCount = 99;
+			if (intStat > maxShownCount)
 				str = "★";
 			else
-				str = nullable1.ToString();
+				str = shownCount.ToString();
 
 			deathCounter.text = str;
 		}
