@@ -206,11 +206,11 @@ public class ChallengeMerchant : MonoBehaviour
 	{
 		int maxSpawnCycles = 0;
 		SurvivalRoom[] survivalRoomArray = this.survivalRooms;
-		for (int i = 0; i < (int)survivalRoomArray.Length; i++)
+		for (int i = 0; i < survivalRoomArray.Length; i++)
 		{
 			SurvivalRoom survivalRoom = survivalRoomArray[i];
 			EnemyFactory[] enemyFactoryArray = survivalRoom.enemyFactories;
-			for (int j = 0; j < (int)enemyFactoryArray.Length; j++)
+			for (int j = 0; j < enemyFactoryArray.Length; j++)
 			{
 				EnemyFactory enemyFactory = enemyFactoryArray[j];
 				// Enemies still to spawn are the remaining cycles times enemies per cycle, e.g. 3
@@ -218,7 +218,7 @@ public class ChallengeMerchant : MonoBehaviour
 				maxSpawnCycles = maxSpawnCycles + (enemyFactory.maxSpawnCycles - enemyFactory.currentSpawnCycle) * enemyFactory.enemiesPerCycle;
 			}
 			Enemy[] componentsInChildren = survivalRoom.transform.parent.Find("EnemyLocations").GetComponentsInChildren<Enemy>();
-			for (int k = 0; k < (int)componentsInChildren.Length; k++)
+			for (int k = 0; k < componentsInChildren.Length; k++)
 			{
 				if (!componentsInChildren[k].fsm.currentStateName.Contains("Dead"))
 				{
@@ -242,9 +242,9 @@ public class ChallengeMerchant : MonoBehaviour
 				{
 					// Six slots per player, keyed as slot + playerID * 6, so player 1 slot 2 uses
 					// key 8. Slash and Dash are never removed.
-					for (int i = 0; i < 6; i++)
+					for (int i = 0; i < Player.maxSkillCount; i++)
 					{
-						int slotKey = i + activePlayer.playerID * 6;
+						int slotKey = i + activePlayer.playerID * Player.maxSkillCount;
 						if (activePlayer.assignedSkills[i] != null && !(activePlayer.assignedSkills[i].name == "Slash") && !(activePlayer.assignedSkills[i].name == "Dash"))
 						{
 							// Add throws on a key that is already in the dictionary, so removing
@@ -261,16 +261,16 @@ public class ChallengeMerchant : MonoBehaviour
 		else
 		{
 			activePlayers = GameController.activePlayers;
-			for (int j = 0; j < (int)activePlayers.Length; j++)
+			for (int j = 0; j < activePlayers.Length; j++)
 			{
 				player = activePlayers[j];
 				if (player == null)
 				{
 					continue;
 				}
-				for (int k = 0; k < 6; k++)
+				for (int k = 0; k < Player.maxSkillCount; k++)
 				{
-					int slotKey = k + player.playerID * 6;
+					int slotKey = k + player.playerID * Player.maxSkillCount;
 					if (this.removedSkills.ContainsKey(slotKey))
 					{
 						player.AssignSkillSlot(k + 1, this.removedSkills[slotKey].skillID, false, false);
@@ -324,7 +324,7 @@ public class ChallengeMerchant : MonoBehaviour
 		// cleared sets the result to InProgress.
 		bool anyRoomTriggered = false;
 		SurvivalRoom[] survivalRoomArray = this.survivalRooms;
-		for (int i = 0; i < (int)survivalRoomArray.Length; i++)
+		for (int i = 0; i < survivalRoomArray.Length; i++)
 		{
 			SurvivalRoom survivalRoom = survivalRoomArray[i];
 			if (survivalRoom.triggered)
@@ -332,7 +332,7 @@ public class ChallengeMerchant : MonoBehaviour
 				anyRoomTriggered = true;
 				if (this.challengeType == ChallengeMerchant.ChallengeType.NoDamage)
 				{
-					for (int j = 0; j < (int)GameController.activePlayers.Length; j++)
+					for (int j = 0; j < GameController.activePlayers.Length; j++)
 					{
 						Player player = GameController.activePlayers[j];
 						// Any Hurt state fails NoDamage, and so does a death that was not there at

@@ -873,25 +873,25 @@ public class LayoutGenerator
 	private static void FillMissedConnections()
 	{
 		List<IntVec2> list = new List<IntVec2>();
-		int rowEnd = currentTileGrid.RowCount - 8;
-		int colEnd = currentTileGrid.ColCount - 8;
+		int rowEnd = currentTileGrid.RowCount - stagePadding;
+		int colEnd = currentTileGrid.ColCount - stagePadding;
 		// Scans the grid in 4-tile blocks inside the 8-tile stage padding. Columns start at 10,
 		// two tiles further in.
-		for (int i = 8; i < rowEnd; i += 4)
+		for (int i = stagePadding; i < rowEnd; i += floorBlockSize)
 		{
-			for (int j = 10; j < colEnd; j += 4)
+			for (int j = 10; j < colEnd; j += floorBlockSize)
 			{
 				if (currentTileGrid[i, j] != null)
 				{
 					continue;
 				}
-				bool floorAbove = IsFloorTile(currentTileGrid[i - 4, j]);
-				bool floorBelow = IsFloorTile(currentTileGrid[i + 4, j]);
-				bool floorRight = IsFloorTile(currentTileGrid[i, j + 4]);
-				bool floorLeft = IsFloorTile(currentTileGrid[i, j - 4]);
+				bool floorAbove = IsFloorTile(currentTileGrid[i - floorBlockSize, j]);
+				bool floorBelow = IsFloorTile(currentTileGrid[i + floorBlockSize, j]);
+				bool floorRight = IsFloorTile(currentTileGrid[i, j + floorBlockSize]);
+				bool floorLeft = IsFloorTile(currentTileGrid[i, j - floorBlockSize]);
 				// Fills an empty block when it bridges two opposite floor blocks, or when it
 				// closes an inner corner whose diagonal block is empty.
-				if ((floorAbove && floorBelow && !floorRight && !floorLeft) || (floorRight && floorLeft && !floorAbove && !floorBelow) || (floorAbove && floorRight && !IsFloorTile(currentTileGrid[i - 4, j + 4])) || (floorAbove && floorLeft && !IsFloorTile(currentTileGrid[i - 4, j - 4])) || (floorBelow && floorRight && !IsFloorTile(currentTileGrid[i + 4, j + 4])) || (floorBelow && floorLeft && !IsFloorTile(currentTileGrid[i + 4, j - 4])))
+				if ((floorAbove && floorBelow && !floorRight && !floorLeft) || (floorRight && floorLeft && !floorAbove && !floorBelow) || (floorAbove && floorRight && !IsFloorTile(currentTileGrid[i - floorBlockSize, j + floorBlockSize])) || (floorAbove && floorLeft && !IsFloorTile(currentTileGrid[i - floorBlockSize, j - floorBlockSize])) || (floorBelow && floorRight && !IsFloorTile(currentTileGrid[i + floorBlockSize, j + floorBlockSize])) || (floorBelow && floorLeft && !IsFloorTile(currentTileGrid[i + floorBlockSize, j - floorBlockSize])))
 				{
 					list.Add(new IntVec2(i, j));
 				}
@@ -904,9 +904,9 @@ public class LayoutGenerator
 		{
 			IntVec2 tileCoord = list[k];
 			bool blockEmpty = true;
-			for (int l = 0; l < 4; l++)
+			for (int l = 0; l < floorBlockSize; l++)
 			{
-				for (int m = 0; m < 4; m++)
+				for (int m = 0; m < floorBlockSize; m++)
 				{
 					if (currentTileGrid[tileCoord.x + l, tileCoord.y + m] != null)
 					{
@@ -918,9 +918,9 @@ public class LayoutGenerator
 			{
 				continue;
 			}
-			for (int n = 0; n < 4; n++)
+			for (int n = 0; n < floorBlockSize; n++)
 			{
-				for (int colOffset = 0; colOffset < 4; colOffset++)
+				for (int colOffset = 0; colOffset < floorBlockSize; colOffset++)
 				{
 					currentTileGrid[tileCoord.x + n, tileCoord.y + colOffset] = new Tile(Tile.TerrainType.Floor);
 					currentTileGrid[tileCoord.x + n, tileCoord.y + colOffset].roomStub = filler;
