@@ -2,7 +2,7 @@ using Steamworks;
 using UnityEngine;
 using Xunit;
 
-// Job 17: achievements set on Steam only once their requirement holds, and only once; the start-up
+// Achievements set on Steam only once their requirement holds, and only once; the start-up
 // sweep sets those the save already earns.
 public class AchievementTests
 {
@@ -11,7 +11,7 @@ public class AchievementTests
 	static bool Has(string key) { bool got; SteamUserStats.GetAchievement(key, out got); return got; }
 
 	[Fact]
-	public void Job17_AchievementSetOnlyWhenRequirementHolds()
+	public void AchievementSetOnlyWhenRequirementHolds()
 	{
 		SteamManager.SetInitialized(true);
 		try

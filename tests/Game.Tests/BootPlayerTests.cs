@@ -2,11 +2,11 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// Jobs 5, 6, 8, 9 (dash), 11, 12, 16, 22 with a player joined in the booted game.
+// The player room, shops, movement and dash, enemies, bosses, menus and the debug menu, with a player joined in the booted game.
 public class BootPlayerTests
 {
 	[Fact]
-	public void Job5_PlayerJoinsInPlayerRoom_SpellBookSwapsASpell()
+	public void PlayerJoinsInPlayerRoom_SpellBookSwapsASpell()
 	{
 		Player p = Booted.JoinedPlayer();
 		Assert.Equal(0, p.playerID);
@@ -45,7 +45,7 @@ public class BootPlayerTests
 	}
 
 	[Fact]
-	public void Job8_InputRunsPlayerThenIdles_LethalHitKills()
+	public void InputRunsPlayerThenIdles_LethalHitKills()
 	{
 		Player p = Booted.JoinedPlayer();
 		float x = p.transform.position.x;
@@ -118,7 +118,7 @@ public class BootPlayerTests
 	}
 
 	[Fact]
-	public void Job6_JewelerTradesPlatinumForGoldOnce()
+	public void JewelerTradesPlatinumForGoldOnce()
 	{
 		Booted.JoinedPlayer();
 		// As placed in the hub: its dialog script (greeting, offer check, offer, farewell) by its own ID.
@@ -146,7 +146,7 @@ public class BootPlayerTests
 	}
 
 	[Fact]
-	public void Job11_EnemySpawnsActsAndDiesIntoStats()
+	public void EnemySpawnsActsAndDiesIntoStats()
 	{
 		Player p = Booted.JoinedPlayer();
 		// The blob arrives as a card that flips and then summons it (Arcana.Update).
@@ -162,7 +162,7 @@ public class BootPlayerTests
 	}
 
 	[Fact]
-	public void Job16_MenuButtonPausesAndResumes()
+	public void MenuButtonPausesAndResumes()
 	{
 		Booted.JoinedPlayer();
 		Booted.Press(KeyCode.Escape, 5);
@@ -172,7 +172,7 @@ public class BootPlayerTests
 	}
 
 	[Fact]
-	public void Job22_DebugMenuPausesAndGrantsGodModeAndMoney()
+	public void DebugMenuPausesAndGrantsGodModeAndMoney()
 	{
 		Player p = Booted.JoinedPlayer();
 		DebugMenu menu = DebugMenu.Instance;

@@ -2,11 +2,11 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs 1, 18, 19, 23 (and the title menu's options branch, job 2): from the booted title screen (first scene and data/ as shipped).
+// Boot, menu sound, versus and credits (and the title menu's options branch): from the booted title screen (first scene and data/ as shipped).
 public class BootTests
 {
 	[Fact]
-	public void Job1_BootLoadsDataAndShowsTitleMenu()
+	public void BootLoadsDataAndShowsTitleMenu()
 	{
 		TitleScreen title = Booted.Title();
 
@@ -35,7 +35,7 @@ public class BootTests
 	}
 
 	[Fact]
-	public void Job18_MenuSoundPlaysOnceWithinReplayWindow()
+	public void MenuSoundPlaysOnceWithinReplayWindow()
 	{
 		Booted.Title();
 		AudioSource first = SoundManager.PlayAudio("MenuMove");
@@ -47,7 +47,7 @@ public class BootTests
 	}
 
 	[Fact]
-	public void Job19_VersusNeedsSecondControllerThenLoadsPvp()
+	public void VersusNeedsSecondControllerThenLoadsPvp()
 	{
 		Booted.Title();
 		Booted.OpenMenuAt(2);
@@ -78,7 +78,7 @@ public class BootTests
 	}
 
 	[Fact]
-	public void Job23_CreditsFromTitle()
+	public void CreditsFromTitle()
 	{
 		Booted.Title();
 		Booted.OpenMenuAt(4);

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Job 13 (combat: damage, armour, crit, shields) through Health.TakeDamage on a live object.
+// Combat (damage, armour, crit, shields) through Health.TakeDamage on a live object.
 public class CombatTests
 {
 	public CombatTests() { TestEnv.Fresh(); }
@@ -23,7 +23,7 @@ public class CombatTests
 	}
 
 	[Fact]
-	public void Job13_CritThenArmourReduceHealth_CallerInfoUntouched()
+	public void CritThenArmourReduceHealth_CallerInfoUntouched()
 	{
 		Health h = Target(100, 0.5f);
 		EngineHost.RunFrames(1);
@@ -184,7 +184,7 @@ public class CombatTests
 	}
 }
 
-// Jobs 8, 9, 10, 11 with the starting content as shipped: a player joined in the booted game.
+// Movement, arcana, relics and enemies with the starting content as shipped: a player joined in the booted game.
 public class BootCombatTests
 {
 	static void Aim(Vector3 world)
@@ -217,7 +217,7 @@ public class BootCombatTests
 	}
 
 	[Fact]
-	public void Job9_StartingArcanaCastWithTheirKeys()
+	public void StartingArcanaCastWithTheirKeys()
 	{
 		Player p = Booted.JoinedPlayer();
 		Enemy blob = Booted.SpawnBlob(p, 1f);
@@ -306,7 +306,7 @@ public class BootCombatTests
 	}
 
 	[Fact]
-	public void Job10_StartingRelicsTakeEffect()
+	public void StartingRelicsTakeEffect()
 	{
 		Player p = Booted.JoinedPlayer();
 		p.GiveDesignatedItem(WaterChargeFamiliarItem.staticID);

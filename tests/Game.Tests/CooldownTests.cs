@@ -1,7 +1,7 @@
 using System.Collections;
 using Xunit;
 
-// Job 9: skill cooldowns and charges, timed by ChaosStopwatch as the GameController drives it.
+// Skill cooldowns and charges, timed by ChaosStopwatch as the GameController drives it.
 public class CooldownTests
 {
 	public CooldownTests()

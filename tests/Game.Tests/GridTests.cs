@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Rules under job 7: placing tiles on the stage grid.
+// Rules of stage generation: placing tiles on the stage grid.
 public class GridTests
 {
 	[Fact]

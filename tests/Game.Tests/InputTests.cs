@@ -2,7 +2,7 @@ using Rewired;
 using UnityEngine;
 using Xunit;
 
-// Job 3: keyboard remapping and conflicts through InputMapHelper on the Rewired maps.
+// Keyboard remapping and conflicts through InputMapHelper on the Rewired maps.
 public class InputTests : System.IDisposable
 {
 	public InputTests()
@@ -50,12 +50,12 @@ public class InputTests : System.IDisposable
 	}
 }
 
-// Jobs 3 and 19 from the booted title: a key given through the keyboard reaches the engine's Input as
+// Remapping and pads from the booted title: a key given through the keyboard reaches the engine's Input as
 // well (the config menu's any-key capture), and a pad drives the menus through its default maps.
 public class BootInputTests
 {
 	[Fact]
-	public void Job3_ConfigMenuTakesKeyPressedOnKeyboard()
+	public void ConfigMenuTakesKeyPressedOnKeyboard()
 	{
 		Booted.Title();
 		Booted.OpenMenuAt(3);

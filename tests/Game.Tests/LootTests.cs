@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Job 14: gold and platinum, purchases and prices; the wallet rules they rest on.
+// Gold and platinum, purchases and prices; the wallet rules they rest on.
 public class LootTests
 {
 	public LootTests() { TestEnv.Fresh(); }
@@ -39,11 +39,11 @@ public class LootTests
 	}
 }
 
-// Job 14 in the booted game, on the shipped loot table, price table and pickup views.
+// Loot and money in the booted game, on the shipped loot table, price table and pickup views.
 public class BootLootTests
 {
 	[Fact]
-	public void Job14_KilledBlobAndOpenedChestDropWithinTheirRows_GoldPickedUpIntoTheWallet()
+	public void KilledBlobAndOpenedChestDropWithinTheirRows_GoldPickedUpIntoTheWallet()
 	{
 		Player p = Booted.JoinedPlayer();
 		ItemSpawner spawner = GameController.itemSpawner;

@@ -1,12 +1,12 @@
 using Xunit;
 
-// Job 20: run modifiers and difficulty.
+// Run modifiers and difficulty.
 public class RunModTests
 {
 	public RunModTests() { TestEnv.Fresh(); }
 
 	[Fact]
-	public void Job20_HardModeRaisesDifficultyAndScaling()
+	public void HardModeRaisesDifficultyAndScaling()
 	{
 		GameController.startingDifficulty = 0;
 		EnemyGlobalStatManager.useDiffScaling = false;

@@ -1,13 +1,13 @@
 using System.IO;
 using Xunit;
 
-// Jobs 2 and 4: settings, progress and variables written and read back through GameDataManager.
+// Settings, progress and variables written and read back through GameDataManager.
 public class SaveTests
 {
 	public SaveTests() { TestEnv.Fresh(); }
 
 	[Fact]
-	public void Job4_ProgressAndVarsSurviveSaveAndLoad()
+	public void ProgressAndVarsSurviveSaveAndLoad()
 	{
 		GameDataManager.gameData = new GameData();
 		GameDataManager.gameData.gameStats.EnemyDefeated("IceBoss");
@@ -30,7 +30,7 @@ public class SaveTests
 	}
 
 	[Fact]
-	public void Job2_SettingsSavedAndReadBack_MissingFileGivesDefaults()
+	public void SettingsSavedAndReadBack_MissingFileGivesDefaults()
 	{
 		GameDataManager.LoadSettings();
 		Assert.Equal(0.5f, GameDataManager.gameSettings.bgmVolume);
@@ -104,7 +104,7 @@ public class SaveTests
 	}
 }
 
-// Jobs 2 and 4 in the booted game (run with the boot tests): the boot keeps the save's backup, and
+// Settings and saves in the booted game (run with the boot tests): the boot keeps the save's backup, and
 // Options -> Reset Data clears the progress and goes on to the title screen.
 public class BootSaveTests
 {

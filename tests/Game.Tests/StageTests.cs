@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Job 7 on the part that runs without the hand-made tile levels and enemy prefabs: the stage
+// Stage generation on the part that runs without the hand-made tile levels and enemy prefabs: the stage
 // generators on a grid built here.
 public class StageTests
 {
@@ -18,7 +18,7 @@ public class StageTests
 	static Vector2 Cell(int row, int col) { return new Vector2(col + 0.5f, -row - 0.5f); }
 
 	[Fact]
-	public void Job7_GeneratorsWallOverlayAndPitARoomOfFloor()
+	public void GeneratorsWallOverlayAndPitARoomOfFloor()
 	{
 		// One room of floor with a 2x2 pit in it, placed on the stage grid as the layout does.
 		TileGrid grid = new TileGrid(40, 40);
@@ -106,7 +106,7 @@ public class StageTests
 
 class StageTestHost : MonoBehaviour { }
 
-// Jobs 12 and 15 in the booted game: the GameController that boot makes loads the levels and runs the clock.
+// Bosses and room flow in the booted game: the GameController that boot makes loads the levels and runs the clock.
 public class BootStageTests
 {
 	// The exit of a stage as the exit portal prefab holds it (no fixed destination unless given): it
@@ -124,7 +124,7 @@ public class BootStageTests
 	}
 
 	[Fact]
-	public void Job12_TierQuotaLeadsToItsBossAndEachBossWinToTheNextTierThenTheFinalBoss()
+	public void TierQuotaLeadsToItsBossAndEachBossWinToTheNextTierThenTheFinalBoss()
 	{
 		Booted.JoinedPlayer();
 		// A tier scene's stage generator needs the host's room and enemy prefabs, which are not here:
@@ -156,7 +156,7 @@ public class BootStageTests
 	}
 
 	[Fact]
-	public void Job15_HazardRoomArmsWhenAPlayerStepsInAndShutsDownForGood()
+	public void HazardRoomArmsWhenAPlayerStepsInAndShutsDownForGood()
 	{
 		Player p = Booted.JoinedPlayer();
 		// A hazard room as its prefab holds it, ahead of the player: a timed hazard with an attack collider, and a step trigger.

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Job 10: relics held in an inventory modify their owner's stats.
+// Relics held in an inventory modify their owner's stats.
 public class StatsTests
 {
 	public StatsTests() { TestEnv.Fresh(); }

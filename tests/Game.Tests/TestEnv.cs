@@ -12,7 +12,7 @@ public class BootLastOrderer : ITestCollectionOrderer
 {
 	public System.Collections.Generic.IEnumerable<Xunit.Abstractions.ITestCollection> OrderTestCollections(System.Collections.Generic.IEnumerable<Xunit.Abstractions.ITestCollection> collections)
 	{
-		// Title tests first among them, so a broken boot shows under job 1's class.
+		// Title tests first among them, so a broken boot shows under the boot tests' class.
 		return System.Linq.Enumerable.ThenBy(System.Linq.Enumerable.ThenBy(System.Linq.Enumerable.OrderBy(collections,
 			c => c.DisplayName.Contains("Boot")), c => !c.DisplayName.EndsWith("BootTests")), c => c.DisplayName);
 	}

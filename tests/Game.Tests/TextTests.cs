@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Job 21 (and the options' language row, job 2): texts in the chosen language, from the booted game and the shipped data.
+// Texts in the chosen language (and the options' language row), from the booted game and the shipped data.
 // It switches the booted game's language, so it runs with the booted tests.
 [Collection("TextTests (Boot)")]
 public class TextTests
@@ -22,7 +22,7 @@ public class TextTests
 	}
 
 	[Fact]
-	public void Job21_ChoosingSpanishRelabelsTitleNamesAndDialogs_MissingKeysMarked()
+	public void ChoosingSpanishRelabelsTitleNamesAndDialogs_MissingKeysMarked()
 	{
 		Booted.Title();
 		Assert.Equal(ChaosLang.English, TextManager.currentLanguage);
