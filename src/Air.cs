@@ -7,11 +7,11 @@ public class AirTopLeftSideWallDeco : AirTopSideWallDeco
 {
   public AirTopLeftSideWallDeco()
   {
-    placementTests.Add((TileGridTest) OverlayTypeTest.TopLeftWallRow0);
-    placementTests.Add((TileGridTest) OverlayTypeTest.NotBottomLeftWall);
+    placementTests.Add(OverlayTypeTest.TopLeftWallRow0);
+    placementTests.Add(OverlayTypeTest.NotBottomLeftWall);
     // Mirrored with flipX and limited to the "Overlay" layer. The right-hand family adds no tiler
     // of its own, so only this side carries a flipped tiler.
-    autoTilers.Add(new AutoTiler((int[]) null, (string[]) null, (int[]) null, false, false, (GridTestGroup<TileGrid, Tile>) null, string.Empty, false, string.Empty, false, false, 1f, 1f, new Tile.TerrainType?())
+    autoTilers.Add(new AutoTiler(null, null, null, false, false, null, string.Empty, false, string.Empty, false, false, 1f, 1f, new Tile.TerrainType?())
     {
       tileLayerNames = new string[1]{ "Overlay" },
       flipX = true
@@ -26,7 +26,7 @@ public class AirTopLeftSideWallDeco1 : AirTopLeftSideWallDeco
     // One-column pattern, two rows tall. The longer variants repeat these rows and add one more
     // each: 2, 3, 4, then 5 rows in Full. Change a shared row in every variant, or the variants
     // stop stacking.
-    this.gridDecoGroups.Add("AirTopLeftSideWallDeco1", this.decoTemplate.Factory(new int[2, 1]{ { 0 }, { 705 } }, "Overlay", (string) null, (string[,]) null, new bool?()));
+    this.gridDecoGroups.Add("AirTopLeftSideWallDeco1", this.decoTemplate.Factory(new int[2, 1]{ { 0 }, { 705 } }, "Overlay", null, null, new bool?()));
   }
 }
 
@@ -35,7 +35,7 @@ public class AirTopLeftSideWallDeco2 : AirTopLeftSideWallDeco
   public AirTopLeftSideWallDeco2()
   {
     // Same column as Deco1 plus a third row, giving a 3x1 pattern.
-    this.gridDecoGroups.Add("AirTopLeftSideWallDeco2", this.decoTemplate.Factory(new int[3, 1]{ { 0 }, { 705 }, { 737 } }, "Overlay", (string) null, (string[,]) null, new bool?()));
+    this.gridDecoGroups.Add("AirTopLeftSideWallDeco2", this.decoTemplate.Factory(new int[3, 1]{ { 0 }, { 705 }, { 737 } }, "Overlay", null, null, new bool?()));
   }
 }
 
@@ -44,7 +44,7 @@ public class AirTopLeftSideWallDeco3 : AirTopLeftSideWallDeco
   public AirTopLeftSideWallDeco3()
   {
     // Four rows: Deco2's column with one more row appended.
-    this.gridDecoGroups.Add("AirTopLeftSideWallDeco3", this.decoTemplate.Factory(new int[4, 1]{ { 0 }, { 705 }, { 737 }, { 769 } }, "Overlay", (string) null, (string[,]) null, new bool?()));
+    this.gridDecoGroups.Add("AirTopLeftSideWallDeco3", this.decoTemplate.Factory(new int[4, 1]{ { 0 }, { 705 }, { 737 }, { 769 } }, "Overlay", null, null, new bool?()));
   }
 }
 
@@ -54,7 +54,7 @@ public class AirTopLeftSideWallDecoFull : AirTopLeftSideWallDeco
   {
     // Five rows, the tallest of the left-hand set. It must stay a superset of Deco3 so the four
     // variants differ only in height.
-    this.gridDecoGroups.Add("AirTopLeftSideWallDecoFull", this.decoTemplate.Factory(new int[5, 1]{ { 0 }, { 705 }, { 737 }, { 769 }, { 801 } }, "Overlay", (string) null, (string[,]) null, new bool?()));
+    this.gridDecoGroups.Add("AirTopLeftSideWallDecoFull", this.decoTemplate.Factory(new int[5, 1]{ { 0 }, { 705 }, { 737 }, { 769 }, { 801 } }, "Overlay", null, null, new bool?()));
   }
 }
 
@@ -65,8 +65,8 @@ public class AirTopRightSideWallDeco : AirTopSideWallDeco
 {
   public AirTopRightSideWallDeco()
   {
-    this.placementTests.Add((TileGridTest) OverlayTypeTest.TopRightWallRow0);
-    this.placementTests.Add((TileGridTest) OverlayTypeTest.NotBottomRightWall);
+    this.placementTests.Add(OverlayTypeTest.TopRightWallRow0);
+    this.placementTests.Add(OverlayTypeTest.NotBottomRightWall);
   }
 }
 
@@ -76,7 +76,7 @@ public class AirTopRightSideWallDeco1 : AirTopRightSideWallDeco
   {
     // Patterns match the left-hand variants row for row. Keep the two families in step when
     // editing IDs.
-    this.gridDecoGroups.Add("AirTopRightSideWallDeco1", this.decoTemplate.Factory(new int[2, 1]{ { 0 }, { 705 } }, "Overlay", (string) null, (string[,]) null, new bool?()));
+    this.gridDecoGroups.Add("AirTopRightSideWallDeco1", this.decoTemplate.Factory(new int[2, 1]{ { 0 }, { 705 } }, "Overlay", null, null, new bool?()));
   }
 }
 
@@ -84,7 +84,7 @@ public class AirTopRightSideWallDeco2 : AirTopRightSideWallDeco
 {
   public AirTopRightSideWallDeco2()
   {
-    this.gridDecoGroups.Add("AirTopRightSideWallDeco2", this.decoTemplate.Factory(new int[3, 1]{ { 0 }, { 705 }, { 737 } }, "Overlay", (string) null, (string[,]) null, new bool?()));
+    this.gridDecoGroups.Add("AirTopRightSideWallDeco2", this.decoTemplate.Factory(new int[3, 1]{ { 0 }, { 705 }, { 737 } }, "Overlay", null, null, new bool?()));
   }
 }
 
@@ -92,7 +92,7 @@ public class AirTopRightSideWallDeco3 : AirTopRightSideWallDeco
 {
   public AirTopRightSideWallDeco3()
   {
-    this.gridDecoGroups.Add("AirTopRightSideWallDeco3", this.decoTemplate.Factory(new int[4, 1]{ { 0 }, { 705 }, { 737 }, { 769 } }, "Overlay", (string) null, (string[,]) null, new bool?()));
+    this.gridDecoGroups.Add("AirTopRightSideWallDeco3", this.decoTemplate.Factory(new int[4, 1]{ { 0 }, { 705 }, { 737 }, { 769 } }, "Overlay", null, null, new bool?()));
   }
 }
 
@@ -101,7 +101,7 @@ public class AirTopRightSideWallDecoFull : AirTopRightSideWallDeco
   public AirTopRightSideWallDecoFull()
   {
     // Full right-hand column, five rows, identical to AirTopLeftSideWallDecoFull.
-    this.gridDecoGroups.Add("AirTopRightSideWallDecoFull", this.decoTemplate.Factory(new int[5, 1]{ { 0 }, { 705 }, { 737 }, { 769 }, { 801 } }, "Overlay", (string) null, (string[,]) null, new bool?()));
+    this.gridDecoGroups.Add("AirTopRightSideWallDecoFull", this.decoTemplate.Factory(new int[5, 1]{ { 0 }, { 705 }, { 737 }, { 769 }, { 801 } }, "Overlay", null, null, new bool?()));
   }
 }
 
@@ -112,7 +112,7 @@ public class AirTopRightSideWallDecoFull : AirTopRightSideWallDeco
 public class AirTrainingDummyDeco : Decoration
 {
   public AirTrainingDummyDeco()
-    : base(0, 0, MapOrdinalDirections.SouthEast, (GridDimensions) null, 1f)
+    : base(0, 0, MapOrdinalDirections.SouthEast, null, 1f)
   {
     this.prefab = ChaosBundle.Get("Assets/Prefabs/Environment/Air/AirTrainingDummy.prefab");
     this.spawnChance = 0.1f;
@@ -123,17 +123,17 @@ public class AirTrainingDummyDeco : Decoration
     // The key matches the one BronzeBust uses. Keys only need to be unique within one instance,
     // because Dictionary.Add throws on a duplicate key. The 2x1 decorator marks "FloorDoodad" on
     // both rows of the footprint.
-    this.gridDecoGroups.Add("ArmorDisplayDeco", (IGridDecorator) new HasDoodadGridDecorator(new bool[2, 1], string.Empty, new string[2, 1]{ { "FloorDoodad" }, { "FloorDoodad" } }, true, false));
-    this.placementTests.Add((TileGridTest) TerrainTypeTest.Floor);
-    this.placementTests.Add((TileGridTest) HasDoodadTest.NoFloorDoodadSetTest);
-    this.placementTests.Add((TileGridTest) ObstacleTest.IsNotObstacleTest);
-    this.placementTests.Add((TileGridTest) ConnectionTypeTest.None);
+    this.gridDecoGroups.Add("ArmorDisplayDeco", new HasDoodadGridDecorator(new bool[2, 1], string.Empty, new string[2, 1] { { "FloorDoodad" }, { "FloorDoodad" } }, true, false));
+    this.placementTests.Add(TerrainTypeTest.Floor);
+    this.placementTests.Add(HasDoodadTest.NoFloorDoodadSetTest);
+    this.placementTests.Add(ObstacleTest.IsNotObstacleTest);
+    this.placementTests.Add(ConnectionTypeTest.None);
     // Only row 0 must have a wall to the north, so the prop sits against a wall while the second
     // row stays open floor.
-    this.placementTests.Add((TileGridTest) AdjTileTest.WallNorthRow0);
-    this.placementTests.Add((TileGridTest) AdjTileTest.NoPitSurround2);
-    this.placementTests.Add((TileGridTest) HasEnemyTest.NoEnemyTest);
-    this.placementTests.Add((TileGridTest) RoomStubTest.NotHallway);
+    this.placementTests.Add(AdjTileTest.WallNorthRow0);
+    this.placementTests.Add(AdjTileTest.NoPitSurround2);
+    this.placementTests.Add(HasEnemyTest.NoEnemyTest);
+    this.placementTests.Add(RoomStubTest.NotHallway);
   }
 }
 
@@ -146,29 +146,29 @@ public class AirTrapDoorDeco : Decoration
   protected TileSetIDGridDecoTemplate decoTemplate;
 
   public AirTrapDoorDeco()
-    : base(0, 0, MapOrdinalDirections.SouthEast, (GridDimensions) null, 1f)
+    : base(0, 0, MapOrdinalDirections.SouthEast, null, 1f)
   {
     // Set above 1. The only subclass shown overrides it to 0.015.
     this.spawnChance = 1.01f;
     this.minDupeDistance = 20f;
     // Shares its spawn group with any other deco using "AirFloorDoodadLarge".
     this.globalSpawnGroup = "AirFloorDoodadLarge";
-    this.decoTemplate = new TileSetIDGridDecoTemplate("FloorDoodad", (string) null, (string[,]) null, new bool?());
-    this.placementTests.Add((TileGridTest) TerrainTypeTest.Floor);
-    this.placementTests.Add((TileGridTest) AdjTileTest.FloorSurround);
+    this.decoTemplate = new TileSetIDGridDecoTemplate("FloorDoodad", null, null, new bool?());
+    this.placementTests.Add(TerrainTypeTest.Floor);
+    this.placementTests.Add(AdjTileTest.FloorSurround);
     // The tile must be clear on all three floor layers. Each of those layers is also claimed by
     // one of the two tilers added below.
-    this.placementTests.Add((TileGridTest) HasDoodadTest.NoFloorSetTest);
-    this.placementTests.Add((TileGridTest) HasDoodadTest.NoFloorDoodadSetTest);
-    this.placementTests.Add((TileGridTest) HasDoodadTest.NoFloorDoodad2SetTest);
-    this.placementTests.Add((TileGridTest) ObstacleTest.IsNotObstacleTest);
-    this.placementTests.Add((TileGridTest) AdjTileTest.NoPitSurround2);
-    this.placementTests.Add((TileGridTest) PathTypeTest.None);
-    this.placementTests.Add((TileGridTest) ConnectionTypeTest.None);
+    this.placementTests.Add(HasDoodadTest.NoFloorSetTest);
+    this.placementTests.Add(HasDoodadTest.NoFloorDoodadSetTest);
+    this.placementTests.Add(HasDoodadTest.NoFloorDoodad2SetTest);
+    this.placementTests.Add(ObstacleTest.IsNotObstacleTest);
+    this.placementTests.Add(AdjTileTest.NoPitSurround2);
+    this.placementTests.Add(PathTypeTest.None);
+    this.placementTests.Add(ConnectionTypeTest.None);
     // Tilers for "FloorDoodad2" and "FloorDoodad". They are added in that order; keep the order if
     // the generator applies them in sequence.
-    AutoTiler autoTiler1 = new AutoTiler((int[]) null, (string[]) null, (int[]) null, true, false, (GridTestGroup<TileGrid, Tile>) null, "FloorDoodad2", false, string.Empty, false, false, 1f, 1f, new Tile.TerrainType?());
-    AutoTiler autoTiler2 = new AutoTiler((int[]) null, (string[]) null, (int[]) null, true, false, (GridTestGroup<TileGrid, Tile>) null, "FloorDoodad", false, string.Empty, false, false, 1f, 1f, new Tile.TerrainType?());
+    AutoTiler autoTiler1 = new AutoTiler(null, null, null, true, false, null, "FloorDoodad2", false, string.Empty, false, false, 1f, 1f, new Tile.TerrainType?());
+    AutoTiler autoTiler2 = new AutoTiler(null, null, null, true, false, null, "FloorDoodad", false, string.Empty, false, false, 1f, 1f, new Tile.TerrainType?());
     this.autoTilers.Add(autoTiler1);
     this.autoTilers.Add(autoTiler2);
   }
@@ -202,7 +202,7 @@ public class AirTrapDoorDecoSmall : AirTrapDoorDeco
         754,
         755
       }
-    }, (string) null, (string) null, (string[,]) null, new bool?()));
+    }, null, null, null, new bool?()));
   }
 }
 
@@ -212,7 +212,7 @@ public class AirTrapDoorDecoSmall : AirTrapDoorDeco
 public class AirWallArchDeco : Decoration
 {
   public AirWallArchDeco()
-    : base(0, 0, MapOrdinalDirections.SouthEast, (GridDimensions) null, 1f)
+    : base(0, 0, MapOrdinalDirections.SouthEast, null, 1f)
   {
     this.dimensions = new GridDimensions(3, 3, 3, 3);
     this.spawnPrefab = true;
@@ -223,37 +223,37 @@ public class AirWallArchDeco : Decoration
     this.prefabWorldOffsetY = 0.0f;
     // All nine cells are marked on "WallDoodad3", the same layer the tests below check. This keeps
     // arches, windows and windmills from being placed over one another.
-    this.gridDecoGroups.Add("AirWallArch0", (IGridDecorator) new HasDoodadGridDecorator(new bool[3, 3], string.Empty, new string[3, 3]{ { "WallDoodad3", "WallDoodad3", "WallDoodad3" }, { "WallDoodad3", "WallDoodad3", "WallDoodad3" }, { "WallDoodad3", "WallDoodad3", "WallDoodad3" } }, true, false));
+    this.gridDecoGroups.Add("AirWallArch0", new HasDoodadGridDecorator(new bool[3, 3], string.Empty, new string[3, 3] { { "WallDoodad3", "WallDoodad3", "WallDoodad3" }, { "WallDoodad3", "WallDoodad3", "WallDoodad3" }, { "WallDoodad3", "WallDoodad3", "WallDoodad3" } }, true, false));
     // Walls are required to the east and west on all three rows, so the arch has solid wall on
     // both sides along its full height.
-    this.placementTests.Add((TileGridTest) new AdjTileTest(AdjTileTest.WallEast)
+    this.placementTests.Add(new AdjTileTest(AdjTileTest.WallEast)
     {
-      conditionalRows = new int[3]{ 0, 1, 2 }
+        conditionalRows = new int[3] { 0, 1, 2 }
     });
-    this.placementTests.Add((TileGridTest) new AdjTileTest(AdjTileTest.WallWest)
+    this.placementTests.Add(new AdjTileTest(AdjTileTest.WallWest)
     {
-      conditionalRows = new int[3]{ 0, 1, 2 }
+        conditionalRows = new int[3] { 0, 1, 2 }
     });
-    this.placementTests.Add((TileGridTest) TerrainTypeTest.Wall);
-    this.placementTests.Add((TileGridTest) TerrainTypeTest.NotPit);
-    this.placementTests.Add((TileGridTest) AdjTileTest.NoPitSurround2);
+    this.placementTests.Add(TerrainTypeTest.Wall);
+    this.placementTests.Add(TerrainTypeTest.NotPit);
+    this.placementTests.Add(AdjTileTest.NoPitSurround2);
     // Checked only on row 0. It tests tiles up to 3 north whose overlay is not None.
-    this.placementTests.Add((TileGridTest) new AdjTileTest((System.Func<Tile, bool>) (t => t.overlay != Tile.OverlayType.None), MapOrdinalDirections.North, new OrdinalMagnitude(3), (OrdinalMagnitude) null, false)
+    this.placementTests.Add(new AdjTileTest(t => t.overlay != Tile.OverlayType.None, MapOrdinalDirections.North, new OrdinalMagnitude(3), null, false)
     {
-      conditionalRow = 0
+        conditionalRow = 0
     });
     // The three wall-doodad layers are checked on rows 0 to 2, covering the whole footprint.
-    this.placementTests.Add((TileGridTest) new HasDoodadTest(false, (string[]) null, "WallDoodad3")
+    this.placementTests.Add(new HasDoodadTest(false, null, "WallDoodad3")
     {
-      conditionalRows = new int[3]{ 0, 1, 2 }
+        conditionalRows = new int[3] { 0, 1, 2 }
     });
-    this.placementTests.Add((TileGridTest) new HasDoodadTest(false, (string[]) null, "WallDoodad2")
+    this.placementTests.Add(new HasDoodadTest(false, null, "WallDoodad2")
     {
-      conditionalRows = new int[3]{ 0, 1, 2 }
+        conditionalRows = new int[3] { 0, 1, 2 }
     });
-    this.placementTests.Add((TileGridTest) new HasDoodadTest(false, (string[]) null, "WallDoodad")
+    this.placementTests.Add(new HasDoodadTest(false, null, "WallDoodad")
     {
-      conditionalRows = new int[3]{ 0, 1, 2 }
+        conditionalRows = new int[3] { 0, 1, 2 }
     });
   }
 }
@@ -267,18 +267,18 @@ public class AirWallDeco : Decoration
   protected TileSetIDGridDecoTemplate decoTemplate;
 
   public AirWallDeco()
-    : base(0, 0, MapOrdinalDirections.SouthEast, (GridDimensions) null, 1f)
+    : base(0, 0, MapOrdinalDirections.SouthEast, null, 1f)
   {
     this.spawnChance = 1f;
     this.minDupeDistance = 0.0f;
     // Patterns are written to "Overlay" from "AirTileSet", with the last argument passed
     // explicitly as false.
-    this.decoTemplate = new TileSetIDGridDecoTemplate("Overlay", "AirTileSet", (string[,]) null, new bool?(false));
+    this.decoTemplate = new TileSetIDGridDecoTemplate("Overlay", "AirTileSet", null, new bool?(false));
     // Only row 0 is compared, using GreaterThan against OverlayTypeTest.Complete.
-    this.placementTests.Add((TileGridTest) new OverlayTypeTest(OverlayTypeTest.Complete)
+    this.placementTests.Add(new OverlayTypeTest(OverlayTypeTest.Complete)
     {
-      conditionalRow = 0,
-      comparisonType = IntComparisonType.GreaterThan
+        conditionalRow = 0,
+        comparisonType = IntComparisonType.GreaterThan
     });
   }
 }
@@ -312,7 +312,7 @@ public class AirWallDecoFull : AirWallDeco
       {
         578
       }
-    }, (string) null, (string) null, (string[,]) null, new bool?()));
+    }, null, null, null, new bool?()));
     this.gridDecoGroups.Add("AirWallDecoFull1", this.decoTemplate.Factory(new int[6, 1]
     {
       {
@@ -333,7 +333,7 @@ public class AirWallDecoFull : AirWallDeco
       {
         579
       }
-    }, (string) null, (string) null, (string[,]) null, new bool?()));
+    }, null, null, null, new bool?()));
     // Variant 2 does not follow the +1 step of variants 0 and 1 on its fourth row (66 rather than
     // 71). Each variant's rows must match across all five length classes.
     this.gridDecoGroups.Add("AirWallDecoFull2", this.decoTemplate.Factory(new int[6, 1]
@@ -356,7 +356,7 @@ public class AirWallDecoFull : AirWallDeco
       {
         580
       }
-    }, (string) null, (string) null, (string[,]) null, new bool?()));
+    }, null, null, null, new bool?()));
   }
 }
 
@@ -382,7 +382,7 @@ public class AirWallDeco4 : AirWallDeco
       {
         546
       }
-    }, (string) null, (string) null, (string[,]) null, new bool?()));
+    }, null, null, null, new bool?()));
     this.gridDecoGroups.Add("AirWallDeco4_1", this.decoTemplate.Factory(new int[5, 1]
     {
       {
@@ -400,7 +400,7 @@ public class AirWallDeco4 : AirWallDeco
       {
         547
       }
-    }, (string) null, (string) null, (string[,]) null, new bool?()));
+    }, null, null, null, new bool?()));
     this.gridDecoGroups.Add("AirWallDeco4_2", this.decoTemplate.Factory(new int[5, 1]
     {
       {
@@ -418,7 +418,7 @@ public class AirWallDeco4 : AirWallDeco
       {
         548
       }
-    }, (string) null, (string) null, (string[,]) null, new bool?()));
+    }, null, null, null, new bool?()));
   }
 }
 
@@ -441,7 +441,7 @@ public class AirWallDeco3 : AirWallDeco
       {
         69
       }
-    }, (string) null, (string) null, (string[,]) null, new bool?()));
+    }, null, null, null, new bool?()));
     this.gridDecoGroups.Add("AirWallDeco3_1", this.decoTemplate.Factory(new int[4, 1]
     {
       {
@@ -456,7 +456,7 @@ public class AirWallDeco3 : AirWallDeco
       {
         70
       }
-    }, (string) null, (string) null, (string[,]) null, new bool?()));
+    }, null, null, null, new bool?()));
     this.gridDecoGroups.Add("AirWallDeco3_2", this.decoTemplate.Factory(new int[4, 1]
     {
       {
@@ -471,7 +471,7 @@ public class AirWallDeco3 : AirWallDeco
       {
         66
       }
-    }, (string) null, (string) null, (string[,]) null, new bool?()));
+    }, null, null, null, new bool?()));
   }
 }
 
@@ -491,7 +491,7 @@ public class AirWallDeco2 : AirWallDeco
       {
         67
       }
-    }, (string) null, (string) null, (string[,]) null, new bool?()));
+    }, null, null, null, new bool?()));
     this.gridDecoGroups.Add("AirWallDeco2_1", this.decoTemplate.Factory(new int[3, 1]
     {
       {
@@ -503,7 +503,7 @@ public class AirWallDeco2 : AirWallDeco
       {
         68
       }
-    }, (string) null, (string) null, (string[,]) null, new bool?()));
+    }, null, null, null, new bool?()));
     this.gridDecoGroups.Add("AirWallDeco2_2", this.decoTemplate.Factory(new int[3, 1]
     {
       {
@@ -515,7 +515,7 @@ public class AirWallDeco2 : AirWallDeco
       {
         69
       }
-    }, (string) null, (string) null, (string[,]) null, new bool?()));
+    }, null, null, null, new bool?()));
   }
 }
 
@@ -532,7 +532,7 @@ public class AirWallDeco1 : AirWallDeco
       {
         35
       }
-    }, (string) null, (string) null, (string[,]) null, new bool?()));
+    }, null, null, null, new bool?()));
     this.gridDecoGroups.Add("AirWallDeco1_1", this.decoTemplate.Factory(new int[2, 1]
     {
       {
@@ -541,7 +541,7 @@ public class AirWallDeco1 : AirWallDeco
       {
         36
       }
-    }, (string) null, (string) null, (string[,]) null, new bool?()));
+    }, null, null, null, new bool?()));
     this.gridDecoGroups.Add("AirWallDeco1_2", this.decoTemplate.Factory(new int[2, 1]
     {
       {
@@ -550,7 +550,7 @@ public class AirWallDeco1 : AirWallDeco
       {
         37
       }
-    }, (string) null, (string) null, (string[,]) null, new bool?()));
+    }, null, null, null, new bool?()));
   }
 }
 
@@ -582,7 +582,7 @@ public class AirWallPillarDeco : WallPillarDecoration
       {
         147
       }
-    }, (string) null, (string) null, (string[,]) null, new bool?()));
+    }, null, null, null, new bool?()));
   }
 }
 
@@ -598,7 +598,7 @@ public class AirWindmillDeco : Decoration
   private static UnityEngine.GameObject _prefab;
 
   public AirWindmillDeco()
-    : base(0, 0, MapOrdinalDirections.SouthEast, (GridDimensions) null, 1f)
+    : base(0, 0, MapOrdinalDirections.SouthEast, null, 1f)
   {
     this.dimensions = new GridDimensions(3, 3, 2, 2);
     this.spawnChance = 0.2f;
@@ -610,16 +610,16 @@ public class AirWindmillDeco : Decoration
     this.prefab = AirWindmillDeco.Prefab;
     this.prefabWorldOffsetX = 0.0f;
     this.prefabWorldOffsetY = 0.0f;
-    this.placementTests.Add((TileGridTest) TerrainTypeTest.Wall);
+    this.placementTests.Add(TerrainTypeTest.Wall);
     // Requires all three wall-doodad layers to pass, the same layers the tilers below write to.
-    this.placementTests.Add((TileGridTest) new HasDoodadTest(false, (string[]) null, "WallDoodad3"));
-    this.placementTests.Add((TileGridTest) new HasDoodadTest(false, (string[]) null, "WallDoodad2"));
-    this.placementTests.Add((TileGridTest) new HasDoodadTest(false, (string[]) null, "WallDoodad"));
-    this.placementTests.Add((TileGridTest) new AdjTileTest(AdjTileTest.WallEast));
-    this.placementTests.Add((TileGridTest) new AdjTileTest(AdjTileTest.WallWest));
-    AutoTiler autoTiler1 = new AutoTiler((int[]) null, (string[]) null, (int[]) null, true, false, (GridTestGroup<TileGrid, Tile>) null, "WallDoodad", false, string.Empty, false, false, 1f, 1f, new Tile.TerrainType?());
-    AutoTiler autoTiler2 = new AutoTiler((int[]) null, (string[]) null, (int[]) null, true, false, (GridTestGroup<TileGrid, Tile>) null, "WallDoodad2", false, string.Empty, false, false, 1f, 1f, new Tile.TerrainType?());
-    AutoTiler autoTiler3 = new AutoTiler((int[]) null, (string[]) null, (int[]) null, true, false, (GridTestGroup<TileGrid, Tile>) null, "WallDoodad3", false, string.Empty, false, false, 1f, 1f, new Tile.TerrainType?());
+    this.placementTests.Add(new HasDoodadTest(false, null, "WallDoodad3"));
+    this.placementTests.Add(new HasDoodadTest(false, null, "WallDoodad2"));
+    this.placementTests.Add(new HasDoodadTest(false, null, "WallDoodad"));
+    this.placementTests.Add(new AdjTileTest(AdjTileTest.WallEast));
+    this.placementTests.Add(new AdjTileTest(AdjTileTest.WallWest));
+    AutoTiler autoTiler1 = new AutoTiler(null, null, null, true, false, null, "WallDoodad", false, string.Empty, false, false, 1f, 1f, new Tile.TerrainType?());
+    AutoTiler autoTiler2 = new AutoTiler(null, null, null, true, false, null, "WallDoodad2", false, string.Empty, false, false, 1f, 1f, new Tile.TerrainType?());
+    AutoTiler autoTiler3 = new AutoTiler(null, null, null, true, false, null, "WallDoodad3", false, string.Empty, false, false, 1f, 1f, new Tile.TerrainType?());
     this.autoTilers.Add(autoTiler1);
     this.autoTilers.Add(autoTiler2);
     this.autoTilers.Add(autoTiler3);
@@ -633,7 +633,7 @@ public class AirWindmillDeco : Decoration
   {
     get
     {
-      if ((UnityEngine.Object) AirWindmillDeco._prefab == (UnityEngine.Object) null)
+      if (_prefab == null)
         AirWindmillDeco._prefab = ChaosBundle.Get("Assets/Prefabs/Environment/Air/AirWindmill.prefab");
       return AirWindmillDeco._prefab;
     }
@@ -647,7 +647,7 @@ public class AirWindmillDeco : Decoration
 public class AirWindowDeco : Decoration
 {
   public AirWindowDeco()
-    : base(0, 0, MapOrdinalDirections.SouthEast, (GridDimensions) null, 1f)
+    : base(0, 0, MapOrdinalDirections.SouthEast, null, 1f)
   {
     this.prefab = ChaosBundle.Get("Assets/Prefabs/Environment/Air/AirWindow.prefab");
     this.spawnChance = 0.8f;
@@ -658,41 +658,41 @@ public class AirWindowDeco : Decoration
     this.globalSpawnGroup = "AirWindow";
     // Every cell is flagged true and marked "WallDoodad3", so later arches, windmills and windows
     // fail the "WallDoodad3" check here.
-    this.gridDecoGroups.Add("AirWindow", (IGridDecorator) new HasDoodadGridDecorator(new bool[3, 2]{ { true, true }, { true, true }, { true, true } }, string.Empty, new string[3, 2]{ { "WallDoodad3", "WallDoodad3" }, { "WallDoodad3", "WallDoodad3" }, { "WallDoodad3", "WallDoodad3" } }, false, false));
-    this.placementTests.Add((TileGridTest) new TerrainTypeTest(Tile.TerrainType.Wall));
-    this.placementTests.Add((TileGridTest) AdjTileTest.NoConnectionSouth);
-    this.placementTests.Add((TileGridTest) new HasDoodadTest(false, (string[]) null, "WallDoodad3"));
-    this.placementTests.Add((TileGridTest) new HasDoodadTest(false, (string[]) null, "WallDoodad2"));
-    this.placementTests.Add((TileGridTest) new HasDoodadTest(false, (string[]) null, "WallDoodad"));
-    this.placementTests.Add((TileGridTest) new AdjTileTest(AdjTileTest.WallEast)
+    this.gridDecoGroups.Add("AirWindow", new HasDoodadGridDecorator(new bool[3, 2] { { true, true }, { true, true }, { true, true } }, string.Empty, new string[3, 2] { { "WallDoodad3", "WallDoodad3" }, { "WallDoodad3", "WallDoodad3" }, { "WallDoodad3", "WallDoodad3" } }, false, false));
+    this.placementTests.Add(new TerrainTypeTest(Tile.TerrainType.Wall));
+    this.placementTests.Add(AdjTileTest.NoConnectionSouth);
+    this.placementTests.Add(new HasDoodadTest(false, null, "WallDoodad3"));
+    this.placementTests.Add(new HasDoodadTest(false, null, "WallDoodad2"));
+    this.placementTests.Add(new HasDoodadTest(false, null, "WallDoodad"));
+    this.placementTests.Add(new AdjTileTest(AdjTileTest.WallEast)
     {
-      conditionalRows = new int[3]{ 0, 1, 2 }
+        conditionalRows = new int[3] { 0, 1, 2 }
     });
-    this.placementTests.Add((TileGridTest) new AdjTileTest(AdjTileTest.WallWest)
+    this.placementTests.Add(new AdjTileTest(AdjTileTest.WallWest)
     {
-      conditionalRows = new int[3]{ 0, 1, 2 }
+        conditionalRows = new int[3] { 0, 1, 2 }
     });
-    this.placementTests.Add((TileGridTest) TerrainTypeTest.NotPit);
-    this.placementTests.Add((TileGridTest) AdjTileTest.NoPitSurround2);
-    this.placementTests.Add((TileGridTest) AdjTileTest.NoObstacleSouth3);
+    this.placementTests.Add(TerrainTypeTest.NotPit);
+    this.placementTests.Add(AdjTileTest.NoPitSurround2);
+    this.placementTests.Add(AdjTileTest.NoObstacleSouth3);
     // Only row 2, the bottom row of the three-row footprint, must have floor to the south.
-    this.placementTests.Add((TileGridTest) new AdjTileTest(AdjTileTest.FloorSouth)
+    this.placementTests.Add(new AdjTileTest(AdjTileTest.FloorSouth)
     {
-      conditionalRow = 2
+        conditionalRow = 2
     });
-    this.placementTests.Add((TileGridTest) new AdjTileTest((System.Func<Tile, bool>) (t => t.overlay != Tile.OverlayType.None), MapOrdinalDirections.North, new OrdinalMagnitude(3), (OrdinalMagnitude) null, false)
+    this.placementTests.Add(new AdjTileTest(t => t.overlay != Tile.OverlayType.None, MapOrdinalDirections.North, new OrdinalMagnitude(3), null, false)
     {
-      conditionalRow = 0
+        conditionalRow = 0
     });
     // A tiler on the "Wall" layer with a single ID, 1024.
-    this.autoTilers.Add(new AutoTiler(new int[1]{ 1024 }, (string[]) null, (int[]) null, false, false, (GridTestGroup<TileGrid, Tile>) null, "Wall", false, string.Empty, false, false, 1f, 1f, new Tile.TerrainType?()));
+    this.autoTilers.Add(new AutoTiler(new int[1]{ 1024 }, null, null, false, false, null, "Wall", false, string.Empty, false, false, 1f, 1f, new Tile.TerrainType?()));
   }
 }
 
 public class AirWindowLargeDeco : Decoration
 {
   public AirWindowLargeDeco()
-    : base(0, 0, MapOrdinalDirections.SouthEast, (GridDimensions) null, 1f)
+    : base(0, 0, MapOrdinalDirections.SouthEast, null, 1f)
   {
     this.prefab = ChaosBundle.Get("Assets/Prefabs/Environment/Air/AirWindowLarge.prefab");
     this.spawnChance = 0.7f;
@@ -701,33 +701,33 @@ public class AirWindowLargeDeco : Decoration
     this.prefabWorldOffsetY = 0.0f;
     this.minDupeDistance = 2f;
     this.globalSpawnGroup = "AirWindow";
-    this.gridDecoGroups.Add("AirWindowLarge", (IGridDecorator) new HasDoodadGridDecorator(new bool[3, 3]{ { true, true, true }, { true, true, true }, { true, true, true } }, string.Empty, new string[3, 3]{ { "WallDoodad3", "WallDoodad3", "WallDoodad3" }, { "WallDoodad3", "WallDoodad3", "WallDoodad3" }, { "WallDoodad3", "WallDoodad3", "WallDoodad3" } }, false, false));
-    this.placementTests.Add((TileGridTest) new TerrainTypeTest(Tile.TerrainType.Wall));
-    this.placementTests.Add((TileGridTest) AdjTileTest.NoConnectionSouth);
-    this.placementTests.Add((TileGridTest) new HasDoodadTest(false, (string[]) null, "WallDoodad3"));
-    this.placementTests.Add((TileGridTest) new HasDoodadTest(false, (string[]) null, "WallDoodad2"));
-    this.placementTests.Add((TileGridTest) new HasDoodadTest(false, (string[]) null, "WallDoodad"));
-    this.placementTests.Add((TileGridTest) new AdjTileTest(AdjTileTest.WallEast)
+    this.gridDecoGroups.Add("AirWindowLarge", new HasDoodadGridDecorator(new bool[3, 3] { { true, true, true }, { true, true, true }, { true, true, true } }, string.Empty, new string[3, 3] { { "WallDoodad3", "WallDoodad3", "WallDoodad3" }, { "WallDoodad3", "WallDoodad3", "WallDoodad3" }, { "WallDoodad3", "WallDoodad3", "WallDoodad3" } }, false, false));
+    this.placementTests.Add(new TerrainTypeTest(Tile.TerrainType.Wall));
+    this.placementTests.Add(AdjTileTest.NoConnectionSouth);
+    this.placementTests.Add(new HasDoodadTest(false, null, "WallDoodad3"));
+    this.placementTests.Add(new HasDoodadTest(false, null, "WallDoodad2"));
+    this.placementTests.Add(new HasDoodadTest(false, null, "WallDoodad"));
+    this.placementTests.Add(new AdjTileTest(AdjTileTest.WallEast)
     {
-      conditionalRows = new int[3]{ 0, 1, 2 }
+        conditionalRows = new int[3] { 0, 1, 2 }
     });
-    this.placementTests.Add((TileGridTest) new AdjTileTest(AdjTileTest.WallWest)
+    this.placementTests.Add(new AdjTileTest(AdjTileTest.WallWest)
     {
-      conditionalRows = new int[3]{ 0, 1, 2 }
+        conditionalRows = new int[3] { 0, 1, 2 }
     });
-    this.placementTests.Add((TileGridTest) TerrainTypeTest.NotPit);
-    this.placementTests.Add((TileGridTest) AdjTileTest.NoPitSurround2);
-    this.placementTests.Add((TileGridTest) AdjTileTest.NoObstacleSouth3);
+    this.placementTests.Add(TerrainTypeTest.NotPit);
+    this.placementTests.Add(AdjTileTest.NoPitSurround2);
+    this.placementTests.Add(AdjTileTest.NoObstacleSouth3);
     // As with the small window, only the bottom row (2) must face floor to the south.
-    this.placementTests.Add((TileGridTest) new AdjTileTest(AdjTileTest.FloorSouth)
+    this.placementTests.Add(new AdjTileTest(AdjTileTest.FloorSouth)
     {
-      conditionalRow = 2
+        conditionalRow = 2
     });
-    this.placementTests.Add((TileGridTest) new AdjTileTest((System.Func<Tile, bool>) (t => t.overlay != Tile.OverlayType.None), MapOrdinalDirections.North, new OrdinalMagnitude(3), (OrdinalMagnitude) null, false)
+    this.placementTests.Add(new AdjTileTest(t => t.overlay != Tile.OverlayType.None, MapOrdinalDirections.North, new OrdinalMagnitude(3), null, false)
     {
-      conditionalRow = 0
+        conditionalRow = 0
     });
-    this.autoTilers.Add(new AutoTiler(new int[1]{ 1024 }, (string[]) null, (int[]) null, false, false, (GridTestGroup<TileGrid, Tile>) null, "Wall", false, string.Empty, false, false, 1f, 1f, new Tile.TerrainType?()));
+    this.autoTilers.Add(new AutoTiler(new int[1]{ 1024 }, null, null, false, false, null, "Wall", false, string.Empty, false, false, 1f, 1f, new Tile.TerrainType?()));
   }
 }
 
@@ -738,7 +738,7 @@ public class AirWindowLargeDeco : Decoration
 public class ArcheryTargetDeco : Decoration
 {
   public ArcheryTargetDeco()
-    : base(0, 0, MapOrdinalDirections.SouthEast, (GridDimensions) null, 1f)
+    : base(0, 0, MapOrdinalDirections.SouthEast, null, 1f)
   {
     this.prefab = ChaosBundle.Get("Assets/Prefabs/Environment/Air/ArcheryTarget.prefab");
     this.spawnChance = 0.1f;
@@ -747,16 +747,16 @@ public class ArcheryTargetDeco : Decoration
     this.prefabWorldOffsetY = 1f;
     this.minDupeDistance = 2f;
     // Both cells are marked "FloorDoodad".
-    this.gridDecoGroups.Add("ArcheryTargetDeco", (IGridDecorator) new HasDoodadGridDecorator(new bool[1, 2], string.Empty, new string[1, 2]{ { "FloorDoodad", "FloorDoodad" } }, true, false));
-    this.placementTests.Add((TileGridTest) TerrainTypeTest.Floor);
-    this.placementTests.Add((TileGridTest) HasDoodadTest.NoFloorDoodadSetTest);
-    this.placementTests.Add((TileGridTest) HasDoodadTest.NoFloorDoodad2SetTest);
-    this.placementTests.Add((TileGridTest) ObstacleTest.IsNotObstacleTest);
-    this.placementTests.Add((TileGridTest) ConnectionTypeTest.None);
-    this.placementTests.Add((TileGridTest) AdjTileTest.WallNorth);
-    this.placementTests.Add((TileGridTest) AdjTileTest.NoPitSurround2);
-    this.placementTests.Add((TileGridTest) HasEnemyTest.NoEnemyTest);
-    this.placementTests.Add((TileGridTest) RoomStubTest.NotHallway);
+    this.gridDecoGroups.Add("ArcheryTargetDeco", new HasDoodadGridDecorator(new bool[1, 2], string.Empty, new string[1, 2] { { "FloorDoodad", "FloorDoodad" } }, true, false));
+    this.placementTests.Add(TerrainTypeTest.Floor);
+    this.placementTests.Add(HasDoodadTest.NoFloorDoodadSetTest);
+    this.placementTests.Add(HasDoodadTest.NoFloorDoodad2SetTest);
+    this.placementTests.Add(ObstacleTest.IsNotObstacleTest);
+    this.placementTests.Add(ConnectionTypeTest.None);
+    this.placementTests.Add(AdjTileTest.WallNorth);
+    this.placementTests.Add(AdjTileTest.NoPitSurround2);
+    this.placementTests.Add(HasEnemyTest.NoEnemyTest);
+    this.placementTests.Add(RoomStubTest.NotHallway);
   }
 }
 
@@ -778,7 +778,7 @@ public class BenchHorStoneDeco : BenchHorDecoration
     get
     {
       // Same lazy, Unity-null-aware load as AirWindmillDeco.Prefab.
-      if ((UnityEngine.Object) BenchHorStoneDeco._benchHorStonePrefab == (UnityEngine.Object) null)
+      if (_benchHorStonePrefab == null)
         BenchHorStoneDeco._benchHorStonePrefab = ChaosBundle.Get("Assets/Prefabs/Environment/Air/BenchHorStone.prefab");
       return BenchHorStoneDeco._benchHorStonePrefab;
     }
@@ -792,7 +792,7 @@ public class BenchHorStoneDeco : BenchHorDecoration
 public class BronzeBustDeco : Decoration
 {
   public BronzeBustDeco()
-    : base(0, 0, MapOrdinalDirections.SouthEast, (GridDimensions) null, 1f)
+    : base(0, 0, MapOrdinalDirections.SouthEast, null, 1f)
   {
     this.dimensions = new GridDimensions(2, 2, 1, 1);
     this.prefab = ChaosBundle.Get("Assets/Prefabs/Environment/Air/BronzeBust.prefab");
@@ -803,27 +803,27 @@ public class BronzeBustDeco : Decoration
     this.minDupeDistance = 4f;
     // The decorator rows line up with the terrain tests below: "WallDoodad" on row 0 and
     // "FloorDoodad" on row 1.
-    this.gridDecoGroups.Add("ArmorDisplayDeco", (IGridDecorator) new HasDoodadGridDecorator(new bool[2, 1], string.Empty, new string[2, 1]{ { "WallDoodad" }, { "FloorDoodad" } }, true, false));
-    this.placementTests.Add((TileGridTest) new TerrainTypeTest(Tile.TerrainType.Wall)
+    this.gridDecoGroups.Add("ArmorDisplayDeco", new HasDoodadGridDecorator(new bool[2, 1], string.Empty, new string[2, 1] { { "WallDoodad" }, { "FloorDoodad" } }, true, false));
+    this.placementTests.Add(new TerrainTypeTest(Tile.TerrainType.Wall)
     {
-      conditionalRow = 0
+        conditionalRow = 0
     });
-    this.placementTests.Add((TileGridTest) new TerrainTypeTest(Tile.TerrainType.Floor)
+    this.placementTests.Add(new TerrainTypeTest(Tile.TerrainType.Floor)
     {
-      conditionalRow = 1
+        conditionalRow = 1
     });
-    this.placementTests.Add((TileGridTest) HasDoodadTest.NoFloorDoodadSetTest);
-    this.placementTests.Add((TileGridTest) HasDoodadTest.NoWallDoodadSetTest);
-    this.placementTests.Add((TileGridTest) HasDoodadTest.NoWallDoodad2SetTest);
-    this.placementTests.Add((TileGridTest) HasDoodadTest.NoWallDoodad3SetTest);
-    this.placementTests.Add((TileGridTest) ObstacleTest.IsNotObstacleTest);
-    this.placementTests.Add((TileGridTest) ConnectionTypeTest.None);
-    this.placementTests.Add((TileGridTest) HasEnemyTest.NoEnemyTest);
-    this.placementTests.Add((TileGridTest) AdjTileTest.NoPitSurround2);
+    this.placementTests.Add(HasDoodadTest.NoFloorDoodadSetTest);
+    this.placementTests.Add(HasDoodadTest.NoWallDoodadSetTest);
+    this.placementTests.Add(HasDoodadTest.NoWallDoodad2SetTest);
+    this.placementTests.Add(HasDoodadTest.NoWallDoodad3SetTest);
+    this.placementTests.Add(ObstacleTest.IsNotObstacleTest);
+    this.placementTests.Add(ConnectionTypeTest.None);
+    this.placementTests.Add(HasEnemyTest.NoEnemyTest);
+    this.placementTests.Add(AdjTileTest.NoPitSurround2);
     // Only row 0, the wall row, needs walls to the east and west.
-    this.placementTests.Add((TileGridTest) AdjTileTest.WallEastRow0);
-    this.placementTests.Add((TileGridTest) AdjTileTest.WallWestRow0);
-    this.placementTests.Add((TileGridTest) AdjTileTest.NoObstacleSurround);
+    this.placementTests.Add(AdjTileTest.WallEastRow0);
+    this.placementTests.Add(AdjTileTest.WallWestRow0);
+    this.placementTests.Add(AdjTileTest.NoObstacleSurround);
   }
 }
 
@@ -849,7 +849,7 @@ public class PotFancyVertDecoration : PotVertDecoration
 public class AirArrowCaseDeco : Decoration
 {
   public AirArrowCaseDeco()
-    : base(0, 0, MapOrdinalDirections.SouthEast, (GridDimensions) null, 1f)
+    : base(0, 0, MapOrdinalDirections.SouthEast, null, 1f)
   {
     this.prefab = ChaosBundle.Get("Assets/Prefabs/Environment/Air/AirArrowCase.prefab");
     this.spawnChance = 0.3f;
@@ -859,26 +859,26 @@ public class AirArrowCaseDeco : Decoration
     this.minDupeDistance = 4f;
     // All six cells (3 rows x 2 columns) are marked "WallDoodad", the layer checked at the line
     // below.
-    this.gridDecoGroups.Add("AirArrowBase", (IGridDecorator) new HasDoodadGridDecorator(new bool[3, 2]{ { true, true }, { true, true }, { true, true } }, string.Empty, new string[3, 2]{ { "WallDoodad", "WallDoodad" }, { "WallDoodad", "WallDoodad" }, { "WallDoodad", "WallDoodad" } }, false, false));
-    this.placementTests.Add((TileGridTest) new TerrainTypeTest(Tile.TerrainType.Wall));
-    this.placementTests.Add((TileGridTest) new HasDoodadTest(false, (string[]) null, "WallDoodad3"));
-    this.placementTests.Add((TileGridTest) new HasDoodadTest(false, (string[]) null, "WallDoodad2"));
-    this.placementTests.Add((TileGridTest) new HasDoodadTest(false, (string[]) null, "WallDoodad"));
-    this.placementTests.Add((TileGridTest) new AdjTileTest(AdjTileTest.WallEast)
+    this.gridDecoGroups.Add("AirArrowBase", new HasDoodadGridDecorator(new bool[3, 2] { { true, true }, { true, true }, { true, true } }, string.Empty, new string[3, 2] { { "WallDoodad", "WallDoodad" }, { "WallDoodad", "WallDoodad" }, { "WallDoodad", "WallDoodad" } }, false, false));
+    this.placementTests.Add(new TerrainTypeTest(Tile.TerrainType.Wall));
+    this.placementTests.Add(new HasDoodadTest(false, null, "WallDoodad3"));
+    this.placementTests.Add(new HasDoodadTest(false, null, "WallDoodad2"));
+    this.placementTests.Add(new HasDoodadTest(false, null, "WallDoodad"));
+    this.placementTests.Add(new AdjTileTest(AdjTileTest.WallEast)
     {
-      conditionalRows = new int[3]{ 0, 1, 2 }
+        conditionalRows = new int[3] { 0, 1, 2 }
     });
-    this.placementTests.Add((TileGridTest) new AdjTileTest(AdjTileTest.WallWest)
+    this.placementTests.Add(new AdjTileTest(AdjTileTest.WallWest)
     {
-      conditionalRows = new int[3]{ 0, 1, 2 }
+        conditionalRows = new int[3] { 0, 1, 2 }
     });
-    this.placementTests.Add((TileGridTest) TerrainTypeTest.NotPit);
-    this.placementTests.Add((TileGridTest) AdjTileTest.NoPitSurround2);
-    this.placementTests.Add((TileGridTest) AdjTileTest.NoObstacleSouth3);
+    this.placementTests.Add(TerrainTypeTest.NotPit);
+    this.placementTests.Add(AdjTileTest.NoPitSurround2);
+    this.placementTests.Add(AdjTileTest.NoObstacleSouth3);
     // Row 2, the lowest row, must face floor to the south.
-    this.placementTests.Add((TileGridTest) new AdjTileTest(AdjTileTest.FloorSouth)
+    this.placementTests.Add(new AdjTileTest(AdjTileTest.FloorSouth)
     {
-      conditionalRow = 2
+        conditionalRow = 2
     });
   }
 }
@@ -889,7 +889,7 @@ public class AirArrowCaseDeco : Decoration
 public class ArchwayDecoration : Decoration
 {
   public ArchwayDecoration()
-    : base(0, 0, MapOrdinalDirections.SouthEast, (GridDimensions) null, 1f)
+    : base(0, 0, MapOrdinalDirections.SouthEast, null, 1f)
   {
     this.dimensions = new GridDimensions(5, 5, 6, 6);
     this.priority = 10;
@@ -901,32 +901,32 @@ public class ArchwayDecoration : Decoration
     this.prefabWorldOffsetY = 5f;
     // Only the edge columns (0 and 5) are marked: "OverlayDoodad" on rows 0 and 1, "WallDoodad" on
     // rows 2 to 4. The middle columns are "Ignore".
-    this.gridDecoGroups.Add("ArchwayDoodads", (IGridDecorator) new HasDoodadGridDecorator(new bool[5, 6], string.Empty, new string[5, 6]{ { "OverlayDoodad", "Ignore", "Ignore", "Ignore", "Ignore", "OverlayDoodad" }, { "OverlayDoodad", "Ignore", "Ignore", "Ignore", "Ignore", "OverlayDoodad" }, { "WallDoodad", "Ignore", "Ignore", "Ignore", "Ignore", "WallDoodad" }, { "WallDoodad", "Ignore", "Ignore", "Ignore", "Ignore", "WallDoodad" }, { "WallDoodad", "Ignore", "Ignore", "Ignore", "Ignore", "WallDoodad" } }, true, false));
+    this.gridDecoGroups.Add("ArchwayDoodads", new HasDoodadGridDecorator(new bool[5, 6], string.Empty, new string[5, 6] { { "OverlayDoodad", "Ignore", "Ignore", "Ignore", "Ignore", "OverlayDoodad" }, { "OverlayDoodad", "Ignore", "Ignore", "Ignore", "Ignore", "OverlayDoodad" }, { "WallDoodad", "Ignore", "Ignore", "Ignore", "Ignore", "WallDoodad" }, { "WallDoodad", "Ignore", "Ignore", "Ignore", "Ignore", "WallDoodad" }, { "WallDoodad", "Ignore", "Ignore", "Ignore", "Ignore", "WallDoodad" } }, true, false));
     // Wall is required only where the decorator writes "WallDoodad": rows 2 to 4 of columns 0 and
     // 5.
-    this.placementTests.Add((TileGridTest) new TerrainTypeTest(TerrainTypeTest.Wall)
+    this.placementTests.Add(new TerrainTypeTest(TerrainTypeTest.Wall)
     {
-      conditionalRows = new int[3]{ 2, 3, 4 },
-      conditionalCols = new int[2]{ 0, 5 }
+        conditionalRows = new int[3] { 2, 3, 4 },
+        conditionalCols = new int[2] { 0, 5 }
     });
     // Columns 1 to 4 must be floor on every row, since no row filter is set.
-    this.placementTests.Add((TileGridTest) new TerrainTypeTest(TerrainTypeTest.Floor)
+    this.placementTests.Add(new TerrainTypeTest(TerrainTypeTest.Floor)
     {
-      conditionalCols = new int[4]{ 1, 2, 3, 4 }
+        conditionalCols = new int[4] { 1, 2, 3, 4 }
     });
     // Uses conditionalRow -1, not a row inside the 0 to 4 footprint.
-    this.placementTests.Add((TileGridTest) new AdjTileTest(AdjTileTest.FloorSouth)
+    this.placementTests.Add(new AdjTileTest(AdjTileTest.FloorSouth)
     {
-      conditionalRow = -1
+        conditionalRow = -1
     });
     // Same cells as the wall test above, so a side wall already carrying a wall doodad rejects the
     // arch.
-    this.placementTests.Add((TileGridTest) new HasDoodadTest(HasDoodadTest.NoWallDoodadSetTest)
+    this.placementTests.Add(new HasDoodadTest(HasDoodadTest.NoWallDoodadSetTest)
     {
-      conditionalRows = new int[3]{ 2, 3, 4 },
-      conditionalCols = new int[2]{ 0, 5 }
+        conditionalRows = new int[3] { 2, 3, 4 },
+        conditionalCols = new int[2] { 0, 5 }
     });
-    this.placementTests.Add((TileGridTest) ObstacleTest.IsNotObstacleTest);
+    this.placementTests.Add(ObstacleTest.IsNotObstacleTest);
   }
 }
 
@@ -937,7 +937,7 @@ public class ArchwayDecoration : Decoration
 public class BannerDecoration : Decoration
 {
   public BannerDecoration()
-    : base(0, 0, MapOrdinalDirections.SouthEast, (GridDimensions) null, 1f)
+    : base(0, 0, MapOrdinalDirections.SouthEast, null, 1f)
   {
     this.dimensions = new GridDimensions(3, 3, 2, 2);
     this.spawnChance = 0.04f;
@@ -947,14 +947,14 @@ public class BannerDecoration : Decoration
     this.prefab = ChaosBundle.Get("Assets/Prefabs/Environment/CastleBase/Banner.prefab");
     this.prefabWorldOffsetX = 1f;
     this.prefabWorldOffsetY = 3f;
-    this.placementTests.Add((TileGridTest) TerrainTypeTest.Wall);
-    this.placementTests.Add((TileGridTest) HasDoodadTest.NoWallDoodad3SetTest);
-    this.placementTests.Add((TileGridTest) HasDoodadTest.NoWallDoodad2SetTest);
-    this.placementTests.Add((TileGridTest) HasDoodadTest.NoWallDoodadSetTest);
-    this.placementTests.Add((TileGridTest) AdjTileTest.WallEast);
-    this.placementTests.Add((TileGridTest) AdjTileTest.WallWest);
+    this.placementTests.Add(TerrainTypeTest.Wall);
+    this.placementTests.Add(HasDoodadTest.NoWallDoodad3SetTest);
+    this.placementTests.Add(HasDoodadTest.NoWallDoodad2SetTest);
+    this.placementTests.Add(HasDoodadTest.NoWallDoodadSetTest);
+    this.placementTests.Add(AdjTileTest.WallEast);
+    this.placementTests.Add(AdjTileTest.WallWest);
     // Writes "WallDoodad3", one of the layers the tests above require to be clear.
-    AutoTiler autoTiler = new AutoTiler((int[]) null, (string[]) null, (int[]) null, true, false, (GridTestGroup<TileGrid, Tile>) null, "WallDoodad3", false, string.Empty, false, false, 1f, 1f, new Tile.TerrainType?());
+    AutoTiler autoTiler = new AutoTiler(null, null, null, true, false, null, "WallDoodad3", false, string.Empty, false, false, 1f, 1f, new Tile.TerrainType?());
     this.autoTilers.Add(autoTiler);
   }
 }

@@ -1045,7 +1045,7 @@ public class AirBoss : Boss {
 
             // The target position is captured once at entry. Both waves head toward that spot even
             // if the target moves during the windup.
-            targetLocation = parent.closestTargetInfo == null ? parent.transform.position : (Vector3)parent.closestTargetInfo.position;
+            targetLocation = parent.closestTargetInfo == null ? parent.transform.position : parent.closestTargetInfo.position;
         }
 
         public override void WindupUpdate()

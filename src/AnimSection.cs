@@ -75,8 +75,8 @@ public class AnimSection
     /// </summary>
     public void RecalcNormalizedTime(int totalFrameCount)
     {
-        startNormalizedTime = (float)startFrame / (float)totalFrameCount;
-        endNormalizedTime = (float)endFrame / (float)totalFrameCount;
+        startNormalizedTime = startFrame / (float)totalFrameCount;
+        endNormalizedTime = endFrame / (float)totalFrameCount;
     }
 
     public void Reset()

@@ -18,7 +18,7 @@ public class Archway : MonoBehaviour {
 	private void Start() {
 		// A chance of 0 never spawns; 1 always does, because Random.value can reach 1.
 		if (barricadeChance != 0 && Random.value <= barricadeChance) {
-			GameObject barricade = (GameObject)Instantiate(BarricadePrefab, transform.position + new Vector3(0, 0.375f, 0), Quaternion.identity);
+			GameObject barricade = Instantiate(BarricadePrefab, transform.position + new Vector3(0, 0.375f, 0), Quaternion.identity);
 		}
 	}
 }

@@ -41,7 +41,7 @@ public class BallLightning : Projectile
     /// <summary>
     /// Charge fraction, e.g. charge 2 of max 4 gives 0.5.
     /// </summary>
-    private float LerpValue { get { return (float)currentCharge / (float)maxCharge; } }
+    private float LerpValue { get { return currentCharge / (float)maxCharge; } }
 
     private float calcKBMultiplier;
 

@@ -20,14 +20,14 @@ public class BarrelHorDecoration : HorWallDoodadLineDecoration
       {
         true
       }
-        }, "FloorDoodad", (string[,])null, false, false));
+        }, "FloorDoodad", null, false, false));
         this.gridDecoGroups.Add("BarrelHorDeco2", new HasDoodadGridDecorator(new bool[1, 2]
         {
       {
         true,
         true
       }
-        }, "FloorDoodad", (string[,])null, false, false));
+        }, "FloorDoodad", null, false, false));
         this.gridDecoGroups.Add("BarrelHorDeco3", new HasDoodadGridDecorator(new bool[1, 3]
         {
       {
@@ -35,10 +35,10 @@ public class BarrelHorDecoration : HorWallDoodadLineDecoration
         true,
         true
       }
-        }, "FloorDoodad", (string[,])null, false, false));
+        }, "FloorDoodad", null, false, false));
         // Rejects a start whose tiles are already taken by any of the three floor doodad layers.
-        this.placementTests.Add((TileGridTest)HasDoodadTest.NoFloorDoodadSetTest);
-        this.placementTests.Add((TileGridTest)HasDoodadTest.NoFloorDoodad2SetTest);
-        this.placementTests.Add((TileGridTest)HasDoodadTest.NoFloorDoodad3SetTest);
+        this.placementTests.Add(HasDoodadTest.NoFloorDoodadSetTest);
+        this.placementTests.Add(HasDoodadTest.NoFloorDoodad2SetTest);
+        this.placementTests.Add(HasDoodadTest.NoFloorDoodad3SetTest);
     }
 }

@@ -18,7 +18,7 @@ public class BarrelVertDecoration : VertWallDoodadLineDecoration
       {
         true
       }
-        }, "FloorDoodad", (string[,])null, false, false));
+        }, "FloorDoodad", null, false, false));
         this.gridDecoGroups.Add("BarrelVertDeco2", new HasDoodadGridDecorator(new bool[2, 1]
         {
       {
@@ -27,7 +27,7 @@ public class BarrelVertDecoration : VertWallDoodadLineDecoration
       {
         true
       }
-        }, "FloorDoodad", (string[,])null, false, false));
+        }, "FloorDoodad", null, false, false));
         this.gridDecoGroups.Add("BarrelVertDeco3", new HasDoodadGridDecorator(new bool[3, 1]
         {
       {
@@ -39,32 +39,32 @@ public class BarrelVertDecoration : VertWallDoodadLineDecoration
       {
         true
       }
-        }, "FloorDoodad", (string[,])null, false, false));
+        }, "FloorDoodad", null, false, false));
         // The composite takes the top row and accepts a wall or overlay at either its north-west
         // or its north-east corner.
         CompositeTileGridTest tileGridTest1 = new CompositeTileGridTest();
-        tileGridTest1.Add((TileGridTest)new AdjTileTest(AdjTileTest.WallOrOverlayNorthWest)
+        tileGridTest1.Add(new AdjTileTest(AdjTileTest.WallOrOverlayNorthWest)
         {
             conditionalRow = 0
         });
-        tileGridTest1.Add((TileGridTest)new AdjTileTest(AdjTileTest.WallOrOverlayNorthEast)
+        tileGridTest1.Add(new AdjTileTest(AdjTileTest.WallOrOverlayNorthEast)
         {
             conditionalRow = 0
         });
-        this.placementTests.Add((TileGridTest)tileGridTest1);
+        this.placementTests.Add(tileGridTest1);
         // Row -1 is taken to mean the bottom row, so the run must also touch a wall or overlay at
         // its south-west or south-east end.
         CompositeTileGridTest tileGridTest2 = new CompositeTileGridTest();
-        tileGridTest2.Add((TileGridTest)new AdjTileTest(AdjTileTest.WallOrOverlaySouthWest)
+        tileGridTest2.Add(new AdjTileTest(AdjTileTest.WallOrOverlaySouthWest)
         {
             conditionalRow = -1
         });
-        tileGridTest2.Add((TileGridTest)new AdjTileTest(AdjTileTest.WallOrOverlaySouthEast)
+        tileGridTest2.Add(new AdjTileTest(AdjTileTest.WallOrOverlaySouthEast)
         {
             conditionalRow = -1
         });
-        this.placementTests.Add((TileGridTest)tileGridTest2);
+        this.placementTests.Add(tileGridTest2);
         // Unlike the horizontal barrel, only the first floor doodad layer is checked here.
-        this.placementTests.Add((TileGridTest)HasDoodadTest.NoFloorDoodadSetTest);
+        this.placementTests.Add(HasDoodadTest.NoFloorDoodadSetTest);
     }
 }

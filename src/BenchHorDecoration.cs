@@ -19,42 +19,42 @@ public class BenchHorDecoration : Decoration
         this.prefab = BenchHorDecoration.Prefab;
         this.prefabWorldOffsetX = 1.5f;
         this.prefabWorldOffsetY = 2f;
-        this.placementTests.Add((TileGridTest)HasDoodadTest.NoWallDoodad3SetTest);
-        this.placementTests.Add((TileGridTest)HasDoodadTest.NoFloorDoodadSetTest);
-        this.placementTests.Add((TileGridTest)HasDoodadTest.NoFloorDoodad2SetTest);
-        this.placementTests.Add((TileGridTest)HasDoodadTest.NoFloorDoodad3SetTest);
-        this.placementTests.Add((TileGridTest)ConnectionTypeTest.None);
-        this.placementTests.Add((TileGridTest)ObstacleTest.IsNotObstacleTest);
-        this.placementTests.Add((TileGridTest)new TerrainTypeTest(Tile.TerrainType.Floor)
+        this.placementTests.Add(HasDoodadTest.NoWallDoodad3SetTest);
+        this.placementTests.Add(HasDoodadTest.NoFloorDoodadSetTest);
+        this.placementTests.Add(HasDoodadTest.NoFloorDoodad2SetTest);
+        this.placementTests.Add(HasDoodadTest.NoFloorDoodad3SetTest);
+        this.placementTests.Add(ConnectionTypeTest.None);
+        this.placementTests.Add(ObstacleTest.IsNotObstacleTest);
+        this.placementTests.Add(new TerrainTypeTest(Tile.TerrainType.Floor)
         {
             // The top row has to be wall and the bottom row floor, so the bench only fits at the
             // foot of a wall.
             conditionalRow = 1
         });
-        this.placementTests.Add((TileGridTest)new TerrainTypeTest(Tile.TerrainType.Wall)
+        this.placementTests.Add(new TerrainTypeTest(Tile.TerrainType.Wall)
         {
             conditionalRow = 0
         });
-        this.placementTests.Add((TileGridTest)new AdjTileTest(AdjTileTest.WallNorthWest)
+        this.placementTests.Add(new AdjTileTest(AdjTileTest.WallNorthWest)
         {
             conditionalRow = 0,
             conditionalCol = 0
         });
         // A column of -1 means the last column, so the wall check is made at both ends of the top
         // row.
-        this.placementTests.Add((TileGridTest)new AdjTileTest(AdjTileTest.WallNorthEast)
+        this.placementTests.Add(new AdjTileTest(AdjTileTest.WallNorthEast)
         {
             conditionalRow = 0,
             conditionalCol = -1
         });
-        this.placementTests.Add((TileGridTest)new AdjTileTest(AdjTileTest.FloorWest)
+        this.placementTests.Add(new AdjTileTest(AdjTileTest.FloorWest)
         {
             conditionalRow = 1,
             conditionalCol = 0
         });
         // Both ends of the floor row need floor beside them so the bench is not wedged against a
         // side wall.
-        this.placementTests.Add((TileGridTest)new AdjTileTest(AdjTileTest.FloorEast)
+        this.placementTests.Add(new AdjTileTest(AdjTileTest.FloorEast)
         {
             conditionalRow = 1,
             conditionalCol = -1
@@ -71,7 +71,7 @@ public class BenchHorDecoration : Decoration
     {
         get
         {
-            if ((Object)BenchHorDecoration._prefab == (Object)null)
+            if (_prefab == null)
             {
                 BenchHorDecoration._prefab = ChaosBundle.Get("Assets/Prefabs/Environment/CastleBase/BenchHor.prefab");
             }

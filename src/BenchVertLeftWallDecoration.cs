@@ -19,21 +19,21 @@ public class BenchVertLeftWallDecoration : VertLeftWallDoodadLineDecoration
         this.prefab = BenchVertLeftWallDecoration.Prefab;
         this.prefabWorldOffsetX = 0.5f;
         this.prefabWorldOffsetY = 3f;
-        this.placementTests.Add((TileGridTest)ConnectionTypeTest.None);
-        this.placementTests.Add((TileGridTest)HasDoodadTest.NoFloorDoodadSetTest);
+        this.placementTests.Add(ConnectionTypeTest.None);
+        this.placementTests.Add(HasDoodadTest.NoFloorDoodadSetTest);
         // Floor north of the top row keeps the head of the bench clear.
-        this.placementTests.Add((TileGridTest)new AdjTileTest(AdjTileTest.FloorNorth)
+        this.placementTests.Add(new AdjTileTest(AdjTileTest.FloorNorth)
         {
             conditionalRow = 0
         });
         // The magnitude of 2 appears to reach two tiles outward in the check for wall to the left
         // of each end.
-        this.placementTests.Add((TileGridTest)new AdjTileTest(AdjTileTest.WallOrOverlayNorthWest)
+        this.placementTests.Add(new AdjTileTest(AdjTileTest.WallOrOverlayNorthWest)
         {
             conditionalRow = 0,
             ordMag = new OrdinalMagnitude(2)
         });
-        this.placementTests.Add((TileGridTest)new AdjTileTest(AdjTileTest.WallOrOverlaySouthWest)
+        this.placementTests.Add(new AdjTileTest(AdjTileTest.WallOrOverlaySouthWest)
         {
             conditionalRow = -1,
             ordMag = new OrdinalMagnitude(2)
@@ -47,7 +47,7 @@ public class BenchVertLeftWallDecoration : VertLeftWallDoodadLineDecoration
     {
         get
         {
-            if ((Object)BenchVertLeftWallDecoration._prefab == (Object)null)
+            if (_prefab == null)
             {
                 BenchVertLeftWallDecoration._prefab = ChaosBundle.Get("Assets/Prefabs/Environment/CastleBase/BenchVert.prefab");
             }

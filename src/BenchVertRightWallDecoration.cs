@@ -17,19 +17,19 @@ public class BenchVertRightWallDecoration : VertRightWallDoodadLineDecoration
         this.prefab = BenchVertRightWallDecoration.Prefab;
         this.prefabWorldOffsetX = 0.5f;
         this.prefabWorldOffsetY = 3f;
-        this.placementTests.Add((TileGridTest)ConnectionTypeTest.None);
-        this.placementTests.Add((TileGridTest)HasDoodadTest.NoFloorDoodadSetTest);
-        this.placementTests.Add((TileGridTest)new AdjTileTest(AdjTileTest.FloorNorth)
+        this.placementTests.Add(ConnectionTypeTest.None);
+        this.placementTests.Add(HasDoodadTest.NoFloorDoodadSetTest);
+        this.placementTests.Add(new AdjTileTest(AdjTileTest.FloorNorth)
         {
             conditionalRow = 0
         });
-        this.placementTests.Add((TileGridTest)new AdjTileTest(AdjTileTest.WallOrOverlayNorthEast)
+        this.placementTests.Add(new AdjTileTest(AdjTileTest.WallOrOverlayNorthEast)
         {
             conditionalRow = 0,
             ordMag = new OrdinalMagnitude(2)
         });
         // Row -1 is the bottom row, so the wall must run along both ends of the bench.
-        this.placementTests.Add((TileGridTest)new AdjTileTest(AdjTileTest.WallOrOverlaySouthEast)
+        this.placementTests.Add(new AdjTileTest(AdjTileTest.WallOrOverlaySouthEast)
         {
             conditionalRow = -1,
             ordMag = new OrdinalMagnitude(2)
@@ -40,7 +40,7 @@ public class BenchVertRightWallDecoration : VertRightWallDoodadLineDecoration
     {
         get
         {
-            if ((Object)BenchVertRightWallDecoration._prefab == (Object)null)
+            if (_prefab == null)
             {
                 BenchVertRightWallDecoration._prefab = ChaosBundle.Get("Assets/Prefabs/Environment/CastleBase/BenchVert.prefab");
             }
@@ -56,8 +56,8 @@ public class BenchVertRightWallDecoration : VertRightWallDoodadLineDecoration
     {
         GameObject gameObject = base.SpawnPrefab(tileGrid, rowOrigin, colOrigin, rowOffset, colOffset, parentTrans, room);
         // If the base spawn gives nothing back, return null before reaching for the component.
-        if ((Object)gameObject == (Object)null)
-            return (GameObject)null;
+        if (gameObject == null)
+            return null;
         // This assumes the bench prefab carries a Destructible; if it does not, the next line
         // throws.
         Destructible component = gameObject.GetComponent<Destructible>();

@@ -304,7 +304,7 @@ public class ChallengeMerchant : MonoBehaviour
 	{
 		this.spriteObject.SetActive(on);
 		CircleCollider2D[] circleCollider2DArray = this.circColliders;
-		for (int i = 0; i < (int)circleCollider2DArray.Length; i++)
+		for (int i = 0; i < circleCollider2DArray.Length; i++)
 		{
 			circleCollider2DArray[i].enabled = on;
 		}

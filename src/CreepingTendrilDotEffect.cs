@@ -34,7 +34,7 @@ public class CreepingTendrilDotEffect : DoTEffect
 		// one full interval.
 		if (GameController.pvpOn && parentEntity is Player)
 		{
-			damageStopwatchID = ChaosStopwatch.Begin(damageInterval, useInterval, damageInterval, Mathf.CeilToInt((float)hitCount * 0.5f));
+			damageStopwatchID = ChaosStopwatch.Begin(damageInterval, useInterval, damageInterval, Mathf.CeilToInt(hitCount * 0.5f));
 		}
 		// Random horizontal flip for visual variety.
 		if (Globals.RandBool)

@@ -43,7 +43,7 @@ public class DamageCritUpWithCursedRelics : HeadgearItem {
 		get {
 			// The prefab is loaded once and kept in a static field shared by every instance.
 			if (_prefab == null) {
-				_prefab = ChaosBundle.Get("Assets/Prefabs/Headgear/RacoonMask.prefab") as GameObject;
+				_prefab = ChaosBundle.Get("Assets/Prefabs/Headgear/RacoonMask.prefab");
 			}
 			return _prefab;
 		}

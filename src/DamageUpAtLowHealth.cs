@@ -33,7 +33,7 @@ public class DamageUpAtLowHealth : HeadgearItem {
 	public static GameObject Prefab {
 		get {
 			if (_prefab == null) {
-				_prefab = ChaosBundle.Get("Assets/Prefabs/Headgear/BerserkersHelm.prefab") as GameObject;
+				_prefab = ChaosBundle.Get("Assets/Prefabs/Headgear/BerserkersHelm.prefab");
 			}
 			return _prefab;
 		}

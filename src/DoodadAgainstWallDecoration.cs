@@ -8,11 +8,11 @@ public class DoodadAgainstWallDecoration : Decoration
       : base(0, 0, MapOrdinalDirections.SouthEast, null, 1f)
     {
         this.dimensions = new GridDimensions(1, 1, 1, 1);
-        this.placementTests.Add((TileGridTest)AdjTileTest.AgainstWall);
-        this.placementTests.Add((TileGridTest)ObstacleTest.IsNotObstacleTest);
-        this.placementTests.Add((TileGridTest)TerrainTypeTest.Floor);
-        this.placementTests.Add((TileGridTest)HasEnemyTest.NoEnemyTest);
-        this.placementTests.Add((TileGridTest)ConnectionTypeTest.None);
+        this.placementTests.Add(AdjTileTest.AgainstWall);
+        this.placementTests.Add(ObstacleTest.IsNotObstacleTest);
+        this.placementTests.Add(TerrainTypeTest.Floor);
+        this.placementTests.Add(HasEnemyTest.NoEnemyTest);
+        this.placementTests.Add(ConnectionTypeTest.None);
         // All three floor doodad layers are marked, so no later floor decoration lands on this
         // tile.
         this.autoTilers.Add(AutoTiler.MarkFloorDoodadAsHasDoodad);

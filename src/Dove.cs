@@ -234,7 +234,7 @@ public class Dove : Enemy {
         // unit length.
         newMoveVector = new Vector2(newMoveVector.x + UnityEngine.Random.Range(-0.2F, 0.2F), newMoveVector.y + UnityEngine.Random.Range(-0.2F, 0.2F));
 
-        FaceTarget(transform.position + (Vector3)newMoveVector);
+        FaceTarget(transform.position + newMoveVector);
         return newMoveVector;
     }
 }

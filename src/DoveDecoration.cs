@@ -12,8 +12,8 @@ public class DoveDecoration : EnemyDecoration
         this.minDupeDistance = 12f;
         this.prefabWorldOffsetX = 0.5f;
         this.prefabWorldOffsetY = 0.5f;
-        this.placementTests.Add((TileGridTest) ConnectionTypeTest.None);
-        this.placementTests.Add((TileGridTest) RoomStubTest.NotHallway);
-        this.placementTests.Add((TileGridTest) AdjTileTest.NoObstacleSurround);
+        this.placementTests.Add(ConnectionTypeTest.None);
+        this.placementTests.Add(RoomStubTest.NotHallway);
+        this.placementTests.Add(AdjTileTest.NoObstacleSurround);
     }
 }

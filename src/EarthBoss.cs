@@ -132,7 +132,7 @@ public class EarthBoss : Boss {
     public void SetLeafEmitter(bool givenStatus, int givenRate = 25) {
         if (givenStatus) {
             leafEmitter = PoolManager.GetPoolItem<LeafEmitter>("FallingLeafBurstEmitter");
-            leafEmitter.PlaySingle((float)givenRate, null, null, 5f, spriteRenderer.transform, null, 0f, true);
+            leafEmitter.PlaySingle(givenRate, null, null, 5f, spriteRenderer.transform, null, 0f, true);
         }
         else if (leafEmitter != null) {
             leafEmitter.Stop();

@@ -87,7 +87,7 @@ public class EarthKnight : Knight
             base.OnExit();
             if (this.WindupCheck || this.currentRS == null)
                 return;
-            Object.Destroy((Object) ((Component) this.currentRS).gameObject);
+            Object.Destroy(currentRS.gameObject);
         }
         public override void ExecuteSkill()
         {
@@ -97,9 +97,9 @@ public class EarthKnight : Knight
         }
         private void CreateReflectShield()
         {
-            this.currentRS = this.ChaosInst<ReflectShield>(ReflectShield.Prefab, new Vector2?((Vector2) this.parent.hurtBoxTransform.position), new Quaternion?(), (Transform) null);
-            this.currentRS.parentObject = ((Component) this.parent).gameObject;
-            this.currentRS.parentEntity = (Entity) this.parent;
+            this.currentRS = this.ChaosInst<ReflectShield>(ReflectShield.Prefab, new Vector2?((Vector2) this.parent.hurtBoxTransform.position), new Quaternion?(), null);
+            this.currentRS.parentObject = parent.gameObject;
+            this.currentRS.parentEntity = parent;
             this.currentRS.followTrans = this.parent.hurtBoxTransform;
             this.currentRS.shieldScale = 1f;
             this.currentRS.skillCategory = this.parent.skillCategory;
@@ -117,7 +117,7 @@ public class EarthKnight : Knight
         private void OnShieldBroken()
         {
             this.StartCooldown(-1f);
-            this.currentRS = (ReflectShield) null;
+            this.currentRS = null;
         }
     }
 
@@ -156,7 +156,7 @@ public class EarthKnight : Knight
             base.OnExit();
             if (this.windupComplete || this.currentPB == null)
                 return;
-            ((Projectile) this.currentPB).ResetProjectile();
+            currentPB.ResetProjectile();
         }
 
         /// <summary>
@@ -175,11 +175,11 @@ public class EarthKnight : Knight
         {
             this.PlayAnim();
             this.UpdateTargetVector(false, false);
-            ((Projectile) this.currentPB).RefreshFlightTime(false);
-            ((Component) this.currentPB).transform.position = this.followTrans.position;
+            currentPB.RefreshFlightTime(false);
+            currentPB.transform.position = this.followTrans.position;
             if (this.spinSFXStopwatch.IsRunning)
                 return;
-            SoundManager.PlayAudioWithDistance("Spin", new Vector2?((Vector2) ((Component) this.parent).transform.position), (Transform) null, 24f, -1f, SoundManager.StandardPitchRange, false);
+            SoundManager.PlayAudioWithDistance("Spin", new Vector2?((Vector2)parent.transform.position), null, 24f, -1f, SoundManager.StandardPitchRange, false);
             // The stopwatch runs 0.2 s before the next spin sound may play.
             this.spinSFXStopwatch.IsRunning = true;
         }
@@ -190,11 +190,11 @@ public class EarthKnight : Knight
             this.DeactivatePowerUpEffect(false);
             if (this.currentPB == null)
                 return;
-            ((Component) this.currentPB).transform.position = (Vector3) this.parent.hurtBoxTransform.position;
+            currentPB.transform.position = parent.hurtBoxTransform.position;
             this.currentPB.moveVector = this.targetVector;
             this.currentPB.ReleaseBolas();
             this.parent.anim.Play("Forehand", -1, 0.5f);
-            SoundManager.PlayAudioWithDistance("StandardThrow", new Vector2?((Vector2) ((Component) this.parent).transform.position), (Transform) null, 24f, -1f, 1f, false);
+            SoundManager.PlayAudioWithDistance("StandardThrow", new Vector2?((Vector2)parent.transform.position), null, 24f, -1f, 1f, false);
         }
 
         private void PlayAnim()
@@ -229,7 +229,7 @@ public class EarthKnight : Knight
 
         public override bool IsReady()
         {
-            return (base.IsReady() && (double) this.parent.health.HealthPercentage <= (double) this.reqHealthPercentage);
+            return (base.IsReady() && (double) this.parent.health.HealthPercentage <= reqHealthPercentage);
         }
 
         public override void OnEnter()
@@ -264,7 +264,7 @@ public class EarthKnight : Knight
         private void CreateExplosionShield(float givenTime)
         {
             this.currentES = this.ChaosInst<ExplosionShield>(ExplosionShield.Prefab);
-            this.currentES.followTrans = ((Component) this.parent).transform;
+            this.currentES.followTrans = parent.transform;
             this.currentES.attack.SetAttackInfo(this.parent.skillCategory, this.skillID, 1);
             this.currentES.explodeTime = givenTime;
         }

@@ -77,8 +77,8 @@ public class EarthLancer : Lancer
         {
             base.ExecuteSkill();
             this.parent.anim.Play("PointUp", -1, 1f);
-            SoundManager.PlayWithDistAndSPR("StandardHeavySwing", (Vector2) ((Component) this.parent).transform.position);
-            SoundManager.PlayWithDistAndSPR("EarthExplosionShort", (Vector2) ((Component) this.parent).transform.position);
+            SoundManager.PlayWithDistAndSPR("StandardHeavySwing", (Vector2)parent.transform.position);
+            SoundManager.PlayWithDistAndSPR("EarthExplosionShort", (Vector2)parent.transform.position);
             // Creation is deferred to the next Update so the base ExecuteSkill finishes first; the
             // flag is cleared on entry so a stale request never fires.
             this.lanceCreationQueued = true;
@@ -95,7 +95,7 @@ public class EarthLancer : Lancer
         }
         private void CreateTremorLance(Vector2 givenPosition)
         {
-            this.currentTL = this.ChaosInst<TremorLance>(TremorLance.Prefab, new Vector2?((Vector2) ((Component) this.parent).transform.position + this.targetVector * 0.5f));
+            this.currentTL = this.ChaosInst<TremorLance>(TremorLance.Prefab, new Vector2?((Vector2)parent.transform.position + this.targetVector * 0.5f));
             this.currentTL.SetSkillInfo(this.parent.skillCategory, this.skillID);
             this.currentTL.targetPosition = givenPosition;
             // The lance waits 1.25 times the standard windup before striking.
@@ -127,9 +127,9 @@ public class EarthLancer : Lancer
             this.exitTime = this.StdExitTime;
             this.skillComplete = false;
             this.targetHit = false;
-            this.parent.FaceTarget(((Component) this.parent).transform.position + (Vector3) this.targetVector, 4);
+            this.parent.FaceTarget(parent.transform.position + (Vector3) this.targetVector, 4);
             this.parent.anim.PlayDirectional("Attack" + this.parent.facingDirection, -1, 0.0f);
-            ((Component) this.parent.attack).transform.localEulerAngles = this.parent.isFacingRight ? Globals.GetRotationVector((Vector3) this.targetVector) : -Globals.GetRotationVector((Vector3) this.targetVector);
+            parent.attack.transform.localEulerAngles = this.parent.isFacingRight ? Globals.GetRotationVector((Vector3) this.targetVector) : -Globals.GetRotationVector((Vector3) this.targetVector);
             this.CreateEarthDrill();
         }
         public override void WindupUpdate()
@@ -141,14 +141,14 @@ public class EarthLancer : Lancer
         {
             base.ExecuteSkill();
             this.parent.anim.PlayDirectional("Attack" + this.parent.facingDirection, -1, 1f);
-            PoolManager.GetPoolItem<DustEmitter>().EmitDirBurst(30, Globals.GetRotationVector((Vector3)(-this.targetVector)).z, -1f, -1f, -1f, new Vector3?(((Component) this.parent).transform.position));
+            PoolManager.GetPoolItem<DustEmitter>().EmitDirBurst(30, Globals.GetRotationVector((Vector3)(-this.targetVector)).z, -1f, -1f, -1f, new Vector3?(parent.transform.position));
             // Floor contact is turned off so the charge is not stopped by floor handling; OnExit
             // turns it back on.
             this.parent.ToggleFloorContact(false);
             // Speed is 60 times the dash duration stat times 5 along the target vector; with the
             // stat at 0.2 this gives 60.
-            this.parent.rigidbody2D.velocity = (Vector2) this.targetVector * this.dashVelocity * this.parent.movement.dashDurationStat.CurrentValue * 5f;
-            SoundManager.PlayAudioWithDistance("StandardHeavySwing", new Vector2?((Vector2) ((Component) this.parent).transform.position), (Transform) null, 24f, -1f, SoundManager.StandardPitchRange, false);
+            this.parent.rigidbody2D.velocity = targetVector * this.dashVelocity * this.parent.movement.dashDurationStat.CurrentValue * 5f;
+            SoundManager.PlayAudioWithDistance("StandardHeavySwing", new Vector2?((Vector2)parent.transform.position), null, 24f, -1f, SoundManager.StandardPitchRange, false);
             if (this.currentED != null)
             {
                 this.currentED.Activate();
@@ -173,7 +173,7 @@ public class EarthLancer : Lancer
                     this.DeactivatePowerUpEffect(false);
                     this.skillComplete = true;
                     this.currentED.Reset();
-                    this.currentED = (EarthDrill) null;
+                    this.currentED = null;
                     this.exitStopwatchID = ChaosStopwatch.Begin(this.exitTime);
                 }
             }
@@ -191,12 +191,12 @@ public class EarthLancer : Lancer
         }
         private void CreateEarthDrill()
         {
-            this.currentED = this.ChaosInst<EarthDrill>(EarthDrill.Prefab, new Vector2?((Vector2) ((Component) this.parent.attack).transform.position + this.targetVector * 0.5f), new Quaternion?(Globals.GetRotationQuaternion(this.targetVector)));
+            this.currentED = this.ChaosInst<EarthDrill>(EarthDrill.Prefab, new Vector2?((Vector2)parent.attack.transform.position + this.targetVector * 0.5f), new Quaternion?(Globals.GetRotationQuaternion(this.targetVector)));
             this.currentED.attack.SetAttackInfo(this.parent.skillCategory, this.skillID, 1);
-            this.currentED.attack.knockbackOverwriteVector = (Vector2) this.targetVector;
+            this.currentED.attack.knockbackOverwriteVector = targetVector;
             this.currentED.attack.entityCollisionEventHandlers += new Attack.EntityCollisionEventHandler(this.OnTargetHit);
             this.currentED.hitCount = 4;
-            this.currentED.followTransform = ((Component) this.parent.attack).transform;
+            this.currentED.followTransform = parent.attack.transform;
             this.currentED.followOffset = (Vector3) (this.targetVector * 0.5f);
         }
         private void OnTargetHit(Entity givenEntity)
@@ -253,7 +253,7 @@ public class EarthLancer : Lancer
             base.OnEnter();
             this.windupStopwatchID = ChaosStopwatch.Begin(this.StdWindupTime * 0.25f);
             // Leaps one target-vector length from the current position, not onto the target.
-            this.jumpLocation = (Vector2) ((Component) this.parent).transform.position + this.targetVector;
+            this.jumpLocation = (Vector2)parent.transform.position + this.targetVector;
             this.spikeStarted = false;
             this.spikeCompleted = false;
         }
@@ -303,7 +303,7 @@ public class EarthLancer : Lancer
         {
             this.currentEL = this.ChaosInst<EarthLance>(EarthLance.Prefab, new Vector2?(givenPosition));
             this.currentEL.attack.SetAttackInfo(this.parent.skillCategory, this.skillID, 1);
-            PoolManager.GetPoolItem<SectionedTrailEmitter>("FloorRift").Emit((Vector2) ((Component) this.parent).transform.position, givenPosition);
+            PoolManager.GetPoolItem<SectionedTrailEmitter>("FloorRift").Emit((Vector2)parent.transform.position, givenPosition);
         }
     }
 }

@@ -11,7 +11,7 @@ public class EarthSprout : Destructible
 	{
 		get
 		{
-			if ((Object)EarthSprout._prefab == (Object)null)
+			if (_prefab == null)
 				EarthSprout._prefab = ChaosBundle.Get("Assets/Prefabs/Environment/Earth/EarthSprout.prefab");
 			return EarthSprout._prefab;
 		}
@@ -32,9 +32,9 @@ public class EarthSprout : Destructible
 		PoolManager.GetPoolItem<RockMedDebrisEmitter>().EmitSingle(new int?(2), hurtBoxTransform.position, null, new Vector3?(), 0.0f, new float?());
 		PoolManager.GetPoolItem<RockMedDebrisEmitter>().EmitSingle(new int?(4), hurtBoxTransform.position, RockMedDebrisEmitter.SmallCircleExplosionOverride, new Vector3?(), 0.0f, new float?());
 		spriteRenderer.sprite = destroySprites[spriteIndex];
-		((Renderer)spriteRenderer).sortingLayerName = "FloorDoodad2";
-		((Component)spriteRenderer).transform.SetParent(transform.parent);
-		if ((Object)gameObject == (Object)null)
+        spriteRenderer.sortingLayerName = "FloorDoodad2";
+        spriteRenderer.transform.SetParent(transform.parent);
+		if (gameObject == null)
 			return;
 		Object.Destroy(gameObject);
 	}

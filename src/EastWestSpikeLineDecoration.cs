@@ -7,7 +7,7 @@ public class EastWestSpikeLineDecoration : SpikeDecorationBase
     public EastWestSpikeLineDecoration()
     {
         this.dimensions = new GridDimensions(2, 8, 4, 40);
-        this.placementTests.Add((TileGridTest)TileGridGroupTest.EastWestWall);
-        this.placementTests.Add((TileGridTest)TileGridGroupTest.NorthSouthFloor);
+        this.placementTests.Add(TileGridGroupTest.EastWestWall);
+        this.placementTests.Add(TileGridGroupTest.NorthSouthFloor);
     }
 }

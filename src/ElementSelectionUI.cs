@@ -65,7 +65,7 @@ public class ElementSelectionUI : MonoBehaviour
 		}
 		// Wheel radius is a sixth of screen height, and entries are three quarters of that; at
 		// 1080 px, radius 180 and entries 135.
-		float radius = (float)Screen.height / 6f;
+		float radius = Screen.height / 6f;
 		float entrySize = radius * 0.75f;
 		this.cursorTrans.sizeDelta = Vector2.one * radius;
 		foreach (Player.SkillState skillState in this.currentPlayer.skillsDict.Values)
@@ -93,7 +93,7 @@ public class ElementSelectionUI : MonoBehaviour
 		}
 		// Spreads entries evenly, beginning at the top (pi/2) and going clockwise; four elements
 		// give 90° steps. No skills gives a count of 0 and a divide by zero.
-		float angleStep = 6.2831855f / (float)this.elementTotals.Count;
+		float angleStep = 6.2831855f / elementTotals.Count;
 		float angle = 1.5707964f;
 		foreach (KeyValuePair<ElementType, int> keyValuePair in this.elementTotals)
 		{

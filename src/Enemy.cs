@@ -709,7 +709,7 @@ public class Enemy : Entity
 
         // The object is created at the origin, then parented, and the world position is set
         // afterwards. The position is therefore not affected by the parent's transform.
-        GameObject enemyObject = (GameObject)Instantiate(EnemyPrefabObjects[enemyName], Vector3.zero, Quaternion.identity);
+        GameObject enemyObject = Instantiate(EnemyPrefabObjects[enemyName], Vector3.zero, Quaternion.identity);
         enemyObject.transform.SetParent(parentTrans);
         enemyObject.transform.position = enemyPosition;
         Enemy enemyScript = enemyObject.GetComponent<Enemy>();

@@ -62,6 +62,6 @@ public class EnemyFireball : Projectile
 
     public void SetColor(int colorIndex)
     {
-        projectileSpriteRenderer.material.SetFloat("_PaletteIndex", (float)colorIndex);
+        projectileSpriteRenderer.material.SetFloat("_PaletteIndex", colorIndex);
     }
 }

@@ -14,17 +14,17 @@ public class ExplosiveBarrelDeco : Decoration
         this.minDupeDistance = 4f;
         this.prefabWorldOffsetX = 0.5f;
         this.prefabWorldOffsetY = 1f;
-        this.placementTests.Add((TileGridTest)TerrainTypeTest.Floor);
-        this.placementTests.Add((TileGridTest)HasDoodadTest.NoFloorDoodadSetTest);
-        this.placementTests.Add((TileGridTest)HasDoodadTest.NoFloorDoodad2SetTest);
-        this.placementTests.Add((TileGridTest)HasDoodadTest.NoFloorDoodad3SetTest);
-        this.placementTests.Add((TileGridTest)ObstacleTest.IsNotObstacleTest);
-        this.placementTests.Add((TileGridTest)ConnectionTypeTest.None);
+        this.placementTests.Add(TerrainTypeTest.Floor);
+        this.placementTests.Add(HasDoodadTest.NoFloorDoodadSetTest);
+        this.placementTests.Add(HasDoodadTest.NoFloorDoodad2SetTest);
+        this.placementTests.Add(HasDoodadTest.NoFloorDoodad3SetTest);
+        this.placementTests.Add(ObstacleTest.IsNotObstacleTest);
+        this.placementTests.Add(ConnectionTypeTest.None);
         // Keeps a pit out of the two-tile ring around the barrel.
-        this.placementTests.Add((TileGridTest)AdjTileTest.NoPitSurround2);
+        this.placementTests.Add(AdjTileTest.NoPitSurround2);
         // Every neighbour must be floor, so the barrel never stands against a wall.
-        this.placementTests.Add((TileGridTest)AdjTileTest.FloorSurround);
-        this.placementTests.Add((TileGridTest)HasEnemyTest.NoEnemyTest);
+        this.placementTests.Add(AdjTileTest.FloorSurround);
+        this.placementTests.Add(HasEnemyTest.NoEnemyTest);
         // Only the first floor doodad layer is marked, so decorations that look at the other
         // layers may still land next to it.
         this.autoTilers.Add(AutoTiler.MarkFloorDoodadAsHasDoodad);

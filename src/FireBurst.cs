@@ -85,9 +85,9 @@ public class FireBurst : ParticleEffect
   /// </summary>
   public void EmitSingle(int? particleCount = null, Vector3? position = null, ParticleSystemOverride overrides = null, Vector3? localEulerAngles = null, float delayTime = 0.0f, float? sortYOffset = null, ParticleSystem.MinMaxCurve? xVelCurve0 = null, ParticleSystem.MinMaxCurve? yVelCurve0 = null, ParticleSystem.MinMaxCurve? xVelCurve1 = null, ParticleSystem.MinMaxCurve? yVelCurve1 = null, bool useSorter = false)
   {
-    if (useSorter && (UnityEngine.Object) this.particleSorter != (UnityEngine.Object) null)
+    if (useSorter && particleSorter != null)
       this.particleSorter.enabled = true;
-    else if ((UnityEngine.Object) this.particleSorter != (UnityEngine.Object) null)
+    else if (particleSorter != null)
       this.particleSorter.enabled = false;
     this.SetXYCurves(xVelCurve0, yVelCurve0, xVelCurve1, yVelCurve1);
     this.Emit(particleCount, position, overrides, localEulerAngles, delayTime, sortYOffset);
@@ -99,9 +99,9 @@ public class FireBurst : ParticleEffect
   /// </summary>
   public void EmitDouble(int? particleCount = null, Vector3? position = null, ParticleSystemOverride overrides = null, Vector3? localEulerAngles = null, float delayTime = 0.0f, float? sortYOffset = null, ParticleSystem.MinMaxCurve? xVelCurve0 = null, ParticleSystem.MinMaxCurve? yVelCurve0 = null, ParticleSystem.MinMaxCurve? xVelCurve1 = null, ParticleSystem.MinMaxCurve? yVelCurve1 = null, bool useSorter = false)
   {
-    if (useSorter && (UnityEngine.Object) this.particleSorter != (UnityEngine.Object) null)
+    if (useSorter && particleSorter != null)
       this.particleSorter.enabled = true;
-    else if ((UnityEngine.Object) this.particleSorter != (UnityEngine.Object) null)
+    else if (particleSorter != null)
       this.particleSorter.enabled = false;
     this.SetXYCurves(xVelCurve0, yVelCurve0, xVelCurve1, yVelCurve1);
     this.Emit(particleCount, position, overrides, localEulerAngles, delayTime, sortYOffset);

@@ -34,7 +34,7 @@ public class FireRapidEffect : MonoBehaviour
     this.partSys.Stop();
     // Unparented so the fading particles stay behind instead of following or dying with the
     // parent.
-    this.transform.parent = (Transform) null;
-    Object.Destroy((Object) this.gameObject, this.destroyDelay);
+    this.transform.parent = null;
+    Object.Destroy(gameObject, this.destroyDelay);
   }
 }

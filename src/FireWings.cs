@@ -14,7 +14,7 @@ public class FireWings : MonoBehaviour
     get
     {
       // Unity null check, so a destroyed prefab reference is loaded again.
-      if ((Object) FireWings._prefab == (Object) null)
+      if (_prefab == null)
         FireWings._prefab = ChaosBundle.Get("Assets/Prefabs/Effects/Fire/FireWings.prefab");
       return FireWings._prefab;
     }

@@ -144,7 +144,7 @@ public class FlameBuster : Projectile
 			// Five busters, or seven when empowered; halfCount centres the fan, so with 5 the
 			// indices run from -2 to 2, each 30 apart.
 			this.calcCount = this.busterCount + (this.isEmpowered ? 2 : 0);
-			this.halfCount = (int)((float)this.calcCount * 0.5f);
+			this.halfCount = (int)(calcCount * 0.5f);
 			for (int i = 0; i < this.calcCount; i++)
 			{
 				this.spawnedVector = Globals.GetRotatedCircleVector(this.busterSpreadValue, i - this.halfCount, this.moveVector);

@@ -114,7 +114,7 @@ public class FrostArcher : Archer
         {
             // Releases from the end of the list, so arrows fly in reverse order of creation; an
             // empty list would throw here.
-            currentIS = projectileList[projectileList.Count - 1] as IceShard;
+            currentIS = projectileList[projectileList.Count - 1];
             if (currentIS == null)
             {
                 projectileList.RemoveAt(projectileList.Count - 1);
@@ -165,7 +165,7 @@ public class FrostArcher : Archer
 
                 // The windup clip is scrubbed by the fraction of arrows made, so the draw advances
                 // with each spawned arrow.
-                parent.anim.Play("AttackWindup", -1, (float)projectileCounter / (float)projectileCount);
+                parent.anim.Play("AttackWindup", -1, projectileCounter / (float)projectileCount);
 
                 // Another skill may take over mid-windup; returning stops further spawning this
                 // frame.

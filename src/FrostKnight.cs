@@ -168,7 +168,7 @@ public class FrostKnight : Knight
         public FrostKnightIceShieldState(string newName, FSM newFSM, FrostKnight newEnt, int newReq, int newPriority, float newMin, float newMax, float newCD, bool newAuto = true)
             : base(newName, newFSM, newEnt, newReq, newPriority, newMin, newMax, newCD, newAuto)
         {
-            parent = (FrostKnight)newEnt;
+            parent = newEnt;
 
             requireLineOfSight = false;
 
@@ -259,7 +259,7 @@ public class FrostKnight : Knight
         public FrostKnightIceBashState(string newName, FSM newFSM, FrostKnight newEnt, int newReq, int newPriority, float newMin, float newMax, float newCD, bool newAuto = true)
             : base(newName, newFSM, newEnt, newReq, newPriority, newMin, newMax, newCD, newAuto)
         {
-            parent = (FrostKnight)newEnt;
+            parent = newEnt;
             useTargetHurtBox = false;
             // Both mods share the "dashOverride" ID. OnExit removes them by ID, so they are always
             // added and removed as a pair.

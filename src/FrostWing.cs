@@ -18,7 +18,7 @@ public class FrostWing : MonoBehaviour
   {
     get
     {
-      if ((Object) FrostWing._prefab == (Object) null)
+      if (_prefab == null)
         FrostWing._prefab = ChaosBundle.Get("Assets/Prefabs/AreaEffects/FrostWing.prefab");
       return FrostWing._prefab;
     }

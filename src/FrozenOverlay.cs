@@ -34,7 +34,7 @@ public class FrozenOverlay : MonoBehaviour
   public void LateUpdate()
   {
     // Losing the target or running out of time both end the freeze.
-    if ((UnityEngine.Object) this.targetTrans != (UnityEngine.Object) null && !ChaosStopwatch.Check(this.lifeStopwatchID))
+    if (targetTrans != null && !ChaosStopwatch.Check(this.lifeStopwatchID))
       this.transform.position = this.targetTrans.position;
     else
       this.LetItGo();
@@ -45,7 +45,7 @@ public class FrozenOverlay : MonoBehaviour
   /// </summary>
   public void LetItGo(bool refreeze = false)
   {
-    if (!refreeze && (UnityEngine.Object) this.targetTrans != (UnityEngine.Object) null)
+    if (!refreeze && targetTrans != null)
     {
       // Shatters half a unit above the target's position.
       this.targetPos = (Vector2) (this.targetTrans.position + FrozenOverlay.frozenOffset);
@@ -53,7 +53,7 @@ public class FrozenOverlay : MonoBehaviour
       SoundManager.PlayAudioWithDistance("IceBreak", new Vector2?(this.targetPos), null, 24f, -1f, 1f, false);
     }
     this.lifeStopwatchID = -1;
-    this.targetTrans = (Transform) null;
+    this.targetTrans = null;
     this.gameObject.SetActive(false);
   }
 }

@@ -942,7 +942,7 @@ public class GameController : MonoBehaviour {
         GameObject resourcePrefab =  ChaosBundle.Get(resourcePath);
 
         // Creating a new game object based on the given prefab
-        GameObject newGObj = Instantiate(resourcePrefab) as GameObject;
+        GameObject newGObj = Instantiate(resourcePrefab);
         newGObj.name = gameObjName;
 
         return newGObj;

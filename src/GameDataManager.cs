@@ -58,7 +58,7 @@ public static class GameDataManager
 		GameDataManager.fileStream = File.Open(targetFileName, FileMode.Open);
 		try
 		{
-			result = (T)((object)GameDataManager.formatter.Deserialize(GameDataManager.fileStream));
+			result = (T)GameDataManager.formatter.Deserialize(GameDataManager.fileStream);
 		}
 		catch (Exception)
 		{

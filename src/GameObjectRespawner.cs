@@ -31,7 +31,7 @@ public class GameObjectRespawner : MonoBehaviour
             // With spawnOnlyOnDestroy set, a new copy spawns only after the last one is gone.
             if ((spawnedObject == null || !spawnOnlyOnDestroy))
             {
-                spawnedObject = Instantiate(respawnedObject, transform.position, transform.rotation, transform) as GameObject;
+                spawnedObject = Instantiate(respawnedObject, transform.position, transform.rotation, transform);
 
                 if (queueDestroyObject)
                 {

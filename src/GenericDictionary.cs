@@ -12,7 +12,7 @@ public class GenericDictionary
     /// </summary>
     public void Add<T>(string key, T value) where T : class
     {
-        _dict.Add(key, value as object);
+        _dict.Add(key, value);
     }
 
     public T GetValue<T>(string key) where T : class
@@ -37,7 +37,7 @@ public class GenericTypeKeyDict
 
     public void Add<T>(System.Type givenKey, T givenVal) where T : class
     {
-        gtkDict.Add(givenKey, givenVal as object);
+        gtkDict.Add(givenKey, givenVal);
     }
 
     public T GetValue<T>(System.Type givenKey) where T : class

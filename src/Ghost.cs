@@ -77,7 +77,7 @@ public class Ghost : Entity
         soulBar.SetBarColor(Color.green);
         // An integer ratio cast to float; if soulRequired is 0 this gives Infinity or NaN and no
         // exception is thrown.
-        soulBar.SetFillValue((float)soulCount / (float)soulRequired);
+        soulBar.SetFillValue(soulCount / (float)soulRequired);
 
         overheadPrompt = OverheadPrompt.Prefab.ChaosInst<OverheadPrompt>(transform.parent, transform.position);
         overheadPrompt.Initialize(transform, inputDevice.inputScheme, 2.5f, 0f);
@@ -118,7 +118,7 @@ public class Ghost : Entity
 
         base.Update();
 
-        soulBar.SetFillValue((float)soulCount / (float)soulRequired);
+        soulBar.SetFillValue(soulCount / (float)soulRequired);
 
     }
 

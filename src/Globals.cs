@@ -273,7 +273,7 @@ public static class Globals
         if (totalCount == 0) { return Vector2.zero; }
         // Angle is measured from +Y, with sin giving x and cos giving y, so position 0 is straight
         // up and positions step clockwise. Example: count 4 gives up, right, down, left.
-        posVecAngle = (Mathf.PI * 2f / (float)totalCount) * (float)position;
+        posVecAngle = (Mathf.PI * 2f / totalCount) * position;
         return new Vector2(Mathf.Sin(posVecAngle), Mathf.Cos(posVecAngle));
     }
     /// <summary>
@@ -285,7 +285,7 @@ public static class Globals
         if (totalCount == 0) { return givenVector; }
         // Degrees here, since Quaternion.Euler takes degrees; the angle is positive about Z, so
         // steps go counter-clockwise, unlike GetCirclePositionVector.
-        posVecAngle = (360f / (float)totalCount) * (float)position;
+        posVecAngle = (360f / totalCount) * position;
         return Quaternion.Euler(0, 0, posVecAngle) * givenVector;
     }
 

@@ -12,13 +12,13 @@ public class HallwayPitDecoration : PitDecoration
     public HallwayPitDecoration()
     {
         this.spawnChance = HallwayPitDecoration.defaultPitSpawnChance;
-        this.placementTests.Add((TileGridTest)RoomStubTest.Hallway);
+        this.placementTests.Add(RoomStubTest.Hallway);
         // The run has to be walled on two opposite sides and floored on the other two, so the pit
         // always lies across the passage.
         CompositeTileGridTest tileGridTest = new CompositeTileGridTest();
         tileGridTest.Add(TileGridGroupTest.LeftRightWallTopBotFloor);
         tileGridTest.Add(TileGridGroupTest.TopBotWallLeftRightFloor);
-        this.placementTests.Add((TileGridTest)AdjTileTest.NoConnectionSurround);
-        this.placementTests.Add((TileGridTest)tileGridTest);
+        this.placementTests.Add(AdjTileTest.NoConnectionSurround);
+        this.placementTests.Add(tileGridTest);
     }
 }

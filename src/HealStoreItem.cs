@@ -103,7 +103,7 @@ public class HealStoreItem : StoreItem
     {
         int playerCount = GameController.activePlayers.Length;
         // The cost is split evenly and floored, so 25 among 2 players records 12 each.
-        int costPerPlayer = Mathf.FloorToInt((float)Cost / (float)playerCount);
+        int costPerPlayer = Mathf.FloorToInt(Cost / (float)playerCount);
         foreach (Player player in GameController.activePlayers)
         {
             if (player != null)

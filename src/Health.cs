@@ -715,7 +715,7 @@ public class Health : ComponentBase
                         // The flash strength comes from the damage share times 5.5, clamped to
                         // 0.525..1 and then inverted. Any hit of at least about 18% of max health
                         // gives the minimum value, 0.
-                        CameraController.cameraHurtEffect.FlashRed(playerEntity.playerID, 1f - Mathf.Clamp(((float)currentAtkInfo.damage / healthStat.ModifiedValue) * 5.5f, 0.525f, 1f));
+                        CameraController.cameraHurtEffect.FlashRed(playerEntity.playerID, 1f - Mathf.Clamp((currentAtkInfo.damage / healthStat.ModifiedValue) * 5.5f, 0.525f, 1f));
                     }
                 }
             }

@@ -11,7 +11,7 @@ public class HorWallDoodadLineDecoration : DoodadAgainstWallDecoration
         this.condRow = newCondRow;
         this.dimensions = new GridDimensions(1, 1, 2, 4);
         this.spawnPrefabOnEveryTile = true;
-        this.placementTests.Add((TileGridTest)new AdjTileTest(AdjTileTest.WallNorth)
+        this.placementTests.Add(new AdjTileTest(AdjTileTest.WallNorth)
         {
             conditionalRow = this.condRow
         });

@@ -1109,7 +1109,7 @@ public class IceBoss : Boss
                 // The bombs land on a 12-point circle around the target, spaced positionOffset (4)
                 // slots apart, which is a third of a turn each. The random seed (0 to 3) rotates
                 // the whole pattern by up to three slots.
-                currentWB.targetPosition = spawnPosition + (Vector2)Globals.GetCirclePositionVector(positionCount, i * positionOffset + positionSeed) * orbitRadius;
+                currentWB.targetPosition = spawnPosition + Globals.GetCirclePositionVector(positionCount, i * positionOffset + positionSeed) * orbitRadius;
                 currentWB.InitThrow();
             }
         }

@@ -106,7 +106,7 @@ public class IceWaveBase : Wave
         {
             // This is a running average toward the target. With homingBias 4 it is 3/4 of the old
             // direction plus 1/4 of the new one.
-            homingVector = ((homingVector * (float)(homingBias - 1) + ((Vector2)targetTrans.position - wavePosition).normalized) / (float)homingBias);
+            homingVector = ((homingVector * (homingBias - 1) + ((Vector2)targetTrans.position - wavePosition).normalized) / homingBias);
         } else
         {
             base.GetHomingVector(wavePosition);

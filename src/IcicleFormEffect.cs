@@ -20,7 +20,7 @@ public class IcicleFormEffect : MonoBehaviour
   {
     get
     {
-      if ((Object) IcicleFormEffect.prefab == (Object) null)
+      if (prefab == null)
         IcicleFormEffect.prefab = ChaosBundle.Get("Assets/Prefabs/Effects/IcicleFormEffect.prefab");
       return IcicleFormEffect.prefab;
     }
@@ -40,7 +40,7 @@ public class IcicleFormEffect : MonoBehaviour
   {
     // Following continues after the target is gone only if it was never set; a destroyed target
     // compares equal to null.
-    if ((Object) this.parentTrans != (Object) null)
+    if (parentTrans != null)
       this.transform.position = this.parentTrans.position;
     if (!this.playing || !ChaosStopwatch.Check(this.durationStopwatchID))
       return;
@@ -55,12 +55,12 @@ public class IcicleFormEffect : MonoBehaviour
   {
     this.gameObject.SetActive(true);
     this.parentTrans = givenTrans;
-    if ((Object) this.parentTrans != (Object) null)
+    if (parentTrans != null)
       this.transform.position = this.parentTrans.position;
     this.partSys.startSpeed = (double) startSpeed == -1.0 ? this.oriSpeed : startSpeed;
     this.partSys.startLifetime = (double) startLife == -1.0 ? this.oriLife : startLife;
     this.shapeMod.radius = (double) startRadius == -1.0 ? this.oriRadius : startRadius;
-    this.partSys.emissionRate = (float) emitRate;
+    this.partSys.emissionRate = emitRate;
     this.partSys.enableEmission = true;
     this.partSys.Play();
     this.playing = true;
@@ -77,7 +77,7 @@ public class IcicleFormEffect : MonoBehaviour
     this.partSys.emissionRate = 0.0f;
     this.partSys.enableEmission = false;
     this.partSys.Stop();
-    this.parentTrans = (Transform) null;
+    this.parentTrans = null;
     this.gameObject.SetActive(false);
   }
 }

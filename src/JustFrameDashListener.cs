@@ -97,10 +97,10 @@ public class JustFrameDashListener : MonoBehaviour
 						this.dashCounter++;
 						PoolManager.GetPoolItem<ParticleEffect>("SparkleAura").Emit(new int?(6), new Vector3?(this.player.hurtBoxTransform.position), null, null, 0f, null, null);
 						// Pitch rises 0.2 per chain, capped at 2.4 from the 7th chain on.
-						SoundManager.PlayAudio("ItemActivate", Mathf.Min(1f + (float)this.dashCounter * 0.2f, 2.4f), false, 0.2f, -1f);
+						SoundManager.PlayAudio("ItemActivate", Mathf.Min(1f + dashCounter * 0.2f, 2.4f), false, 0.2f, -1f);
 						// Cooldown cut grows with the chain: the 1st gives 0.15, the 4th gives
 						// 0.3.
-						this.player.cooldownManager.LowerAllCoolDownTimers(0.1f + (float)this.dashCounter * 0.05f, this.player, true, true);
+						this.player.cooldownManager.LowerAllCoolDownTimers(0.1f + dashCounter * 0.05f, this.player, true, true);
 						this.Reset(true);
 						this.player.fsm.ChangeState(this.dashSkillID, false);
 						return;

@@ -45,7 +45,7 @@ public class LanceWave : Wave
 		}
 		// Spreads all circles across the initial spawn delay, e.g. 1.5 / 6 waves = 0.25 s between
 		// circles.
-		castInterval = initSpawnRate / (float)maxWaveCount;
+		castInterval = initSpawnRate / maxWaveCount;
 		// Repeating stopwatch that fires maxWaveCount times, each interval castInterval long.
 		castStopwatchID = ChaosStopwatch.Begin(0f, true, castInterval, maxWaveCount);
 		castVector = moveVector * spacing;
@@ -67,7 +67,7 @@ public class LanceWave : Wave
 		case StopwatchState.Ready:
 			// Circle n sits at origin + moveVector * spacing * n, so it marks where wave n will
 			// land.
-			ccList.Add(CastingCirclePool.Spawn("Draw", origin + castVector * (float)castCounter, true, base.gameObject, overrideColor: false, overridePosition: false, 0f, 1.5f, 0f, CastingCircle.enemyColor, castInterval));
+			ccList.Add(CastingCirclePool.Spawn("Draw", origin + castVector * castCounter, true, base.gameObject, overrideColor: false, overridePosition: false, 0f, 1.5f, 0f, CastingCircle.enemyColor, castInterval));
 			castCounter++;
 			break;
 		case StopwatchState.Done:

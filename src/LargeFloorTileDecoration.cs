@@ -10,7 +10,7 @@ public class LargeFloorTileDecoration : Decoration
     {
         this.spawnChance = 0.05f;
         // The template is built once here and stamps out both groups on the Floor layer.
-        this.decoTemplate = new TileSetIDGridDecoTemplate("Floor", (string)null, (string[,])null, new bool?());
+        this.decoTemplate = new TileSetIDGridDecoTemplate("Floor", null, null, new bool?());
         // Each group is a 2 by 2 grid of tile set IDs, placed as a whole; the numbers are indices
         // in the tile set.
         this.gridDecoGroups.Add("LargeFloorTile0", this.decoTemplate.Factory(new int[2, 2]
@@ -23,7 +23,7 @@ public class LargeFloorTileDecoration : Decoration
         312,
         313
       }
-        }, (string)null, (string)null, (string[,])null, new bool?()));
+        }, null, null, null, new bool?()));
         this.gridDecoGroups.Add("LargeFloorTile1", this.decoTemplate.Factory(new int[2, 2]
         {
       {
@@ -34,13 +34,13 @@ public class LargeFloorTileDecoration : Decoration
         314,
         315
       }
-        }, (string)null, (string)null, (string[,])null, new bool?()));
-        this.placementTests.Add((TileGridTest)TerrainTypeTest.Floor);
-        this.placementTests.Add((TileGridTest)AdjTileTest.FloorSurround);
+        }, null, null, null, new bool?()));
+        this.placementTests.Add(TerrainTypeTest.Floor);
+        this.placementTests.Add(AdjTileTest.FloorSurround);
         // Floor already redrawn by another decoration is left alone, so patterns do not overlap.
-        this.placementTests.Add((TileGridTest)HasDoodadTest.NoFloorSetTest);
-        this.placementTests.Add((TileGridTest)RoomStubTest.NotHallway);
+        this.placementTests.Add(HasDoodadTest.NoFloorSetTest);
+        this.placementTests.Add(RoomStubTest.NotHallway);
         // Tiles on a path are skipped, keeping the pattern off main routes.
-        this.placementTests.Add((TileGridTest)PathTypeTest.None);
+        this.placementTests.Add(PathTypeTest.None);
     }
 }

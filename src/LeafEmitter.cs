@@ -26,7 +26,7 @@ public class LeafEmitter : ParticleEffect
 		// The float-to-byte cast is unchecked, so a channel pushed past 255 wraps. Purple r 197 *
 		// 1.2 = 236.4 stays at 236, but Magenta r 204 * 1.2 = 244.8 is still in range; no palette
 		// entry can exceed 255 at this ceiling.
-		Color32 startColor = new Color32((byte)((float)(int)leafColors[leafColor].r * num), (byte)((float)(int)leafColors[leafColor].g * num), (byte)((float)(int)leafColors[leafColor].b * num), leafColors[leafColor].a);
+		Color32 startColor = new Color32((byte)(leafColors[leafColor].r * num), (byte)(leafColors[leafColor].g * num), (byte)(leafColors[leafColor].b * num), leafColors[leafColor].a);
 		if (pSysOverride == null)
 		{
 			pSysOverride = new ParticleSystemOverride
@@ -80,11 +80,11 @@ public class LeafEmitter : ParticleEffect
 	static LeafEmitter()
 	{
 		Dictionary<LeafColor, Color32> dictionary = new Dictionary<LeafColor, Color32>();
-		dictionary.Add(LeafColor.Green, new Color32((byte)123, (byte)193, (byte)82, byte.MaxValue));
-		dictionary.Add(LeafColor.YellowGreen, new Color32((byte)158, (byte)171, (byte)102, byte.MaxValue));
-		dictionary.Add(LeafColor.Purple, new Color32((byte)197, (byte)126, (byte)192, byte.MaxValue));
-		dictionary.Add(LeafColor.LightGreen, new Color32((byte)115, (byte)161, (byte)97, byte.MaxValue));
-		dictionary.Add(LeafColor.Magenta, new Color32((byte)204, (byte)25, (byte)102, byte.MaxValue));
+		dictionary.Add(LeafColor.Green, new Color32(123, 193, 82, byte.MaxValue));
+		dictionary.Add(LeafColor.YellowGreen, new Color32(158, 171, 102, byte.MaxValue));
+		dictionary.Add(LeafColor.Purple, new Color32(197, 126, 192, byte.MaxValue));
+		dictionary.Add(LeafColor.LightGreen, new Color32(115, 161, 97, byte.MaxValue));
+		dictionary.Add(LeafColor.Magenta, new Color32(204, 25, 102, byte.MaxValue));
 		leafColors = dictionary;
 	}
 }

@@ -47,7 +47,7 @@ public static class Level
 	/// Reports full completion in boss rush or when there are no enemies; this also avoids dividing
 	/// by zero. For 3 of 12 defeated it returns 0.25.
 	/// </summary>
-	public static float EnemyDefeatedPercentage { get { return (isBossRushMode || totalEnemyCount <= 0 ? 1 : Mathf.Clamp01(((float)enemiesDefeatedCount) / ((float)totalEnemyCount))); } }
+	public static float EnemyDefeatedPercentage { get { return (isBossRushMode || totalEnemyCount <= 0 ? 1 : Mathf.Clamp01(enemiesDefeatedCount / ((float)totalEnemyCount))); } }
 	public static bool isBossRushMode = false;
 	public static Dictionary<Compass.CompassIndicatorType, CompassIndicatorTrigger> ctDict = new Dictionary<Compass.CompassIndicatorType,CompassIndicatorTrigger>();
 	/// <summary>

@@ -390,7 +390,7 @@ public class LevelSummary : TimeScaleIndependentUpdate
             healthBonus[currentPlayerID] = Mathf.Max(0, Mathf.CeilToInt(healthBonusAmount * (1 - (player.stats.GetStatValue(PlayerEndStats.Stat.Taken) / player.health.healthStat.ModifiedValue))));
             // Gold bonus goes to the player who spent less of the shared total. Example: spending
             // 300 of 400 gives ceil(500 * 0.25) = 125; a lone player who spent anything gets 0.
-            goldBonus[currentPlayerID] = Mathf.CeilToInt(goldBonusAmount * (1 - ((float)player.stats.GetStatValue(PlayerEndStats.Stat.Spent) / (float)gildedCoin)));
+            goldBonus[currentPlayerID] = Mathf.CeilToInt(goldBonusAmount * (1 - (player.stats.GetStatValue(PlayerEndStats.Stat.Spent) / (float)gildedCoin)));
 
             // The PvP winner adds 500 points; the total is clamped so it is never negative.
             totalStat[currentPlayerID] = Mathf.Max(0, statBonus[currentPlayerID] +

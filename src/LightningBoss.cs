@@ -1082,7 +1082,7 @@ public class LightningBoss : Boss
                 return 0;
             }
 
-            if ((int)((float)givenValue / (float)givenMax) % 2 == 0)
+            if ((int)(givenValue / (float)givenMax) % 2 == 0)
             {
                 return givenValue % givenMax;
             }

@@ -23,7 +23,7 @@ public class LightningBossBat : MonoBehaviour
 		base.transform.localScale = Vector3.one;
 		// Offset mirrors with facing: unflipped start is 0.75 left and 1.625 up, flipped is 0.75
 		// right.
-		base.transform.position = startPos + new Vector3(-0.75f * (float)((!flipX) ? 1 : (-1)), 1.625f);
+		base.transform.position = startPos + new Vector3(-0.75f * ((!flipX) ? 1 : (-1)), 1.625f);
 		if (flipX)
 		{
 			base.transform.localScale = Globals.ScaleVecFlipX;

@@ -128,7 +128,7 @@ public class LightningChain : MonoBehaviour
 		// out the endpoints themselves.
 		for (int i = 1; i < 8; i++)
 		{
-			particleEffect.Emit (particleCount: givenCount, position: Vector2.Lerp (startPoint, endPoint, (float)i * 0.125f));
+			particleEffect.Emit (particleCount: givenCount, position: Vector2.Lerp (startPoint, endPoint, i * 0.125f));
 		}
     }
 }

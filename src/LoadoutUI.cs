@@ -316,7 +316,7 @@ public class LoadoutUI : MonoBehaviour
 		loadoutText[entryIndex].text = TextManager.GetOutfitName(loadoutEntries[entryIndex].outfitID);
 		// Outfit.OutfitDict is indexed directly, so an outfitID that is not in the dictionary
 		// throws here.
-		outfitImages[entryIndex].material.SetFloat("_PaletteIndex", (float)Outfit.OutfitDict[loadoutEntries[entryIndex].outfitID].outfitColorIndex);
+		outfitImages[entryIndex].material.SetFloat("_PaletteIndex", Outfit.OutfitDict[loadoutEntries[entryIndex].outfitID].outfitColorIndex);
 
         for (int i = 0; i < arcanaBGs[entryIndex].Length; i++)
         {
@@ -369,7 +369,7 @@ public class LoadoutUI : MonoBehaviour
         RandomizeCamPose();
 
 		curRelicImage.sprite = IconManager.GetItemIcon(curLoadout.relicID);
-		curOutfitImage.material.SetFloat("_PaletteIndex",(float)Outfit.OutfitDict[curLoadout.outfitID].outfitColorIndex);
+		curOutfitImage.material.SetFloat("_PaletteIndex", Outfit.OutfitDict[curLoadout.outfitID].outfitColorIndex);
 
         for (int i = 0; i < curArcanaImages.Length; i++)
         {

@@ -1005,7 +1005,7 @@ public static class LootManager
             // Platinum scales by a quarter per difficulty level and is capped at 1. Difficulty 2
             // gives 0.5, and difficulty 4 or higher gives 1. This relies on CurrentDifficulty
             // converting to a number.
-            return Mathf.Min((float)(GameController.CurrentDifficulty) * 0.25f, 1f);
+            return Mathf.Min(GameController.CurrentDifficulty * 0.25f, 1f);
         }
     }
 

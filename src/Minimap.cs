@@ -75,7 +75,7 @@ public class Minimap : MonoBehaviour
     {
         // With no sections this returns 0 instead of dividing by zero. The result is clamped to
         // the 0..1 range.
-        get { return sectionCount <= 0 ? 0f : Mathf.Clamp01((float)revealedSectionCount / (float)sectionCount); }
+        get { return sectionCount <= 0 ? 0f : Mathf.Clamp01(revealedSectionCount / (float)sectionCount); }
     }
 
     public static string RevealedPercentage

@@ -16,7 +16,7 @@ public class MultiShotArrow : Projectile
 
     public static GameObject Prefab
     {
-        get { return prefab ?? (prefab = (GameObject)ChaosBundle.Get("Assets/Prefabs/Effects/Air/MultiShotArrow.prefab")); }
+        get { return prefab ?? (prefab = ChaosBundle.Get("Assets/Prefabs/Effects/Air/MultiShotArrow.prefab")); }
     }
 
     public override void Awake()

@@ -26,7 +26,7 @@ public class NevesAura : MonoBehaviour
 
     public static NevesAura Create(Player givenPlayer, Transform parentTransform, ElementType givenElement)
     {
-        NevesAura aura = Globals.ChaosInst<NevesAura>(Prefab, parentTransform, parentTransform != null ? parentTransform.position : (Vector3?)null);
+        NevesAura aura = Globals.ChaosInst<NevesAura>(Prefab, parentTransform, parentTransform != null ? parentTransform.position : null);
         if (aura == null)
         {
             return null;

@@ -8,10 +8,10 @@ public class ObstacleDecoration : Decoration
       : base(0, 0, MapOrdinalDirections.SouthEast, null, 1f)
     {
         this.dimensions = new GridDimensions(1, 1, 1, 1);
-        this.placementTests.Add((TileGridTest)TerrainTypeTest.Floor);
-        this.placementTests.Add((TileGridTest)ObstacleTest.IsNotObstacleTest);
-        this.placementTests.Add((TileGridTest)HasEnemyTest.NoEnemyTest);
-        this.placementTests.Add((TileGridTest)ConnectionTypeTest.None);
+        this.placementTests.Add(TerrainTypeTest.Floor);
+        this.placementTests.Add(ObstacleTest.IsNotObstacleTest);
+        this.placementTests.Add(HasEnemyTest.NoEnemyTest);
+        this.placementTests.Add(ConnectionTypeTest.None);
         this.autoTilers.Add(AutoTiler.MarkAsObstacle);
     }
 }

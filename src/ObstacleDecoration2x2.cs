@@ -6,9 +6,9 @@ public class ObstacleDecoration2x2 : ObstacleDecoration
     public ObstacleDecoration2x2()
     {
         this.dimensions = new GridDimensions(2, 2, 2, 2);
-        this.placementTests.Add((TileGridTest)AdjTileTest.FloorSurround2);
-        this.placementTests.Add((TileGridTest)HasDoodadTest.NoFloorDoodadSetTest);
-        this.placementTests.Add((TileGridTest)HasDoodadTest.NoFloorDoodad2SetTest);
-        this.placementTests.Add((TileGridTest)AdjTileTest.NoObstacleSurround2);
+        this.placementTests.Add(AdjTileTest.FloorSurround2);
+        this.placementTests.Add(HasDoodadTest.NoFloorDoodadSetTest);
+        this.placementTests.Add(HasDoodadTest.NoFloorDoodad2SetTest);
+        this.placementTests.Add(AdjTileTest.NoObstacleSurround2);
     }
 }

@@ -6,9 +6,9 @@ public class ObstacleDecoration3x3 : ObstacleDecoration
     public ObstacleDecoration3x3()
     {
         this.dimensions = new GridDimensions(3, 3, 3, 3);
-        this.placementTests.Add((TileGridTest)AdjTileTest.FloorSurround3);
-        this.placementTests.Add((TileGridTest)HasDoodadTest.NoFloorDoodadSetTest);
-        this.placementTests.Add((TileGridTest)HasDoodadTest.NoFloorDoodad2SetTest);
-        this.placementTests.Add((TileGridTest)AdjTileTest.NoObstacleSurround3);
+        this.placementTests.Add(AdjTileTest.FloorSurround3);
+        this.placementTests.Add(HasDoodadTest.NoFloorDoodadSetTest);
+        this.placementTests.Add(HasDoodadTest.NoFloorDoodad2SetTest);
+        this.placementTests.Add(AdjTileTest.NoObstacleSurround3);
     }
 }

@@ -6,11 +6,11 @@ public class ObstacleDecoration6x6 : ObstacleDecoration
     public ObstacleDecoration6x6()
     {
         this.dimensions = new GridDimensions(6, 6, 6, 6);
-        this.placementTests.Add((TileGridTest)TerrainTypeTest.Floor);
-        this.placementTests.Add((TileGridTest)HasDoodadTest.NoFloorDoodadSetTest);
-        this.placementTests.Add((TileGridTest)HasDoodadTest.NoFloorDoodad2SetTest);
-        this.placementTests.Add((TileGridTest)HasDoodadTest.NoFloorDoodad3SetTest);
+        this.placementTests.Add(TerrainTypeTest.Floor);
+        this.placementTests.Add(HasDoodadTest.NoFloorDoodadSetTest);
+        this.placementTests.Add(HasDoodadTest.NoFloorDoodad2SetTest);
+        this.placementTests.Add(HasDoodadTest.NoFloorDoodad3SetTest);
         // The gap check uses the two-tile range rather than one scaled to the size.
-        this.placementTests.Add((TileGridTest)AdjTileTest.NoObstacleSurround2);
+        this.placementTests.Add(AdjTileTest.NoObstacleSurround2);
     }
 }

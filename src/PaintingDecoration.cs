@@ -14,15 +14,15 @@ public class PaintingDecoration : Decoration
         this.prefab = ChaosBundle.Get("Assets/Prefabs/Environment/Destructibles/Painting.prefab");
         this.spawnChance = 0.05f;
         this.spawnPrefab = true;
-        this.placementTests.Add((TileGridTest)TerrainTypeTest.Wall);
-        this.placementTests.Add((TileGridTest)HasDoodadTest.NoWallDoodad3SetTest);
-        this.placementTests.Add((TileGridTest)HasDoodadTest.NoWallDoodad2SetTest);
-        this.placementTests.Add((TileGridTest)HasDoodadTest.NoWallDoodadSetTest);
-        this.placementTests.Add((TileGridTest)AdjTileTest.WallEast);
-        this.placementTests.Add((TileGridTest)AdjTileTest.WallWest);
+        this.placementTests.Add(TerrainTypeTest.Wall);
+        this.placementTests.Add(HasDoodadTest.NoWallDoodad3SetTest);
+        this.placementTests.Add(HasDoodadTest.NoWallDoodad2SetTest);
+        this.placementTests.Add(HasDoodadTest.NoWallDoodadSetTest);
+        this.placementTests.Add(AdjTileTest.WallEast);
+        this.placementTests.Add(AdjTileTest.WallWest);
         // Only the bottom row needs floor south of it, so the painting rests on the lowest wall
         // row.
-        this.placementTests.Add((TileGridTest)new AdjTileTest(AdjTileTest.FloorSouth)
+        this.placementTests.Add(new AdjTileTest(AdjTileTest.FloorSouth)
         {
             conditionalRow = -1
         });

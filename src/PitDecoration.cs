@@ -12,19 +12,19 @@ public class PitDecoration : Decoration
         this.dimensions = new GridDimensions(4, 4, 4, 4);
         this.spawnChance = 0.05f;
         this.minDupeDistance = 5f;
-        this.placementTests.Add((TileGridTest)TerrainTypeTest.Floor);
-        this.placementTests.Add((TileGridTest)HasDoodadTest.NoFloorDoodadSetTest);
-        this.placementTests.Add((TileGridTest)AdjTileTest.NoFloorDoodadSurround);
-        this.placementTests.Add((TileGridTest)ConnectionTypeTest.None);
-        this.placementTests.Add((TileGridTest)AdjTileTest.NoConnectionSurround);
-        this.placementTests.Add((TileGridTest)AdjTileTest.NoPathSurround);
-        this.placementTests.Add((TileGridTest)PathTypeTest.None);
-        this.placementTests.Add((TileGridTest)ObstacleTest.IsNotObstacleTest);
-        this.placementTests.Add((TileGridTest)AdjTileTest.NoObstacleSurround2);
-        this.placementTests.Add((TileGridTest)HasEnemyTest.NoEnemyTest);
+        this.placementTests.Add(TerrainTypeTest.Floor);
+        this.placementTests.Add(HasDoodadTest.NoFloorDoodadSetTest);
+        this.placementTests.Add(AdjTileTest.NoFloorDoodadSurround);
+        this.placementTests.Add(ConnectionTypeTest.None);
+        this.placementTests.Add(AdjTileTest.NoConnectionSurround);
+        this.placementTests.Add(AdjTileTest.NoPathSurround);
+        this.placementTests.Add(PathTypeTest.None);
+        this.placementTests.Add(ObstacleTest.IsNotObstacleTest);
+        this.placementTests.Add(AdjTileTest.NoObstacleSurround2);
+        this.placementTests.Add(HasEnemyTest.NoEnemyTest);
         // Survival rooms, fixed or random, get no pits.
-        this.placementTests.Add((TileGridTest)RoomStubTest.NotSurvival);
-        this.placementTests.Add((TileGridTest)RoomStubTest.NotRandomSurvival);
+        this.placementTests.Add(RoomStubTest.NotSurvival);
+        this.placementTests.Add(RoomStubTest.NotRandomSurvival);
         // The pit auto tiler turns the footprint into pit terrain, so there is no prefab to spawn.
         this.autoTilers.Add(AutoTiler.Pit);
     }

@@ -72,7 +72,7 @@ public static class PitGenerator
 			List<Vector2> pPath = new List<Vector2>();
 			for (int iv = 0; iv < polyPath.Count; iv++)
 			{
-				Vector2 vert = new Vector2(polyPath[iv].X, (float)polyPath[iv].Y);
+				Vector2 vert = new Vector2(polyPath[iv].X, polyPath[iv].Y);
 				pPath.Add(vert);
 			}
 			simpTilePaths.Add(pPath);
@@ -87,7 +87,7 @@ public static class PitGenerator
 		// Clone the colliders into the preventFallPit layer
 		TransformExtension.DestroyChildren(pitColliders.transform, true, string.Empty);
 
-		GameObject preventFallPitColliders = Object.Instantiate(pitColliders, pitColliders.transform.position, Quaternion.identity) as GameObject;
+		GameObject preventFallPitColliders = Object.Instantiate(pitColliders, pitColliders.transform.position, Quaternion.identity);
 		preventFallPitColliders.transform.SetParent(pitColliders.transform);
 		preventFallPitColliders.transform.localPosition = Vector3.zero;
 		preventFallPitColliders.transform.name = "PreventFallPitCollider";

@@ -16,17 +16,17 @@ public class PlanterDecoration : FloorDoodadAllDeco
         this.prefab = Planter.Prefab;
         this.prefabWorldOffsetX = 1f;
         this.prefabWorldOffsetY = 1.5f;
-        this.placementTests.Add((TileGridTest)new AdjTileTest(AdjTileTest.WallNorth)
+        this.placementTests.Add(new AdjTileTest(AdjTileTest.WallNorth)
         {
             conditionalRow = 0
         });
-        this.placementTests.Add((TileGridTest)TerrainTypeTest.Floor);
-        this.placementTests.Add((TileGridTest)ObstacleTest.IsNotObstacleTest);
-        this.placementTests.Add((TileGridTest)HasEnemyTest.NoEnemyTest);
-        this.placementTests.Add((TileGridTest)ConnectionTypeTest.None);
-        this.placementTests.Add((TileGridTest)HasDoodadTest.NoFloorDoodadSetTest);
-        this.placementTests.Add((TileGridTest)HasDoodadTest.NoFloorDoodad2SetTest);
-        this.placementTests.Add((TileGridTest)HasDoodadTest.NoFloorDoodad3SetTest);
+        this.placementTests.Add(TerrainTypeTest.Floor);
+        this.placementTests.Add(ObstacleTest.IsNotObstacleTest);
+        this.placementTests.Add(HasEnemyTest.NoEnemyTest);
+        this.placementTests.Add(ConnectionTypeTest.None);
+        this.placementTests.Add(HasDoodadTest.NoFloorDoodadSetTest);
+        this.placementTests.Add(HasDoodadTest.NoFloorDoodad2SetTest);
+        this.placementTests.Add(HasDoodadTest.NoFloorDoodad3SetTest);
         // Only the first floor doodad layer is marked, so tests on the second and third layers
         // still pass beside a planter.
         this.autoTilers.Add(AutoTiler.MarkFloorDoodadAsHasDoodad);

@@ -432,7 +432,7 @@ public partial class Player : Entity
         spriteMaterial = spriteRenderer.material;
         spriteMaterial.SetFloat("_PaletteIndex", outfitColorIndex);
         // Minimap Color
-        capeColor = ((Texture2D)spriteMaterial.GetTexture("_Palette")).GetPixel(Mathf.CeilToInt((float)spriteMaterial.GetTexture("_Palette").width * 4.5f / 8.0f),
+        capeColor = ((Texture2D)spriteMaterial.GetTexture("_Palette")).GetPixel(Mathf.CeilToInt(spriteMaterial.GetTexture("_Palette").width * 4.5f / 8.0f),
             Mathf.CeilToInt((float)spriteMaterial.GetTexture("_Palette").height * outfitColorIndex / spriteMaterial.GetFloat("_PaletteCount"))
         );
         // The marker uses the cape colour with odPauseValue as its alpha.

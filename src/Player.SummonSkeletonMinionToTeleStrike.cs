@@ -227,9 +227,9 @@ public partial class Player : Entity
 				currentSS.isEmpowered = IsEmpowered;
 				ssList.Add(currentSS);
 			}
-			PoolManager.GetPoolItem<ParticleEffect>("IcicleBreakEffect").Emit((int?)30, (Vector3)givenPosition, ParticleEffectOverrides.Radius1p5);
-			SoundManager.PlayWithDistAndSPR("IceFormQuick", (Vector2)givenPosition);
-			SoundManager.PlayWithDistAndSPR("IceDaggerBasic", (Vector2)givenPosition);
+			PoolManager.GetPoolItem<ParticleEffect>("IcicleBreakEffect").Emit(30, (Vector3)givenPosition, ParticleEffectOverrides.Radius1p5);
+			SoundManager.PlayWithDistAndSPR("IceFormQuick", givenPosition);
+			SoundManager.PlayWithDistAndSPR("IceDaggerBasic", givenPosition);
 		}
 	}
 

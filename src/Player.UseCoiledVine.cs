@@ -140,7 +140,7 @@ public partial class Player : Entity
             // each offset sideways by spawnOffsetInc per step.
             for(int i = -vineCount; i <= vineCount; i++) {
                 atkVector = Globals.GetRotatedCircleVector(spreadValue, i, inputVector) * atkRange;
-                currentLS = this.ChaosInst<LightningStream>(LightningStream.Prefab, (Vector2)currentPosition + perpendVec * i * spawnOffsetInc);
+                currentLS = this.ChaosInst<LightningStream>(LightningStream.Prefab, currentPosition + perpendVec * i * spawnOffsetInc);
                 currentLS.targetLocation = currentPosition + atkVector;
                 currentLS.hitCount = 1;
                 // Only the center stream receives width, attack info and knockback; the side

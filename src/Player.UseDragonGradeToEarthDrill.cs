@@ -609,7 +609,7 @@ public partial class Player : Entity
                 perpendVec = Globals.GetPerpendicular(inputVector, !parent.isFacingRight) * 0.25f;
                 // The row starts half of its width to one side so the five rocks are centred on
                 // the aim line.
-                spawnPosition = (Vector2)parent.attackOriginTrans.position + inputVector - perpendVec * (float)projectileCount * 0.5f;
+                spawnPosition = (Vector2)parent.attackOriginTrans.position + inputVector - perpendVec * projectileCount * 0.5f;
 
                 for (int i = 0; i < projectileCount; i++)
                 {

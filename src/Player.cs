@@ -560,7 +560,7 @@ public partial class Player : Entity
         // PlayerObjects is a separate root rather than a child, so HUD, markers and effects are
         // not moved or scaled with the player transform. It is named per playerID to tell players
         // apart in co-op.
-        this.playerObjTrans = ((GameObject)UnityEngine.Object.Instantiate(Player.PlayerObjectsPrefab)).transform;
+        this.playerObjTrans = UnityEngine.Object.Instantiate(Player.PlayerObjectsPrefab).transform;
         this.playerObjTrans.name = "Player" + this.playerID.ToString() + "Objects";
         this.playerMarker = Globals.ChaosInst<PlayerMarker>(PlayerMarker.PlayerMarkerPrefab, this.playerObjTrans, null, null);
         this.throwScript = base.GetComponent<ThrownItem>();
@@ -606,7 +606,7 @@ public partial class Player : Entity
         this.rightHandTransform = base.transform.Find("RightHand");
         this.dashTrails = base.transform.Find("DashTrails").gameObject;
         // The HUD must exist before the fall component and the death menu are wired to it below.
-        this.hud = ((GameObject)UnityEngine.Object.Instantiate(Player.PlayerHUDPrefab, this.playerObjTrans)).GetComponent<PlayerHUD>();
+        this.hud = UnityEngine.Object.Instantiate(Player.PlayerHUDPrefab, this.playerObjTrans).GetComponent<PlayerHUD>();
         this.hud.parentPlayer = base.gameObject;
         this.fall.playerHUD = this.hud;
         this.deathMenu = this.hud.transform.Find("PlayerDeathMenu").gameObject;

@@ -139,7 +139,7 @@ public partial class Player
                         // Counts the fraction of hit intervals still left. Once it reaches
                         // intervalThreshold, Update may cancel into other skills. For example,
                         // with 8 hits and 2 remaining, 2/8 = 0.25.
-                        intervalThresholdHit = ((float)ChaosStopwatch.GetRemainingIntervals(hitStopwatchID) / (float)maxHitCount) <= intervalThreshold;
+                        intervalThresholdHit = (ChaosStopwatch.GetRemainingIntervals(hitStopwatchID) / (float)maxHitCount) <= intervalThreshold;
                         currentAtk.collider.enabled = false;
 
                         PoolManager.GetPoolItem<DustEmitter>().EmitCircle(80, 0.25f, emitPosition: parent.transform.position);

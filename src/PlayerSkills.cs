@@ -161,7 +161,7 @@ public partial class Player
         {
             // The spawn point is one aim vector ahead, plus a random offset up to 0.5. This keeps
             // repeated arcs from stacking on the same spot.
-            currentFA = (FireArc)CreateProjectile(FireArc.Prefab, givenPosition + givenVector + (Vector2)UnityEngine.Random.insideUnitCircle * 0.5f, Globals.GetRotationQuaternion(givenVector));
+            currentFA = (FireArc)CreateProjectile(FireArc.Prefab, givenPosition + givenVector + UnityEngine.Random.insideUnitCircle * 0.5f, Globals.GetRotationQuaternion(givenVector));
             currentFA.targetVector = givenVector;
             currentFA.attackBox.knockbackOverwriteVector = givenVector;
             currentFA.positiveApproach = positiveArc;
@@ -697,7 +697,7 @@ public partial class Player
             tempCharge = tempCharge * tempCharge;
             tempMaxCharge = tempMaxCharge * tempMaxCharge;
 
-            currentBeam.transform.localScale *= (0.7f * ((float)tempCharge/(float)tempMaxCharge) + 0.3f);
+            currentBeam.transform.localScale *= (0.7f * (tempCharge / (float)tempMaxCharge) + 0.3f);
 
             // The damage value is stored before the temporary bonus is written back into shared
             // skill data. OnExit restores it, so the bonus never stacks across casts.

@@ -91,7 +91,7 @@ public partial class Player : Entity
                 ChaosCollisions.layerAllWallAndObst);
 
             // Arrows fire in sequence: index 1 waits 0.15 s, index 2 waits 0.25 s.
-            calcDelay = (float)index * 0.1f + 0.05f;
+            calcDelay = index * 0.1f + 0.05f;
 
             //Spawn arrow at position
             curArrow = WindArcherChargedArrow.Create(parent, calcPos, parent.skillCategory,

@@ -51,7 +51,7 @@ public partial class Player : Entity {
           
         // The emitter is fetched only when cooldownReady, and FixedUpdate and OnExit use it under
         // the same check.
-        dropEmitter = PoolManager.GetPoolItem<WaterDropEmitter>() as WaterDropEmitter;
+        dropEmitter = PoolManager.GetPoolItem<WaterDropEmitter>();
       }
     }
     

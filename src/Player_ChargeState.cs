@@ -44,7 +44,7 @@ public partial class Player : Entity {
       
       currentChargeObject = GameObject.Instantiate(chargeObjectPrefab, 
         parent.attackOriginTrans.position, Quaternion.identity, 
-        parent.gameObject.transform) as GameObject;
+        parent.gameObject.transform);
         
       currentChargeObject.GetComponent<TrailRenderer>().sortingLayerName = "Effect";
       chargeAttackCollider = currentChargeObject.transform.Find("AttackBox").GetComponent<CircleCollider2D>();

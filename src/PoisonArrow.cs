@@ -9,7 +9,7 @@ public class PoisonArrow : Projectile
     private static GameObject _prefab;
     public static GameObject Prefab
     {
-        get { return _prefab ?? (_prefab = (GameObject)ChaosBundle.Get("Assets/Prefabs/Projectiles/PoisonArrow.prefab")); }
+        get { return _prefab ?? (_prefab = ChaosBundle.Get("Assets/Prefabs/Projectiles/PoisonArrow.prefab")); }
     }
 
     private bool arrowReleased;
@@ -23,7 +23,7 @@ public class PoisonArrow : Projectile
         base.Awake();
 
         // The effect is parented beside the arrow rather than under it and follows the attack box.
-        poisonEffect = ((GameObject)Instantiate(PoisonEffect.Prefab, transform.position, Quaternion.identity, transform.parent)).GetComponent<PoisonEffect>();
+        poisonEffect = Instantiate(PoisonEffect.Prefab, transform.position, Quaternion.identity, transform.parent).GetComponent<PoisonEffect>();
         poisonEffect.followTrans = attackBox.transform;
         poisonEffect.worldSpaceSkulls = true;
     }

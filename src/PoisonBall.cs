@@ -8,7 +8,7 @@ public class PoisonBall : Projectile
     private static GameObject prefab;
     public static GameObject Prefab
     {
-        get { return prefab ?? (prefab = (GameObject)ChaosBundle.Get("Assets/Prefabs/Projectiles/PoisonBall.prefab")); }
+        get { return prefab ?? (prefab = ChaosBundle.Get("Assets/Prefabs/Projectiles/PoisonBall.prefab")); }
     }
     
     private PoisonEffect poisonEffect;
@@ -17,7 +17,7 @@ public class PoisonBall : Projectile
     {
         base.Awake();
 
-        poisonEffect = ((GameObject)Instantiate(PoisonEffect.Prefab, transform.position, Quaternion.identity, transform.parent)).GetComponent<PoisonEffect>();
+        poisonEffect = Instantiate(PoisonEffect.Prefab, transform.position, Quaternion.identity, transform.parent).GetComponent<PoisonEffect>();
         poisonEffect.worldSpaceSkulls = true;
         poisonEffect.followTrans = transform;
     }

@@ -10,7 +10,7 @@ public class PoisonBolasProjectile : Projectile
     private static GameObject prefab;
     public static GameObject Prefab
     {
-        get { return prefab ?? (prefab = (GameObject)ChaosBundle.Get("Assets/Prefabs/Projectiles/PoisonBolasProjectile.prefab")); }
+        get { return prefab ?? (prefab = ChaosBundle.Get("Assets/Prefabs/Projectiles/PoisonBolasProjectile.prefab")); }
     }
     
     public PoisonType poisonType;
@@ -78,7 +78,7 @@ public class PoisonBolasProjectile : Projectile
 
     private void CreatePoisonEffect(Transform followTrans)
     {
-        poisonEffect = ((GameObject)Instantiate(PoisonEffect.Prefab, transform.position, Quaternion.identity, transform)).GetComponent<PoisonEffect>();
+        poisonEffect = Instantiate(PoisonEffect.Prefab, transform.position, Quaternion.identity, transform).GetComponent<PoisonEffect>();
         poisonEffectList.Add(poisonEffect);
         poisonEffect.followTrans = followTrans;
         poisonEffect.worldSpaceSkulls = true;

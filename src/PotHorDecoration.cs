@@ -19,7 +19,7 @@ public class PotHorDecoration : HorWallDoodadLineDecoration
         true,
         true
       }
-        }, "FloorDoodad", (string[,])null, false, false));
+        }, "FloorDoodad", null, false, false));
         this.gridDecoGroups.Add("PotHorDeco3", new HasDoodadGridDecorator(new bool[1, 3]
         {
       {
@@ -27,7 +27,7 @@ public class PotHorDecoration : HorWallDoodadLineDecoration
         true,
         true
       }
-        }, "FloorDoodad", (string[,])null, false, false));
-        this.placementTests.Add((TileGridTest)HasDoodadTest.NoFloorDoodadSetTest);
+        }, "FloorDoodad", null, false, false));
+        this.placementTests.Add(HasDoodadTest.NoFloorDoodadSetTest);
     }
 }

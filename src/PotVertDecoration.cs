@@ -21,7 +21,7 @@ public class PotVertDecoration : VertWallDoodadLineDecoration
       {
         true
       }
-        }, "FloorDoodad", (string[,])null, false, false));
+        }, "FloorDoodad", null, false, false));
         this.gridDecoGroups.Add("PotVertDeco3", new HasDoodadGridDecorator(new bool[3, 1]
         {
       {
@@ -33,7 +33,7 @@ public class PotVertDecoration : VertWallDoodadLineDecoration
       {
         true
       }
-        }, "FloorDoodad", (string[,])null, false, false));
-        this.placementTests.Add((TileGridTest)HasDoodadTest.NoFloorDoodadSetTest);
+        }, "FloorDoodad", null, false, false));
+        this.placementTests.Add(HasDoodadTest.NoFloorDoodadSetTest);
     }
 }

@@ -82,7 +82,7 @@ public class PressureWave : Wave {
 		base.ActivateWave();
 		// Spacing grows with progress: with maxWaveCount 4, the third wave (wavesElapsed 2) gets
 		// Lerp(1.5, 2.5, 0.5) = 2.
-		calculatedSpacing = Mathf.Lerp( minSpeed, maxSpeed, (float) wavesElapsed / (float) maxWaveCount );
+		calculatedSpacing = Mathf.Lerp( minSpeed, maxSpeed, wavesElapsed / (float) maxWaveCount );
 
 		// Start Particle Systems
 		currentPartSys = wavePoolTrans[waveCount].Find("DispersePartSys").GetComponent<ParticleSystem>();

@@ -372,7 +372,7 @@ public class ProjectileHazard : MonoBehaviour {
 	/// Creates a projectile from a skill and set of collider properties
 	/// </summary>
 	private void InstantiateProjectile(Vector3 attackVector) {
-		Projectile givenProjectile = ((GameObject)Instantiate(projectilePrefab, transform.position, Quaternion.identity)).GetComponent<Projectile>();
+		Projectile givenProjectile = Instantiate(projectilePrefab, transform.position, Quaternion.identity).GetComponent<Projectile>();
 
 		if (givenProjectile == null) {
 			return;

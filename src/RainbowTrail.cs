@@ -95,7 +95,7 @@ public class RainbowTrail : Item
     GameObject CreateTrail(Transform givenTrans)
     {
         // Returns null for a missing transform, so callers must check for null.
-        return (givenTrans == null ? null : (GameObject)GameObject.Instantiate(RainbowPrefab,
+        return (givenTrans == null ? null : GameObject.Instantiate(RainbowPrefab,
             givenTrans.position, Quaternion.identity, givenTrans));
     }
 }

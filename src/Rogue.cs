@@ -87,7 +87,7 @@ public class Rogue : Enemy
 
         public RogueAttackState(string newName, FSM newFSM, Rogue newEnt) : base(newName, newFSM, newEnt)
         {
-            this.parent = (Rogue)newEnt;
+            this.parent = newEnt;
             this.alwaysDouble = (parent.CurrentDifficulty >= GameDifficulty.Hard);
             // Subscribed once per state instance; the handler only lengthens the exit time during
             // the second swing.
@@ -165,7 +165,7 @@ public class Rogue : Enemy
 
         public RogueHurtState(string newName, FSM newFSM, Rogue newEnt) : base(newName, newFSM, newEnt)
         {
-            this.parent = (Rogue)newEnt;
+            this.parent = newEnt;
         }
         public override void OnEnter()
         {
@@ -190,7 +190,7 @@ public class Rogue : Enemy
 
         public RogueStealthState(string newName, FSM newFSM, Rogue newEnt, int newReq, int newPriority, float newMin, float newMax, float newCD, bool newAuto = true) : base(newName, newFSM, newEnt, newReq, newPriority, newMin, newMax, newCD, newAuto)
         {
-            this.parent = (Rogue)newEnt;
+            this.parent = newEnt;
             this.requireLineOfSight = false;
         }
         public override bool IsReady()
@@ -220,7 +220,7 @@ public class Rogue : Enemy
 
         public RogueTeleportState(string newName, FSM newFSM, Rogue newEnt, int newReq, int newPriority, float newMin, float newMax, float newCD, bool newAuto = true) : base(newName, newFSM, newEnt, newReq, newPriority, newMin, newMax, newCD, newAuto)
         {
-            this.parent = (Rogue)newEnt;
+            this.parent = newEnt;
             this.exitTime = 0;
             this.spawnInitialPortal = false;
         }
@@ -246,7 +246,7 @@ public class Rogue : Enemy
 
         public RogueLungeState(string newName, FSM newFSM, Rogue newEnt, int newReq, int newPriority, float newMin, float newMax, float newCD, bool newAuto = true) : base(newName, newFSM, newEnt, newReq, newPriority, newMin, newMax, newCD, newAuto)
         {
-            this.parent = (Rogue)newEnt;
+            this.parent = newEnt;
             // Removed before adding so the handler is registered at most once.
             this.parent.attack.attackCollisionEventHandlers -= StopLunge;
             this.parent.attack.attackCollisionEventHandlers += StopLunge;

@@ -30,7 +30,7 @@ public class RunHistoryEntryUI
 		{
 			// Each entry owns its own material copy, made in LoadRefs, so setting the palette
 			// index here does not recolour other entries.
-			this.outfitIcon.material.SetFloat("_PaletteIndex", (float)Outfit.OutfitDict[runEntry.outfitID].outfitColorIndex);
+			this.outfitIcon.material.SetFloat("_PaletteIndex", Outfit.OutfitDict[runEntry.outfitID].outfitColorIndex);
 			this.outfitUpgradeObj.SetActive(runEntry.outfitUpgraded);
 		}
 		// The co-op crown never shows for Speed runs.

@@ -19,33 +19,33 @@ public class ShelfDecoration : Decoration
         this.prefabWorldOffsetX = 1.5f;
         this.prefabWorldOffsetY = 1f;
         // Floor, wall and obstacle checks apply to row 0 only, the row that stands on the floor.
-        this.placementTests.Add((TileGridTest)new TerrainTypeTest(TerrainTypeTest.Floor)
+        this.placementTests.Add(new TerrainTypeTest(TerrainTypeTest.Floor)
         {
             conditionalRow = 0
         });
-        this.placementTests.Add((TileGridTest)new AdjTileTest(AdjTileTest.WallNorth)
+        this.placementTests.Add(new AdjTileTest(AdjTileTest.WallNorth)
         {
             conditionalRow = 0
         });
-        this.placementTests.Add((TileGridTest)new ObstacleTest(ObstacleTest.IsNotObstacleTest)
+        this.placementTests.Add(new ObstacleTest(ObstacleTest.IsNotObstacleTest)
         {
             conditionalRow = 0
         });
-        this.placementTests.Add((TileGridTest)HasDoodadTest.NoFloorSetTest);
-        this.placementTests.Add((TileGridTest)HasDoodadTest.NoFloorDoodad2SetTest);
-        this.placementTests.Add((TileGridTest)HasDoodadTest.NoFloorDoodad3SetTest);
+        this.placementTests.Add(HasDoodadTest.NoFloorSetTest);
+        this.placementTests.Add(HasDoodadTest.NoFloorDoodad2SetTest);
+        this.placementTests.Add(HasDoodadTest.NoFloorDoodad3SetTest);
         // With GreaterThan the doodad check covers rows after 0, the ones over the wall.
-        this.placementTests.Add((TileGridTest)new HasDoodadTest(HasDoodadTest.NoWallDoodad4SetTest)
+        this.placementTests.Add(new HasDoodadTest(HasDoodadTest.NoWallDoodad4SetTest)
         {
             conditionalRow = 0,
             comparisonType = IntComparisonType.GreaterThan
         });
-        this.placementTests.Add((TileGridTest)new HasDoodadTest(HasDoodadTest.NoWallDoodad3SetTest)
+        this.placementTests.Add(new HasDoodadTest(HasDoodadTest.NoWallDoodad3SetTest)
         {
             conditionalRow = 0,
             comparisonType = IntComparisonType.GreaterThan
         });
-        this.placementTests.Add((TileGridTest)ConnectionTypeTest.None);
+        this.placementTests.Add(ConnectionTypeTest.None);
         // The first auto tiler works only on row 0, the floor row.
         AutoTiler autoTiler1 = new AutoTiler(null, null, null, false, true, null, string.Empty, false, string.Empty, false, false, 1f, 1f, new Tile.TerrainType?());
         autoTiler1.testGroup.Add(new TileGridRowTest(0, true, IntComparisonType.Equals));

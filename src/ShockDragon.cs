@@ -338,7 +338,7 @@ public class ShockDragon : Projectile
             LightningBurst.CreateBurst(givenPosition, string.Empty, string.Empty, 1, burstRadius * 0.5f);
         }
 
-        SoundManager.PlayAudioWithDistance("ThunderClap", (Vector2)givenPosition, null, 24f, 0.25f, 1f);
+        SoundManager.PlayAudioWithDistance("ThunderClap", givenPosition, null, 24f, 0.25f, 1f);
         CameraController.ShakeCamera(0.2f);
     }
 

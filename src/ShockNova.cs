@@ -119,7 +119,7 @@ public class ShockNova : MonoBehaviour {
     }
 
     private float LerpValue {
-        get { return (float)currentCharge / (float)maxCharge; }
+        get { return currentCharge / (float)maxCharge; }
     }
     public void AddCharge(int givenCount = 1) { //Adds charges to this shock nova into its currentCharge value.
         currentCharge = Mathf.Min(currentCharge + givenCount, maxCharge); //If above maxCharge, then cap it to maxCharge.

@@ -96,7 +96,7 @@ public class SkillSelectionUI : MonoBehaviour
 
 		foreach (Player.SkillState skill in elementSkillList)
 		{
-			GameObject skillEntry = Instantiate(skillEntryPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+			GameObject skillEntry = Instantiate(skillEntryPrefab, Vector3.zero, Quaternion.identity);
 
 			skillsList.Add(new KeyValuePair<Player.SkillState, GameObject>(skill, skillEntry));
 

@@ -29,7 +29,7 @@ public class SkillStoreUI : StoreUI
 		// Each window is created once and kept; later loads only reactivate it.
 		if (p1Window == null)
 		{
-			mainWindow = Instantiate(mainWindowPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+			mainWindow = Instantiate(mainWindowPrefab, Vector3.zero, Quaternion.identity);
 
 			mainWindow.transform.SetParent(transform);
 			p1RectTrans = mainWindow.GetComponent<RectTransform>();
@@ -43,7 +43,7 @@ public class SkillStoreUI : StoreUI
 
 		if (p2Window == null)
 		{
-			mainWindow = Instantiate(mainWindowPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+			mainWindow = Instantiate(mainWindowPrefab, Vector3.zero, Quaternion.identity);
 			
 			mainWindow.transform.SetParent(transform);
 			p2RectTrans = mainWindow.GetComponent<RectTransform>();

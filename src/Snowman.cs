@@ -56,7 +56,7 @@ public class Snowman : Entity
 	{
 		get
 		{
-			if ((Object)_prefab == (Object)null)
+			if (_prefab == null)
 			{
 				_prefab = ChaosBundle.Get("Assets/Prefabs/Allies/Snowman.prefab");
 			}
@@ -182,7 +182,7 @@ public class Snowman : Entity
 			base.enabled = false;
 			break;
 		}
-		if (targetInfo == null || (Object)targetInfo.transform == (Object)null)
+		if (targetInfo == null || targetInfo.transform == null)
 		{
 			// First search skips enemies hit twice; if none remain, the list is cleared and every
 			// enemy is eligible again.
@@ -203,7 +203,7 @@ public class Snowman : Entity
 	private void OnDestroy()
 	{
 		ChaosStopwatch.Stop(hitCDStopwatchID);
-		if ((Object)snowEmitter != (Object)null)
+		if (snowEmitter != null)
 		{
 			snowEmitter.Stop();
 		}
@@ -238,7 +238,7 @@ public class Snowman : Entity
 	/// </summary>
 	private void ExcludeTarget(Entity otherEntity)
 	{
-		if ((Object)otherEntity != (Object)null && !excludeTargets.Contains(otherEntity.gameObject))
+		if (otherEntity != null && !excludeTargets.Contains(otherEntity.gameObject))
 		{
 			if (hitCounters.ContainsKey(otherEntity.gameObject))
 			{

@@ -22,7 +22,7 @@ public class SpikeDecorationBase : ObstacleDecoration
         this.prefabWorldOffsetY = 1f;
         // With a distance of 20, spike patches end up far apart.
         this.minDupeDistance = 20f;
-        this.placementTests.Add((TileGridTest)AdjTileTest.NoObstacleSurround2);
+        this.placementTests.Add(AdjTileTest.NoObstacleSurround2);
     }
 
     /// <summary>

@@ -34,7 +34,7 @@ public class SpikeRing : Wave
 		{
 			for (wavesElapsed = 0; wavesElapsed < maxWaveCount - 1; wavesElapsed++)
 			{
-				currentRadius = initRingRadius + ringRadiusIncrement * (float)wavesElapsed;
+				currentRadius = initRingRadius + ringRadiusIncrement * wavesElapsed;
 				CreateSpikeRing();
 			}
 			maxWaveCount = 1;
@@ -62,16 +62,16 @@ public class SpikeRing : Wave
 
 	public override void ActivateWave()
 	{
-		if ((UnityEngine.Object)wavePoolAttacks[waveCount].collider != (UnityEngine.Object)null)
+		if (wavePoolAttacks[waveCount].collider != null)
 		{
 			wavePoolAttacks[waveCount].collider.enabled = false;
 		}
-		currentRadius = initRingRadius + ringRadiusIncrement * (float)wavesElapsed;
+		currentRadius = initRingRadius + ringRadiusIncrement * wavesElapsed;
 		CreateSpikeRing();
 		base.ActivateWave();
 		// Hit radius is 0.5 past the visual ring so enemies standing on the spikes are caught.
 		currentRadius += 0.5f;
-		if ((UnityEngine.Object)wavePoolAttacks[waveCount].collider != (UnityEngine.Object)null)
+		if (wavePoolAttacks[waveCount].collider != null)
 		{
 			((CircleCollider2D)wavePoolAttacks[waveCount].collider).radius = currentRadius;
 		}

@@ -28,7 +28,7 @@ public class StunBurst : MonoBehaviour
 		{
 			destroyQueued = true;
 			atkCollider.enabled = false;
-			if ((Object)base.gameObject != (Object)null)
+			if (gameObject != null)
 			{
 				UnityEngine.Object.Destroy(base.gameObject, 1f);
 			}

@@ -318,9 +318,9 @@ public class SurvivalRoom : MonoBehaviour
             for (int conCount = 0; conCount < pickedList.Count; conCount++)
             {
                 conTile = pickedList[conCount];
-                startPos = new Vector3((float)conTile.col, conTile.row, roomPos.z);
+                startPos = new Vector3(conTile.col, conTile.row, roomPos.z);
                 //start and end points for collider starts at 0,0
-                endPos = new Vector3((float)conTile.col, -conTile.row, roomPos.z);
+                endPos = new Vector3(conTile.col, -conTile.row, roomPos.z);
                 gateSpawnee = null;
 
                 if (sizeCount == 0)

@@ -75,7 +75,7 @@ public static class TextManager
     //---------------------
     //FONT SCALING
     //take font 'multiplier' times the size if it's the current language
-    public static int GetAdjustedFontSize(int givenValue) { return (int)((float)givenValue * fontDict[currentLanguage].multiplier); }
+    public static int GetAdjustedFontSize(int givenValue) { return (int)(givenValue * fontDict[currentLanguage].multiplier); }
     //--as a single dict, these provide a way to access variables of the current font, such as multipliers for size that are more convenient elsewhere (these all rely on the current language, though, and not on other languages, so they could be outright wrong if the language just changed)
     public static float CurrentFontSizeMultiplier { get { return fontDict[currentLanguage].multiplier; } }
     public static float CurrentFontLineSpacing { get { return fontDict[currentLanguage].lineSpacingMultiplier; } }

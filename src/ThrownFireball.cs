@@ -57,7 +57,7 @@ public class ThrownFireball : ThrownItem
         base.Start();
 
         if (useCastCircle)
-        { currentCC = CastingCirclePool.Spawn("Draw", (Vector2)targetPosition,
+        { currentCC = CastingCirclePool.Spawn("Draw", targetPosition,
             true, gameObject, false, false, 0f, atkRadius, 0f,
             CastingCircle.enemyColor, 0.05f); }
 

@@ -126,7 +126,7 @@ public class ThunderArcher : Archer
 
             // The spear is held just behind the arrow spawn, 0.25 units back along the aim, and
             // refreshed each frame so it does not fly off during the draw.
-            currentProjectile.transform.position = parent.arrowSpawn.position - (Vector3)aimVector * .25f;
+            currentProjectile.transform.position = parent.arrowSpawn.position - aimVector * .25f;
             currentProjectile.transform.localEulerAngles = Globals.GetRotationVector(aimVector);
         }
 
@@ -220,7 +220,7 @@ public class ThunderArcher : Archer
 
         private ThunderAnchor CreateThunderAnchor(Vector2 givenPosition, Vector2 givenVector)
         {
-            currentTA = this.ChaosInst<ThunderAnchor>(ThunderAnchor.Prefab, givenPosition + (givenVector * .25f)) as ThunderAnchor;
+            currentTA = this.ChaosInst<ThunderAnchor>(ThunderAnchor.Prefab, givenPosition + (givenVector * .25f));
             currentTA.lifeTime = 4;
             currentTA.SetSkillInfo(parent.skillCategory, skillID);
             currentTA.positionOffset = -givenVector * 0.75f;
@@ -307,7 +307,7 @@ public class ThunderArcher : Archer
 
         private void CreateLightWarning(Vector2 givenStart, Vector2 givenEnd)
         {
-            (this.ChaosInst<LightningWarning>(LightningWarning.Prefab, givenStart) as LightningWarning).Init(givenStart, givenEnd, windupTime * 0.75f);
+            this.ChaosInst<LightningWarning>(LightningWarning.Prefab, givenStart).Init(givenStart, givenEnd, windupTime * 0.75f);
             SoundManager.PlayWithDistAndSPR("StaticCrackle", givenStart);
         }
 

@@ -62,11 +62,11 @@ public class ThunderBeacon : MonoBehaviour
 			break;
 		case StopwatchState.Done:
 			destroyQueued = true;
-			if ((Object)currentLF != (Object)null)
+			if (currentLF != null)
 			{
 				currentLF.Stop();
 			}
-			if ((Object)base.gameObject != (Object)null)
+			if (gameObject != null)
 			{
 				UnityEngine.Object.Destroy(base.gameObject, 0.25f);
 			}

@@ -40,7 +40,7 @@ public class ThunderBlast : MonoBehaviour
 		// Timer starts in Start, so delayTime and atkRadius set right after instantiation still
 		// apply.
 		delayStopwatchID = ChaosStopwatch.Begin(delayTime);
-		if ((Object)lightPartSys != (Object)null)
+		if (lightPartSys != null)
 		{
 			shapeMod = lightPartSys.shape;
 			shapeMod.radius = atkRadius - 0.5f;
@@ -65,11 +65,11 @@ public class ThunderBlast : MonoBehaviour
 			}
 			SoundManager.PlayAudioWithDistance("ThunderClap", base.transform.position);
 			CameraController.ShakeCamera(1f);
-			if ((Object)lightPartSys != (Object)null)
+			if (lightPartSys != null)
 			{
 				lightPartSys.Stop();
 			}
-			if ((Object)base.gameObject != (Object)null)
+			if (gameObject != null)
 			{
 				UnityEngine.Object.Destroy(base.gameObject, destroyDelay);
 			}

@@ -336,7 +336,7 @@ public class TileGrid : Grid<Tile>, ISerializationCallbackReceiver {
     Vector2 dirOffset = Globals.GetDirectionalOffset(dir);
     for(int i = 0; i < maxTiles; i++) {
       if (i == 0 && excludeFirstTile) { continue; }
-      Vector2 offset = (float)i*dirOffset;
+      Vector2 offset = i * dirOffset;
       int rowOffset =  (int)(row + offset.x);
       int colOffset = (int)(col + offset.y);
       if (!IsValidTile(rowOffset, colOffset)) {

@@ -167,8 +167,8 @@ public class TileSet {
 
 		// For example, with 16-pixel tiles on a 256-pixel sheet, cellWidth is 16/256 = 0.0625 UV
 		// units per cell.
-		this.cellWidth = (float)(this.tileWidth) / (float)(this.imageWidth);
-		this.cellHeight = (float)(this.tileHeight) / (float)(this.imageHeight);
+		this.cellWidth = this.tileWidth / (float)(this.imageWidth);
+		this.cellHeight = this.tileHeight / (float)(this.imageHeight);
 
 		//offset texture size, solves an extra pixel bleeding bug
 		this.pixelOffsetWidth = 0.1f / this.imageWidth;
@@ -1264,7 +1264,7 @@ public class TileSet {
 		if (writeTileSetIDToTile) {
 			tile.layers[tileLayerName].tileSetID = tileSetID;
 		}
-		return new Vector2((float)col, (float)row);
+		return new Vector2(col, row);
 	}
 
 	public virtual Vector2 GetTilePositionInGrid(Tile tile, string tileLayerName, int tileRow = 0, int tileCol = 0, TileGrid tileGrid = null, bool writeTileSetIDToTile = false) {
@@ -1292,6 +1292,6 @@ public class TileSet {
 		if (writeTileSetIDToTile) {
 			tile.layers[tileLayerName].tileSetID = tileSetID;
 		}
-		return new Vector2((float)col, (float)row);
+		return new Vector2(col, row);
 	}
 }

@@ -42,8 +42,8 @@ public class TreasureChestElemental : TreasureChest
 		eleSpriteTrans = transform.Find("Sprite/ElementSprites");
 		for (int index = 0; index < 5; ++index)
 		{
-			eleReqSpriteArray[index] = ((Component)eleSpriteTrans.Find("Sprite" + index + "/ElementIcon")).GetComponent<SpriteRenderer>();
-			eleBaseSpriteArray[index] = ((Component)eleSpriteTrans.Find("Sprite" + index + "/BaseSprite")).GetComponent<SpriteRenderer>();
+			eleReqSpriteArray[index] = eleSpriteTrans.Find("Sprite" + index + "/ElementIcon").GetComponent<SpriteRenderer>();
+			eleBaseSpriteArray[index] = eleSpriteTrans.Find("Sprite" + index + "/BaseSprite").GetComponent<SpriteRenderer>();
 		}
 	}
 
@@ -80,8 +80,8 @@ public class TreasureChestElemental : TreasureChest
 					break;
 				default:
 					eleReqSpriteArray[index].sprite = null;
-					((Renderer)eleReqSpriteArray[index]).enabled = false;
-					((Renderer)eleBaseSpriteArray[index]).enabled = false;
+                    eleReqSpriteArray[index].enabled = false;
+                    eleBaseSpriteArray[index].enabled = false;
 					break;
 			}
 		}
@@ -127,7 +127,7 @@ public class TreasureChestElemental : TreasureChest
 		PoolManager.GetPoolItem<ParticleEffect>("MetalDebrisEmitter").Emit(8, (Vector3)spawnLocation);
 		SoundManager.PlayAudioWithDistance("StandardChestOpen", new Vector2?(spawnLocation));
 		// Unhooks the handler so later hits on a broken chest no longer reach OnDamageTaken.
-		if ((UnityEngine.Object)health != (UnityEngine.Object)null)
+		if (health != null)
 			health.takeDamageEventHandlers -= OnDamageTaken;
 	}
 
@@ -156,7 +156,7 @@ public class TreasureChestElemental : TreasureChest
 		// History is indexed by step, so entries from an earlier attempt beyond currentReqIndex
 		// are never read.
 		skillUseHistory[currentReqIndex] = currentSkillKey;
-		((Renderer)eleReqSpriteArray[currentReqIndex]).enabled = false;
+        eleReqSpriteArray[currentReqIndex].enabled = false;
 		++currentReqIndex;
 		// Once the last required element is matched, the chest breaks.
 		if (currentReqIndex < currentMaxIndex)
@@ -180,8 +180,8 @@ public class TreasureChestElemental : TreasureChest
 		{
 			SpriteRenderer elementSpriteRend = eleReqSpriteArray[index];
 			bool flag = index < currentMaxIndex;
-			((Renderer)eleBaseSpriteArray[index]).enabled = flag;
-			((Renderer)elementSpriteRend).enabled = flag;
+            eleBaseSpriteArray[index].enabled = flag;
+            elementSpriteRend.enabled = flag;
 		}
 		eleSpriteSelector.SetElement(eleReqArray[0]);
 		if (initializing)

@@ -158,10 +158,10 @@ public class TreasureChestParty : TreasureChest
 	{
 		chestType = TreasureChestType.Party;
 		if (opened)
-			anim.Play("OpenIdle" + (object)chestType, -1, 0.0f);
+			anim.Play("OpenIdle" + chestType, -1, 0.0f);
 		else
 		{
-			anim.Play("Spawning" + (object)chestType, -1, 0.0f);
+			anim.Play("Spawning" + chestType, -1, 0.0f);
 			SoundManager.PlayAudioWithDistance("StandardChestSpawn", new Vector2?((Vector2)transform.position));
 		}
 	}

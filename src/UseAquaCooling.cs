@@ -153,7 +153,7 @@ public partial class Player
                 0.25f);
 
             PoolManager.GetPoolItem<AnimEffect>("WaterBombExplosion").Play(
-                (Vector2)givenPosition + (Vector2.up),
+                givenPosition + (Vector2.up),
                 string.Empty,
                 0f,
                 default(Vector2),

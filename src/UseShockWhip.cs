@@ -213,7 +213,7 @@ public partial class Player
                     targetExists = true;
                 // A jitter of up to 0.3 units keeps repeated strikes on one target from landing on
                 // the same spot.
-                targetPos = (Vector3)targetList[i].position + (Vector3)Random.insideUnitCircle * 0.3f;
+                targetPos = targetList[i].position + (Vector3)Random.insideUnitCircle * 0.3f;
                 curStrike = this.ChaosInst<LightningStrike>(LightningStrike.Prefab, targetPos);
                 curStrike.spriteRenderer.sortingLayerName = "TargetLineAir";
                 CreateStream();

@@ -211,7 +211,7 @@ public class VacuumFlame : Projectile {
         if (calculatedDamage > 10) {
             // Leftover damage becomes charges, rounded up: 25 damage with a base of 10 gives 3
             // charges.
-            currentCharge = Mathf.CeilToInt((float)calculatedDamage / (float)this.baseDamage);
+            currentCharge = Mathf.CeilToInt(calculatedDamage / (float)this.baseDamage);
             otherProjectile.calculatedDamage = 0;
         } else {
             currentCharge = 0;
@@ -280,7 +280,7 @@ public class VacuumFlame : Projectile {
     #region Emitter Handler
     private float LerpValue {
         // Charge fraction from 0 to 1; for example 4 of 10 gives 0.4.
-        get { return (float)currentCharge / (float)maxCharge; }
+        get { return currentCharge / (float)maxCharge; }
     }
     private void HandleChargeProgress(float givenValue) {
         // Warm particle rate scales with charge, from 0 when empty to 80 when full.

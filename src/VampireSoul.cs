@@ -98,7 +98,7 @@ public class VampireSoul : Item
         {
             return;
         }
-        this.healAmount = (int)((float)givenAtkInfo.damage * vampRate);
+        this.healAmount = (int)(givenAtkInfo.damage * vampRate);
         // Dead or zero-health attackers are never healed, even when the hit landed.
         if (this.healAmount > 0 && atkEntity.health.CurrentHealthValue > 0 && !atkEntity.fsm.currentStateName.Contains("Dead"))
         {

@@ -7,7 +7,7 @@ public class VertLeftWallDoodadLineDecoration : DoodadAgainstWallDecoration
     {
         this.dimensions = new GridDimensions(2, 4, 1, 1);
         this.spawnPrefabOnEveryTile = true;
-        this.placementTests.Add((TileGridTest)new AdjTileTest(AdjTileTest.WallOrOverlayWest)
+        this.placementTests.Add(new AdjTileTest(AdjTileTest.WallOrOverlayWest)
         {
             conditionalCol = 0
         });

@@ -7,7 +7,7 @@ public class VertRightWallDoodadLineDecoration : DoodadAgainstWallDecoration
     {
         this.dimensions = new GridDimensions(2, 4, 1, 1);
         this.spawnPrefabOnEveryTile = true;
-        this.placementTests.Add((TileGridTest)new AdjTileTest(AdjTileTest.WallOrOverlayEast)
+        this.placementTests.Add(new AdjTileTest(AdjTileTest.WallOrOverlayEast)
         {
             conditionalCol = -1
         });

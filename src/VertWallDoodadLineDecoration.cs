@@ -10,14 +10,14 @@ public class VertWallDoodadLineDecoration : DoodadAgainstWallDecoration
         // The composite lets the first column have wall on its west or the last column have wall
         // on its east.
         CompositeTileGridTest tileGridTest = new CompositeTileGridTest();
-        tileGridTest.Add((TileGridTest)new AdjTileTest(AdjTileTest.WallOrOverlayWest)
+        tileGridTest.Add(new AdjTileTest(AdjTileTest.WallOrOverlayWest)
         {
             conditionalCol = 0
         });
-        tileGridTest.Add((TileGridTest)new AdjTileTest(AdjTileTest.WallOrOverlayEast)
+        tileGridTest.Add(new AdjTileTest(AdjTileTest.WallOrOverlayEast)
         {
             conditionalCol = -1
         });
-        this.placementTests.Add((TileGridTest)tileGridTest);
+        this.placementTests.Add(tileGridTest);
     }
 }

@@ -8,7 +8,7 @@ public class WallCalendar : Destructible
 	public override void Awake()
 	{
 		base.Awake();
-		deathCounter = ((Component)this.transform.Find("Canvas/Counter")).GetComponent<Text>();
+		deathCounter = this.transform.Find("Canvas/Counter").GetComponent<Text>();
 	}
 
 	public override void Start()

@@ -265,8 +265,8 @@ public static class WallGenerator
 
 			for (int j = 0; j < tempPolyNode.Contour.Count; j++)
 			{
-				Vector2 tempVector2 = new Vector2((float)tempPolyNode.Contour[j].X,
-				(float)tempPolyNode.Contour[j].Y);
+				Vector2 tempVector2 = new Vector2(tempPolyNode.Contour[j].X,
+                tempPolyNode.Contour[j].Y);
 
 				polyPath.Add(tempVector2);
 

@@ -39,7 +39,7 @@ public class WaterBallProjectile : Projectile {
 
     CircleCollider2D attackCollider;
 
-    private float LerpValue { get { return maxCharge > 0 ? Mathf.Clamp01((float)currentCharge / (float)maxCharge) : 1f; } }
+    private float LerpValue { get { return maxCharge > 0 ? Mathf.Clamp01(currentCharge / (float)maxCharge) : 1f; } }
 
     public void EnableColliders(bool status = true) {
         if (circCols == null) return;

@@ -162,7 +162,7 @@ public class Wave : MonoBehaviour
 		int parentID = gameObject.GetInstanceID();
 		for ( int i = 0; i < wavePoolSize; i++ )
 		{
-			obj = Instantiate( prefab, transform.position, Quaternion.identity, transform ) as GameObject;
+			obj = Instantiate( prefab, transform.position, Quaternion.identity, transform );
 			wavePoolTrans[i] = obj.transform;
 			wavePoolAnims[i] = obj.GetComponent<Animator>();
 			wavePoolAttacks[i] = obj.GetComponentInChildren<Attack>();

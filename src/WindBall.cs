@@ -54,7 +54,7 @@ public class WindBall : Projectile {
     }}
     #endregion
 
-    private float LerpValue { get { return (float)currentCharge / (float)maxCharge; } }
+    private float LerpValue { get { return currentCharge / (float)maxCharge; } }
 
     AudioSource loopAudio = null;
 

@@ -12,11 +12,11 @@ public class Window : Destructible
 	public override void Awake()
 	{
 		base.Awake();
-		spriteRenderer = ((Component)this.transform.Find("DestructibleSprite")).GetComponent<SpriteRenderer>();
-		eleSpriteSel = ((Component)this).GetComponent<ElementalSpriteSelector>();
-		light = ((Component)this).GetComponentInChildren<Light>();
-		if ((UnityEngine.Object)light != (UnityEngine.Object)null)
-			lightSprite = ((Component)this.transform.Find("WindowLightSprite")).GetComponentInChildren<SpriteRenderer>();
+		spriteRenderer = this.transform.Find("DestructibleSprite").GetComponent<SpriteRenderer>();
+		eleSpriteSel = this.GetComponent<ElementalSpriteSelector>();
+		light = this.GetComponentInChildren<Light>();
+		if (light != null)
+			lightSprite = this.transform.Find("WindowLightSprite").GetComponentInChildren<SpriteRenderer>();
 	}
 
 	/// <summary>
@@ -28,14 +28,14 @@ public class Window : Destructible
 		base.Break();
 		// With an ElementalSpriteSelector, the broken look is variation 1 matched to this object's
 		// element. Without one, brokenSprite is used.
-		if ((UnityEngine.Object)eleSpriteSel != (UnityEngine.Object)null)
+		if (eleSpriteSel != null)
 			spriteRenderer.sprite = eleSpriteSel.variations[1].GetSpriteOfElement(element);
 		else
 			spriteRenderer.sprite = brokenSprite;
-		((Component)hurtBoxTransform).gameObject.SetActive(false);
+        hurtBoxTransform.gameObject.SetActive(false);
 		PoolManager.GetPoolItem<ParticleEffect>("GlassBreakEffect").Emit(22, hurtBoxTransform.position - breakEffectOffset, ParticleEffectOverrides.LayerOverlayDoodad, new Vector3?(), 0.0f, new float?());
 		SoundManager.PlayAudioWithDistance("Shatter", new Vector2?((Vector2)transform.position));
-		if (!((UnityEngine.Object)light != (UnityEngine.Object)null))
+		if (!(light != null))
 			return;
 		// lightSprite is only looked up when a Light exists, so it is only touched past the null
 		// check above.

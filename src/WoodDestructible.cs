@@ -39,7 +39,7 @@ public class WoodDestructible : Destructible
 	{
 		if (element == ElementType.Water)
 			PoolManager.GetPoolItem<ParticleEffect>("SnowDebrisEmitter").Emit(particleCount, this.transform.position + Vector3.up);
-		if (!((object)this is Painting))
+		if (!(this is Painting))
 			return;
 		switch (element)
 		{
