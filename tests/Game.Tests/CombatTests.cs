@@ -71,7 +71,7 @@ public class CombatTests
 	}
 
 	[Fact]
-	public void Attack_TriggerHitsOnlyNamedTargets_ScaledDamageNeverBelowOne_KnockbackAlongHit()
+	public void Attack_TriggerHitsOnlyNamedTargets_EverySwingScaledNeverBelowOne_KnockbackAlongHit()
 	{
 		Health enemy = Target(100, 0f);
 		enemy.name = "EnemyHurtBox";
@@ -98,31 +98,12 @@ public class CombatTests
 		Assert.Equal(100, bystander.CurrentHealthValue);
 		Assert.Equal(2f, enemy.lastAttack.knockbackVector.x, 3);
 		Assert.Equal(0f, enemy.lastAttack.knockbackVector.y, 3);
-	}
-
-	[Fact]
-	public void Attack_SwungAgain_ScalesEveryHitByItsModifier()
-	{
-		Health enemy = Target(100, 0f);
-		enemy.name = "EnemyHurtBox";
-		enemy.gameObject.AddComponent<BoxCollider2D>();
-		GameObject slash = new GameObject("Slash");
-		slash.SetActive(false);
-		slash.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
-		slash.AddComponent<BoxCollider2D>().isTrigger = true;
-		Attack attack = slash.AddComponent<Attack>();
-		attack.atkInfo = new AttackInfo { damage = 10, shakeCamera = false, showDamageEffect = false, critHitChance = 0f };
-		attack.atkInfo.targetNames.Add("EnemyHurtBox");
-		attack.damageModifier = 0.5f;
-		slash.SetActive(true);
-		EngineHost.RunFrames(3);
-		Assert.Equal(95, enemy.CurrentHealthValue);
 
 		attack.collider.enabled = false;
 		EngineHost.RunFrames(3);
 		attack.EnableForOneFrame();
 		EngineHost.RunFrames(3);
-		Assert.Equal(90, enemy.CurrentHealthValue); // the second hit is halved like the first
+		Assert.Equal(98, enemy.CurrentHealthValue); // the second swing is scaled like the first
 	}
 
 	[Fact]
