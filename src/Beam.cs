@@ -68,8 +68,8 @@ public class Beam : MonoBehaviour
 
     public virtual void FixedUpdate()
     {
-        // Only the pulse state changes the collider, so between pulses it stays off until the next
-        // Running state.
+        // The attack hits on trigger enter, so turning the collider off for each Ready step and on
+        // again while Running lets it hit a target inside the beam once per interval.
         if (beamActive) {
             UpdateRangeVars();
             switch (ChaosStopwatch.CheckInterval(hitStopwatchID, true)) {

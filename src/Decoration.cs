@@ -631,13 +631,19 @@ public class Decoration
             }
             else
             {
-                // The prefab and world offsets are saved and restored around this SpawnPrefab
-                // call, so anything that changes them during the spawn does not leak into later
-                // aux decos or later tiles.
+                // The aux prefab and its world offsets stand in for this deco's own around this
+                // SpawnPrefab call, and the aux list is held back so the aux prefab does not spawn
+                // the aux decos again; all are restored afterwards for later tiles.
                 GameObject curObj = prefab;
                 float prevX = prefabWorldOffsetX;
                 float prevY = prefabWorldOffsetY;
+                AuxDeco[] curAuxDecos = auxDecos;
+                prefab = curAuxDeco.prefab;
+                prefabWorldOffsetX = curAuxDeco.prefabWorldOffsetX;
+                prefabWorldOffsetY = curAuxDeco.prefabWorldOffsetY;
+                auxDecos = null;
                 SpawnPrefab(tileGrid, rowOrigin, colOrigin, 0, 0, parentTrans, room);
+                auxDecos = curAuxDecos;
                 prefab = curObj;
                 prefabWorldOffsetX = prevX;
                 prefabWorldOffsetY = prevY;

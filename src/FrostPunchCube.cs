@@ -52,7 +52,7 @@ public class FrostPunchCube : MonoBehaviour {
 	}
 
 	void Update() {
-		// Explode sets exploded, so the sound plays only once per cube.
+		// Explode sets exploded, so the sound plays and the cube shatters only once.
 		if (ChaosStopwatch.Check(durationStopwatchID) && !exploded) {
 			Explode();
 		}
@@ -82,5 +82,12 @@ public class FrostPunchCube : MonoBehaviour {
 	void Explode() {
 		exploded = true;
 		SoundManager.PlayAudioWithDistance(originTrans: null, audioID: "IceBlast", soundOrigin: transform.position, maxDistFromListener: 24f, overridePitch: 1f);
+		// The duration's end shatters the cube; an activated cube first gives the parent back its
+		// floor contact layer, as its own removal in Update does.
+		if (activated && parentEntity != null && parentEntity.floorContact != null) {
+			parentEntity.floorContact.layer = ogLayerMask;
+		}
+		PlayIceEffect();
+		Destroy(gameObject);
 	}
 }

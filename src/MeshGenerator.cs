@@ -16,8 +16,8 @@ public static class MeshGenerator
     public static void GenerateMeshes(TileGrid tileGrid, Transform parentTrans = null,
         string forceTileSet = "", bool createChildContainer = true)
     {
-        // parentTrans must not be null, because its gameObject is read before anything else.
-        GameObject meshContainerObj = parentTrans.gameObject;
+        // Without parentTrans the "Meshes" container below is made as a root object.
+        GameObject meshContainerObj = parentTrans?.gameObject;
         if (createChildContainer)
         {
             meshContainerObj = Globals.FindOrCreateGameObject("Meshes", parentTrans);

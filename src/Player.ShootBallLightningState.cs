@@ -29,8 +29,10 @@ public partial class Player {
             base.HandleHoldButton();
             if (currentBL == null) { return; }
             if (ChaosStopwatch.Check(audioStopwatchID)) {
-                // The loop retriggers faster as charge grows, from every 0.2 s to every 0.1 s.
+                // The loop restarts faster as charge grows, from every 0.2 s to every 0.1 s; the old
+                // source is stopped first.
                 audioStopwatchID = ChaosStopwatch.Begin(Mathf.Lerp(0.2f, 0.1f, currentBL.chargeProgress));
+                StopChargeAudio();
                 chargeAudioSource = chargeAudioID.PlayAudioWithDistance(parent.attackOriginTrans.position,
                     overridePitch: 1f, loop: true);
             }

@@ -55,9 +55,18 @@ public class StageTests
 		Assert.True(grass.CanPlace(grid, 17, 12));
 		Assert.False(grass.CanPlace(grid, 18, 16));
 		Assert.False(grass.CanPlace(grid, 20, 19));
+		// A prefab aux deco spawns its own prefab at its own world offset, once.
+		GameObject crate = new GameObject("Crate");
+		new AuxPrefabDeco { auxPrefab = crate }.SpawnAuxDecos(grid, 17, 12);
+		GameObject spawned = GameObject.Find("Crate(Clone)" + Globals.generatedPostfix);
+		Assert.Equal(new Vector3(12.5f, -18f, 0f), spawned.transform.position);
+		Assert.Single(Object.FindObjectsOfType<Transform>(), t => t.name.StartsWith("Crate(Clone)"));
 
 		// Walls and pits: polygon colliders clipped through ClipperLib.
 		grid.InitLayerVertices(true);
+		// Meshes with no parent given: one object per tile layer under a root "Meshes" container.
+		MeshGenerator.GenerateMeshes(grid);
+		Assert.Equal(Tile.tileLayerNames.Length, GameObject.Find("Meshes").transform.childCount);
 		Transform level = new GameObject("LevelContainer").transform;
 		WallGenerator.GenerateWalls(grid, level, true);
 		PitGenerator.GeneratePits(grid, level);
@@ -105,6 +114,12 @@ public class StageTests
 }
 
 class StageTestHost : MonoBehaviour { }
+
+class AuxPrefabDeco : Decoration
+{
+	public GameObject auxPrefab;
+	public override void InitAuxDecos() { auxDecos = new[] { new AuxDeco(auxPrefab, 0.5f, 1f) }; }
+}
 
 // Bosses and room flow in the booted game: the GameController that boot makes loads the levels and runs the clock.
 public class BootStageTests
