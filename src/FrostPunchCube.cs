@@ -52,9 +52,11 @@ public class FrostPunchCube : MonoBehaviour {
 	}
 
 	void Update() {
-		// Explode sets exploded, so the sound plays and the cube shatters only once.
+		// Explode sets exploded, so the sound plays and the cube shatters only once; the cube is
+		// gone after it, so the removal below does not run again.
 		if (ChaosStopwatch.Check(durationStopwatchID) && !exploded) {
 			Explode();
+			return;
 		}
 		if (activated) {
 			// Once activated, the cube is removed as soon as the parent is gone or no longer hurt,

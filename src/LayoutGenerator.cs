@@ -850,7 +850,8 @@ public class LayoutGenerator
 			MapDirections oppo = GetOppositeDirection(item.Key);
 			List<RoomStub> endRoomList = new List<RoomStub>(mainEndRoomDict[oppo]);
 			// As in GetAvailableRoom, a scene with no tier prefix keeps every end room.
-			endRoomList = endRoomList.Where((RoomStub p) => p.name.Contains("_ge_") || !tierPrefixDict.ContainsKey(sceneName) || p.name.Contains(tierPrefixDict[sceneName])).ToList();
+			if (tierPrefixDict.ContainsKey(sceneName))
+				endRoomList = endRoomList.Where((RoomStub p) => p.name.Contains("_ge_") || p.name.Contains(tierPrefixDict[sceneName])).ToList();
 			int count2 = endRoomList.Count;
 			foreach (IntVec2 value in item.Value)
 			{
